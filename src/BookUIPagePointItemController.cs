@@ -1,6 +1,4 @@
 using Quaterex;
-using Quaterex.LuaSystem;
-using Quaterex.LuaSystem.ScriptBinder;
 using Quaterex.ProjectM;
 using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.Core;

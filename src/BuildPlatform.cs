@@ -1,14 +1,11 @@
 using UnityEngine;
 using System.Security.Cryptography;
-using ICSharpCode.SharpZipLib.GZip;
-using ICSharpCode.SharpZipLib.Tar;
 using Quaterex.ProjectM;
 using Quaterex.ProjectM.ClientLogicData;
 using Quaterex.ProjectM.CommonUtility;
 using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.Protocol;
-using com.fenvebex.sdk;
 
 /// <summary>
 /// Declaration order sets the underlying values 0..4; reordering changes stored or compared ints.

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Quaterex.ProjectM.Ext;
 using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.LogicData;
-using Quaterex.ProjectM.Logic.Equip;
 using Quaterex.ProjectM.ClientLogicData;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
-using Quaterex.ProjectM.Ext;
 using Quaterex.ProjectM.Core;
 
 /// <summary>

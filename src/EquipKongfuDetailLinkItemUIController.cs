@@ -1,5 +1,4 @@
 using UnityEngine;
-using Quaterex.ProjectM.Ext;
 using Quaterex.ProjectM.Core;
 
 /// <summary>

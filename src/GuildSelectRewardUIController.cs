@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Module.Log;
 
 using Quaterex;
 
-using Quaterex.Game;
 using Quaterex.ProjectM.Protocol;
 using Quaterex.ProjectM.Core;
 /// <summary>

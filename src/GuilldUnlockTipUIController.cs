@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
-using Module.Log;
 
 using Quaterex;
 
-using Quaterex.Game;
 using Quaterex.ProjectM.Protocol;
 using Quaterex.ProjectM.Core;
 /// <summary>

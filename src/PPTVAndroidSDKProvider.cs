@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using Quaterex.ProjectM.SDK;
 using Quaterex.ProjectM;
-using Quaterex.ProjectM.UI;
 using LitJson;
 using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.LogicData;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Quaterex.ProjectM.Protocol;
 using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.LogicData;
-using Quaterex.Plugin;
 /// <summary>
 /// 胜利失败结算界面逻辑。
 /// </summary>

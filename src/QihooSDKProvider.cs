@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using Quaterex.ProjectM.SDK;
 using Quaterex.ProjectM;
-using Quaterex.ProjectM.UI;
 using LitJson;
 using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.LogicData;

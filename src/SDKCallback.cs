@@ -1,8 +1,5 @@
 using UnityEngine;
 using anysdk;
-using com.fenvebex.sdk;
-using Quaterex.ProjectM.Network;
-using com.fenvebex.lgcs;
 
 
 /// <summary>

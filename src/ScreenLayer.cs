@@ -1,6 +1,4 @@
 using UnityEngine;
-using ixlavan.advsln;
-using ixlavan.ressln;
 
 
 /// <summary>

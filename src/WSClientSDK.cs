@@ -1,5 +1,4 @@
 using UnityEngine;
-using Pathfinding.WebSocket;
 using LitJson;
 
  /// <summary>

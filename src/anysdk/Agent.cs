@@ -1,4 +1,3 @@
-using ixlavan.seltenor.sdk;
 
 namespace anysdk
 {

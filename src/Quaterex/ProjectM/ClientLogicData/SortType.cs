@@ -1,4 +1,3 @@
-using Quaterex.ProjectM.Logic;
 
 namespace Quaterex.ProjectM.ClientLogicData
 {

@@ -7,9 +7,6 @@ using ProtoBuf;
 using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.Core;
 using Newtonsoft.Json;
-using Quaterex.ProjectM.Network.NetworkDefine;
-using Quaterex.ProjectM.Utility;
-using Assets.GameServer.Loader;
 
 namespace Quaterex.ProjectM.ConfigDataLoader
 {

@@ -3,7 +3,6 @@ using Quaterex.ProjectM;
 using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.CommonUtility;
 using Quaterex.ProjectM.ClientLogicData;
-using Quaterex.ProjectM.Logic;
 using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.Protocol;
 

@@ -3,17 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Quaterex;
-using Quaterex.Asset;
 using Quaterex.ProjectM.Config;
-using Quaterex.ProjectM.EventTrigger;
 using Quaterex.ProjectM.LibClient;
 using Quaterex.ProjectM.LogicData;
 using Quaterex.ProjectM.Protocol;
 using UnityEngine;
 using Quaterex.ProjectM.ClientLogicData;
-using Quaterex.ProjectM.CoreData;
-using com.ftsafe;
-using UnityEngine.SocialPlatforms;
 using LogLevel = Quaterex.Logger.LogLevel;
 
 namespace Quaterex.ProjectM.Core

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Quaterex.Serialization;
 using Quaterex.ProjectM.BattleSimulater ;
 using Quaterex.ProjectM.LibClient;
 using Quaterex.ProjectM.LogicData;

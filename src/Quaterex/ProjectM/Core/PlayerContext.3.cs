@@ -8,12 +8,8 @@ using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.LogicData;
 using Debug = UnityEngine.Debug;
 using Quaterex.ProjectM.ClientLogicData;
-using Quaterex.ProjectM.ResourceCache;
 using Quaterex.ProjectM.BattleSimulater;
-using Quaterex.ProjectM.Utility;
-using Quaterex.ProjectM.Core.BattleData;
 using Quaterex.ProjectM.Tasks;
-using Quaterex.ProjectM.Simulator;
 
 namespace Quaterex.ProjectM.Core
 {

@@ -7,7 +7,6 @@ namespace Quaterex.ProjectM.Core
     using Quaterex.ProjectM.Config;
     using Quaterex.ProjectM.ClientLogicData;
     using Quaterex.ProjectM.LibClient;
-    using Quaterex.ProjectM.LibCommon;
     using Quaterex.ProjectM.LogicData;
     using Quaterex.ProjectM.Protocol;
     using System;

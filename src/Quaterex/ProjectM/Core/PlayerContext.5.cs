@@ -6,7 +6,6 @@ using UnityEngine;
 using Quaterex.ProjectM.ClientLogicData;
 using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.Protocol;
-using Quaterex.ProjectM.GameEvents;
 using Quaterex.ProjectM.LibClient;
 using Quaterex.ProjectM.Tasks;
 

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Quaterex.Common;
 using Quaterex.ProjectM.LogicData;
 using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.ClientLogicData;
 using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.Protocol;
-using Quaterex.ProjectM.Config.Ext;
 using Quaterex.ProjectM.LibClient;
 
 namespace Quaterex.ProjectM.Core

@@ -1,7 +1,6 @@
 using System;
 using Quaterex.ProjectM.SDK;
 using LitJson;
-using Pathfinding.WebSocket;
 
 namespace Quaterex.ProjectM.SDK
 {

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
-using Utility;
 
 namespace Quaterex.ProjectM.Tasks
 {

@@ -1,11 +1,7 @@
 using System.Collections.Generic;
-using Quaterex.ProjectM.GameFramework;
-using Quaterex.ProjectM.Logic;
 using Quaterex.ProjectM.Protocol;
 using Quaterex.ProjectM.Core;
 using UnityEngine;
-using Quaterex.ProjectM.Utility;
-using Quaterex.ProjectM.Logic.Push;
 
 //卡牌分解
 

@@ -1,10 +1,6 @@
-using Quaterex.ProjectM.GameFramework;
-using Quaterex.ProjectM.Logic;
 using Quaterex.ProjectM.Protocol;
 using Quaterex.ProjectM.Core;
 using UnityEngine;
-using Quaterex.ProjectM.Utility;
-using Quaterex.ProjectM.Logic.Push;
 
 //卡牌重生
 

@@ -1,6 +1,5 @@
 using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.Core;
-using Quaterex.ProjectM.CommandModel;
 using Quaterex.ProjectM.Tasks;
 using System.Collections.Generic;
 using Quaterex.ProjectM.Protocol;

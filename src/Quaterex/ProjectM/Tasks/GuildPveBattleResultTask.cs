@@ -5,7 +5,6 @@ using Quaterex.ProjectM.Protocol;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 namespace Quaterex.ProjectM.Tasks
 {

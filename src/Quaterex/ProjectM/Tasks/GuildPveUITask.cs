@@ -4,7 +4,6 @@ using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.LogicData;
 using Quaterex.ProjectM.Protocol;
 using Quaterex.ProjectM.Config;
-using Quaterex.ProjectM.UIInput;
 using Quaterex.ProjectM.ClientLogicData;
 using Quaterex.ProjectM.Tasks;
 using Debug = UnityEngine.Debug;

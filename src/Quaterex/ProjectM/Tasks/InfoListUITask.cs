@@ -1,6 +1,5 @@
 using Quaterex.ProjectM.CommonUtility;
 using Quaterex.ProjectM.Core;
-using Quaterex.ProjectM.UI;
 using System;
 using System.Collections.Generic;
 

@@ -5,7 +5,6 @@ using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.LogicData;
 using Quaterex.ProjectM.Protocol;
 using Quaterex.ProjectM.SDK;
-using Quaterex.ProjectM.UI;
 
 namespace Quaterex.ProjectM.Tasks
 {

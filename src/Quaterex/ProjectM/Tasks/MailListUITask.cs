@@ -2,7 +2,6 @@ using System;
 using Quaterex;
 using Quaterex.ProjectM;
 using Quaterex.ProjectM.LogicData;
-using Quaterex.ProjectM.UI;
 using Quaterex.ProjectM.Tasks;
 using Quaterex.ProjectM.Protocol;
 using Quaterex.ProjectM.Core;

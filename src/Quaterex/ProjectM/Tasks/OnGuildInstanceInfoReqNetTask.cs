@@ -1,6 +1,5 @@
 using UnityEngine;
 using Quaterex.ProjectM.Protocol;
-using Quaterex.ProjectM.CommandModel;
 using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.LogicData;
