@@ -1,0 +1,203 @@
+// Stand-in for the game server: accepts the client's logins on 127.0.0.1, answers PlayerInfoReq from
+// a small player state (player.json) and every other request with its ack.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using Newtonsoft.Json;
+using Quaterex.ProjectM.LibClient;
+using Quaterex.ProjectM.Protocol;
+
+namespace GameServerStub
+{
+    public class PlayerState
+    {
+        public PlayerInfoAck PlayerInfo { get; set; }
+        public List<ProCardInfo> Cards { get; } = new List<ProCardInfo>();
+    }
+
+    public class GameServer
+    {
+        private readonly PlayerState _state;
+        private readonly List<object> _received = new List<object>();
+        private readonly List<TcpClient> _clients = new List<TcpClient>();
+        private readonly HashSet<string> _sessions = new HashSet<string>();
+        private TcpListener _listener;
+
+        public GameServer(string playerFile = null)
+        {
+            string path = playerFile ?? Path.Combine(AppContext.BaseDirectory, "player.json");
+            _state = JsonConvert.DeserializeObject<PlayerState>(File.ReadAllText(path));
+        }
+
+        public int Port { get; private set; }
+
+        /// <summary>Every message received so far, in order.</summary>
+        public List<object> Received
+        {
+            get { lock (_received) { return new List<object>(_received); } }
+        }
+
+        public void Start(int port)
+        {
+            _listener = new TcpListener(IPAddress.Loopback, port);
+            _listener.Start();
+            Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
+            new Thread(AcceptLoop) { IsBackground = true }.Start();
+        }
+
+        public void Stop()
+        {
+            _listener.Stop();
+            lock (_clients)
+            {
+                foreach (TcpClient client in _clients)
+                {
+                    client.Dispose();
+                }
+                _clients.Clear();
+            }
+        }
+
+        private void AcceptLoop()
+        {
+            try
+            {
+                while (true)
+                {
+                    TcpClient client = _listener.AcceptTcpClient();
+                    lock (_clients)
+                    {
+                        _clients.Add(client);
+                    }
+                    new Thread(() => Serve(client)) { IsBackground = true }.Start();
+                }
+            }
+            catch (SocketException)
+            {
+            }
+        }
+
+        private void Serve(TcpClient client)
+        {
+            NetworkStream stream = client.GetStream();
+            bool loggedIn = false;
+            try
+            {
+                int cmd;
+                object msg;
+                while (MessageCodec.ReadFrame(stream, out cmd, out msg))
+                {
+                    if (msg == null)
+                    {
+                        Console.Error.WriteLine("GameServer: unknown msgId " + cmd);
+                        continue;
+                    }
+                    lock (_received)
+                    {
+                        _received.Add(msg);
+                    }
+                    foreach (object reply in Answer(msg, ref loggedIn))
+                    {
+                        byte[] frame = MessageCodec.Encode(reply);
+                        stream.Write(frame, 0, frame.Length);
+                    }
+                }
+            }
+            catch (Exception e) when (e is IOException || e is InvalidDataException || e is ObjectDisposedException)
+            {
+                Console.Error.WriteLine("GameServer: connection closed: " + e.Message);
+            }
+            client.Dispose();
+        }
+
+        private IEnumerable<object> Answer(object msg, ref bool loggedIn)
+        {
+            var authReq = msg as LoginByAuthTokenReq;
+            var sessionReq = msg as LoginBySessionTokenReq;
+            if (authReq != null)
+            {
+                var ack = new LoginByAuthTokenAck { Result = CheckAuthToken(authReq.AuthToken) };
+                if (ack.Result == 0)
+                {
+                    ack.SessionToken = Guid.NewGuid().ToString("N");
+                    lock (_sessions)
+                    {
+                        _sessions.Add(ack.SessionToken);
+                    }
+                }
+                loggedIn = ack.Result == 0;
+                return new object[] { ack };
+            }
+            if (sessionReq != null)
+            {
+                lock (_sessions)
+                {
+                    loggedIn = sessionReq.SessionToken != null && _sessions.Contains(sessionReq.SessionToken);
+                }
+                return new object[] { new LoginBySessionTokenAck { Result = loggedIn ? 0 : -1 } };
+            }
+            if (!loggedIn)
+            {
+                Console.Error.WriteLine("GameServer: " + msg.GetType().Name + " before login, ignored");
+                return new object[0];
+            }
+            if (msg is PlayerInfoReq)
+            {
+                var info = new PlayerInfoAck();
+                CopyFields(_state.PlayerInfo, info);
+                info.ServerCurrentTime = DateTime.Now.Ticks;
+                var cards = new CardsListAck();
+                cards.Cards.AddRange(_state.Cards);
+                return new object[] { info, cards, new PlayerInitEndNtf() };
+            }
+            string name = msg.GetType().Name;
+            Type ackType = name.EndsWith("Req") ? msg.GetType().Assembly.GetType(msg.GetType().Namespace + "." + name.Substring(0, name.Length - 3) + "Ack") : null;
+            if (ackType == null)
+            {
+                Console.Error.WriteLine("GameServer: no answer to " + name);
+                return new object[0];
+            }
+            object reply = Activator.CreateInstance(ackType);
+            CopyFields(msg, reply);
+            return new object[] { reply };
+        }
+
+        /// <summary>0 for a token "1|uid|uid|password|platform|0|0"; -1 otherwise.</summary>
+        private static int CheckAuthToken(string token)
+        {
+            string[] parts = (token ?? string.Empty).Split('|');
+            bool ok = parts.Length == 7 && parts[0] == "1" && parts[1].Length > 0 && parts[1] == parts[2];
+            return ok ? 0 : -1;
+        }
+
+        /// <summary>Copies each property of src to the property of the same name and type in dest.</summary>
+        private static void CopyFields(object src, object dest)
+        {
+            foreach (PropertyInfo from in src.GetType().GetProperties())
+            {
+                PropertyInfo to = dest.GetType().GetProperty(from.Name);
+                if (to == null || to.PropertyType != from.PropertyType)
+                {
+                    continue;
+                }
+                if (to.CanWrite)
+                {
+                    to.SetValue(dest, from.GetValue(src));
+                }
+                else if (typeof(IList).IsAssignableFrom(to.PropertyType))
+                {
+                    var list = (IList)to.GetValue(dest);
+                    foreach (object item in (IList)from.GetValue(src))
+                    {
+                        list.Add(item);
+                    }
+                }
+            }
+        }
+    }
+}
