@@ -1,0 +1,90 @@
+// The configuration lookups the game reads through LogicDataHelper.ConfigDataLoader.
+using System.Collections.Generic;
+
+namespace Quaterex.ProjectM.Config
+{
+    public interface IConfigDataLoader
+    {
+        ConfActiveSkillInfo GetActiveSkillInfo(int activeSkillId);
+        ConfAvatarInfo GetAvatarInfo(int avatarInfoId);
+        ConfBattleInfo GetBattleInfo(int battleId);
+        ConfCardInfo GetCardInfo(int CardId);
+        ConfCardPictureInfo GetCardPictureInfo(int cardPictureId);
+        ConfCardProfessionInfo GetCardProfessionInfo(ProfessionType professionType);
+        ConfConfigableConst GetConfigableConst(ConfigableConstId configableConstId);
+        ConfPassiveSkillInfo GetPassiveSkillInfo(int passiveSkillId);
+        ConfPropertiesGrowsTemplate GetPropertiesGrowsTemplate(int templateId);
+        ConfPveInstanceInfo GetPveInstanceInfo(int instanceId);
+        ConfPveLevelListInfo GetPveLevelListInfo(int levelListId);
+        ConfPveLevelInfo GetPveLevelInfo(int levelId);
+        ConfPlayerLevelInfo GetPlayerLevelInfo(int level);
+        ConfCardLevelInfo GetCardLevelInfo(int level);
+        ConfCardEvolutionLevelInfo GetCardEvolutionLevelInfo(int evolutionLevel);
+        ConfCardOverFlyLevelInfo GetCardOverFlyLevelInfo(int overFlyLevel);
+        ConfCardSellBasicInfo GetCardSellBasicInfo(int cardStar);
+        ConfCardEvolutionCost GetCardEvolutionCost(int costId);
+        ConfCardEvolutionTemplate GetCardEvoutionTemplate(int templateId);
+        ConfCardJinMaiChongXueInfo GetCardJinMaiChongXueInfo(int xueweiId);
+        List<ConfCardJinMaiChongXueInfo> GetAllCardJinMaiChongXueInfo(int xueweiId);
+        List<ConfCardJinMaiChongXueInfo> GetAllCardJinMaiChongInforByXueweiId(int xueweiId);
+        Dictionary<int, ConfCardJinMaiChongXueInfo> GetCardJingMaiInfoMap();
+        List<int> GeJinMaiAllXueWeiId(int xueweiId);
+        ConfYungongJuqiContentInfo GetYungongJuqiContent(int contentId);
+        ConfYungongJuqiStateInfo GetYungongJuqiStateInfo(int stateId);
+        ConfItem GetItemInfo(int itemId);
+        ConfStaticBox GetStaticBoxInfo(int sBoxId);
+        Dictionary<int, ConfArenaShop> GetArenaShopMap();
+        ConfVIPPrivilege GetVIPPrivilege(int vipLevel);
+        Dictionary<int, ConfVIPPrivilege> GetVIPPrivilegeMap();
+        ConfEquip GetEquipInfo(int equipId);
+        ConfEquipEnhanceCost GetEquipEnhanceCost(int enhanceLevel);
+        ConfEquipReformTemplate GetEquipReformTemplate(int templateId);
+        ConfBattleTeamSlotUnlock GetBattleTeamSlotUnlock(int index);
+        ConfAccompanyEquipKongfuUnlock GetAccompanyEquipKongfuUnlock(int index);
+        ConfKongfu GetKongfuInfo(int kongfuId);
+        ConfKongfuEnhanceTemplate GetKongfuEnhanceTemplate(int templateId);
+        uint GetKongfuLevelUpExp(int level, byte star);
+        ConfKongfuReformCost GetKongfuReformCost(int costId);
+        ConfKongfuReformTemplate GetKongfuReformTemplate(int templateId);
+        ConfMysteryShop GetMysteryShopItem(int shopItemId);
+        ConfGuildShop GetGuildShopItem(int shopItemId);
+        ConfGuildInstanceLevelListInfo GetGuildInstanceLevelListInfo(int levelListId);
+        ConfGameMoneySupplement GetGameMoneySupplement(int buyCount);
+        ConfMysteryBussinessman GetMysteryMysteryBussinessmanItem(int shopItemId);
+        IEnumerable<KeyValuePair<int, ConfMysteryBussinessman>> GetMysteryMysteryBussinessmanMap();
+        ConfPropertiesNameInfo GetPropertiesNameInfo(PropertiesId id);
+        ConfMallRecharge GetMallRechargeInfo(int rechargeId);
+        IEnumerable<KeyValuePair<int, ConfMallRecharge>> GetMallRechargeMap();
+        IEnumerable<KeyValuePair<int, ConfFirstRechargeGiftBox>> GetFirstRechargeGfitBoxMap();
+        ConfDailyTaskInfo GetDailyTaskInfo(DailyTaskType taskType);
+        ConfDailyTaskBonusBox GetDailyTaskBonusBox(int boxIndex);
+        ConfStringTable GetStringTableInfo(string id, string defaultValue = "");
+        ConfTreasureHuntCheckerboardInfo GetTreasureHuntCheckerboardInfoById(int id);
+        Dictionary<int,ConfPlayerFightPowerGift> GetFightPowerGiftMap();
+        ConfCardSubStartInfo GetCardSubStartInfo(int substar);
+        string GetRandomName();
+        Dictionary<int, ConfCardInfo> GetCardInfoMap();
+        Dictionary<int, ConfKongfu> GetKongfuMap();
+        Dictionary<int, ConfEquip> GetEquipMap();
+        ConfDaoChangActivityInfo GetDaoChangActivityInfo(int id);
+        ConfDaoChangRewardDetailData GetDaoChangRewardDetailData(int id);
+        ConfDaoChangActivityGroupInfo GetDaoChangActivityGroupInfo(int id);
+        IEnumerable<KeyValuePair<int, ConfDaoChangActivityGroupInfo>> GetDaoChangActivityGroupInfoMap();
+        ConfDaoChangActivityTimeInfo GetDaoChangActivityTimeInfo();
+        ConfPlayerLevelProfit GetPlayerLevelProfitInfoByIndex(int index);
+        ConfCardLinkInfo GetCardLinkInfo(int id);
+        ConfAdventrueEventInfo GetAdventrueEventInfo(int id);
+        ConfAdventrueHonourBufInfo GetAdventrueHonourBufInfo(int id);
+        ConfAdventrueLevelInfo GetAdventrueLevelInfo(int level);
+        bool NameCharacterValidCheck(string strCharacter);
+        ConfProfessionSkillBall GetProfessionSkillBall(ProfessionType profession);
+        IEnumerable<KeyValuePair<int, ConfPveInstanceInfo>> GetPveInstanceInfoMap();
+        Dictionary<int, ConfArenaReward> GetArenaRewardMap();
+        ConfMailInfo GetMailInfo(int configId);
+        ConfStrengthEnergySupplement GetStrengthEnergySupplement(int buyCount);
+        ConfMainSceneUIFunctionLevelRequirement GetMainSceneUIFunctionLevelRequirement(UIFunctionType functionType);
+        ConfSystemAnnouncement GetSystemAnnouncement(int id);
+        string GetClientOnlySystemAnnouncement();
+        List<ConfKongfu> GetKeepExistKongfuList(bool isAlwaysExist);
+    }
+}
