@@ -1,0 +1,17 @@
+using Quaterex.ProjectM.Core;
+
+namespace Quaterex.ProjectM.CommonUtility
+{
+    public static class PMCommonUtility
+    {
+        public static void PlaySoundWithID(string id)
+        {
+            AudioManager.Instance.PlaySound(id);
+        }
+
+        public static void PlayBackgroundMusicWithID(string id)
+        {
+            AudioManager.Instance.PlayBackGroundMusic(id);
+        }
+    }
+}

@@ -1,0 +1,60 @@
+// Stand-in for the screen and touches: what a host or a test uses to see the active UI and to touch
+// it. A click reaches the object's click handlers (UIEventListener, UIButton, UIToggle) as NGUI's
+// touch would; a disabled button takes no click.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+    public static partial class Engine
+    {
+        /// <summary>Clicks the active object at the path (full, or its unique end); false if none.</summary>
+        public static bool Click(string path)
+        {
+            var go = Touchable(path);
+            if (go == null || go.components.OfType<UIButton>().Any(b => !b.isEnabled))
+            {
+                return go != null;
+            }
+            Send(go, "OnClick");
+            return true;
+        }
+
+        /// <summary>Types the text into the input at the path; false if there is none.</summary>
+        public static bool Type(string path, string text)
+        {
+            var input = Touchable(path)?.components.OfType<UIInput>().FirstOrDefault();
+            if (input != null)
+            {
+                input.value = text;
+            }
+            return input != null;
+        }
+
+        /// <summary>The active UI, one line per active object: its path, label text, sprite, button state.</summary>
+        public static string Show()
+        {
+            var sb = new StringBuilder();
+            foreach (var go in Objects())
+            {
+                sb.Append(PathOf(go));
+                foreach (var c in go.components)
+                {
+                    if (c is UILabel l) sb.Append(" \"" + l.text + "\"");
+                    if (c is UISprite s) sb.Append(" sprite=" + s.spriteName);
+                    if (c is UIButton b) sb.Append(b.isEnabled ? " button=on" : " button=off");
+                    if (c is UIInput i) sb.Append(" input=\"" + i.value + "\"");
+                }
+                sb.Append('\n');
+            }
+            return sb.ToString();
+        }
+
+        static GameObject Touchable(string path)
+        {
+            List<GameObject> all = Objects().ToList();
+            return all.FirstOrDefault(g => PathOf(g) == path) ?? all.FirstOrDefault(g => PathOf(g).EndsWith("/" + path));
+        }
+    }
+}
