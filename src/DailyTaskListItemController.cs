@@ -67,9 +67,9 @@ public class DailyTaskListItemController : UIControllerBase
 
     void Awake()
     {
-        labelBtnAward.text = (LogicDataHelper.ConfigDataLoader.GetStringTableInfo("DailyTaskListItem_GetAward", string.Empty) as StringTableInfo).Value;
-        labelBtnGoToTask.text = (LogicDataHelper.ConfigDataLoader.GetStringTableInfo("DailyTaskListItem_GoToTask", string.Empty) as StringTableInfo).Value;
-        labelTaskAwardTitle.text = (LogicDataHelper.ConfigDataLoader.GetStringTableInfo("DailyTaskListItem_Award", string.Empty) as StringTableInfo).Value;
+        labelBtnAward.text = (LogicDataHelper.ConfigDataLoader.GetStringTableInfo("DailyTaskListItem_GetAward", string.Empty) as ConfStringTable).Value;
+        labelBtnGoToTask.text = (LogicDataHelper.ConfigDataLoader.GetStringTableInfo("DailyTaskListItem_GoToTask", string.Empty) as ConfStringTable).Value;
+        labelTaskAwardTitle.text = (LogicDataHelper.ConfigDataLoader.GetStringTableInfo("DailyTaskListItem_Award", string.Empty) as ConfStringTable).Value;
     }
 
     public void InitDailyTaskListItem(ProDailyTaskInfo _taskInfo, SpriteInfo _iconInfo)

@@ -1,4 +1,5 @@
 using Quaterex.ProjectM.Core;
+using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.Protocol;
 using System;
 using System.Collections.Generic;

@@ -1,23 +1,31 @@
 // Stand-in for the game server: accepts the client's logins on 127.0.0.1, answers PlayerInfoReq from
-// a small player state (player.json) and every other request with its ack.
+// a small player state (player.json), followed by the start-up messages, and every other request with its ack.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Quaterex.ProjectM.LibClient;
 using Quaterex.ProjectM.Protocol;
 
 namespace GameServerStub
 {
+    /// <summary>
+    /// The player as the server keeps it: the PlayerInfoAck fields, and the start-up messages sent after it
+    /// (each named by its Protocol type, e.g. "CardsListAck": { "Cards": [...] }), in order.
+    /// </summary>
     public class PlayerState
     {
         public PlayerInfoAck PlayerInfo { get; set; }
-        public List<ProCardInfo> Cards { get; } = new List<ProCardInfo>();
+        public JObject StartUp { get; set; }
+        [JsonIgnore] public List<object> StartUpMessages { get; } = new List<object>();
     }
 
     public class GameServer
@@ -32,6 +40,10 @@ namespace GameServerStub
         {
             string path = playerFile ?? Path.Combine(AppContext.BaseDirectory, "player.json");
             _state = JsonConvert.DeserializeObject<PlayerState>(File.ReadAllText(path));
+            foreach (JProperty msg in _state.StartUp.Properties())
+            {
+                _state.StartUpMessages.Add(msg.Value.ToObject(typeof(PlayerInfoAck).Assembly.GetType(typeof(PlayerInfoAck).Namespace + "." + msg.Name, true)));
+            }
         }
 
         public int Port { get; private set; }
@@ -151,9 +163,10 @@ namespace GameServerStub
                 var info = new PlayerInfoAck();
                 CopyFields(_state.PlayerInfo, info);
                 info.ServerCurrentTime = DateTime.Now.Ticks;
-                var cards = new CardsListAck();
-                cards.Cards.AddRange(_state.Cards);
-                return new object[] { info, cards, new PlayerInitEndNtf() };
+                var replies = new List<object> { info, ConfigDataMD5() };
+                replies.AddRange(_state.StartUpMessages);
+                replies.Add(new PlayerInitEndNtf());
+                return replies.ToArray();
             }
             string name = msg.GetType().Name;
             Type ackType = name.EndsWith("Req") ? msg.GetType().Assembly.GetType(msg.GetType().Namespace + "." + name.Substring(0, name.Length - 3) + "Ack") : null;
@@ -165,6 +178,18 @@ namespace GameServerStub
             object reply = Activator.CreateInstance(ackType);
             CopyFields(msg, reply);
             return new object[] { reply };
+        }
+
+        /// <summary>The MD5 of each configuration file the server has, for the client to compare with its own.</summary>
+        private static ConfigDataMD5Ntf ConfigDataMD5()
+        {
+            var ntf = new ConfigDataMD5Ntf();
+            foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "ConfigData")))
+            {
+                ntf.FileList.Add(Path.GetFileName(file));
+                ntf.MD5List.Add(string.Concat(MD5.HashData(File.ReadAllBytes(file)).Select(b => b.ToString("x2"))));
+            }
+            return ntf;
         }
 
         /// <summary>0 for a token "1|uid|uid|password|platform|0|0"; -1 otherwise.</summary>

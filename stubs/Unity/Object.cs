@@ -184,6 +184,8 @@ namespace UnityEngine
             get { return parentValue == null ? localPosition : parentValue.position + localPosition; }
             set { localPosition = parentValue == null ? value : value - parentValue.position; }
         }
+
+        public Vector3 InverseTransformPoint(Vector3 point) { return point - position; }
         public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }

@@ -19,6 +19,7 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
         public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "ProjectM");
+        public static string streamingAssetsPath = AppContext.BaseDirectory;
         public static bool isQuitting { get; private set; }
         public static void Quit() { isQuitting = true; }
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
@@ -92,12 +93,15 @@ namespace UnityEngine
     {
         static readonly HttpClient client = new HttpClient();
         readonly System.Threading.Tasks.Task load;
-        byte[] bytes;
+        public byte[] bytes { get; private set; }
         public string error { get; private set; }
+        public string url { get; private set; }
+        public float progress { get { return isDone ? 1f : 0f; } }
 
         public WWW(string url) : this(url, null) { }
         public WWW(string url, WWWForm form)
         {
+            this.url = url;
             load = System.Threading.Tasks.Task.Run(async () =>
             {
                 try

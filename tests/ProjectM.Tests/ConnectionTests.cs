@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -61,7 +62,7 @@ namespace ProjectM.Tests
             var info = Assert.IsType<PlayerInfoAck>(handler.Messages[0]);
             string json = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "player.json"));
             Assert.Equal((string)JObject.Parse(json)["PlayerInfo"]["Name"], info.Name);
-            Assert.Equal(((JArray)JObject.Parse(json)["Cards"]).Count, Assert.IsType<CardsListAck>(handler.Messages[1]).Cards.Count);
+            Assert.Equal(((JArray)JObject.Parse(json)["StartUp"]["CardsListAck"]["Cards"]).Count, handler.Messages.OfType<CardsListAck>().Single().Cards.Count);
             conn.Disconnect();
             server.Stop();
         }

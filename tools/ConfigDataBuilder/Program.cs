@@ -1,10 +1,15 @@
 // Rebuilds the configuration data set: every table of ConfigData.json becomes <Table>.bin, a protobuf
 // List<Conf<Table>> written with the game's own Conf classes, and CharacterFilter becomes
-// CharacterFilter.mask, the 8192-byte bitmap of the characters allowed in names.
+// CharacterFilter.mask, the 8192-byte bitmap of the characters allowed in names. Then the download root
+// beside the folder gets MD5List.txt (the client version, then each data file's path, MD5 and size) and
+// MD5ForMD5List.txt (the MD5 of MD5List.txt).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using Newtonsoft.Json.Linq;
 using Quaterex.ProjectM.Config;
 
@@ -50,7 +55,27 @@ namespace ConfigDataBuilder
                     ProtoBuf.Meta.RuntimeTypeModel.Default.Serialize(file, rows);
                 }
             }
+            WriteMD5List(dir);
             return 0;
+        }
+
+        private static void WriteMD5List(string dir)
+        {
+            string root = Path.GetDirectoryName(Path.GetFullPath(dir));
+            string version = (string)JObject.Parse(File.ReadAllText(Path.Combine(root, "Preferences.json")))["ClientVersion"];
+            var list = new StringBuilder("version " + version + " 1\n");
+            foreach (string file in Directory.GetFiles(dir).Where(f => !f.EndsWith(".json")).OrderBy(f => f, StringComparer.Ordinal))
+            {
+                byte[] data = File.ReadAllBytes(file);
+                list.Append("ConfigData/" + Path.GetFileName(file) + " " + MD5Hex(data) + " " + data.Length + "\n");
+            }
+            File.WriteAllText(Path.Combine(root, "MD5List.txt"), list.ToString());
+            File.WriteAllText(Path.Combine(root, "MD5ForMD5List.txt"), MD5Hex(Encoding.UTF8.GetBytes(list.ToString())));
+        }
+
+        private static string MD5Hex(byte[] data)
+        {
+            return string.Concat(MD5.HashData(data).Select(b => b.ToString("x2")));
         }
 
         // Each entry is a range "first-last" of allowed characters (or one character): bit c%8 of byte c/8.

@@ -2,7 +2,7 @@ using Quaterex.ProjectM.Core;
 
 namespace Quaterex.ProjectM.CommonUtility
 {
-    public static class PMCommonUtility
+    public static partial class PMCommonUtility
     {
         public static void PlaySoundWithID(string id)
         {

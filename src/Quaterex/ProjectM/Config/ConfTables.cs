@@ -172,6 +172,7 @@ namespace Quaterex.ProjectM.Config
         public int BattleWaveId { get { return PrimaryKey; } }
         [ProtoMember(2)] public int IsBossWave { get; set; }
         [ProtoMember(3)] public List<int> SkillBallChanceList { get; set; } = new List<int>();
+        [ProtoMember(4)] public List<int> WaveMonsterIdList { get; set; } = new List<int>();
     }
 
     [ProtoContract]
@@ -179,12 +180,16 @@ namespace Quaterex.ProjectM.Config
     {
         [ProtoMember(1)] public int PrimaryKey { get; set; }
         [ProtoMember(2)] public int StartLine { get; set; }
+        [ProtoMember(3)] public int MonsterId { get; set; }
     }
 
     [ProtoContract]
     public class ConfBufInfo
     {
         [ProtoMember(1)] public int PrimaryKey { get; set; }
+        [ProtoMember(2)] public string AttachingEffectRes { get; set; }
+        [ProtoMember(3)] public string AttachStartEffectRes { get; set; }
+        [ProtoMember(4)] public bool SkinCollorRGB { get; set; }
     }
 
     [ProtoContract]
@@ -727,6 +732,10 @@ namespace Quaterex.ProjectM.Config
         [ProtoMember(1)] public int PrimaryKey { get; set; }
         [ProtoMember(2)] public int AvatarInfoId { get; set; }
         public int MonsterId { get { return PrimaryKey; } }
+        [ProtoMember(3)] public int InitPropertiesAttack { get; set; }
+        [ProtoMember(4)] public int InitPropertiesHP { get; set; }
+        [ProtoMember(5)] public int PropertiesGrowsTemplateId { get; set; }
+        [ProtoMember(6)] public ProfessionType ProfessionType { get; set; }
     }
 
     [ProtoContract]
@@ -744,7 +753,7 @@ namespace Quaterex.ProjectM.Config
         [ProtoMember(4)] public int GlodPrice { get; set; }
         public int ID { get { return PrimaryKey; } }
         [ProtoMember(5)] public int ItemId { get; set; }
-        [ProtoMember(6)] public int ItemNum { get; set; }
+        [ProtoMember(6)] public uint ItemNum { get; set; }
         [ProtoMember(7)] public ItemType ItemType { get; set; }
         [ProtoMember(8)] public int PreviewSortId { get; set; }
     }
@@ -830,6 +839,7 @@ namespace Quaterex.ProjectM.Config
     {
         [ProtoMember(1)] public int PrimaryKey { get; set; }
         [ProtoMember(2)] public int NeedLevel { get; set; }
+        [ProtoMember(3)] public uint GoldMoneyNum { get; set; }
     }
 
     [ProtoContract]
@@ -881,6 +891,7 @@ namespace Quaterex.ProjectM.Config
         [ProtoMember(10)] public uint UnlockInstanceGuildLevel { get; set; }
         [ProtoMember(11)] public int UnlockInstanceId { get; set; }
         [ProtoMember(12)] public int UnlockInstanceNeedGIToken { get; set; }
+        [ProtoMember(13)] public int SequenceId { get; set; }
     }
 
     [ProtoContract]
@@ -1061,6 +1072,9 @@ namespace Quaterex.ProjectM.Config
         [ProtoMember(1)] public int PrimaryKey { get; set; }
         [ProtoMember(2)] public bool IsActivateByUIClicked { get; set; }
         [ProtoMember(3)] public bool IsActivateByUILoading { get; set; }
+        [ProtoMember(4)] public string Location { get; set; }
+        [ProtoMember(5)] public string TriggerCondition { get; set; }
+        [ProtoMember(6)] public string Param { get; set; }
     }
 
     [ProtoContract]
@@ -1168,7 +1182,7 @@ namespace Quaterex.ProjectM.Config
     public class DailyTaskBonusBoxReward
     {
         [ProtoMember(1)] public int Id { get; set; }
-        [ProtoMember(2)] public int Num { get; set; }
+        [ProtoMember(2)] public uint Num { get; set; }
         [ProtoMember(3)] public ItemType Type { get; set; }
     }
 
@@ -1176,7 +1190,7 @@ namespace Quaterex.ProjectM.Config
     public class DailyTaskInfoReward
     {
         [ProtoMember(1)] public int Id { get; set; }
-        [ProtoMember(2)] public int Num { get; set; }
+        [ProtoMember(2)] public uint Num { get; set; }
         [ProtoMember(3)] public ItemType Type { get; set; }
     }
 
@@ -1240,7 +1254,7 @@ namespace Quaterex.ProjectM.Config
     public class StaticBoxContent
     {
         [ProtoMember(1)] public int Id { get; set; }
-        [ProtoMember(2)] public int Num { get; set; }
+        [ProtoMember(2)] public uint Num { get; set; }
         [ProtoMember(3)] public ItemType Type { get; set; }
     }
 }

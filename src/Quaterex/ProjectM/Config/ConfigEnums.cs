@@ -357,13 +357,6 @@ namespace Quaterex.ProjectM.Config
         OnlyClient = 0,
     }
 
-    public enum MallItemType
-    {
-        MALLTYPE_COMMODITY = 0,
-        MALLTYPE_DISCOUNT = 1,
-        MALLTYPE_GIFT = 2,
-        MALLTYPE_RECHARGE = 3,
-    }
 
     public enum CurrencyType
     {
@@ -408,12 +401,12 @@ namespace Quaterex.ProjectM.Config
 
     public enum GachaType
     {
-        COPPER = 0,
-        DIAMOND = 1,
+        COPPER = 1,
+        Low = COPPER,
         GOLD = 2,
-        High = 3,
-        Low = 4,
-        Nomal = 5,
+        Nomal = GOLD,
+        DIAMOND = 3,
+        High = DIAMOND,
     }
 
     public enum ConfPlayerNameChangeResult

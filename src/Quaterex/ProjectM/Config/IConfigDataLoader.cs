@@ -9,9 +9,12 @@ namespace Quaterex.ProjectM.Config
         ConfAvatarInfo GetAvatarInfo(int avatarInfoId);
         ConfBattleInfo GetBattleInfo(int battleId);
         ConfCardInfo GetCardInfo(int CardId);
+        List<ConfStoryBoard> GetStoryBoardListWithStartId(int _startId);
+        ConfUserGuideData GetUserGuideById(int userGuideId);
         ConfCardPictureInfo GetCardPictureInfo(int cardPictureId);
         ConfCardProfessionInfo GetCardProfessionInfo(ProfessionType professionType);
         ConfConfigableConst GetConfigableConst(ConfigableConstId configableConstId);
+        ConfGachaInfo GetGachaInfo(int gachaType);
         ConfPassiveSkillInfo GetPassiveSkillInfo(int passiveSkillId);
         ConfPropertiesGrowsTemplate GetPropertiesGrowsTemplate(int templateId);
         ConfPveInstanceInfo GetPveInstanceInfo(int instanceId);

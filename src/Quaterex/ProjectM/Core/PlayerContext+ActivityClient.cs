@@ -859,7 +859,7 @@ namespace Quaterex.ProjectM.Core
             MallItemListReq dataType = new MallItemListReq();
             // Discount items are fetched through the general mall list request, filtered by the
             // TimeLimitedDiscount mall type.
-            dataType.MallItemType = (int) MallItemTypes.TimeLimitedDiscount;
+            dataType.MallItemType = (int) MallItemType.MALLTYPE_DISCOUNT;
             if (!_serverConnection.SendMessage(dataType))
             {
                 Debug.LogError("PlayerContext SendMessage OnTimeLimitedDiscountInfoReq fail");

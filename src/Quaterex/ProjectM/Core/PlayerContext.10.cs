@@ -9,7 +9,6 @@ using Quaterex.ProjectM.LogicData;
 using Quaterex.ProjectM.Protocol;
 using UnityEngine;
 using Quaterex.ProjectM.ClientLogicData;
-using LogLevel = Quaterex.Logger.LogLevel;
 
 namespace Quaterex.ProjectM.Core
 {
@@ -466,7 +465,7 @@ namespace Quaterex.ProjectM.Core
         {
             get
             {
-                ConfigableConst confConst = LogicDataHelper.ConfigDataLoader.GetConfigableConst(ConfigableConstId.ConstVIPFirstStageProfitMaxDays);
+                ConfConfigableConst confConst = LogicDataHelper.ConfigDataLoader.GetConfigableConst(ConfigableConstId.ConstVIPFirstStageProfitMaxDays);
                 return confConst.Value;
             }
         }

@@ -6,7 +6,6 @@ using Quaterex.ProjectM.LibClient;
 using Quaterex.ProjectM.Protocol;
 using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.LogicData;
-using Debug = UnityEngine.Debug;
 using Quaterex.ProjectM.ClientLogicData;
 using Quaterex.ProjectM.BattleSimulater;
 using Quaterex.ProjectM.Tasks;

@@ -6,7 +6,6 @@ using Quaterex.ProjectM.LibClient;
 using Quaterex.ProjectM.LogicData;
 using Quaterex.ProjectM.Protocol;
 using UnityEngine;
-using Debug = Quaterex.ProjectM.Utility.Debug;
 
 
 namespace Quaterex.ProjectM.Core

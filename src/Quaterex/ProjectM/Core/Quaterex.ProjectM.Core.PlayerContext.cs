@@ -749,7 +749,7 @@ namespace Quaterex.ProjectM.Core
             {
                 // Subtracting gives ascending SequenceId order. For example, 3 and 7 give -4, so 3
                 // comes first. This needs the differences to fit in an int.
-                return p.confPveLevelInstance.SequenceId - n.confPveLevelInstance.SequenceId;
+                return p.ConfPveInstanceInfo.SequenceId - n.ConfPveInstanceInfo.SequenceId;
             });
         }
 

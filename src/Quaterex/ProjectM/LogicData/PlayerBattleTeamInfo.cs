@@ -6,5 +6,6 @@ namespace Quaterex.ProjectM.LogicData
     {
         public List<CardInfo> CardInfoList = new List<CardInfo>();
         public List<int> ExtraBufList = new List<int>();
+        public List<BattleSimulater.Vector2D> ActorInitGridIndex = new List<BattleSimulater.Vector2D>();
     }
 }

@@ -47,6 +47,7 @@ namespace Quaterex.ProjectM.Protocol
         public const int CMD = 1077;
         [ProtoMember(1)] public int Result { get; set; }
         [ProtoMember(2)] public int AchieveNum { get; set; }
+        [ProtoMember(3)] public List<ProDropItemInfo> Content { get; } = new List<ProDropItemInfo>();
     }
     [ProtoContract]
     public class ConsumeActiveRewardReq
@@ -82,6 +83,7 @@ namespace Quaterex.ProjectM.Protocol
         public const int CMD = 1083;
         [ProtoMember(1)] public int Result { get; set; }
         [ProtoMember(2)] public int AchieveNum { get; set; }
+        [ProtoMember(3)] public List<ProDropItemInfo> GiftContent { get; } = new List<ProDropItemInfo>();
     }
     [ProtoContract]
     public class DailyRechargeActiveRewardReq
@@ -133,6 +135,8 @@ namespace Quaterex.ProjectM.Protocol
     {
         public const int CMD = 1122;
         [ProtoMember(1)] public long PlayerFightPowerGiftTaken { get; set; }
+        [ProtoMember(2)] public int Result { get; set; }
+        [ProtoMember(3)] public List<ProDropItemInfo> ItemGet { get; } = new List<ProDropItemInfo>();
     }
     [ProtoContract]
     public class FightPowerGiftInfoNtf
@@ -179,6 +183,7 @@ namespace Quaterex.ProjectM.Protocol
         [ProtoMember(1)] public int Result { get; set; }
         [ProtoMember(2)] public bool IsLunch { get; set; }
         [ProtoMember(3)] public bool IsSupper { get; set; }
+        [ProtoMember(4)] public bool IsPacked { get; set; }
     }
     [ProtoContract]
     public class MesshallMealReq
@@ -221,6 +226,8 @@ namespace Quaterex.ProjectM.Protocol
     [ProtoContract]
     public class ProScoreRank
     {
+        [ProtoMember(1)] public string Name { get; set; }
+        [ProtoMember(2)] public int Score { get; set; }
     }
     [ProtoContract]
     public class ShortTermRechargeActiveGiftBoxOpenAck
@@ -228,6 +235,7 @@ namespace Quaterex.ProjectM.Protocol
         public const int CMD = 1318;
         [ProtoMember(1)] public int Result { get; set; }
         [ProtoMember(2)] public int AchieveNum { get; set; }
+        [ProtoMember(3)] public List<ProDropItemInfo> BoxContent { get; } = new List<ProDropItemInfo>();
     }
     [ProtoContract]
     public class ShortTermRechargeActiveGiftBoxOpenReq
@@ -275,6 +283,7 @@ namespace Quaterex.ProjectM.Protocol
         public const int CMD = 1350;
         [ProtoMember(1)] public int Result { get; set; }
         [ProtoMember(2)] public int GiftTakenDay { get; set; }
+        [ProtoMember(3)] public List<ProDropItemInfo> ItemGet { get; } = new List<ProDropItemInfo>();
     }
     [ProtoContract]
     public class VIPProfitGiftGetReq

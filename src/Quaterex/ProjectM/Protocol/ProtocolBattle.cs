@@ -282,6 +282,8 @@ namespace Quaterex.ProjectM.Protocol
         [ProtoMember(3)] public List<ProDaoChangPlayerRankInfo> PlayerList { get; } = new List<ProDaoChangPlayerRankInfo>();
         [ProtoMember(4)] public long SuperBuffEndTime { get; set; }
         [ProtoMember(5)] public bool SuperBuffOpen { get; set; }
+        [ProtoMember(6)] public ProPVPFightInfo FightInfo { get; set; }
+        [ProtoMember(7)] public ProPVPFightDropInfo DropInfo { get; set; }
     }
     [ProtoContract]
     public class DaoChangPVPFightResultVerifyReq
@@ -422,7 +424,7 @@ namespace Quaterex.ProjectM.Protocol
         public const int CMD = 1256;
         [ProtoMember(1)] public int Result { get; set; }
         [ProtoMember(2)] public ProPveFightDropInfo DropInfo { get; set; }
-        [ProtoMember(3)] public uint? StarNum { get; set; }
+        [ProtoMember(3)] public uint StarNum { get; set; }
     }
     [ProtoContract]
     public class PVECommonFightResultVerifyReq
@@ -478,6 +480,7 @@ namespace Quaterex.ProjectM.Protocol
     public class PVPRecordListAck
     {
         public const int CMD = 1269;
+        [ProtoMember(1)] public List<ProPVPRecordListBriefInfo> RecordList { get; } = new List<ProPVPRecordListBriefInfo>();
     }
     [ProtoContract]
     public class PVPRecordListReq
@@ -552,6 +555,9 @@ namespace Quaterex.ProjectM.Protocol
     [ProtoContract]
     public class ProPVPFightInfo
     {
+        [ProtoMember(1)] public int RandomSeed { get; set; }
+        [ProtoMember(2)] public List<ProBattleSlotInfo> Team0 { get; } = new List<ProBattleSlotInfo>();
+        [ProtoMember(3)] public List<ProBattleSlotInfo> Team1 { get; } = new List<ProBattleSlotInfo>();
     }
     [ProtoContract]
     public class ProPVPRecordListBriefInfo

@@ -200,6 +200,7 @@ namespace Quaterex.ProjectM.Protocol
         [ProtoMember(1)] public int Result { get; set; }
         [ProtoMember(2)] public ulong CardInstanceId { get; set; }
         [ProtoMember(3)] public int CardXueWeiId { get; set; }
+        [ProtoMember(4)] public uint PassStatus { get; set; }
     }
     [ProtoContract]
     public class CardJinMaiChongXueReq
@@ -292,6 +293,9 @@ namespace Quaterex.ProjectM.Protocol
     public class GalleryInfoAck
     {
         public const int CMD = 1125;
+        [ProtoMember(1)] public List<int> Cards { get; } = new List<int>();
+        [ProtoMember(2)] public List<int> Kongfu { get; } = new List<int>();
+        [ProtoMember(3)] public List<int> Equips { get; } = new List<int>();
     }
     [ProtoContract]
     public class GalleryInfoReq

@@ -13,7 +13,7 @@ namespace Quaterex.ProjectM.Protocol
     public class ProDropItemInfo
     {
         [ProtoMember(1)] public int Id { get; set; }
-        [ProtoMember(2)] public int Num { get; set; }
+        [ProtoMember(2)] public uint Num { get; set; }
         [ProtoMember(3)] public int Type { get; set; }
     }
 }

@@ -9,27 +9,25 @@ namespace Quaterex.ProjectM.Protocol
     {
         OK,
     }
-    public enum SFExpressTaskType
-    {
-        SFExpressTaskType_SpecificCard,
-    }
     public enum VIPPorfitQualificateResult
     {
         SUCCESS,
     }
-    public enum RechargeActivityStatus
+    public static class RechargeActivityStatus
     {
-        GiftBox_UNI_MPLEMENT,
-        GiftBox_TAKE_ABLE,
-        GiftBox_TAKEN,
+        public const int GiftBox_UNI_MPLEMENT = 0;
+        public const int GiftBox_TAKE_ABLE = 1;
+        public const int GiftBox_TAKEN = 2;
     }
-    public enum CheckerboardType
+    public enum InstanceStatus
     {
-        CPT_NONE,
-        CPT_ITEM,
-        CPT_CASH,
-        CPT_PVE,
-        CPT_VIP,
+        InstanceStatus_Finish = 2,
+    }
+    public enum eCardJinMaiClearActionType
+    {
+        passJinMai = 1,
+        catalogClear = 2,
+        allClear = 3,
     }
     public enum UpdateType
     {
@@ -69,10 +67,28 @@ namespace Quaterex.ProjectM.Protocol
     }
     public enum ProSimBattleResultType
     {
+        Team0Win = 0,
+        Team1Win = 1,
     }
     public static class SFExpressTaskSlotState
     {
         public const int sfexpressSlotSealing = 2;
         public const int sfexpressSlotComplete = 3;
+    }
+    public enum MoneyItemID
+    {
+        MONEY_ITEM_ID_CHICKEN = 1,
+        MONEY_ITEM_ID_CardSoul = 2,
+        MONEY_ITEM_ID_GUILD_CONTRIBUTION = 3,
+    }
+    public enum ChatType
+    {
+        World,
+        Gang,
+        Private,
+    }
+    public enum ResultStatusCode
+    {
+        RST_PVE_GUILD_INSTANCE_FIGHT_RESULT_COMMITTED = 101,
     }
 }

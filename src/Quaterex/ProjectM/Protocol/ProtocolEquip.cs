@@ -21,7 +21,7 @@ namespace Quaterex.ProjectM.Protocol
         public const int CMD = 1101;
         [ProtoMember(1)] public int Result { get; set; }
         [ProtoMember(2)] public uint EnhanceGameMoney { get; set; }
-        [ProtoMember(3)] public int EnhanceLevel { get; set; }
+        [ProtoMember(3)] public uint EnhanceLevel { get; set; }
         [ProtoMember(4)] public ulong EquipInstanceId { get; set; }
     }
     [ProtoContract]
@@ -150,6 +150,7 @@ namespace Quaterex.ProjectM.Protocol
     public class ItemUseAck
     {
         public const int CMD = 1177;
+        [ProtoMember(1)] public List<ProDropItemInfo> ItemList { get; } = new List<ProDropItemInfo>();
     }
     [ProtoContract]
     public class ItemUseReq
@@ -169,7 +170,7 @@ namespace Quaterex.ProjectM.Protocol
     public class ProEquipInfo
     {
         [ProtoMember(1)] public uint EnhanceGameMoney { get; set; }
-        [ProtoMember(2)] public int EnhanceLevel { get; set; }
+        [ProtoMember(2)] public uint EnhanceLevel { get; set; }
         [ProtoMember(3)] public int EquipId { get; set; }
         [ProtoMember(4)] public ulong InstanceId { get; set; }
         [ProtoMember(5)] public uint ReformCount { get; set; }

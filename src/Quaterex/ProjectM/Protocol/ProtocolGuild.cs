@@ -286,6 +286,7 @@ namespace Quaterex.ProjectM.Protocol
         [ProtoMember(10)] public int PassReward { get; set; }
         [ProtoMember(11)] public int ProcessAdd { get; set; }
         [ProtoMember(12)] public int ProcessCurrent { get; set; }
+        [ProtoMember(13)] public int Result { get; set; }
     }
     [ProtoContract]
     public class PVEGuildInstanceFightResultVerifyReq
@@ -316,11 +317,14 @@ namespace Quaterex.ProjectM.Protocol
     [ProtoContract]
     public class ProGuildBriefInfo
     {
+        [ProtoMember(1)] public string GuildId { get; set; }
+        [ProtoMember(2)] public string GuildName { get; set; }
+        [ProtoMember(3)] public int Level { get; set; }
     }
     [ProtoContract]
     public class ProGuildDetailInfo
     {
-        [ProtoMember(1)] public uint? Level { get; set; }
+        [ProtoMember(1)] public int Level { get; set; }
         [ProtoMember(2)] public List<ProGuildMemberInfo> MemberList { get; } = new List<ProGuildMemberInfo>();
         [ProtoMember(3)] public string Notice { get; set; }
         [ProtoMember(4)] public int TotalGIToken { get; set; }
@@ -366,6 +370,10 @@ namespace Quaterex.ProjectM.Protocol
     [ProtoContract]
     public class ProGuildInstanceLevelRankInfo
     {
+        [ProtoMember(1)] public string DamageValue { get; set; }
+        [ProtoMember(2)] public string GuildName { get; set; }
+        [ProtoMember(3)] public string Name { get; set; }
+        [ProtoMember(4)] public int Rank { get; set; }
     }
     [ProtoContract]
     public class ProGuildMemberInfo

@@ -99,7 +99,7 @@ namespace Quaterex.ProjectM.Protocol
     {
         public const int CMD = 1202;
         [ProtoMember(1)] public int Result { get; set; }
-        [ProtoMember(2)] public int ReformLevel { get; set; }
+        [ProtoMember(2)] public uint ReformLevel { get; set; }
     }
     [ProtoContract]
     public class KongfuReformReq
@@ -195,10 +195,10 @@ namespace Quaterex.ProjectM.Protocol
     public class ProKongfuInfo
     {
         [ProtoMember(1)] public uint CurrentExp { get; set; }
-        [ProtoMember(2)] public int EnhanceLevel { get; set; }
+        [ProtoMember(2)] public uint EnhanceLevel { get; set; }
         [ProtoMember(3)] public ulong InstanceId { get; set; }
         [ProtoMember(4)] public int KongfuId { get; set; }
-        [ProtoMember(5)] public int ReformLevel { get; set; }
+        [ProtoMember(5)] public uint ReformLevel { get; set; }
         [ProtoMember(6)] public uint TotalExp { get; set; }
     }
 }

@@ -25,6 +25,7 @@ namespace Quaterex.ProjectM.Protocol
     public class FaceBookShareAck
     {
         public const int CMD = 1120;
+        [ProtoMember(1)] public List<ProDropItemInfo> ItemGet { get; } = new List<ProDropItemInfo>();
     }
     [ProtoContract]
     public class FaceBookShareReq
@@ -212,7 +213,7 @@ namespace Quaterex.ProjectM.Protocol
     public class PlayerSignInfoAck
     {
         public const int CMD = 1293;
-        [ProtoMember(1)] public int HasSignInToday { get; set; }
+        [ProtoMember(1)] public bool HasSignInToday { get; set; }
         [ProtoMember(2)] public int SignInfo { get; set; }
     }
     [ProtoContract]
@@ -247,6 +248,7 @@ namespace Quaterex.ProjectM.Protocol
         [ProtoMember(5)] public List<ProScoreRank> RankList { get; } = new List<ProScoreRank>();
         [ProtoMember(6)] public int Score { get; set; }
         [ProtoMember(7)] public int SuperRareGachaOutBurstCount { get; set; }
+        [ProtoMember(8)] public List<string> CardInsIdList { get; } = new List<string>();
     }
     [ProtoContract]
     public class TimeLimitedGachaInfoAck
@@ -306,6 +308,7 @@ namespace Quaterex.ProjectM.Protocol
     public class TimeRewardAck
     {
         public const int CMD = 1332;
+        [ProtoMember(1)] public List<ProDropItemInfo> ItemList { get; } = new List<ProDropItemInfo>();
     }
     [ProtoContract]
     public class TimeRewardNumberNtf

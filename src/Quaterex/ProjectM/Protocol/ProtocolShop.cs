@@ -41,6 +41,7 @@ namespace Quaterex.ProjectM.Protocol
     public class MailDetailInfoAck
     {
         public const int CMD = 1227;
+        [ProtoMember(1)] public ProMailDetailInfo MailInfo { get; set; }
     }
     [ProtoContract]
     public class MailDetailInfoReq
@@ -71,6 +72,13 @@ namespace Quaterex.ProjectM.Protocol
         public const int CMD = 1231;
         [ProtoMember(1)] public List<ProRechargeInfo> RechargeList { get; } = new List<ProRechargeInfo>();
         [ProtoMember(2)] public int RechargeNum { get; set; }
+        [ProtoMember(3)] public long GachaCountAddNextTime { get; set; }
+        [ProtoMember(4)] public int GachaCountLeft { get; set; }
+        [ProtoMember(5)] public long RareGachaCountAddNextTime { get; set; }
+        [ProtoMember(6)] public int RareGachaCountLeft { get; set; }
+        [ProtoMember(7)] public long SuperRareGachaCountAddNextTime { get; set; }
+        [ProtoMember(8)] public int SuperRareGachaCountLeft { get; set; }
+        [ProtoMember(9)] public int SuperRareGachaOutBurstCount { get; set; }
     }
     [ProtoContract]
     public class MallInfoReq
@@ -195,6 +203,7 @@ namespace Quaterex.ProjectM.Protocol
     {
         [ProtoMember(1)] public bool DeleteAfterRead { get; set; }
         [ProtoMember(2)] public ulong InstanceId { get; set; }
+        [ProtoMember(3)] public bool IsRead { get; set; }
     }
     [ProtoContract]
     public class ProRechargeInfo
@@ -218,6 +227,7 @@ namespace Quaterex.ProjectM.Protocol
         public const int CMD = 1296;
         [ProtoMember(1)] public int Result { get; set; }
         [ProtoMember(2)] public int AchieveNum { get; set; }
+        [ProtoMember(3)] public List<ProDropItemInfo> BoxContent { get; } = new List<ProDropItemInfo>();
     }
     [ProtoContract]
     public class RechargeActiveGiftBoxOpenReq

@@ -123,7 +123,7 @@ namespace Quaterex.ProjectM.Tasks
             // subscribed once.
             if (_baseController == null)
             {
-                var controllers = _adventureUILayer.GetComponentsInChildren<AdventureUIController>(true);
+                var controllers = _adventureUILayer.GetComponentsInChildren<Controller.AdventureUIController>(true);
                 if (controllers.Length == 0)
                 {
                     // A layer without an AdventureUIController can't be driven, so loading stops

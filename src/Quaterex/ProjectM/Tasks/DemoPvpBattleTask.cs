@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Quaterex;
-using Quaterex.Camera2D;
 using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.Protocol;
 using Quaterex.ProjectM.Config;
@@ -533,7 +532,7 @@ namespace Quaterex.ProjectM.Tasks
             }
             else
             {
-                _demoBattleUICtrl.ShowDamage(_charctrl, isCritical ? EDamageType.eHurtByCriticalAttack : EDamageType.eOrdinary, damage);
+                _demoBattleUICtrl.ShowDamage(_charctrl, isCritical ? EDamageType.eCriticalStrike : EDamageType.eOrdinary, damage);
             }
         }
 

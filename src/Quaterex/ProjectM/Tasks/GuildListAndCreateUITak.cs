@@ -46,7 +46,7 @@ namespace Quaterex.ProjectM.Tasks
             get
             {
                 ConfigableConstId mConfigableConstId = ConfigableConstId.GUILD_CREATE_LEVEL_VIP;
-                ConfigableConst mConfigableConst = LogicDataHelper.ConfigDataLoader.GetConfigableConst(mConfigableConstId);
+                ConfConfigableConst mConfigableConst = LogicDataHelper.ConfigDataLoader.GetConfigableConst(mConfigableConstId);
                 createGuildVIPLevel = mConfigableConst.Value;
                 return createGuildVIPLevel;
             }
@@ -57,7 +57,7 @@ namespace Quaterex.ProjectM.Tasks
             get
             {
                 ConfigableConstId mConfigableConstId = ConfigableConstId.GUILD_CREATE_LEVEL_BJ;
-                ConfigableConst mConfigableConst = LogicDataHelper.ConfigDataLoader.GetConfigableConst(mConfigableConstId);
+                ConfConfigableConst mConfigableConst = LogicDataHelper.ConfigDataLoader.GetConfigableConst(mConfigableConstId);
                 createGuildBjLevel = mConfigableConst.Value;
                 return createGuildBjLevel;
             }
@@ -72,7 +72,7 @@ namespace Quaterex.ProjectM.Tasks
             get
             {
                 ConfigableConstId mConfigableConstId = ConfigableConstId.GUILD_CREATE_LEVEL_GOLD;
-                ConfigableConst mConfigableConst = LogicDataHelper.ConfigDataLoader.GetConfigableConst(mConfigableConstId);
+                ConfConfigableConst mConfigableConst = LogicDataHelper.ConfigDataLoader.GetConfigableConst(mConfigableConstId);
                 createGuildGoldMoney = mConfigableConst.Value;
                 return createGuildGoldMoney;
             }

@@ -53,8 +53,8 @@ namespace Quaterex.ProjectM.Tasks
             {
                 string icon;
                 string name;
-                bool has;
-                if (PlayerContext.GetDetailFromDropItemInfo(item, out icon, out name, out has))
+                bool has = false;
+                if (PlayerContext.GetDetailFromDropItemInfo(item, out icon, out name, ref has))
                 {
                     var sprite = new SpriteInfo(icon);
                     if (false == string.IsNullOrEmpty(icon) && false == spriteDict.ContainsKey(icon))
@@ -68,8 +68,8 @@ namespace Quaterex.ProjectM.Tasks
             {
                 string icon;
                 string name;
-                bool has;
-                if (PlayerContext.GetDetailFromDropItemInfo(item, out icon, out name, out has))
+                bool has = false;
+                if (PlayerContext.GetDetailFromDropItemInfo(item, out icon, out name, ref has))
                 {
                     var sprite = new SpriteInfo(icon);
                     if (false == string.IsNullOrEmpty(icon) && false == spriteDict.ContainsKey(icon))
@@ -159,7 +159,7 @@ namespace Quaterex.ProjectM.Tasks
             // Only Confirm leads anywhere; any other button type leaves the UI input blocked.
             switch (_closeBtnType)
             {
-                case GuildPveBattleResultUIController.EButtonType.Confirm:
+                case GuildPveBattleResultUIController.EButtonType.eConfirm:
                     UnblockUIInput();
 
                     // Both lists stay parallel, one entry per nonzero reward, in the order first

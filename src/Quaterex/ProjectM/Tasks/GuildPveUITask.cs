@@ -6,7 +6,6 @@ using Quaterex.ProjectM.Protocol;
 using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.ClientLogicData;
 using Quaterex.ProjectM.Tasks;
-using Debug = UnityEngine.Debug;
 using Time = UnityEngine.Time;
 
 namespace Quaterex.ProjectM.Tasks

@@ -50,8 +50,8 @@ namespace Quaterex.ProjectM.Tasks
             string icon;
             string name;
             string detail;
-            bool tmp;
-            PlayerContext.GetDetailFromDropItemInfo(dropItemInfo, out icon, out name, out detail, out tmp);
+            bool tmp = false;
+            PlayerContext.GetDetailFromDropItemInfo(dropItemInfo, out icon, out name, out detail, ref tmp);
 
             ConfItem itemInfo = new ConfItem();
             itemInfo.Name = name;

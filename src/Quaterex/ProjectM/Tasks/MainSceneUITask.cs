@@ -17,6 +17,13 @@ namespace Quaterex.ProjectM.Tasks
         /// and the flag is cleared so this happens only once.
         /// </summary>
         public static bool ReturnToLoginNow { get; set; }
+
+        public enum MainSceneButtonID
+        {
+            幻兽经脉按钮 = (int)Config.UIFunctionType.JinmaiChongxue,
+            幻兽超凡按钮 = 29,
+            仙侠修炼 = 30,
+        }
         /// <summary>
         /// Team slot indexes that currently show a timed reward. The list is refilled from
         /// GetRewardList only when empty, so claimed slots are removed one at a time instead of
@@ -595,7 +602,7 @@ namespace Quaterex.ProjectM.Tasks
 
         }
 
-        bool CheckLoadResComplete()
+        protected override bool CheckLoadResComplete()
         {
             // Completion does not wait for the rename layer.
             bool result = _bgLayer.isLoaded &&

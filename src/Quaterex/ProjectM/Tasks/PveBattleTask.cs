@@ -2255,7 +2255,7 @@ break;
 			}
 			else
 			{
-				mBattleUICtrl.ShowDamage(destCharCtrl, isCritical ? EDamageType.eCritical : EDamageType.eOrdinary, damage);
+				mBattleUICtrl.ShowDamage(destCharCtrl, isCritical ? EDamageType.eCriticalStrike : EDamageType.eOrdinary, damage);
 			}
 		}
 		

@@ -31,6 +31,11 @@ namespace Quaterex.ProjectM.Tasks
             Show(text, (int)level);
         }
 
+        public static void Show(string text, Config.TipsVisibility visibility)
+        {
+            Show(text, TipsBoxLevel.Low);
+        }
+
         /// <summary>
         /// Shows the text for the given number of seconds.
         /// </summary>

@@ -1,4 +1,7 @@
+using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.Core;
+using Quaterex.ProjectM.LogicData;
+using Quaterex.ProjectM.Protocol;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -71,6 +74,52 @@ namespace Quaterex.ProjectM.Tasks
                 _loading = new GameObject("LoadingUI");
             }
             _loading.SetActive(show);
+        }
+
+        /// <summary>
+        /// Shows a dropped item: equipment and kongfu in their detail screen, the rest in the item
+        /// screen.
+        /// </summary>
+        public static void ShowProDropItem(ProDropItemInfo item, Action returnAction, string srcTaskName = null, Action leaveAction = null)
+        {
+            switch ((ItemType)item.Type)
+            {
+                case ItemType.Equip:
+                case ItemType.EquipFragment:
+                    ConfEquip equip = LogicDataHelper.ConfigDataLoader.GetEquipInfo(item.Id);
+                    Instance.StartUITask<EquipKongfuDetailUITask>(typeof(EquipKongfuDetailUITask).Name, task => task.SetupForStart(equip, string.Empty, null));
+                    break;
+                case ItemType.Kongfu:
+                case ItemType.KongfuFragment:
+                    ConfKongfu kongfu = LogicDataHelper.ConfigDataLoader.GetKongfuInfo(item.Id);
+                    Instance.StartUITask<EquipKongfuDetailUITask>(typeof(EquipKongfuDetailUITask).Name, task => task.SetupForStart(kongfu, string.Empty, null));
+                    break;
+                default:
+                    Instance.StartUITask<ItemInfoUITask>(typeof(ItemInfoUITask).Name, task => task.SetupForStart(item, (int)item.Num));
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Shows an item's details; its find button can lead back to the named source screen.
+        /// </summary>
+        public static void ShowConfItem(ConfItem item, int num, string srcTaskName = null, Action returnAction = null, Action leaveAction = null)
+        {
+            Instance.StartUITask<ItemInfoUITask>(typeof(ItemInfoUITask).Name, task => task.SetupForStart(item, num, srcTaskName));
+        }
+
+        /// <summary>
+        /// True when the player has the gold; otherwise offers the recharge screen, which pauses
+        /// the source screen and comes back through returnAction.
+        /// </summary>
+        public static bool CheckGold(int gold, UITaskBase srcTask, Action returnAction)
+        {
+            if (GameClient.instance.playerContext.goldMoney >= gold)
+            {
+                return true;
+            }
+            Instance.StartUITask<LackMoneyMsgBoxUITask>(typeof(LackMoneyMsgBoxUITask).Name, task => task.SetupForStart(returnAction, srcTask.Pause));
+            return false;
         }
     }
 }

@@ -1,0 +1,6 @@
+/// <summary>
+/// Base of the rows of the item lists.
+/// </summary>
+public class AnyItemListItemUIControllerBase : UIControllerBase
+{
+}

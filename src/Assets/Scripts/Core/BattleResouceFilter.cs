@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using Quaterex.ProjectM.Config;
+using Quaterex.ProjectM.ConfigDataLoader;
+using Quaterex.ProjectM.LogicData;
+
+namespace Assets.Scripts.Core
+{
+    /// <summary>
+    /// The assets a battle shows: the models of the team's cards and of every wave's monsters,
+    /// and the effects of the cards' active skills.
+    /// </summary>
+    public static class BattleResouceFilter
+    {
+        public static List<string> Filter4PveBattle(PlayerBattleTeamInfo team, ushort battleId)
+        {
+            ClientConfigDataLoader loader = (ClientConfigDataLoader)LogicDataHelper.ConfigDataLoader;
+            List<string> res = new List<string>();
+            foreach (CardInfo card in team.CardInfoList)
+            {
+                res.Add(card.ConfAvatarInfo.BodyModelRes);
+                ConfActiveSkillInfo skill = loader.GetActiveSkillInfo(card.ConfCardInfo.ActiveSkillId);
+                if (skill != null)
+                {
+                    res.AddRange(new[] { skill.CastingStartEffect, skill.CastingStartEffectSlave, skill.CastingEffect, skill.FallingObjectEffect, skill.OnHitEffect });
+                }
+            }
+            foreach (int waveId in loader.GetBattleInfo(battleId).WaveIdList)
+            {
+                foreach (int waveMonsterId in loader.GetBattleWaveInfo(waveId).WaveMonsterIdList)
+                {
+                    int monsterId = loader.GetBattleWaveMonsterInfo(waveMonsterId).MonsterId;
+                    res.Add(loader.GetAvatarInfo(loader.GetMonsterInfo(monsterId).AvatarInfoId).BodyModelRes);
+                }
+            }
+            res.RemoveAll(string.IsNullOrEmpty);
+            return res;
+        }
+    }
+}

@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using Quaterex.ProjectM.Core;
+using UnityEngine;
+
+/// <summary>
+/// The VIP profit panel: the gold owned, the stage's explanation and price, the buy and recharge
+/// buttons, and one row per remaining daily gift. Clicking a gift that can't be taken yet shows a
+/// message until it is confirmed.
+/// </summary>
+public class GameActivityVIPProfitGiftUIController : UIControllerBase
+{
+    [AutoBind] public UILabel CurrMoneyLabel;
+    [AutoBind] public UILabel TitleExplainLabel;
+    [AutoBind] public UILabel NeedVIPLevelLabel;
+    [AutoBind] public UILabel BuyPriceLabel;
+    [AutoBind] public UIButton BuyButton;
+    [AutoBind] public UIButton RechargeButton;
+    [AutoBind] public GameObject GItemMsg;
+    [AutoBind] public UIButton GItemMsgConfirmButton;
+    [AutoBind] public GetItemUIItemController GiftTemplate;
+
+    public event Action eventOnVIPProfitFunctionBuyButtonClick;
+    public event Action eventOnGItemMsgConfirmButtonClick;
+    public event Action eventOnRechargeButtonClick;
+
+    private List<GetItemUIItemController> _gifts = new List<GetItemUIItemController>();
+
+    private void Awake()
+    {
+        UIEventListener.Get(BuyButton.gameObject).onClick += go => eventOnVIPProfitFunctionBuyButtonClick?.Invoke();
+        UIEventListener.Get(GItemMsgConfirmButton.gameObject).onClick += go => eventOnGItemMsgConfirmButtonClick?.Invoke();
+        UIEventListener.Get(RechargeButton.gameObject).onClick += go => eventOnRechargeButtonClick?.Invoke();
+    }
+
+    public override void ClearContext()
+    {
+        eventOnVIPProfitFunctionBuyButtonClick = null;
+        eventOnGItemMsgConfirmButtonClick = null;
+        eventOnRechargeButtonClick = null;
+    }
+
+    public void SetCurrMoney(int gold) { CurrMoneyLabel.text = gold.ToString(); }
+    public void SetTitleExplainInfo(string text) { TitleExplainLabel.text = text; }
+    public void SetNeedVIPLevelInfo(string text) { NeedVIPLevelLabel.text = text; }
+    public void SetNeedVIPLevelLabelValid(bool valid) { NeedVIPLevelLabel.gameObject.SetActive(valid); }
+    public void SetBuyButtonValid(bool valid) { BuyButton.gameObject.SetActive(valid); }
+    public void SetBuyPriceNumber(int price) { BuyPriceLabel.text = price.ToString(); }
+    public void ShowGItemMsg() { GItemMsg.SetActive(true); }
+    public void HideGItemMsg() { GItemMsg.SetActive(false); }
+
+    /// <summary>
+    /// A receivable gift's click asks for it through onGet.
+    /// </summary>
+    public void UpdateProfitItemList(List<PlayerContext.VIPProfitGiftInfo> gifts, Dictionary<string, SpriteInfo> sprites, Action onGet)
+    {
+        UIViewHelper.Fill(GiftTemplate, _gifts, gifts.Count);
+        for (int i = 0; i < gifts.Count; i++)
+        {
+            PlayerContext.VIPProfitGiftInfo gift = gifts[i];
+            _gifts[i].SetDropItem(gift.GiftContent, sprites, true);
+            _gifts[i].NameLabel.text = gift.GetGiftIndexDayInfo();
+            _gifts[i].SetIconSpriteClickAction((type, id) =>
+            {
+                if (gift.IsReceivable)
+                {
+                    onGet?.Invoke();
+                }
+                else
+                {
+                    GItemMsg.SetActive(true);
+                }
+            });
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Collections;
+using System.IO;
+using UnityEngine;
+using Quaterex.ProjectM.ConfigDataLoader;
+using Quaterex.ProjectM.LibClient;
+using Quaterex.ProjectM.LogicData;
+using Quaterex.ProjectM.SDK;
+using Quaterex.ProjectM.Tasks;
+
+namespace Quaterex.ProjectM.Core
+{
+    /// <summary>
+    /// The behaviour of the boot scene: it makes the settings, the player's context and the connection,
+    /// ticks them and the tasks every frame, and starts the login.
+    /// </summary>
+    public class GameClient : MonoBehaviour
+    {
+        public static GameClient instance { get; private set; }
+
+        public GamePreferences preferences { get; private set; }
+        public PlayerContext playerContext { get; private set; }
+        public Connection serverConnection { get; set; }
+        public ClientConfigDataLoader configLoader { get; private set; }
+        public string UserUID { get; set; }
+        public string AuthToken { get; set; }
+        public bool IsTouristLogin { get; set; }
+        public ServerListItem LoginServer { get; set; }
+
+        /// <summary>The data that ships with the game: settings, configuration tables, download root.</summary>
+        public static string DataPath { get { return Application.streamingAssetsPath; } }
+
+        void Awake()
+        {
+            instance = this;
+            preferences = GamePreferences.Load(Path.Combine(DataPath, "Preferences.json"));
+            if (!preferences.DownloadRootURL.Contains("://"))
+                preferences.DownloadRootURL = new Uri(Path.Combine(DataPath, preferences.DownloadRootURL)).AbsoluteUri;
+        }
+
+        void Start()
+        {
+            UITaskManager.Instance.StartUITask<LoginTask>(typeof(LoginTask).Name);
+        }
+
+        private void CreatePlayerContext()
+        {
+            playerContext = new PlayerContext(preferences.ClientVersion);
+            serverConnection = new Connection(playerContext);
+        }
+
+        void Update()
+        {
+            if (playerContext != null)
+            {
+                serverConnection.Tick();
+                playerContext.Tick();
+            }
+            TaskManager.Instance.Tick();
+        }
+
+        /// <summary>
+        /// Loads the configuration tables, makes the player's context if there is none, and gets it ready; onEnd gets whether it worked.
+        /// </summary>
+        public IEnumerator InitlizeForGameStart(Action<bool> onEnd)
+        {
+            try
+            {
+                configLoader = new ClientConfigDataLoader(Path.Combine(DataPath, "ConfigData"));
+                LogicDataHelper.ConfigDataLoader = configLoader;
+                // The player's context reads the config as it is made.
+                if (playerContext == null)
+                    CreatePlayerContext();
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("GameClient.InitlizeForGameStart " + e);
+                onEnd(false);
+                yield break;
+            }
+            yield return null;
+            onEnd(playerContext.InitlizeForGameStart());
+        }
+
+        /// <summary>
+        /// Drops the connection and the player's state, so that the next login starts afresh.
+        /// </summary>
+        public void ClearForReturnToLogin()
+        {
+            if (playerContext == null)
+                return;
+            serverConnection.Disconnect();
+            CreatePlayerContext();
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System.IO;
+using Newtonsoft.Json;
+
+namespace Quaterex.ProjectM.Core
+{
+    /// <summary>
+    /// The client's settings, read from the settings file that ships with the game (Data/Preferences.json).
+    /// </summary>
+    public class GamePreferences
+    {
+        public bool SkipUpdatePatchFiles;
+        public bool UsePrefIPPort;
+        public bool WorkWithPlatformSDK;
+        public bool ForceValidateConfigMD5;
+        public string ServerIP;
+        public int ServerPort;
+        public string ClientVersion;
+        public string DownloadRootURL;
+        public string iOSAppstoreBillingUrl;
+        public string NotLogin;
+        public int TestPveLevelId;
+        public int TestPveMonsterLevel;
+        public string StrCommonButtonSound;
+        public string StrFunctionButtonSound;
+        public string StrCancelButtonSound;
+        public string StrMainSceneBackground;
+        public string[] StrLoginTips;
+        public string StrDownloadingServerList;
+        public string StrDownloadingServerListFail;
+        public string StrDownloadingDataFiles;
+        public string StrDownloadingDataFilesFail;
+        public string StrCheckingForUpdate;
+        public string StrCheckingForUpdateFail;
+        public string StrInitlizeForGameStart;
+        public string StrInitlizeForGameStartFail;
+        public string StrConfigMD5CheckFail;
+        public string StrSDKLoginAgentFail;
+
+        public static GamePreferences Load(string path)
+        {
+            return JsonConvert.DeserializeObject<GamePreferences>(File.ReadAllText(path));
+        }
+    }
+}

@@ -1,0 +1,308 @@
+using Quaterex.ProjectM.Core;
+using Quaterex.ProjectM.Protocol;
+
+namespace Quaterex.ProjectM.Tasks
+{
+    // Requests of the event screens (adventure, dao chang, juxianzhuang, express, yungong juqi).
+    public class AdventrueInfoReqNetTask : NetworkTransactionTask
+    {
+        public AdventrueInfoReqNetTask() : base(typeof(AdventrueInfoReqNetTask).Name) { }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnAdventrueInfoAck += OnAdventrueInfoAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnAdventrueInfoAck -= OnAdventrueInfoAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnAdventrueInfoReq();
+        }
+
+        void OnAdventrueInfoAck(AdventrueInfoAck ack)
+        {
+            isSuccess = true;
+            Stop();
+        }
+    }
+
+    public class DaoChangApplicationReqNetTask : NetworkTransactionTask
+    {
+        public int ApplyResult;
+
+        public DaoChangApplicationReqNetTask() : base(typeof(DaoChangApplicationReqNetTask).Name) { }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnDaoChangApplicationAck += OnDaoChangApplicationAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnDaoChangApplicationAck -= OnDaoChangApplicationAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnDaoChangApplicationReq();
+        }
+
+        void OnDaoChangApplicationAck(DaoChangApplicationAck ack)
+        {
+            ApplyResult = ack.Result;
+            if (ack.Result == -100)
+            {
+                ReturnToLoginByDirtyData();
+                return;
+            }
+            isSuccess = true;
+            Stop();
+        }
+    }
+
+    public class DaoChangChallengeCountPurchaseReqNetTask : NetworkTransactionTask
+    {
+        public int Result;
+
+        public DaoChangChallengeCountPurchaseReqNetTask() : base(typeof(DaoChangChallengeCountPurchaseReqNetTask).Name) { }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnDaoChangChallengeCountPurchaseAck += OnDaoChangChallengeCountPurchaseAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnDaoChangChallengeCountPurchaseAck -= OnDaoChangChallengeCountPurchaseAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnDaoChangChallengeCountPurchaseReq();
+        }
+
+        void OnDaoChangChallengeCountPurchaseAck(DaoChangChallengeCountPurchaseAck ack)
+        {
+            Result = ack.Result;
+            if (ack.Result == -100)
+            {
+                ReturnToLoginByDirtyData();
+                return;
+            }
+            isSuccess = true;
+            Stop();
+        }
+    }
+
+    public class DaoChangInfoReqNetTask : NetworkTransactionTask
+    {
+        public DaoChangInfoReqNetTask() : base(typeof(DaoChangInfoReqNetTask).Name) { }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnDaoChangInfoAck += OnDaoChangInfoAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnDaoChangInfoAck -= OnDaoChangInfoAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnDaoChangInfoReq();
+        }
+
+        void OnDaoChangInfoAck(DaoChangInfoAck ack)
+        {
+            isSuccess = true;
+            Stop();
+        }
+    }
+
+    public class JuxianzhuangActiveInfoReqNetTask : NetworkTransactionTask
+    {
+        public JuxianzhuangActiveInfoAck Msg;
+
+        public JuxianzhuangActiveInfoReqNetTask() : base(typeof(JuxianzhuangActiveInfoReqNetTask).Name) { }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnJuXianZhuangActiveInfoAck += OnJuXianZhuangActiveInfoAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnJuXianZhuangActiveInfoAck -= OnJuXianZhuangActiveInfoAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnJuxianzhuangActiveInfoReq();
+        }
+
+        void OnJuXianZhuangActiveInfoAck(JuxianzhuangActiveInfoAck ack)
+        {
+            Msg = ack;
+            isSuccess = true;
+            Stop();
+        }
+    }
+
+    public class SFExpressInfoNetTask : NetworkTransactionTask
+    {
+        public SFExpressInfoNetTask() : base(typeof(SFExpressInfoNetTask).Name) { }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnSFExpressInfoAck += OnSFExpressInfoAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnSFExpressInfoAck -= OnSFExpressInfoAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnSFExpressInfoReq();
+        }
+
+        void OnSFExpressInfoAck(SFExpressInfoAck ack)
+        {
+            isSuccess = true;
+            Stop();
+        }
+    }
+
+    public class YungongJuqiActiveCountPurchaseReqNetTask : NetworkTransactionTask
+    {
+        public YungongJuqiActiveCountPurchaseReqNetTask() : base(typeof(YungongJuqiActiveCountPurchaseReqNetTask).Name) { }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnYungongJuqiActiveCountPurchaseAck += OnYungongJuqiActiveCountPurchaseAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnYungongJuqiActiveCountPurchaseAck -= OnYungongJuqiActiveCountPurchaseAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnYungongJuqiActiveCountPurchaseReq();
+        }
+
+        void OnYungongJuqiActiveCountPurchaseAck(YungongJuqiActiveCountPurchaseAck ack)
+        {
+            if (ack.Result == -100)
+            {
+                ReturnToLoginByDirtyData();
+                return;
+            }
+            isSuccess = ack.Result == 0;
+            Stop();
+        }
+    }
+
+    public class YungongJuqiRefreshContentReqNetTask : NetworkTransactionTask
+    {
+        public YungongJuqiRefreshContentReqNetTask() : base(typeof(YungongJuqiRefreshContentReqNetTask).Name) { }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnYungongJuqiContentRefreshAck += OnYungongJuqiContentRefreshAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnYungongJuqiContentRefreshAck -= OnYungongJuqiContentRefreshAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnYungongJuqiContentRefreshReq();
+        }
+
+        void OnYungongJuqiContentRefreshAck(YungongJuqiContentRefreshAck ack)
+        {
+            if (ack.Result == -100)
+            {
+                ReturnToLoginByDirtyData();
+                return;
+            }
+            isSuccess = ack.Result == 0;
+            Stop();
+        }
+    }
+
+    public class YungongJuqiSelectContentReqNetTask : NetworkTransactionTask
+    {
+        public int ContentIndex;
+        public int Result;
+
+        public YungongJuqiSelectContentReqNetTask(int contentIndex) : base(typeof(YungongJuqiSelectContentReqNetTask).Name)
+        {
+            ContentIndex = contentIndex;
+        }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnYungongJuqiSelectContentAck += OnYungongJuqiSelectContentAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnYungongJuqiSelectContentAck -= OnYungongJuqiSelectContentAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnYungongJuqiSelectContentReq(ContentIndex);
+        }
+
+        void OnYungongJuqiSelectContentAck(YungongJuqiSelectContentAck ack)
+        {
+            Result = ack.Result;
+            if (ack.Result == -100)
+            {
+                ReturnToLoginByDirtyData();
+                return;
+            }
+            isSuccess = true;
+            Stop();
+        }
+    }
+}
