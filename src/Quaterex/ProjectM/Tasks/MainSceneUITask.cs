@@ -803,15 +803,9 @@ namespace Quaterex.ProjectM.Tasks
                    UITaskManager.Instance.PauseUITask("UserGuideUITask");
                 };
             }
-            else if (!isNewPlayer && Core.GameClient.instance.playerContext.canShowAnnouncement)
+            else if (!isNewPlayer && Core.GameClient.instance.playerContext.canShowAnnouncement && Core.GameClient.instance.playerContext.proLoginAnnouncementInfo.Count > 0)
             {
                 _blockUIInput = true;
-                // Input is blocked before this check. With no announcements it returns here, which
-                // also skips the first recharge mail step and the base call.
-                if (Core.GameClient.instance.playerContext.proLoginAnnouncementInfo.Count <= 0)
-                {
-                    return;
-                }
                 UITaskManager.Instance.StartUITask<AnnouncementUITask>(typeof(AnnouncementUITask).Name,
                     delegate(AnnouncementUITask announcementTask)
                     {
