@@ -58,7 +58,7 @@ namespace ProjectM.Tests
             Start("only");
             Assert.Equal(new[] { "only" }, Labels("InfoListUIPrefab"));
 
-            Assert.True(Engine.Click("CloseButton"));
+            Assert.True(Engine.Click("InfoListUIPrefab/CloseButton"));
             Assert.Equal(TaskState.Paused, task.state);
             Assert.Empty(Labels("InfoListUIPrefab"));
         }
@@ -68,7 +68,7 @@ namespace ProjectM.Tests
         {
             var task = Start("line");
             task.BlockUIInput();
-            Engine.Click("CloseButton");
+            Engine.Click("InfoListUIPrefab/CloseButton");
             Assert.Equal(TaskState.Running, task.state);
         }
 
