@@ -20,6 +20,9 @@ namespace Quaterex.ProjectM.BattleSimulater
         public const int AttackInterval = 1000;
         public const int HitTime = 300;
         public const int ProcessDuration = 600;
+
+        /// <summary>The animations' timing; without it, or for an animation it lacks, HitTime and ProcessDuration hold.</summary>
+        public static IProcessDataLoader ProcessDataLoader;
         public const int MoveSpeed = 3;
         public const int MeleeRange = 2500;
         public const int RangedRange = 6000;
@@ -272,7 +275,7 @@ namespace Quaterex.ProjectM.BattleSimulater
 
         protected CardFightActor CreateCardActor(int team, CardInfo card, Vector2D grid)
         {
-            CardFightActor actor = new CardFightActor { CardInfo = card, HPMax = card.HPMax, Attack = card.Attack };
+            CardFightActor actor = new CardFightActor { CardInfo = card, HPMax = card.HPMax, Attack = card.Attack, AnimationName = card.ConfAvatarInfo.BodyModelRes };
             ConfActiveSkillInfo skill = LogicDataHelper.ConfigDataLoader.GetActiveSkillInfo(card.ConfCardInfo.ActiveSkillId);
             InitActor(actor, team, card.ConfCardInfo.ProfessionType, grid);
             if (skill != null)
@@ -336,12 +339,12 @@ namespace Quaterex.ProjectM.BattleSimulater
             if (actor.Process != null)
             {
                 actor.ProcessTime += tickTime;
-                if (!actor.ProcessHit && actor.ProcessTime >= HitTime)
+                if (!actor.ProcessHit && actor.ProcessTime >= actor.ProcessData.HitTime)
                 {
                     actor.ProcessHit = true;
                     ApplyProcess(actor);
                 }
-                if (actor.ProcessTime >= ProcessDuration && actor.State != FightActor.StateId.Dead)
+                if (actor.ProcessTime >= actor.ProcessData.Duration && actor.State != FightActor.StateId.Dead)
                 {
                     ProcessBase done = actor.Process;
                     actor.Process = null;
@@ -450,6 +453,8 @@ namespace Quaterex.ProjectM.BattleSimulater
             actor.ProcessTargets = targets;
             actor.ProcessTime = 0;
             actor.ProcessHit = false;
+            actor.ProcessData = (actor.AnimationName != null && ProcessDataLoader != null ? ProcessDataLoader.GetProcessData(actor.AnimationName, type) : null)
+                ?? new ProcessData { HitTime = HitTime, Duration = ProcessDuration };
             actor.CoolDown = AttackInterval;
             listener.OnFightActorProcessStart(actor, actor.Process);
         }

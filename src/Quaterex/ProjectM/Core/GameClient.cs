@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using UnityEngine;
+using Quaterex.ProjectM.BattleSimulater;
 using Quaterex.ProjectM.ConfigDataLoader;
 using Quaterex.ProjectM.LibClient;
 using Quaterex.ProjectM.LogicData;
@@ -68,6 +69,7 @@ namespace Quaterex.ProjectM.Core
             {
                 configLoader = new ClientConfigDataLoader(Path.Combine(DataPath, "ConfigData"));
                 LogicDataHelper.ConfigDataLoader = configLoader;
+                BattleBase.ProcessDataLoader = new ClientProcessDataLoader(File.ReadAllText(Path.Combine(DataPath, "ProcessData.json")));
                 // The player's context reads the config as it is made.
                 if (playerContext == null)
                     CreatePlayerContext();

@@ -41,6 +41,8 @@ namespace Quaterex.ProjectM.BattleSimulater.FightActorNs
         internal List<FightActor> ProcessTargets;
         internal int ProcessTime;
         internal bool ProcessHit;
+        internal ProcessData ProcessData;
+        internal string AnimationName;
         internal int CoolDown;
 
         public bool IsVisible()
