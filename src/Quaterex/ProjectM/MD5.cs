@@ -17,7 +17,7 @@ namespace Quaterex.ProjectM
             return getMd5String(Encoding.Default.GetBytes(source));
         }
 
-        private static string getMd5String(byte[] data)
+        public static string getMd5String(byte[] data)
         {
             var sb = new StringBuilder();
             using (var md5 = System.Security.Cryptography.MD5.Create())

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Security.Cryptography;
-using System.Text;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -131,7 +129,7 @@ namespace Quaterex.ProjectM.Core
                     Fetch("MD5List.txt", StateId.DownloadMD5ListFile);
                     break;
                 case StateId.DownloadMD5ListFile:
-                    if (string.Compare(GetMD5(www.bytes), _md5OfMD5List, true) != 0)
+                    if (string.Compare(MD5.getMd5String(www.bytes), _md5OfMD5List, true) != 0)
                     {
                         ErrCode = ErrCodeId.MD5Mismatch;
                         return;
@@ -140,7 +138,7 @@ namespace Quaterex.ProjectM.Core
                     State = ByteWaitForDownload > 0 ? StateId.WaitForStartDownLoadDataFiles : StateId.DataUpdateComplete;
                     break;
                 case StateId.DownLoadDataFiles:
-                    if (string.Compare(GetMD5(www.bytes), _downloading.MD5, true) != 0)
+                    if (string.Compare(MD5.getMd5String(www.bytes), _downloading.MD5, true) != 0)
                     {
                         ErrCode = ErrCodeId.MD5Mismatch;
                         return;
@@ -177,7 +175,7 @@ namespace Quaterex.ProjectM.Core
                 var info = new DataFileInfo { Path = parts[0], MD5 = parts[1], Size = long.Parse(parts[2]) };
                 _fileList[info.Path] = info;
                 string localPath = Path.Combine(LocalRoot, info.Path);
-                if (!File.Exists(localPath) || string.Compare(GetMD5(File.ReadAllBytes(localPath)), info.MD5, true) != 0)
+                if (!File.Exists(localPath) || string.Compare(MD5.getMd5String(File.ReadAllBytes(localPath)), info.MD5, true) != 0)
                 {
                     _toDownload.Enqueue(info);
                     ByteWaitForDownload += info.Size;
@@ -195,17 +193,6 @@ namespace Quaterex.ProjectM.Core
             _downloading = _toDownload.Dequeue();
             _www = new WWW(_rootUrl + _downloading.Path);
             _wwwTicks = 0;
-        }
-
-        private static string GetMD5(byte[] data)
-        {
-            using (var md5 = System.Security.Cryptography.MD5.Create())
-            {
-                var sb = new StringBuilder();
-                foreach (var b in md5.ComputeHash(data))
-                    sb.Append(b.ToString("x2"));
-                return sb.ToString();
-            }
         }
 
         /// <summary>Bytes per second since the data files started downloading.</summary>
