@@ -4,8 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using System.Security.Cryptography;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -187,7 +185,7 @@ namespace GameServerStub
             foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "ConfigData")))
             {
                 ntf.FileList.Add(Path.GetFileName(file));
-                ntf.MD5List.Add(string.Concat(MD5.HashData(File.ReadAllBytes(file)).Select(b => b.ToString("x2"))));
+                ntf.MD5List.Add(Quaterex.ProjectM.MD5.getMd5String(File.ReadAllBytes(file)));
             }
             return ntf;
         }

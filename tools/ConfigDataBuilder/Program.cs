@@ -8,7 +8,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using Quaterex.ProjectM.Config;
@@ -67,15 +66,10 @@ namespace ConfigDataBuilder
             foreach (string file in Directory.GetFiles(dir).Where(f => !f.EndsWith(".json")).OrderBy(f => f, StringComparer.Ordinal))
             {
                 byte[] data = File.ReadAllBytes(file);
-                list.Append("ConfigData/" + Path.GetFileName(file) + " " + MD5Hex(data) + " " + data.Length + "\n");
+                list.Append("ConfigData/" + Path.GetFileName(file) + " " + Quaterex.ProjectM.MD5.getMd5String(data) + " " + data.Length + "\n");
             }
             File.WriteAllText(Path.Combine(root, "MD5List.txt"), list.ToString());
-            File.WriteAllText(Path.Combine(root, "MD5ForMD5List.txt"), MD5Hex(Encoding.UTF8.GetBytes(list.ToString())));
-        }
-
-        private static string MD5Hex(byte[] data)
-        {
-            return string.Concat(MD5.HashData(data).Select(b => b.ToString("x2")));
+            File.WriteAllText(Path.Combine(root, "MD5ForMD5List.txt"), Quaterex.ProjectM.MD5.getMd5String(Encoding.UTF8.GetBytes(list.ToString())));
         }
 
         // Each entry is a range "first-last" of allowed characters (or one character): bit c%8 of byte c/8.
