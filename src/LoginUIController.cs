@@ -180,19 +180,6 @@ public class LoginUIController : UIControllerBase
         SwitchMode("LoginMsg");
     }
 
-    /// <summary>Raises the event the getter reads at click time, so later subscribers are reached.</summary>
-    private void OnClick(UIButton button, Func<Action> handler)
-    {
-        UIEventListener.Get(button.gameObject).onClick += go =>
-        {
-            Action a = handler();
-            if (a != null)
-            {
-                a();
-            }
-        };
-    }
-
     public override void ClearContext()
     {
         EventOnReconnectButtonClick = null;

@@ -177,18 +177,6 @@ public class MainSceneUIController : UIControllerBase
         CharacterTalkRoot.SetActive(false);
     }
 
-    private void OnClick(UIButton button, Func<Action> handler)
-    {
-        UIEventListener.Get(button.gameObject).onClick += go =>
-        {
-            Action a = handler();
-            if (a != null)
-            {
-                a();
-            }
-        };
-    }
-
     public override void ClearContext()
     {
         EventOnPVEButtonClick = null;

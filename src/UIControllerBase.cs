@@ -19,6 +19,21 @@ public class UIControllerBase : MonoBehaviour
         StartCoroutine(RunAfterFrames(action, frames));
     }
 
+    /// <summary>
+    /// A click on the button raises the event that the getter reads at click time, so later subscribers are reached.
+    /// </summary>
+    protected void OnClick(UIButton button, Func<Action> handler)
+    {
+        UIEventListener.Get(button.gameObject).onClick += go =>
+        {
+            Action a = handler();
+            if (a != null)
+            {
+                a();
+            }
+        };
+    }
+
     private IEnumerator RunAfterFrames(Action action, uint frames)
     {
         for (uint i = 0; i < frames; i++)
