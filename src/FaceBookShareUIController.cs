@@ -21,6 +21,8 @@ public class FaceBookShareUIController : UIControllerBase
         UIEventListener.Get(ConfirmButton.gameObject).onClick += go => EventOnConfirmButtonClick?.Invoke(this);
         UIEventListener.Get(CannelButton.gameObject).onClick += go => EventOnCannelButtonClick?.Invoke(this);
         UIEventListener.Get(CloseButton.gameObject).onClick += go => EventOnCloseButtonClick?.Invoke(this);
+        // The share dialog shows only when the share button asks for it.
+        gameObject.SetActive(false);
     }
 
     public override void ClearContext()
