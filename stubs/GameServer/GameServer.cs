@@ -1,32 +1,21 @@
-// Stand-in for the game server: accepts the client's logins on 127.0.0.1, answers PlayerInfoReq from
-// a small player state (player.json), followed by the start-up messages, and every other request with its ack.
+// Stand-in for the game server: accepts the client's logins on 127.0.0.1 and answers each request from a small
+// player state (player.json, PlayerState.cs) that the requests change. The handlers stand one file per job.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
+using Quaterex.ProjectM.ConfigDataLoader;
 using Quaterex.ProjectM.LibClient;
 using Quaterex.ProjectM.Protocol;
 
 namespace GameServerStub
 {
-    /// <summary>
-    /// The player as the server keeps it: the PlayerInfoAck fields, and the start-up messages sent after it
-    /// (each named by its Protocol type, e.g. "CardsListAck": { "Cards": [...] }), in order.
-    /// </summary>
-    public class PlayerState
-    {
-        public PlayerInfoAck PlayerInfo { get; set; }
-        public JObject StartUp { get; set; }
-        [JsonIgnore] public List<object> StartUpMessages { get; } = new List<object>();
-    }
-
-    public class GameServer
+    public partial class GameServer
     {
         private readonly PlayerState _state;
         private readonly List<object> _received = new List<object>();
@@ -37,11 +26,21 @@ namespace GameServerStub
         public GameServer(string playerFile = null)
         {
             string path = playerFile ?? Path.Combine(AppContext.BaseDirectory, "player.json");
-            _state = JsonConvert.DeserializeObject<PlayerState>(File.ReadAllText(path));
-            foreach (JProperty msg in _state.StartUp.Properties())
-            {
-                _state.StartUpMessages.Add(msg.Value.ToObject(typeof(PlayerInfoAck).Assembly.GetType(typeof(PlayerInfoAck).Namespace + "." + msg.Name, true)));
-            }
+            _state = PlayerState.Parse(File.ReadAllText(path));
+        }
+
+        /// <summary>Each request type's handler: a method Answer(XReq) in one of this class's files.</summary>
+        private static readonly Dictionary<Type, MethodInfo> Handlers = typeof(GameServer)
+            .GetMethods(BindingFlags.Instance | BindingFlags.NonPublic)
+            .Where(m => m.Name == "Answer" && m.GetParameters().Length == 1)
+            .ToDictionary(m => m.GetParameters()[0].ParameterType);
+
+        private static ClientConfigDataLoader _data;
+
+        /// <summary>The configuration tables the client reads, from the server's own copy.</summary>
+        protected static ClientConfigDataLoader Data
+        {
+            get { return _data ?? (_data = new ClientConfigDataLoader(Path.Combine(AppContext.BaseDirectory, "ConfigData"))); }
         }
 
         public int Port { get; private set; }
@@ -111,7 +110,7 @@ namespace GameServerStub
                     {
                         _received.Add(msg);
                     }
-                    foreach (object reply in Answer(msg, ref loggedIn))
+                    foreach (object reply in Reply(msg, ref loggedIn))
                     {
                         byte[] frame = MessageCodec.Encode(reply);
                         stream.Write(frame, 0, frame.Length);
@@ -125,7 +124,7 @@ namespace GameServerStub
             client.Dispose();
         }
 
-        private IEnumerable<object> Answer(object msg, ref bool loggedIn)
+        private IEnumerable<object> Reply(object msg, ref bool loggedIn)
         {
             var authReq = msg as LoginByAuthTokenReq;
             var sessionReq = msg as LoginBySessionTokenReq;
@@ -156,26 +155,46 @@ namespace GameServerStub
                 Console.Error.WriteLine("GameServer: " + msg.GetType().Name + " before login, ignored");
                 return new object[0];
             }
-            if (msg is PlayerInfoReq)
+            lock (_state)
             {
-                var info = new PlayerInfoAck();
-                CopyFields(_state.PlayerInfo, info);
-                info.ServerCurrentTime = DateTime.Now.Ticks;
-                var replies = new List<object> { info, ConfigDataMD5() };
-                replies.AddRange(_state.StartUpMessages);
-                replies.Add(new PlayerInitEndNtf());
-                return replies.ToArray();
+                MethodInfo handler;
+                if (Handlers.TryGetValue(msg.GetType(), out handler))
+                {
+                    return ((IEnumerable<object>)handler.Invoke(this, new[] { msg })).ToList();
+                }
+                string name = msg.GetType().Name;
+                string ackName = name.EndsWith("Req") ? name.Substring(0, name.Length - 3) + "Ack" : null;
+                object kept = ackName == null ? null : _state.Find(ackName);
+                if (kept != null)
+                {
+                    return new[] { kept };
+                }
+                Type ackType = ackName == null ? null : PlayerState.MessageType(ackName);
+                if (ackType == null)
+                {
+                    Console.Error.WriteLine("GameServer: no answer to " + name);
+                    return new object[0];
+                }
+                Console.Error.WriteLine("GameServer: no handler for " + name + "; its ack copies the request");
+                object reply = Activator.CreateInstance(ackType);
+                CopyFields(msg, reply);
+                return new object[] { reply };
             }
-            string name = msg.GetType().Name;
-            Type ackType = name.EndsWith("Req") ? msg.GetType().Assembly.GetType(msg.GetType().Namespace + "." + name.Substring(0, name.Length - 3) + "Ack") : null;
-            if (ackType == null)
+        }
+
+        private IEnumerable<object> Answer(PlayerInfoReq req)
+        {
+            var info = new PlayerInfoAck();
+            CopyFields(_state.PlayerInfo, info);
+            info.ServerCurrentTime = DateTime.Now.Ticks;
+            yield return info;
+            yield return ConfigDataMD5();
+            yield return StrengthEnergy();
+            foreach (string name in _state.StartUp)
             {
-                Console.Error.WriteLine("GameServer: no answer to " + name);
-                return new object[0];
+                yield return _state.Find(name);
             }
-            object reply = Activator.CreateInstance(ackType);
-            CopyFields(msg, reply);
-            return new object[] { reply };
+            yield return new PlayerInitEndNtf();
         }
 
         /// <summary>The MD5 of each configuration file the server has, for the client to compare with its own.</summary>
@@ -190,12 +209,22 @@ namespace GameServerStub
             return ntf;
         }
 
-        /// <summary>0 for a token "1|uid|uid|password|platform|0|0"; -1 otherwise.</summary>
-        private static int CheckAuthToken(string token)
+        /// <summary>
+        /// 0 for a token "1|account|account|password|platform|0|0" whose account and password player.json
+        /// keeps; -5 for an unknown account or a wrong password; -1 for a token of another form.
+        /// </summary>
+        private int CheckAuthToken(string token)
         {
             string[] parts = (token ?? string.Empty).Split('|');
-            bool ok = parts.Length == 7 && parts[0] == "1" && parts[1].Length > 0 && parts[1] == parts[2];
-            return ok ? 0 : -1;
+            if (parts.Length != 7 || parts[0] != "1" || parts[1].Length == 0 || parts[1] != parts[2])
+            {
+                return -1;
+            }
+            string password;
+            lock (_state)
+            {
+                return _state.Accounts.TryGetValue(parts[1], out password) && password == parts[3] ? 0 : -5;
+            }
         }
 
         /// <summary>Copies each property of src to the property of the same name and type in dest.</summary>

@@ -453,17 +453,18 @@ namespace UnityEngine
                 Type type = f.FieldType;
                 bool isGo = type == typeof(GameObject);
                 object value = f.GetValue(c);
+                var attrs = f.GetCustomAttributes(true);
+                var bind = attrs.FirstOrDefault(a => a.GetType().Name == "AutoBindAttribute");
+                bool isTransform = type == typeof(Transform) && bind != null;
                 if (value == null && typeof(IList).IsAssignableFrom(type) && !type.IsAbstract)
                 {
                     f.SetValue(c, type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type));
                     continue;
                 }
-                if ((!isGo && !CanCreate(type)) || (value as Object) != null)
+                if ((!isGo && !isTransform && !CanCreate(type)) || (value as Object) != null)
                 {
                     continue;
                 }
-                var attrs = f.GetCustomAttributes(true);
-                var bind = attrs.FirstOrDefault(a => a.GetType().Name == "AutoBindAttribute");
                 string path = bind == null ? null : (string)bind.GetType().GetField("path").GetValue(bind);
                 bool inProject = bind != null && Convert.ToInt32(bind.GetType().GetField("range").GetValue(bind)) == 3;
                 GameObject target;
@@ -473,7 +474,7 @@ namespace UnityEngine
                 }
                 else
                 {
-                    var owner = Ancestor(c.gameObject, type);
+                    var owner = isTransform ? null : Ancestor(c.gameObject, type);
                     if (owner != null)
                     {
                         f.SetValue(c, owner);
@@ -481,7 +482,7 @@ namespace UnityEngine
                     }
                     target = c.transform.Find(path ?? f.Name).gameObject;
                 }
-                f.SetValue(c, isGo ? (object)target : target.GetComponent(type));
+                f.SetValue(c, isGo ? (object)target : isTransform ? target.transform : target.GetComponent(type));
             }
         }
 

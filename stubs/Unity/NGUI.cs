@@ -119,11 +119,10 @@ public class UIGrid : MonoBehaviour
 
 public class UIScrollView : MonoBehaviour
 {
-    UIProgressBar mVertical;
-    public UIProgressBar verticalScrollBar { get { return mVertical; } set { mVertical = value; } }
+    public UIProgressBar verticalScrollBar;
     public void ResetPosition() { transform.localPosition = Vector3.zero; UpdateScrollbars(); }
     public void UpdatePosition() { }
-    public void UpdateScrollbars() { if (mVertical != null) mVertical.value = 0f; }
+    public void UpdateScrollbars() { if (verticalScrollBar != null) verticalScrollBar.value = 0f; }
 }
 
 public class UITweener : MonoBehaviour

@@ -53,7 +53,7 @@ namespace ProjectM.Tests
             server.Start(0);
             var handler = new Handler();
             var conn = new Connection(handler);
-            Assert.True(conn.LoginByAuthToken("127.0.0.1", server.Port, "1|u7|u7|pw|play8MobileSDK|0|0", "1.0", "dev", "1"));
+            Assert.True(conn.LoginByAuthToken("127.0.0.1", server.Port, "1|hero1|hero1|secret|play8MobileSDK|0|0", "1.0", "dev", "1"));
             Pump(conn, () => handler.LoginResult != null);
             Assert.Equal(0, handler.LoginResult);
 
@@ -62,7 +62,7 @@ namespace ProjectM.Tests
             var info = Assert.IsType<PlayerInfoAck>(handler.Messages[0]);
             string json = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "player.json"));
             Assert.Equal((string)JObject.Parse(json)["PlayerInfo"]["Name"], info.Name);
-            Assert.Equal(((JArray)JObject.Parse(json)["StartUp"]["CardsListAck"]["Cards"]).Count, handler.Messages.OfType<CardsListAck>().Single().Cards.Count);
+            Assert.Equal(((JArray)JObject.Parse(json)["Kept"]["CardsListAck"]["Cards"]).Count, handler.Messages.OfType<CardsListAck>().Single().Cards.Count);
             conn.Disconnect();
             server.Stop();
         }

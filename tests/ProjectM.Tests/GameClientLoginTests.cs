@@ -49,7 +49,7 @@ namespace ProjectM.Tests
         [Fact]
         public void LoginBringsThePlayersStateFromTheServer()
         {
-            Assert.Equal(0, Login(_player.CreateFakeAuthToken("u1", "pw", "play8MobileSDK")));
+            Assert.Equal(0, Login(_player.CreateFakeAuthToken("hero1", "secret", "play8MobileSDK")));
             bool ended = false;
             _player.EventOnPlayerInitEndNtf += () => ended = true;
             Assert.True(GameClient.instance.serverConnection.SendMessage(new PlayerInfoReq()));

@@ -15,7 +15,7 @@ namespace ProjectM.Tests
 {
     public class NetworkTransactionTaskTests
     {
-        const string Token = "1|u7|u7|pw|play8MobileSDK|0|0";
+        const string Token = "1|hero1|hero1|secret|play8MobileSDK|0|0";
 
         static PlayerContext Context()
         {

@@ -1,3 +1,7 @@
+using System;
+using System.IO;
+using System.Threading;
+using GameServerStub;
 using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.Tasks;
 using UnityEngine;
@@ -21,19 +25,70 @@ namespace ProjectM.Tests
                 UITaskManager.Instance.StopUITask("MainSceneUITask");
                 UITaskManager.Instance.StopUITask("LoginTask");
                 GameClient.instance.ClearForReturnToLogin();
-                Object.Destroy(boot);
+                UnityEngine.Object.Destroy(boot);
                 Engine.RunFrames(1);
             }
             boot = new GameObject("GameClient");
             return boot.AddComponent<GameClient>();
         }
 
-        /// <summary>What the login does before it connects: the config and the player's context.</summary>
+        /// <summary>What the login does before it connects: the data set's update, the config and the player's context.</summary>
         public static PlayerContext Init()
         {
+            var download = QuaterexDownloadManager.Instance;
+            download.Initlize(GameClient.instance.preferences.DownloadRootURL);
+            download.StartDownload();
+            for (int i = 0; i < 2000 && download.State != QuaterexDownloadManager.StateId.DataUpdateComplete; i++)
+            {
+                download.Tick();
+                if (download.State == QuaterexDownloadManager.StateId.WaitForStartDownLoadDataFiles)
+                    download.StartDownloadDataFiles();
+                Thread.Sleep(1);
+            }
             var init = GameClient.instance.InitlizeForGameStart(ok => Assert.True(ok));
             while (init.MoveNext()) { }
             return GameClient.instance.playerContext;
+        }
+
+        /// <summary>Runs frames until done holds, up to the given count; whether it came to hold.</summary>
+        public static bool FramesUntil(Func<bool> done, int frames = 600)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                if (done())
+                    return true;
+                Engine.RunFrames(1);
+                Thread.Sleep(2);
+            }
+            return done();
+        }
+
+        /// <summary>
+        /// A fresh install started the way the README says, logged in to the server as account "hero1"
+        /// and standing on the main scene.
+        /// </summary>
+        public static GameClient StartAndLogin(GameServer server, string password = "secret")
+        {
+            if (server.Port == 0)
+                server.Start(0);
+            var client = Boot();
+            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ProjectM-" + Guid.NewGuid());
+            PlayerPrefs.DeleteKey("AccountName");
+            PlayerPrefs.DeleteKey("Password");
+            client.preferences.UsePrefIPPort = true;
+            client.preferences.ServerPort = server.Port;
+
+            Assert.True(FramesUntil(() => Engine.Click("UpdateMsgConfirmButton")));
+            Assert.True(FramesUntil(() => Engine.Show().Contains("EnterGameButton")), Engine.Show());
+            Engine.Click("UserTermsAgreeButton");
+            Assert.True(Engine.Click("EnterGameButton"));
+            FramesUntil(() => Engine.Click("ServerAnnoucementConfirmButton"), 10);
+            Assert.True(FramesUntil(() => Engine.Type("AccountInput", "hero1")));
+            Assert.True(Engine.Type("PasswardInput", password));
+            Assert.True(Engine.Click("LoginInputLoginButton"));
+            FramesUntil(() => Engine.Show().Contains("MainSceneUI/NameLabel") || Engine.Show().Contains("ReconnectMsg"));
+            FramesUntil(() => Engine.Click("AnnouncementUI/ConfirmButton"), 30);
+            return client;
         }
     }
 }

@@ -61,13 +61,13 @@ namespace Quaterex.ProjectM.Core
         }
 
         /// <summary>
-        /// Loads the configuration tables, makes the player's context if there is none, and gets it ready; onEnd gets whether it worked.
+        /// Loads the configuration tables that the update step downloaded and checked, makes the player's context if there is none, and gets it ready; onEnd gets whether it worked.
         /// </summary>
         public IEnumerator InitlizeForGameStart(Action<bool> onEnd)
         {
             try
             {
-                configLoader = new ClientConfigDataLoader(Path.Combine(DataPath, "ConfigData"));
+                configLoader = new ClientConfigDataLoader(Path.Combine(QuaterexDownloadManager.Instance.LocalRoot, "ConfigData"));
                 LogicDataHelper.ConfigDataLoader = configLoader;
                 BattleBase.ProcessDataLoader = new ClientProcessDataLoader(File.ReadAllText(Path.Combine(DataPath, "ProcessData.json")));
                 // The player's context reads the config as it is made.

@@ -68,7 +68,8 @@ namespace Quaterex.ProjectM.Core
         private DataFileInfo _downloading;
         private float _downloadStartTime;
 
-        private string LocalRoot { get { return Path.Combine(Application.persistentDataPath, "Download"); } }
+        /// <summary>Where the fetched and checked data files are kept.</summary>
+        public string LocalRoot { get { return Path.Combine(Application.persistentDataPath, "Download"); } }
 
         public void Initlize(string rootUrl)
         {

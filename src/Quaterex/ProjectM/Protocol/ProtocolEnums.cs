@@ -61,9 +61,9 @@ namespace Quaterex.ProjectM.Protocol
     }
     public enum ProGameMoneySupplementResult
     {
-        NumLimit,
-        NoMoney,
-        Annouuce,
+        NumLimit = -1,
+        NoMoney = -2,
+        Annouuce = -3,
     }
     public enum ProSimBattleResultType
     {

@@ -9,7 +9,8 @@ namespace Quaterex.ProjectM.Tasks
 {
     /// <summary>
     /// A small screen on one layer, named after the task without its "Task" ending, that shows text
-    /// lines through a CommonScreenUIController. Close pauses it and runs the return action; confirm
+    /// lines through a CommonScreenUIController. Close pauses it and runs the return action, or resumes
+    /// the main scene when there is none; confirm
     /// does the same unless a subclass gives it another meaning.
     /// </summary>
     public abstract class CommonScreenUITask : UITaskBase
@@ -69,11 +70,13 @@ namespace Quaterex.ProjectM.Tasks
             {
                 return;
             }
-            Pause();
-            if (_returnAction != null)
+            if (_returnAction == null)
             {
-                _returnAction();
+                OnUIMainUIButtonClick();
+                return;
             }
+            Pause();
+            _returnAction();
         }
 
         protected virtual void OnConfirmButtonClick()

@@ -802,6 +802,7 @@ namespace Quaterex.ProjectM.Tasks
                 yield break;
             }
 
+            UnregisterNetEvent();
             RegisterNetEvent();
 
             Debug.Log(String.Format("LoginTask.StartGameLogin InitlizeForGameStart end t={0}", DateTime.Now));
@@ -811,6 +812,7 @@ namespace Quaterex.ProjectM.Tasks
 
             if (string.IsNullOrEmpty(authToken))
             {
+                GameClient.instance.UserUID = _userId;
                 authToken = GameClient.instance.playerContext.CreateFakeAuthToken(_userId, _passwd, "play8MobileSDK");
             }
 

@@ -1,0 +1,62 @@
+// Stand-in for the game server: the player as the server keeps it, loaded from player.json and changed as
+// requests come. Each kept message is the server's own data for one job (items, cards, daily tasks, ...).
+using System;
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Quaterex.ProjectM.Protocol;
+
+namespace GameServerStub
+{
+    /// <summary>
+    /// The player: accounts that may log in (name to password), the PlayerInfoAck fields, the supplement
+    /// counts, and the kept messages by Protocol type name (e.g. "CardsListAck": { "Cards": [...] }).
+    /// StartUp names the kept messages sent after PlayerInfoAck, in order; a request "XReq" that has no
+    /// handler of its own is answered with the kept "XAck".
+    /// </summary>
+    public class PlayerState
+    {
+        public Dictionary<string, string> Accounts { get; set; } = new Dictionary<string, string>();
+        public PlayerInfoAck PlayerInfo { get; set; } = new PlayerInfoAck();
+        public int StrengthSupplementCount { get; set; }
+        public int EnergySupplementCount { get; set; }
+        public List<string> StartUp { get; set; } = new List<string>();
+        public JObject Kept { get; set; } = new JObject();
+
+        [JsonIgnore] private readonly Dictionary<string, object> _kept = new Dictionary<string, object>();
+
+        public static PlayerState Parse(string json)
+        {
+            var state = JsonConvert.DeserializeObject<PlayerState>(json);
+            foreach (JProperty msg in state.Kept.Properties())
+            {
+                state._kept[msg.Name] = msg.Value.ToObject(MessageType(msg.Name, true));
+            }
+            return state;
+        }
+
+        public static Type MessageType(string name, bool throwOnError = false)
+        {
+            return typeof(PlayerInfoAck).Assembly.GetType(typeof(PlayerInfoAck).Namespace + "." + name, throwOnError);
+        }
+
+        /// <summary>The kept message of that type, made empty on first use.</summary>
+        public T Get<T>() where T : new()
+        {
+            object msg;
+            if (!_kept.TryGetValue(typeof(T).Name, out msg))
+            {
+                msg = new T();
+                _kept[typeof(T).Name] = msg;
+            }
+            return (T)msg;
+        }
+
+        /// <summary>The kept message of that name, or null.</summary>
+        public object Find(string name)
+        {
+            object msg;
+            return _kept.TryGetValue(name, out msg) ? msg : null;
+        }
+    }
+}
