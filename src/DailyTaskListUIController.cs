@@ -84,8 +84,8 @@ public class DailyTaskListUIController : UIControllerBase
     }
 
     /// <summary>
-    /// A box is opened when its bit is set in the taken mask, ready when enough tasks are done,
-    /// closed otherwise.
+    /// A box is opened when its bit is set in the taken mask, ready when enough of the tasks open at
+    /// the player's level are done and rewarded, closed otherwise.
     /// </summary>
     public void UpdateBonusBoxState()
     {
@@ -93,7 +93,8 @@ public class DailyTaskListUIController : UIControllerBase
         int done = 0;
         foreach (ProDailyTaskInfo task in ctx.DailyTaskInfoList)
         {
-            if (task.HasRewarded)
+            ConfDailyTaskInfo conf = LogicDataHelper.ConfigDataLoader.GetDailyTaskInfo((DailyTaskType)task.Type);
+            if (conf != null && conf.NeedLevel <= ctx.bjLevel && task.CompletedNumToday >= conf.AchieveNum && task.HasRewarded)
             {
                 done++;
             }

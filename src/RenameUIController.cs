@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The name change dialog. In "Normal" mode it can be closed; in "UserGuide" mode (naming a new
-/// player) it cannot, and offers a random name.
+/// The name change dialog, which offers a random name. In "Normal" mode it can be closed; in
+/// "UserGuide" mode (naming a new player) it cannot.
 /// </summary>
 public class RenameUIController : UIControllerBase
 {
@@ -42,7 +42,6 @@ public class RenameUIController : UIControllerBase
         NameInput.value = string.Empty;
         bool isUserGuide = mode == "UserGuide";
         CloseButton.gameObject.SetActive(!isUserGuide);
-        RandomReNameButton.gameObject.SetActive(isUserGuide);
     }
 
     public string GetMode()

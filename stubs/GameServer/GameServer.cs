@@ -194,6 +194,10 @@ namespace GameServerStub
             {
                 yield return _state.Find(name);
             }
+            foreach (UserChatInfoNtf chat in _state.Chat)
+            {
+                yield return chat;
+            }
             yield return new PlayerInitEndNtf();
         }
 

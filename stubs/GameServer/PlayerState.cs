@@ -10,7 +10,7 @@ namespace GameServerStub
 {
     /// <summary>
     /// The player: accounts that may log in (name to password), the PlayerInfoAck fields, the supplement
-    /// counts, and the kept messages by Protocol type name (e.g. "CardsListAck": { "Cards": [...] }).
+    /// counts, the chat, and the kept messages by Protocol type name (e.g. "CardsListAck": { "Cards": [...] }).
     /// StartUp names the kept messages sent after PlayerInfoAck, in order; a request "XReq" that has no
     /// handler of its own is answered with the kept "XAck".
     /// </summary>
@@ -21,6 +21,8 @@ namespace GameServerStub
         public int StrengthSupplementCount { get; set; }
         public int EnergySupplementCount { get; set; }
         public List<string> StartUp { get; set; } = new List<string>();
+        /// <summary>The world chat the player finds on logging in.</summary>
+        public List<UserChatInfoNtf> Chat { get; set; } = new List<UserChatInfoNtf>();
         public JObject Kept { get; set; } = new JObject();
 
         [JsonIgnore] private readonly Dictionary<string, object> _kept = new Dictionary<string, object>();

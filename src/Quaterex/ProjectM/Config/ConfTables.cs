@@ -959,6 +959,7 @@ namespace Quaterex.ProjectM.Config
     public class ConfSignInInfo
     {
         [ProtoMember(1)] public int PrimaryKey { get; set; }
+        [ProtoMember(2)] public List<SignInInfoReward> Reward { get; set; } = new List<SignInInfoReward>();
     }
 
     [ProtoContract]
@@ -1180,6 +1181,14 @@ namespace Quaterex.ProjectM.Config
 
     [ProtoContract]
     public class DailyTaskBonusBoxReward
+    {
+        [ProtoMember(1)] public int Id { get; set; }
+        [ProtoMember(2)] public uint Num { get; set; }
+        [ProtoMember(3)] public ItemType Type { get; set; }
+    }
+
+    [ProtoContract]
+    public class SignInInfoReward
     {
         [ProtoMember(1)] public int Id { get; set; }
         [ProtoMember(2)] public uint Num { get; set; }

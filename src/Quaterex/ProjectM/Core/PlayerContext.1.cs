@@ -112,7 +112,7 @@ namespace Quaterex.ProjectM.Core
         private DateTime GuildShopNextFreeRefreshTime;
         private int GuildShopRefreshCount;
         private bool hasNewChatLog;
-        private bool HasSignInToday;
+        public bool HasSignInToday { get; private set; }
         public bool IsNextRechargeFirstRecharge;
         public bool IsOpenFightPowerGift;
         public DateTime LastBattleTeamInfoUpdateTime;
@@ -134,7 +134,7 @@ namespace Quaterex.ProjectM.Core
         private DateTime MysteryBussinessmanShopNextFreeRefreshTime;
         private bool NewMailFlag;
         private DateTime SendTime;
-        private int SigInInfoList;
+        public int SigInInfoList { get; private set; }
 
         public event Action<GuildPrayCountPurchaseAck> EventGuildPrayCountPurchaseAck;
         public event Action<AccompanyAutoEquipAck> EventOnAccompanyAutoEquipAck;

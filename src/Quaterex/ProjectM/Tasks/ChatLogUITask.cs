@@ -23,7 +23,8 @@ namespace Quaterex.ProjectM.Tasks
         {
             foreach (ChatLogItem item in GameClient.instance.playerContext.GetChatLogListForLogType(ChatLogItem.ChatLogType.Word))
             {
-                lines.Add(item.FormUserName + ": " + (item.UserMessage != null ? item.UserMessage.Content : ""));
+                string content = item.UserMessage != null ? item.UserMessage.Content : "";
+                lines.Add(string.IsNullOrEmpty(item.FormUserName) ? content : item.FormUserName + ": " + content);
             }
             if (!string.IsNullOrEmpty(_text))
             {

@@ -1,4 +1,5 @@
 using Quaterex.ProjectM.Config;
+using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.LogicData;
 using Quaterex.ProjectM.Protocol;
 using System.Collections.Generic;
@@ -6,7 +7,8 @@ using System.Collections.Generic;
 namespace Quaterex.ProjectM.Tasks
 {
     /// <summary>
-    /// Shows a daily-task bonus box: the points it needs and its rewards.
+    /// Shows a daily-task bonus box: how many finished tasks it needs and its rewards. Confirm on a
+    /// ready box asks the server to open it; the rewards then show in GetItemUITask.
     /// </summary>
     public class DailyTaskBonusBoxRewardUITask : CommonScreenUITask
     {
@@ -23,17 +25,62 @@ namespace Quaterex.ProjectM.Tasks
             _boxState = boxState;
         }
 
+        protected override bool OnStart()
+        {
+            GameClient.instance.playerContext.EventOnDailyTaskBonusBoxAck += OnDailyTaskBonusBoxAck;
+            return base.OnStart();
+        }
+
+        protected override void OnStop()
+        {
+            GameClient.instance.playerContext.EventOnDailyTaskBonusBoxAck -= OnDailyTaskBonusBoxAck;
+            base.OnStop();
+        }
+
+        private List<ProDropItemInfo> Rewards()
+        {
+            var items = new List<ProDropItemInfo>();
+            foreach (DailyTaskBonusBoxReward reward in LogicDataHelper.ConfigDataLoader.GetDailyTaskBonusBox(_boxIndex).Reward)
+            {
+                items.Add(new ProDropItemInfo { Id = reward.Id, Num = reward.Num, Type = (int)reward.Type });
+            }
+            return items;
+        }
+
         protected override void CollectLines(List<string> lines)
         {
             ConfDailyTaskBonusBox box = LogicDataHelper.ConfigDataLoader.GetDailyTaskBonusBox(_boxIndex);
-            if (box == null)
+            lines.Add(LogicDataHelper.ConfigDataLoader.GetStringTableInfo("DailyTaskBonusBox_Finished", string.Empty).Value + box.AchieveNum
+                + LogicDataHelper.ConfigDataLoader.GetStringTableInfo("DailyTaskBonusBox_TimesToOpen", string.Empty).Value);
+            foreach (ProDropItemInfo item in Rewards())
+            {
+                lines.Add(DropItemText(item));
+            }
+        }
+
+        protected override void OnConfirmButtonClick()
+        {
+            if (IsInputIgnored())
             {
                 return;
             }
-            lines.Add(Text("DailyTaskBonusBox_AchieveNum", "Needs {0} points (state {1})", box.AchieveNum, _boxState));
-            foreach (DailyTaskBonusBoxReward reward in box.Reward)
+            if (_boxState != (byte)DailyTaskBonusBoxController.BonusBoxState.Ready)
             {
-                lines.Add(DropItemText(new ProDropItemInfo { Id = reward.Id, Num = reward.Num, Type = (int)reward.Type }));
+                OnCloseButtonClick();
+                return;
+            }
+            BlockUIInput();
+            GameClient.instance.playerContext.OnDailyTaskBonusBoxReq(_boxIndex);
+        }
+
+        private void OnDailyTaskBonusBoxAck(DailyTaskBonusBoxAck ack)
+        {
+            UnblockUIInput();
+            OnCloseButtonClick();
+            if (ack.Result == 0)
+            {
+                List<ProDropItemInfo> items = Rewards();
+                UITaskManager.Instance.StartUITask<GetItemUITask>(typeof(GetItemUITask).Name, task => task.SetupForStart(items));
             }
         }
     }

@@ -557,8 +557,8 @@ namespace Quaterex.ProjectM.Tasks
                 _mainSceneUICtrl.EventOnFirstRechargeButtonClick += OnFirstRechargeButtonClick;
                 // The energy button opens the strength refresh window and the strength button
                 // opens the energy refresh window, exactly as wired.
-                _mainSceneUICtrl.EventOnButtonAddEnergy += ShowWindowForStrengthRefresh;
-                _mainSceneUICtrl.EventOnButtonAddStrength += ShowWindowForEnergyRefresh;
+                _mainSceneUICtrl.EventOnButtonAddEnergy += ShowWindowForEnergyRefresh;
+                _mainSceneUICtrl.EventOnButtonAddStrength += ShowWindowForStrengthRefresh;
                 _mainSceneUICtrl.EventOnDaoChangButtonClick += OnDaoChangButtonClick;
 
                 _dailyTaskUICtrl.EventOnButtonCloseClick += OnDailyTaskUICloseButtonClick;

@@ -1,3 +1,4 @@
+using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.Protocol;
 using System;
@@ -6,8 +7,8 @@ using System.Collections.Generic;
 namespace Quaterex.ProjectM.Tasks
 {
     /// <summary>
-    /// Asks the server for the sign-in state and shows it; confirm signs in for today. Each answer
-    /// raises EventOnSignInStateUpdate.
+    /// Shows the sign-in state the main scene asked the server for, and the next day's reward; confirm
+    /// signs in for today. Each answer raises EventOnSignInStateUpdate.
     /// </summary>
     public class SignInUITask : CommonScreenUITask
     {
@@ -25,7 +26,8 @@ namespace Quaterex.ProjectM.Tasks
             PlayerContext ctx = GameClient.instance.playerContext;
             ctx.EventOnSignInInfoAck += OnSignInInfoAck;
             ctx.EventOnPlayerSignInRewardAck += OnSignInRewardAck;
-            ctx.OnSignInReq();
+            _hasSignInToday = ctx.HasSignInToday;
+            _signInfo = ctx.SigInInfoList;
             return base.OnStart();
         }
 
@@ -66,6 +68,14 @@ namespace Quaterex.ProjectM.Tasks
         {
             lines.Add(Text("SignInUI_Days", "Signed in {0} days", _signInfo));
             lines.Add(_hasSignInToday ? Text("SignInUI_Done", "Signed in today") : Text("SignInUI_NotYet", "Not signed in today"));
+            ConfSignInInfo next = GameClient.instance.configLoader.GetSignInInfo(_hasSignInToday ? _signInfo : _signInfo + 1);
+            if (next != null)
+            {
+                foreach (SignInInfoReward reward in next.Reward)
+                {
+                    lines.Add(DropItemText(new ProDropItemInfo { Id = reward.Id, Num = reward.Num, Type = (int)reward.Type }));
+                }
+            }
         }
 
         protected override void OnConfirmButtonClick()
