@@ -12,7 +12,7 @@ public class CharacterShowController : UIControllerBase
     public ClientCardInfo CurrentClientCardInfo { get; set; }
 
     private Dictionary<string, GameObject> _models = new Dictionary<string, GameObject>();
-    private Dictionary<string, GameObject> _shown = new Dictionary<string, GameObject>();
+    private List<GameObject> _shown = new List<GameObject>();
     private GameObject _current;
     private bool _pressed;
 
@@ -22,17 +22,19 @@ public class CharacterShowController : UIControllerBase
     }
 
     /// <summary>
-    /// Each model is copied once, the first time it is shown; the others are hidden.
+    /// The task's model of that name moves under this object the first time it is shown; the others
+    /// are hidden.
     /// </summary>
     public void ShowCharacter(string modelName)
     {
         GameObject model;
-        if (!_shown.TryGetValue(modelName, out model) && _models.ContainsKey(modelName) && _models[modelName] != null)
+        _models.TryGetValue(modelName, out model);
+        if (model != null && !_shown.Contains(model))
         {
-            model = NGUITools.AddChild(gameObject, _models[modelName]);
-            _shown.Add(modelName, model);
+            model.transform.parent = transform;
+            _shown.Add(model);
         }
-        foreach (GameObject go in _shown.Values)
+        foreach (GameObject go in _shown)
         {
             go.SetActive(go == model);
         }

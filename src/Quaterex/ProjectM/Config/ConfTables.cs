@@ -322,6 +322,7 @@ namespace Quaterex.ProjectM.Config
     {
         [ProtoMember(1)] public int PrimaryKey { get; set; }
         [ProtoMember(2)] public int BasicGameMoney { get; set; }
+        [ProtoMember(3)] public int CardSoul { get; set; }
     }
 
     [ProtoContract]

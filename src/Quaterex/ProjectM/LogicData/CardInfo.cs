@@ -29,7 +29,8 @@ namespace Quaterex.ProjectM.LogicData
         public CardInfo AccompanyCardInfo { get; private set; }
 
         // Active links: card links whose cards are all in the team; equip and kongfu links in step
-        // with the config lists, null where the linked item is not worn.
+        // with the config lists (for every card, in the team or not), null where the linked item is
+        // not worn.
         public List<ConfCardLinkInfo> m_CardCardlinkList = new List<ConfCardLinkInfo>();
         public List<CardInfoEquipLink> m_EquiplinkList = new List<CardInfoEquipLink>();
         public List<CardInfoKongfuLink> m_KongfulinkList = new List<CardInfoKongfuLink>();
@@ -56,6 +57,7 @@ namespace Quaterex.ProjectM.LogicData
             {
                 ConfPassiveSkillInfoList.Add(loader.GetPassiveSkillInfo(id));
             }
+            UpdateCardLink(null);
         }
 
         public int Attack
@@ -250,9 +252,7 @@ namespace Quaterex.ProjectM.LogicData
             CardEquipList = new EquipInfo[ConstDefine.CardEquipMax];
             CardKongfuList = new KongfuInfo[ConstDefine.CardKongfuMax];
             AccompanyCardInfo = null;
-            m_CardCardlinkList.Clear();
-            m_EquiplinkList.Clear();
-            m_KongfulinkList.Clear();
+            UpdateCardLink(null);
             RecalcChachedProperties();
         }
     }

@@ -7,7 +7,8 @@ using System.Collections.Generic;
 namespace Quaterex.ProjectM.Tasks
 {
     /// <summary>
-    /// Shows a battle team: the player's own (the selected card marked) or another player's slots.
+    /// Shows a battle team: the player's own slots (the selected card marked), each opening the card list
+    /// to change its card, or another player's slots.
     /// </summary>
     public class BattleTeamUITask : CommonScreenUITask
     {
@@ -45,16 +46,46 @@ namespace Quaterex.ProjectM.Tasks
                 {
                     CardText(ClientCardInfo.InitClientCardInfo(slot, new List<int>()), lines);
                 }
+            }
+        }
+
+        /// <summary>
+        /// The own team: one row per unlocked slot (and per slot that holds a card), the selected card
+        /// marked; a slot opens the card list to change its card.
+        /// </summary>
+        protected override void CollectItems(List<ScreenItem> items)
+        {
+            if (_anotherTeam != null)
+            {
                 return;
             }
-            foreach (ClientCardInfo card in GameClient.instance.playerContext.battleTeamCardList)
+            PlayerContext ctx = GameClient.instance.playerContext;
+            int slots = ctx.BattleTeamFightingCurrCountMax;
+            foreach (ClientCardInfo card in ctx.battleTeamCardList)
             {
-                CardText(card, lines);
-                if (card.CardInstanceId == _selectedCardInstanceId)
-                {
-                    lines[lines.Count - 1] = "> " + lines[lines.Count - 1];
-                }
+                slots = Math.Max(slots, card.BattleTeamSlotIndex + 1);
             }
+            for (int i = 0; i < slots; i++)
+            {
+                int index = i;
+                ClientCardInfo card = ctx.battleTeamCardList.Find(c => c.BattleTeamSlotIndex == index);
+                string text = Text("BattleTeamUI_Slot", "Slot {0}: {1}", index + 1, card == null ? Text("BattleTeamUI_EmptySlot", "(empty)") : CardText(card));
+                if (card != null && card.CardInstanceId == _selectedCardInstanceId)
+                {
+                    text = "> " + text;
+                }
+                items.Add(new ScreenItem { Name = "Slot" + index, Text = text, OnClick = () => OnSlotClick(index, card) });
+            }
+        }
+
+        private void OnSlotClick(int index, ClientCardInfo card)
+        {
+            Pause();
+            UITaskManager.Instance.StartUITask<CardListUITask>(typeof(CardListUITask).Name, (CardListUITask task) =>
+            {
+                task.SetupForStart("ChangeCard", card == null ? 0 : card.CardInstanceId, index, false,
+                    () => UITaskManager.Instance.StartUITask<BattleTeamUITask>(typeof(BattleTeamUITask).Name));
+            });
         }
 
         private static void CardText(ClientCardInfo card, List<string> lines)

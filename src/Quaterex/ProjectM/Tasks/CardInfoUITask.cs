@@ -953,6 +953,7 @@ namespace Quaterex.ProjectM.Tasks
             _baseController.SetCardName(_cardInfo.CardName);
             _baseController.SetOverflyLevel(_cardInfo.OverFlyLevel);
             _baseController.SetVisibleButtons(_loadButtons);
+            _baseController.SetCardLock(_cardInfo.IsLock);
         }
 
         private void UpdateCardDetailDataToView()

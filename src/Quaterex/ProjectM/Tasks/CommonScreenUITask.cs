@@ -9,13 +9,25 @@ namespace Quaterex.ProjectM.Tasks
 {
     /// <summary>
     /// A small screen on one layer, named after the task without its "Task" ending, that shows text
-    /// lines through a CommonScreenUIController. Close pauses it and runs the return action, or resumes
-    /// the main scene when there is none; confirm
-    /// does the same unless a subclass gives it another meaning.
+    /// lines through a CommonScreenUIController, and below them the rows a subclass makes clickable.
+    /// Close pauses it and runs the return action, or resumes the main scene when there is none;
+    /// confirm does the same unless a subclass gives it another meaning.
     /// </summary>
     public abstract class CommonScreenUITask : UITaskBase
     {
         protected Action _returnAction;
+
+        /// <summary>
+        /// A clickable row: the name of its object, its text and what a click does.
+        /// </summary>
+        protected class ScreenItem
+        {
+            public string Name;
+            public string Text;
+            public Action OnClick;
+        }
+
+        private List<ScreenItem> _items = new List<ScreenItem>();
 
         public CommonScreenUITask(string name) : base(name)
         {
@@ -45,6 +57,7 @@ namespace Quaterex.ProjectM.Tasks
                 _uiCtrl = _uiLayer.GetComponentsInChildren<CommonScreenUIController>(true)[0];
                 _screenCtrl.EventOnCloseButtonClick += OnCloseButtonClick;
                 _screenCtrl.EventOnConfirmButtonClick += OnConfirmButtonClick;
+                _screenCtrl.EventOnItemButtonClick += OnItemButtonClick;
             }
             UpdateDynamicDataToView();
             UnblockUIInput();
@@ -55,9 +68,25 @@ namespace Quaterex.ProjectM.Tasks
             var lines = new List<string>();
             CollectLines(lines);
             _screenCtrl.ShowLines(lines);
+            _items.Clear();
+            CollectItems(_items);
+            _screenCtrl.ShowItemButtons(_items.ConvertAll(i => new KeyValuePair<string, string>(i.Name, i.Text)));
         }
 
         protected abstract void CollectLines(List<string> lines);
+
+        protected virtual void CollectItems(List<ScreenItem> items)
+        {
+        }
+
+        private void OnItemButtonClick(int index)
+        {
+            if (IsInputIgnored())
+            {
+                return;
+            }
+            _items[index].OnClick();
+        }
 
         protected bool IsInputIgnored()
         {
