@@ -70,7 +70,7 @@ namespace Quaterex.ProjectM.Tasks
                 }
                 else
                 {
-                    task.SetupOnStart(card, "IntoBattleButton", returnAction, "DetailInfo", null, null, _mode == "ChangeAccompany" ? "ChangeAccompany" : "ChangeBattleTeamCard");
+                    task.SetupOnStart(card, "IntoBattleButton", returnAction);
                     task.SetupJoinBattleInfo(_slotIndex, _cardInstanceId, _mode);
                 }
             });
