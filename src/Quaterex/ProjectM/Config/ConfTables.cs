@@ -55,6 +55,8 @@ namespace Quaterex.ProjectM.Config
     public class ConfAdvancedEquipReformPropertyInfo
     {
         [ProtoMember(1)] public int PrimaryKey { get; set; }
+        [ProtoMember(2)] public int MaxRate { get; set; }
+        [ProtoMember(3)] public int MinRate { get; set; }
     }
 
     [ProtoContract]
@@ -793,6 +795,8 @@ namespace Quaterex.ProjectM.Config
     public class ConfNormalEquipReformPropertyInfo
     {
         [ProtoMember(1)] public int PrimaryKey { get; set; }
+        [ProtoMember(2)] public int MaxRate { get; set; }
+        [ProtoMember(3)] public int MinRate { get; set; }
     }
 
     [ProtoContract]

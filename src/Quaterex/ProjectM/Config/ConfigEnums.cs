@@ -95,14 +95,14 @@ namespace Quaterex.ProjectM.Config
         PROP_HP = HP,
         Attack = 2,
         PROP_ATTACK = Attack,
+        DmgAdd = Attack,
         Defence = 3,
-        DmgAdd = 4,
-        PROP_DAMAGE_ADD = DmgAdd,
-        PropertiesId_DamageAdd = DmgAdd,
+        DmgAddPct = 4,
+        PROP_DAMAGE_ADD = DmgAddPct,
+        PropertiesId_DamageAdd = DmgAddPct,
         DmgDec = 5,
         PROP_DAMAGE_RECVADD = DmgDec,
         PropertiesId_DamageRecvAdd = DmgDec,
-        DmgAddPct = 6,
         ADDITION_SSPRITE_ATK_MAXVALUE = 7,
         ADDITION_SSPRITE_HP_MAXVALUE = 8,
         ADDITION_SSPRITE_LEGION_ATK_MAXVALUE = 9,
@@ -358,11 +358,14 @@ namespace Quaterex.ProjectM.Config
     }
 
 
+    /// <summary>
+    /// The shops' currencies, numbered as the player's currencies (MoneyItemID) they are paid from.
+    /// </summary>
     public enum CurrencyType
     {
-        CardSoul = 0,
         Credit = 1,
-        Guild = 2,
+        CardSoul = 2,
+        Guild = 3,
     }
 
     public enum ItemUseFunctionType

@@ -1,19 +1,21 @@
-using Quaterex.ProjectM.Config;
+using Quaterex.ProjectM.ClientLogicData;
+using Quaterex.ProjectM.CommonUtility;
 using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.LogicData;
 using Quaterex.ProjectM.Protocol;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Quaterex.ProjectM.Tasks
 {
     /// <summary>
     /// Asks the server for a shop's list ("GuildShop", "MysteryBussinessman", else the card soul
-    /// shop) and shows its goods as they arrive.
+    /// shop) and shows its goods as they arrive; a good's exchange button buys one.
     /// </summary>
-    public class ShopListUITask : CommonScreenUITask
+    public class ShopListUITask : UITaskBase
     {
         private string _mode;
-        private ShopListAck _shopList;
+        private List<ClientShopItemInfo> _goods = new List<ClientShopItemInfo>();
 
         public ShopListUITask() : base(typeof(ShopListUITask).Name)
         {
@@ -22,6 +24,17 @@ namespace Quaterex.ProjectM.Tasks
         public void SetupForStart(string mode)
         {
             _mode = mode;
+        }
+
+        /// <summary>The shop type of the mode: 3 the guild shop, 4 the mystery merchant, 2 the card soul shop.</summary>
+        private int ShopType
+        {
+            get { return _mode == "GuildShop" ? 3 : (_mode == "MysteryBussinessman" ? 4 : 2); }
+        }
+
+        private ShopListUIController _shopCtrl
+        {
+            get { return _uiCtrl as ShopListUIController; }
         }
 
         protected override bool OnStart()
@@ -62,38 +75,115 @@ namespace Quaterex.ProjectM.Tasks
 
         private void OnShopListAck(ShopListAck msg)
         {
-            _shopList = msg;
-            if (_screenCtrl != null)
+            if (msg.ShopType == ShopType && _shopCtrl != null && state == TaskState.Running)
             {
-                UpdateDynamicDataToView();
+                Refresh();
             }
         }
 
-        protected override void CollectLines(List<string> lines)
+        protected override void StartLoadLayerRes(ScreenLayerDelegate OnLayerLoadFinished)
         {
-            if (_shopList == null)
+            _uiLayer = SceneManager.instance.FindOrCreateLayer("ShopListUI", ScreenLayerType.UI, ResourcePathHelper.GetResPath("ShopListUI"));
+            _uiLayer.events += OnLayerLoadFinished;
+        }
+
+        protected override void OnLoadResComplete()
+        {
+            SceneManager.instance.PushStack(_uiLayer);
+            if (_uiCtrl == null)
+            {
+                _uiCtrl = _uiLayer.GetComponentsInChildren<ShopListUIController>(true)[0];
+                _shopCtrl.EventOnReturnButtonClick += OnUIMainUIButtonClick;
+                _shopCtrl.EventOnItemIconClick += OnItemIconClick;
+                _shopCtrl.EventOnExchangeButtonClick += OnExchangeButtonClick;
+            }
+            UpdateDynamicDataToView();
+            UnblockUIInput();
+        }
+
+        protected override bool IsNeedUpdateDynamicDataCache()
+        {
+            return true;
+        }
+
+        protected override void UpdateDynamicDataCacheImpl()
+        {
+            PlayerContext ctx = GameClient.instance.playerContext;
+            _goods = new List<ClientShopItemInfo>(ShopType == 3 ? ctx.GuildShopItemList : (ShopType == 4 ? ctx.MysteryBussinessmanShopItemList : ctx.CardSoulShopItemList));
+        }
+
+        protected override bool IsNeedReloadDynamicRes()
+        {
+            return _goods.Any(g => !_spriteDict.ContainsKey(g.IconRes));
+        }
+
+        protected override void CollectAllSpriteForLoadDynamicRes(Dictionary<string, SpriteInfo> spriteDict)
+        {
+            foreach (ClientShopItemInfo good in _goods)
+            {
+                spriteDict[good.IconRes] = new SpriteInfo(good.IconRes);
+            }
+        }
+
+        /// <summary>The goods, and the currency the shop is paid in: card soul, guild contribution, or gold at the merchant.</summary>
+        protected override void UpdateDynamicDataToViewImpl(string param = "")
+        {
+            PlayerContext ctx = GameClient.instance.playerContext;
+            _shopCtrl.SetCurrencyValue(ShopType == 4 ? ctx.goldMoney : (ShopType == 3 ? ctx.guildContribute : ctx.CardSoul));
+            List<EquipKongfuItemExchangeListItemUIController> rows = _shopCtrl.ShowRows(_goods.Count);
+            for (int i = 0; i < _goods.Count; i++)
+            {
+                rows[i].InitWithCardShopItem(_goods[i], _spriteDict);
+            }
+        }
+
+        private void Refresh()
+        {
+            UpdateDynamicDataCache();
+            if (IsNeedReloadDynamicRes())
+            {
+                BlockUIInput();
+                StartLoadDynamicRes(OnDynamicResLoadFinished);
+                return;
+            }
+            UpdateDynamicDataToView();
+        }
+
+        private void OnItemIconClick(EquipKongfuItemExchangeListItemUIController row)
+        {
+            if (IsBlockUIInput() || state != TaskState.Running)
             {
                 return;
             }
-            foreach (ShopListAck.ShopItem item in _shopList.Item)
+            PMCommonUtility.PlaySoundWithID("PageButton");
+            ClientShopItemInfo good = row.ShopItemInfo;
+            UITaskManager.ShowProDropItem(new ProDropItemInfo { Type = (int)good.ItemType, Id = good.ItemId, Num = good.ItemCount }, null, name);
+        }
+
+        private void OnExchangeButtonClick(EquipKongfuItemExchangeListItemUIController row)
+        {
+            if (IsBlockUIInput() || state != TaskState.Running)
             {
-                ItemType itemType;
-                int itemId;
-                int itemNum;
-                int price;
-                if (_shopList.ShopType == 3)
-                {
-                    ConfGuildShop conf = LogicDataHelper.ConfigDataLoader.GetGuildShopItem(item.ShopItemId);
-                    itemType = conf.ItemType; itemId = conf.ItemId; itemNum = conf.ItemNum; price = conf.CurrencyPrice;
-                }
-                else
-                {
-                    ConfMysteryShop conf = LogicDataHelper.ConfigDataLoader.GetMysteryShopItem(item.ShopItemId);
-                    itemType = conf.ItemType; itemId = conf.ItemId; itemNum = conf.ItemNum; price = conf.CurrencyPrice;
-                }
-                var drop = new ProDropItemInfo { Type = (int)itemType, Id = itemId, Num = (uint)itemNum };
-                lines.Add(DropItemText(drop) + "  " + price + (item.IsSellout ? Text("ShopListUI_Sellout", " (sold out)") : ""));
+                return;
             }
+            PMCommonUtility.PlaySoundWithID("CommonButton");
+            ClientShopItemInfo good = row.ShopItemInfo;
+            BlockUIInput();
+            var task = new ShopExchangeNetTask(ShopType, good.ShopItemId, good.Index, 1);
+            task.onStop += t =>
+            {
+                UnblockUIInput();
+                var netTask = (ShopExchangeNetTask)t;
+                int result = netTask.Ack == null ? 0 : netTask.Ack.Result;
+                string key = netTask.isSuccess ? "ShopListUI_ExchangeSucceed" : (netTask.isRelogin ? "NetTaskFailRelogin"
+                    : (result == -2 ? "ShopListUI_SoldOut" : (result == -3 ? "ShopListUI_NotEnoughCurrency" : "NetTaskFail")));
+                TipsBoxTask.Show(string.Format(LogicDataHelper.ConfigDataLoader.GetStringTableInfo(key, key).Value, good.Name));
+                if (state == TaskState.Running)
+                {
+                    Refresh();
+                }
+            };
+            task.Start();
         }
     }
 }
