@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Linq;
+using GameServerStub;
+using Newtonsoft.Json.Linq;
+using Quaterex.ProjectM.Protocol;
+using Quaterex.ProjectM.Tasks;
+using UnityEngine;
+using Xunit;
+
+namespace ProjectM.Tests
+{
+    public class ShopTests : IDisposable
+    {
+        private readonly GameServer _server;
+        private readonly string _playerFile = Path.Combine(Path.GetTempPath(), "shop-player-" + Guid.NewGuid() + ".json");
+
+        /// <summary>The default player at level 15 (the guild's level) in guild 7.</summary>
+        public ShopTests()
+        {
+            JObject player = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "player.json")));
+            player["PlayerInfo"]["Level"] = 15;
+            player["Kept"]["GuildInfoAck"] = new JObject { ["GuildId"] = "7", ["DetailInfo"] = new JObject { ["Level"] = 1 } };
+            File.WriteAllText(_playerFile, player.ToString());
+            _server = new GameServer(_playerFile);
+            TestGame.StartAndLogin(_server);
+        }
+
+        public void Dispose()
+        {
+            BagScreen.StopScreens();
+            _server.Stop();
+            File.Delete(_playerFile);
+        }
+
+        [Fact]
+        public void TheGuildShopSellsOnceADayWhatTheContributionPays()
+        {
+            BagScreen.Click("GuildButton", "ShopTabItem");
+            BagScreen.Click("ShopTabItem", "ShopItem0/NameLabel \"Refining Stone\"");
+            Assert.True(BagScreen.Shows("ShopListUI/CurrencyValueLabel \"150\""));
+            Assert.True(BagScreen.Shows("ShopItem3/ExchangeButton button=off"));
+            Assert.True(Engine.Click("ShopItem3/ExchangeButton"));
+
+            BagScreen.Click("ShopItem0/ExchangeButton", "TipsBoxUI/Text \"Bought Refining Stone\"");
+            Assert.True(BagScreen.Shows("ShopListUI/CurrencyValueLabel \"130\""));
+            Assert.True(BagScreen.Shows("ShopItem0/TodayLimitedLabel"));
+            Assert.True(BagScreen.Shows("ShopItem0/ExchangeButton button=off"));
+            Assert.Equal(6u, BagScreen.Player.GetItemCountById(4006));
+            Assert.Equal(0, _server.Received.OfType<ShopExchangeReq>().Count(r => r.ShopItemId != 1));
+        }
+
+        /// <summary>The card soul shop (its way in belongs to the card screens) prices in the player's card soul.</summary>
+        [Fact]
+        public void TheCardSoulShopSellsForCardSoul()
+        {
+            UITaskManager.Instance.StartUITask<ShopListUITask>(typeof(ShopListUITask).Name, task => task.SetupForStart("CardSoulShop"));
+            Assert.True(TestGame.FramesUntil(() => BagScreen.Shows("ShopListUI/CurrencyValueLabel \"40\"")), Engine.Show());
+            Assert.True(BagScreen.Shows("ShopItem3/ExchangeButton button=on"));
+
+            BagScreen.Click("ShopItem1/ExchangeButton", "TipsBoxUI/Text \"Bought Jade Pendant\"");
+            Assert.True(BagScreen.Shows("ShopListUI/CurrencyValueLabel \"10\""));
+            Assert.True(BagScreen.Shows("ShopItem3/ExchangeButton button=off"));
+            Assert.True(BagScreen.Shows("ShopItem0/ExchangeButton button=on"));
+        }
+    }
+}
