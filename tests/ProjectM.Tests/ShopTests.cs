@@ -44,7 +44,8 @@ namespace ProjectM.Tests
 
             BagScreen.Click("ShopItem0/ExchangeButton", "TipsBoxUI/Text \"Bought Refining Stone\"");
             Assert.True(BagScreen.Shows("ShopListUI/CurrencyValueLabel \"130\""));
-            Assert.True(BagScreen.Shows("ShopItem0/TodayLimitedLabel"));
+            Assert.True(BagScreen.Shows("ShopItem0/IconMark"));
+            Assert.False(BagScreen.Shows("ShopItem1/IconMark"));
             Assert.True(BagScreen.Shows("ShopItem0/ExchangeButton button=off"));
             Assert.Equal(6u, BagScreen.Player.GetItemCountById(4006));
             Assert.Equal(0, _server.Received.OfType<ShopExchangeReq>().Count(r => r.ShopItemId != 1));
