@@ -46,7 +46,7 @@ namespace ProjectM.Tests
 
             CardScreens.Click("Card1005", "[ ] Mei Lan");
             CardScreens.Click("Card1004", "[x] Su Yan");
-            CardScreens.Click("ConfirmButton", "DecomposeUI/ContentLabel \"Hero Soul: 20\"");
+            CardScreens.Click("ConfirmButton", "DecomposeUI/ContentLabel \"Hero Soul: 60\"");
             Assert.DoesNotContain("DecomposeUI/Card1004", Engine.Show());
             Assert.Null(CardScreens.Player.GetClientCardInfoById(1004));
         }
@@ -76,8 +76,8 @@ namespace ProjectM.Tests
             CardScreens.Click("ButtonSelectCard2", "ContainerCardDefender/BookItem(Clone)/NameLabel \"Lin Feng\"");
             Assert.DoesNotContain("ContainerCardDefender/BookItem(Clone)/LockSprite", Engine.Show());
             CardScreens.Click("TabEquipUnselected", "ContainerEquipArmor/BookItem(Clone)/NameLabel \"Quilted Vest\"");
-            Assert.Contains("ContainerEquipArmor/BookItem(Clone)/LockSprite", Engine.Show());
-            Assert.Contains("BookUIPrefab/NumLabel \"1/3\"", Engine.Show());
+            Assert.DoesNotContain("ContainerEquipArmor/BookItem(Clone)/LockSprite", Engine.Show());
+            Assert.Contains("BookUIPrefab/NumLabel \"3/3\"", Engine.Show());
 
             CardScreens.Click("TabCardUnselected", "TabCardSelected");
             CardScreens.Click("ButtonSelectCard2", "ContainerCardDefender/BookItem(Clone)");

@@ -1,5 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using GameServerStub;
 using Quaterex.ProjectM.Core;
@@ -20,16 +24,30 @@ namespace ProjectM.Tests
         {
             if (boot != null)
             {
-                // The screens unhook from the player's context as they stop, so it must exist by then.
+                // A fresh start: the previous test's tasks, screens and layers go. The screens unhook from
+                // the player's context as they stop, so it must exist by then.
                 Init();
-                UITaskManager.Instance.StopUITask("MainSceneUITask");
-                UITaskManager.Instance.StopUITask("LoginTask");
-                GameClient.instance.ClearForReturnToLogin();
                 UnityEngine.Object.Destroy(boot);
+                Engine.RunFrames(1);
+                for (int pass = 0; pass < 3; pass++)
+                {
+                    foreach (Task task in Field<IDictionary>(UITaskManager.Instance, "_tasks").Values.Cast<Task>().ToList())
+                        task.Stop();
+                    foreach (Task task in Field<List<Task>>(TaskManager.Instance, "_tasks").OfType<NetworkTransactionTask>().ToList())
+                        task.Stop();
+                }
+                GameClient.instance.ClearForReturnToLogin();
+                foreach (QuaterexScreenLayer layer in Field<IDictionary>(SceneManager.instance, "_layers").Values.Cast<QuaterexScreenLayer>().ToList())
+                    SceneManager.instance.DestroyLayer(layer);
                 Engine.RunFrames(1);
             }
             boot = new GameObject("GameClient");
             return boot.AddComponent<GameClient>();
+        }
+
+        static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
         /// <summary>What the login does before it connects: the data set's update, the config and the player's context.</summary>
