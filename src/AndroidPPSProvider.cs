@@ -80,7 +80,7 @@ public class AndroidPPSProvider : MonoBehaviour, ISDKProvider
     }
     void ISDKProvider.ShareToSocialNetwork()
     {
-
+        SDKManager.instance.OnShareToSocialNetworkEnd(false);
     }
     void ISDKProvider.OnTick()
     {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using Quaterex.ProjectM.SDK;
+using Quaterex.ProjectM.Core;
 using System.Text;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
@@ -107,6 +108,15 @@ public class AndroidTaiwanMyCardSDKProvider : MonoBehaviour, ISDKProvider
     void ISDKProvider.StartSDKRecharge(int rechargeId, int gameCurrency, int needPayRMB, string gameOrderId)
     {
         Debug.WriteLine("AndroidTaiwanPlaySDKProvider ISDKProvider.StartSDKRecharge()");
+        // The six MyCard products are the recharge offers from the second on.
+        int index = rechargeId - 2;
+        if (index < 0 || index >= productIds.Length)
+        {
+            SDKManager.instance.OnSDKRechargeEnd(SDKManager.SDKRechargeRet.OthersError);
+            return;
+        }
+        purchaseRechargeId = rechargeId;
+        StartCoroutine(GetAuthCode(gameOrderId, GameClient.instance.UserUID, productIds[index], productRevenues[index].ToString(), productIds[index]));
     }
 
     string ISDKProvider.GetDeviceId()
@@ -150,6 +160,7 @@ public class AndroidTaiwanMyCardSDKProvider : MonoBehaviour, ISDKProvider
     #region MonoBehaiver
     void Awake()
     {
+        MyCardSDK = new AndroidJavaClass("MyCardSDK");
     }
     void onDestory()
     {
@@ -187,7 +198,7 @@ public class AndroidTaiwanMyCardSDKProvider : MonoBehaviour, ISDKProvider
     }
     void OnFacebookShareEnd(string msg)
     {
-        
+        SDKManager.instance.OnShareToSocialNetworkEnd(msg.Contains("result=0"));
     }
     #endregion
     #region Internal Functions
@@ -238,7 +249,7 @@ public class AndroidTaiwanMyCardSDKProvider : MonoBehaviour, ISDKProvider
         form.AddField("Hash", getHash(orderId, customerId, productName, price, productId));
         form.AddField("PaymentType", PaymentType);
         form.AddField("ItemCode", productId);
-        WWW getData = new WWW("http://test.mycard520.com.tw/MyBillingPaySampleCode/Auth.aspx", form); //post到Auth.aspx
+        WWW getData = new WWW(GameClient.instance.preferences.MyCardAuthUrl, form); //post到Auth.aspx
 
         yield return getData;
         if (getData.error != null)

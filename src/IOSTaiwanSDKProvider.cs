@@ -301,6 +301,7 @@ public class IOSTaiwanSDKProvider : MonoBehaviour, ISDKProvider
 
     private void OnFacebookShareEnd(string msg)
     {
+        SDKManager.instance.OnShareToSocialNetworkEnd(msg.Contains("result=0"));
     }
 
     private void OnFacebookBindSuccess(string msg)

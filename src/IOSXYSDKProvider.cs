@@ -109,6 +109,7 @@ public class IOSXYSDKProvider : MonoBehaviour, ISDKProvider
 
     void ISDKProvider.ShareToSocialNetwork()
     {
+        SDKManager.instance.OnShareToSocialNetworkEnd(false);
     }
 
     void Awake()

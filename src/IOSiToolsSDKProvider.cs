@@ -94,7 +94,7 @@ public class IOSiToolsSDKProvider : MonoBehaviour, ISDKProvider
 
     void ISDKProvider.ShareToSocialNetwork()
     {
-
+        SDKManager.instance.OnShareToSocialNetworkEnd(false);
     }
 
     void Awake()

@@ -84,6 +84,7 @@ public class JinLiSDKProvider : MonoBehaviour, ISDKProvider
 
     void ISDKProvider.ShareToSocialNetwork()
     {
+        SDKManager.instance.OnShareToSocialNetworkEnd(false);
     }
 
     void Awake()

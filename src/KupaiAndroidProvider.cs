@@ -93,6 +93,7 @@ public class KupaiAndroidProvider : MonoBehaviour, ISDKProvider
 
     void ISDKProvider.ShareToSocialNetwork()
     {
+        SDKManager.instance.OnShareToSocialNetworkEnd(false);
     }
 
     void Awake()

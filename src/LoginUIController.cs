@@ -123,6 +123,7 @@ public class LoginUIController : UIControllerBase
     public event Action EventOnReconnectButtonClick;
     public event Action EventOnEnterGameButtonClick;
     public event Action EventOnRegisterButtonClick;
+    public event Action EventOnTouristLoginButtonClick;
     public event Action EventOnSelectServerButtonClick;
     public event Action<LoginServerListItemUIController> EventOnServerItemButtonClick;
     public event Action EventOnAccountNameButtonClick;
@@ -159,6 +160,7 @@ public class LoginUIController : UIControllerBase
         OnClick(ReconnectButton, () => EventOnReconnectButtonClick);
         OnClick(EnterGameButton, () => EventOnEnterGameButtonClick);
         OnClick(RegisterButton, () => EventOnRegisterButtonClick);
+        OnClick(TouristLoginButton, () => EventOnTouristLoginButtonClick);
         OnClick(SelectServerButton, () => EventOnSelectServerButtonClick);
         OnClick(AccountNameButton, () => EventOnAccountNameButtonClick);
         OnClick(SeverListCloseButton, () => EventOnSeverListCloseButtonClick);
@@ -185,6 +187,7 @@ public class LoginUIController : UIControllerBase
         EventOnReconnectButtonClick = null;
         EventOnEnterGameButtonClick = null;
         EventOnRegisterButtonClick = null;
+        EventOnTouristLoginButtonClick = null;
         EventOnSelectServerButtonClick = null;
         EventOnServerItemButtonClick = null;
         EventOnAccountNameButtonClick = null;

@@ -146,6 +146,7 @@ public class MeiZuAndroidSDKProvider : MonoBehaviour, ISDKProvider {
 
     void ISDKProvider.ShareToSocialNetwork()
 	{
+        SDKManager.instance.OnShareToSocialNetworkEnd(false);
 	}
 
     void Awake()

@@ -112,6 +112,7 @@ public class PPTVAndroidSDKProvider : MonoBehaviour, ISDKProvider {
 
     void ISDKProvider.ShareToSocialNetwork()
     {
+        SDKManager.instance.OnShareToSocialNetworkEnd(false);
     }
 
     void Awake()

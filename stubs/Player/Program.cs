@@ -1,10 +1,13 @@
 // Stand-in for the Unity player: it loads the boot scene (one GameObject carrying GameClient), runs the
 // frame loop at 30 frames a second, and turns typed lines into touches and screen prints:
 //   click <path> | input <path> <text> | show | wait <frames> | quit
+// and stands in for the platform SDK's native side: "native <method> [message]" delivers a native callback
+// to the provider's object (SDKManager.GameObjectName), as the platform's UnitySendMessage would.
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
 using Quaterex.ProjectM.Core;
+using Quaterex.ProjectM.SDK;
 using UnityEngine;
 
 namespace ProjectM.Player
@@ -56,6 +59,22 @@ namespace ProjectM.Player
                 case "show":
                     Console.WriteLine(Engine.Show());
                     break;
+                case "native":
+                    GameObject sdk = GameObject.Find(SDKManager.GameObjectName);
+                    if (parts.Length < 2 || sdk == null)
+                        Console.WriteLine("no platform SDK provider running");
+                    else
+                    {
+                        try
+                        {
+                            sdk.SendMessage(parts[1], parts.Length > 2 ? parts[2] : string.Empty);
+                        }
+                        catch (Exception e)
+                        {
+                            Console.WriteLine("native " + parts[1] + ": " + e.GetType().Name + ": " + e.Message);
+                        }
+                    }
+                    break;
                 case "wait":
                     return parts.Length > 1 ? int.Parse(parts[1]) : 30;
                 case "quit":
@@ -64,7 +83,7 @@ namespace ProjectM.Player
                 case "":
                     break;
                 default:
-                    Console.WriteLine("commands: click <path> | input <path> <text> | show | wait <frames> | quit");
+                    Console.WriteLine("commands: click <path> | input <path> <text> | show | wait <frames> | native <method> [message] | quit");
                     break;
             }
             return 0;

@@ -144,6 +144,27 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Calls the method of that name taking one argument (or none) on each enabled behaviour.</summary>
+        internal static void Send(GameObject go, string name, object value)
+        {
+            foreach (var b in go.components.OfType<Behaviour>().Where(x => x.enabled).ToList())
+            {
+                MethodInfo m = null;
+                for (var t = b.GetType(); m == null && t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+                {
+                    m = t.GetMethods(Members).FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1);
+                }
+                try
+                {
+                    m?.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { value });
+                }
+                catch (TargetInvocationException e)
+                {
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                }
+            }
+        }
+
         internal static void Wake(Behaviour b)
         {
             if (!b.gameObject.inScene || !b.gameObject.activeInHierarchy || b.destroyed)

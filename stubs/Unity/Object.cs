@@ -123,6 +123,9 @@ namespace UnityEngine
             return found.ToArray();
         }
         public void SendMessage(string methodName) { Engine.Send(this, methodName); }
+        public void SendMessage(string methodName, object value) { Engine.Send(this, methodName, value); }
+        /// <summary>The active root object of that name (what a native plugin's message reaches), or null.</summary>
+        public static GameObject Find(string name) { return Engine.roots.FirstOrDefault(g => g.name == name && g.activeSelf && !g.destroyed); }
     }
 
     public class Component : Object

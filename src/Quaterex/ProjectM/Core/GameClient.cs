@@ -13,7 +13,7 @@ namespace Quaterex.ProjectM.Core
 {
     /// <summary>
     /// The behaviour of the boot scene: it makes the settings, the player's context and the connection,
-    /// ticks them and the tasks every frame, and starts the login.
+    /// starts the platform SDK, ticks them and the tasks every frame, and starts the login.
     /// </summary>
     public class GameClient : MonoBehaviour
     {
@@ -41,6 +41,7 @@ namespace Quaterex.ProjectM.Core
 
         void Start()
         {
+            SDKManager.instance.Init();
             UITaskManager.Instance.StartUITask<LoginTask>(typeof(LoginTask).Name);
         }
 
@@ -57,6 +58,7 @@ namespace Quaterex.ProjectM.Core
                 serverConnection.Tick();
                 playerContext.Tick();
             }
+            SDKManager.instance.Tick();
             TaskManager.Instance.Tick();
         }
 
@@ -85,12 +87,15 @@ namespace Quaterex.ProjectM.Core
         }
 
         /// <summary>
-        /// Drops the connection and the player's state, so that the next login starts afresh.
+        /// Stops the screens but the login and drops the connection and the player's state, so that the
+        /// next login starts afresh.
         /// </summary>
         public void ClearForReturnToLogin()
         {
             if (playerContext == null)
                 return;
+            // The screens unhook from the player's context as they stop, so they go before it does.
+            UITaskManager.Instance.StopUITasksBut(typeof(LoginTask).Name);
             serverConnection.Disconnect();
             CreatePlayerContext();
         }

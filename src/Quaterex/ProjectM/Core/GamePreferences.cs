@@ -11,6 +11,12 @@ namespace Quaterex.ProjectM.Core
         public bool SkipUpdatePatchFiles;
         public bool UsePrefIPPort;
         public bool WorkWithPlatformSDK;
+        /// <summary>The platform SDK's provider class (e.g. "AndroidPPSProvider") that SDKManager runs when WorkWithPlatformSDK is on.</summary>
+        public string SDKProvider;
+        /// <summary>The login agent that turns a platform login into the game's auth token.</summary>
+        public string LoginAgentURL;
+        /// <summary>MyCard's payment authorisation page.</summary>
+        public string MyCardAuthUrl;
         public bool ForceValidateConfigMD5;
         public string ServerIP;
         public int ServerPort;

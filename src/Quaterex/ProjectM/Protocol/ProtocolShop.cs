@@ -65,6 +65,7 @@ namespace Quaterex.ProjectM.Protocol
     public class MallGachaReq
     {
         public const int CMD = 1230;
+        [ProtoMember(1)] public int GachaType { get; set; }
     }
     [ProtoContract]
     public class MallInfoAck

@@ -90,6 +90,7 @@ namespace Quaterex.ProjectM.Tasks
             _loginUICtrl.EventOnReconnectButtonClick += OnReconnectButtonClick;
             _loginUICtrl.EventOnEnterGameButtonClick += OnEnterGameButtonClick;
             _loginUICtrl.EventOnRegisterButtonClick += OnRegisterButtonClick;
+            _loginUICtrl.EventOnTouristLoginButtonClick += OnTouristLoginButtonClick;
 
             _loginUICtrl.EventOnSelectServerButtonClick += OnSelectServerButtonClick;
             _loginUICtrl.EventOnServerItemButtonClick += OnServerItemButtonClick;

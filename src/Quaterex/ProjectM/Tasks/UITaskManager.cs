@@ -67,6 +67,18 @@ namespace Quaterex.ProjectM.Tasks
             }
         }
 
+        /// <summary>Stops every screen but the one named.</summary>
+        public void StopUITasksBut(string name)
+        {
+            foreach (KeyValuePair<string, Task> task in new List<KeyValuePair<string, Task>>(_tasks))
+            {
+                if (task.Key != name)
+                {
+                    task.Value.Stop();
+                }
+            }
+        }
+
         public void ShowLoading(bool show)
         {
             if (_loading == null)
