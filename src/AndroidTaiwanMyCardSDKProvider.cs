@@ -115,7 +115,6 @@ public class AndroidTaiwanMyCardSDKProvider : MonoBehaviour, ISDKProvider
             SDKManager.instance.OnSDKRechargeEnd(SDKManager.SDKRechargeRet.OthersError);
             return;
         }
-        purchaseRechargeId = rechargeId;
         StartCoroutine(GetAuthCode(gameOrderId, GameClient.instance.UserUID, productIds[index], productRevenues[index].ToString(), productIds[index]));
     }
 

@@ -103,6 +103,19 @@ namespace ProjectM.Tests
         }
 
         [Fact]
+        public void APlatformAccountSwitchLeavesTheMainSceneForTheLoginScreen()
+        {
+            LoginThroughPPS("1:42:ppstoken");
+            EnterMainScene();
+
+            Native("OnSDKSwitchAccountPPS", "0:switch");
+
+            Assert.True(Shows("LoginUI/WaitForLoginRoot/EnterGameButton"), Engine.Show());
+            Assert.Null(Quaterex.ProjectM.Tasks.UITaskManager.Instance.GetUITask("MainSceneUITask"));
+            Engine.RunFrames(30);
+        }
+
+        [Fact]
         public void TheTouristLoginSignsInWithItsOwnCode()
         {
             StartOnLoginScreen("AndroidPPSProvider");

@@ -55,7 +55,7 @@ namespace Quaterex.ProjectM.SDK
             GamePreferences preferences = GameClient.instance.preferences;
             if (!preferences.WorkWithPlatformSDK)
                 return;
-            Type type = Type.GetType(preferences.SDKProvider ?? string.Empty);
+            Type type = string.IsNullOrEmpty(preferences.SDKProvider) ? null : Type.GetType(preferences.SDKProvider);
             if (type == null || !typeof(ISDKProvider).IsAssignableFrom(type) || !typeof(MonoBehaviour).IsAssignableFrom(type))
             {
                 Debug.LogError("SDKManager.Init: no provider " + preferences.SDKProvider);
