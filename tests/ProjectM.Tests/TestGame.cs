@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using GameServerStub;
 using Quaterex.ProjectM.Core;
+using Quaterex.ProjectM.SDK;
 using Quaterex.ProjectM.Tasks;
 using UnityEngine;
 using Xunit;
@@ -28,6 +29,13 @@ namespace ProjectM.Tests
                 // the player's context as they stop, so it must exist by then.
                 Init();
                 UnityEngine.Object.Destroy(boot);
+                GameObject sdk = GameObject.Find(SDKManager.GameObjectName);
+                if (sdk != null)
+                {
+                    foreach (MonoBehaviour provider in sdk.GetComponentsInChildren<MonoBehaviour>(true))
+                        provider.StopAllCoroutines();
+                    UnityEngine.Object.Destroy(sdk);
+                }
                 Engine.RunFrames(1);
                 for (int pass = 0; pass < 3; pass++)
                 {
