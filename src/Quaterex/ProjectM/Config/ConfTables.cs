@@ -685,6 +685,9 @@ namespace Quaterex.ProjectM.Config
     public class ConfMailInfo
     {
         [ProtoMember(1)] public int PrimaryKey { get; set; }
+        [ProtoMember(2)] public string Title { get; set; }
+        [ProtoMember(3)] public string Content { get; set; }
+        [ProtoMember(4)] public List<StaticBoxContent> Attachment { get; set; } = new List<StaticBoxContent>();
     }
 
     [ProtoContract]

@@ -7,6 +7,8 @@ namespace Quaterex.ProjectM.Protocol
     public class MailAttachmentAck
     {
         public const int CMD = 1221;
+        [ProtoMember(1)] public int Result { get; set; }
+        [ProtoMember(2)] public ulong InstanceId { get; set; }
     }
     [ProtoContract]
     public class MailAttachmentCollectionAllAck
@@ -42,6 +44,7 @@ namespace Quaterex.ProjectM.Protocol
     {
         public const int CMD = 1227;
         [ProtoMember(1)] public ProMailDetailInfo MailInfo { get; set; }
+        [ProtoMember(2)] public int Result { get; set; }
     }
     [ProtoContract]
     public class MailDetailInfoReq
@@ -204,6 +207,7 @@ namespace Quaterex.ProjectM.Protocol
         [ProtoMember(1)] public bool DeleteAfterRead { get; set; }
         [ProtoMember(2)] public ulong InstanceId { get; set; }
         [ProtoMember(3)] public bool IsRead { get; set; }
+        [ProtoMember(4)] public int ConfigId { get; set; }
     }
     [ProtoContract]
     public class ProRechargeInfo

@@ -176,7 +176,38 @@ namespace Quaterex.ProjectM.Tasks
         void OnMailDetailInfoAck(MailDetailInfoAck ack)
         {
             Msg = ack;
-            isSuccess = true;
+            isSuccess = ack.Result == 0;
+            Stop();
+        }
+    }
+
+    public class MailAttachmentReqNetTask : NetworkTransactionTask
+    {
+        public ulong MailInstanceId;
+
+        public MailAttachmentReqNetTask() : base(typeof(MailAttachmentReqNetTask).Name) { }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnMailAttachmentAck += OnMailAttachmentAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnMailAttachmentAck -= OnMailAttachmentAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnMailAttachmentReq(MailInstanceId);
+        }
+
+        void OnMailAttachmentAck(MailAttachmentAck ack)
+        {
+            isSuccess = ack.Result == 0;
             Stop();
         }
     }
