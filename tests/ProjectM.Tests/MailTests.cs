@@ -21,30 +21,24 @@ namespace ProjectM.Tests
             _server.Stop();
         }
 
-        private static void ClickAndWait(string path, string shows)
-        {
-            Assert.True(TestGame.FramesUntil(() => Engine.Click(path)), path);
-            Assert.True(TestGame.FramesUntil(() => Engine.Show().Contains(shows)), Engine.Show());
-        }
-
         [Fact]
         public void MailsAreReadTheirAttachmentsCollectedOneThenAllAndThenNoneIsLeft()
         {
             TestGame.StartAndLogin(_server);
-            ClickAndWait("MailButton", "MailGrid/Mail3/MailButton");
+            TestPlayer.ClickAndWait("MailButton", "MailGrid/Mail3/MailButton");
 
-            ClickAndWait("Mail3/MailButton", "Thank you for your patience");
+            TestPlayer.ClickAndWait("Mail3/MailButton", "Thank you for your patience");
             Assert.Contains("Stamina Bun x2", Engine.Show());
             Assert.Contains("Mail3/MailStateSprite sprite=MailOpened", Engine.Show());
-            ClickAndWait("MailDetailInfoUI/ConfirmButton", "GetItemUI/ContentLabel \"Get\nStamina Bun x2\nSilver x1000\"");
+            TestPlayer.ClickAndWait("MailDetailInfoUI/ConfirmButton", "GetItemUI/ContentLabel \"Get\nStamina Bun x2\nSilver x1000\"");
             Assert.True(TestGame.FramesUntil(() => !Engine.Show().Contains("Mail3")));
             Assert.Contains("MainSceneUI/GameMoneyLabel \"26000\"", Engine.Show());
             Engine.Click("GetItemUI/CloseButton");
 
-            ClickAndWait("ButtonGetAllMail", "GetItemUI/ContentLabel \"Get\nGold x50\"");
+            TestPlayer.ClickAndWait("ButtonGetAllMail", "GetItemUI/ContentLabel \"Get\nGold x50\"");
             Assert.Contains("MainSceneUI/GoldMoneyLabel \"350\"", Engine.Show());
             Engine.Click("GetItemUI/CloseButton");
-            ClickAndWait("ButtonGetAllMail", "TipsBoxUI/Text \"No mail holds an attachment to collect\"");
+            TestPlayer.ClickAndWait("ButtonGetAllMail", "TipsBoxUI/Text \"No mail holds an attachment to collect\"");
             Assert.Single(_server.Received.OfType<MailAttachmentReq>());
             Assert.Equal(2, _server.Received.OfType<MailAttachmentCollectionAllReq>().Count());
         }
@@ -53,9 +47,9 @@ namespace ProjectM.Tests
         public void AMailWithoutAttachmentIsOnlyReadAndConfirmCloses()
         {
             TestGame.StartAndLogin(_server);
-            ClickAndWait("MailButton", "MailGrid/Mail1/MailButton");
+            TestPlayer.ClickAndWait("MailButton", "MailGrid/Mail1/MailButton");
 
-            ClickAndWait("Mail1/MailButton", "MailDetailInfoUI/ContentLabel \"Welcome to the valley\nYour journey starts");
+            TestPlayer.ClickAndWait("Mail1/MailButton", "MailDetailInfoUI/ContentLabel \"Welcome to the valley\nYour journey starts");
             Assert.DoesNotContain("Attachment:", Engine.Show());
             Engine.Click("MailDetailInfoUI/ConfirmButton");
             Assert.True(TestGame.FramesUntil(() => !Engine.Show().Contains("MailDetailInfoUI/ContentLabel")));
