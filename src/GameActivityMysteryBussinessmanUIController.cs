@@ -18,7 +18,7 @@ public class GameActivityMysteryBussinessmanUIController : UIControllerBase
     public UIScrollView MysteryBussinessmanInfoScrollView;
     [AutoBind]
     public UILabel MoneyNumberLabel;
-    [AutoBind]
+    [AutoBind("TimeOutRoot/TimeOutLabel")]
     public UILabel TimeOutLabel;
     [AutoBind]
     public UILabel ForeverMoneyLabel;

@@ -9,12 +9,14 @@ using UnityEngine;
 
 /// <summary>
 /// The time-limited gacha panel: the featured card, the free pulls left, the pull buttons, the
-/// score boxes, and the results of one pull (with or without the cut-in) or ten pulls.
+/// player's score, the score boxes (each showing the score it needs), the score ranking, and the
+/// results of one pull (with or without the cut-in) or ten pulls.
 /// </summary>
 public class GameActivityTimeLimitedGachaUIController : UIControllerBase
 {
     [AutoBind] public UISprite SuperCardSprite;
     [AutoBind] public UILabel CountLeftLabel;
+    [AutoBind] public UILabel ScoreLabel;
     [AutoBind] public UIButton OneGetButton;
     [AutoBind] public UIButton TenGetButton;
     [AutoBind] public UIButton RefreshButton;
@@ -22,7 +24,7 @@ public class GameActivityTimeLimitedGachaUIController : UIControllerBase
     [AutoBind] public PveInstanceLevelsBoxItemController ScoreBox2;
     [AutoBind] public PveInstanceLevelsBoxItemController ScoreBox3;
     [AutoBind] public CutSceneController CutSceneCtrl;
-    [AutoBind] public UILabel RankItemTemplate;
+    [AutoBind] public GameActivityScoreRankItemController RankItemTemplate;
 
     public event Action EventOnSuperRareGachaOneGetButtonClick;
     public event Action EventOnSuperRareGachaTenGetButtonClick;
@@ -32,7 +34,7 @@ public class GameActivityTimeLimitedGachaUIController : UIControllerBase
     public event Action<ConfCardInfo> EventOnSuperCardSpriteClick;
 
     private Action<PveInstanceLevelsBoxItemController> _onScoreBoxClick;
-    private List<UILabel> _rankItems = new List<UILabel>();
+    private List<GameActivityScoreRankItemController> _rankItems = new List<GameActivityScoreRankItemController>();
 
     private void Awake()
     {
@@ -89,17 +91,30 @@ public class GameActivityTimeLimitedGachaUIController : UIControllerBase
         }
         UIViewHelper.SetSprite(SuperCardSprite, icon);
         SuperCardSprite.gameObject.SetActive(true);
+        ScoreLabel.text = ctx.TimeLimitedPlayerScore.ToString();
+        PveInstanceLevelsBoxItemController[] boxes = { ScoreBox1, ScoreBox2, ScoreBox3 };
+        for (int i = 0; i < boxes.Length; i++)
+        {
+            boxes[i].gameObject.SetActive(i < ctx.TimeLimitedGachaScoreRewardList.Count);
+            if (i < ctx.TimeLimitedGachaScoreRewardList.Count)
+            {
+                TimeLimitedGachaInfoAck.ScoreReward box = ctx.TimeLimitedGachaScoreRewardList[i];
+                BoxState state = box.IsTaken ? BoxState.Got : (ctx.TimeLimitedPlayerScore >= box.NeedScore ? BoxState.UnlockNotGet : BoxState.NotUnlock);
+                boxes[i].SetBox(i, box.BoxId, box.NeedScore * 100, state);
+            }
+        }
+        RefreshRankList(ctx.TimeLimitedGachaRankList);
     }
 
     /// <summary>
-    /// One line per ranked player, in the server's order.
+    /// One row per ranked player, in the server's order.
     /// </summary>
     public void RefreshRankList(List<ProScoreRank> ranks)
     {
         UIViewHelper.Fill(RankItemTemplate, _rankItems, ranks.Count);
         for (int i = 0; i < ranks.Count; i++)
         {
-            _rankItems[i].text = (i + 1) + " " + ranks[i].Name + " " + ranks[i].Score;
+            _rankItems[i].InitRankItem(i + 1, ranks[i].Name, ranks[i].Score);
         }
     }
 

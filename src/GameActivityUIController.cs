@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using Quaterex.ProjectM.Core;
+using Quaterex.ProjectM.LogicData;
 using UnityEngine;
 
 /// <summary>
 /// The activity screen: a tab per activity, each showing its own panel. The panels are prefabs
-/// attached at run time by component name; only the open activities' tabs show.
+/// attached at run time by component name; only the open activities' tabs show. The mystery
+/// merchant's arrival card shows over the merchant's panel.
 /// </summary>
 public class GameActivityUIController : UIControllerBase
 {
@@ -33,6 +35,7 @@ public class GameActivityUIController : UIControllerBase
     [AutoBind] public UIGrid TabItemsGrid;
     [AutoBind] public GameObject SubActivityRoot;
     [AutoBind] public GameActivityMesshallUIController MesshallUICtrl;
+    [AutoBind] public GameActivityMysteryBussinessmanIntoUIController MysteryBussinessmanIntoUICtrl;
 
     [AutoBind] public GameActivityTabItemController MesshallTabItem;
     [AutoBind] public GameActivityTabItemController AccumulatedRechargeTabItem;
@@ -77,7 +80,9 @@ public class GameActivityUIController : UIControllerBase
         {
             ActivityType type = tab.Key;
             UIEventListener.Get(tab.Value.gameObject).onClick += go => EventOnActivityTabItemClick?.Invoke(type);
+            tab.Value.TabText = LogicDataHelper.ConfigDataLoader.GetStringTableInfo("GameActivityUI_Tab" + type, type.ToString()).Value;
         }
+        MysteryBussinessmanIntoUICtrl.gameObject.SetActive(false);
         CurrMode = (ActivityType)(-1);
     }
 
@@ -115,11 +120,13 @@ public class GameActivityUIController : UIControllerBase
     }
 
     /// <summary>
-    /// Shows the mode's panel and selects its tab; the gacha result uses the gacha panel.
+    /// Shows the mode's panel (the merchant's arrival card goes) and selects its tab; the gacha
+    /// result uses the gacha panel.
     /// </summary>
     public void SwitchMode(ActivityType mode)
     {
         CurrMode = mode;
+        MysteryBussinessmanIntoUICtrl.gameObject.SetActive(false);
         ActivityType panelMode = mode == ActivityType.ShowTimeLimitedGachaGet ? ActivityType.TimeLimitedGacha : mode;
         foreach (KeyValuePair<ActivityType, MonoBehaviour> panel in Panels())
         {

@@ -61,7 +61,10 @@ namespace GameServerStub
             return ntf;
         }
 
-        /// <summary>Takes gold from the player if there is enough; false leaves it as it was.</summary>
+        /// <summary>
+        /// Takes gold from the player if there is enough (the cumulative consume activity counts it);
+        /// false leaves it as it was.
+        /// </summary>
         private bool PayGold(int gold)
         {
             if (Info.GoldMoney < gold)
@@ -69,6 +72,7 @@ namespace GameServerStub
                 return false;
             }
             Info.GoldMoney -= gold;
+            _state.Get<ConsumeActiveInfoAck>().ConsumeTotalNum += gold;
             return true;
         }
 

@@ -85,7 +85,7 @@ namespace Quaterex.ProjectM.Core
         public List<ProDropItemInfo> MonthVIPDailyBonus = new List<ProDropItemInfo>();
         public List<int> TimeLimitedGachaCardList = new List<int>();
         public List<ProScoreRank> TimeLimitedGachaRankList = new List<ProScoreRank>();
-        private List<TimeLimitedGachaInfoAck.ScoreReward> TimeLimitedGachaScoreRewardList = new List<TimeLimitedGachaInfoAck.ScoreReward>();
+        public List<TimeLimitedGachaInfoAck.ScoreReward> TimeLimitedGachaScoreRewardList = new List<TimeLimitedGachaInfoAck.ScoreReward>();
         public List<int> TimeRewardIndexList = new List<int>();
         private List<string> titleAdvertiseStringList = new List<string>();
         private List<string> titleGameEventStringList = new List<string>();
@@ -114,7 +114,8 @@ namespace Quaterex.ProjectM.Core
         private bool hasNewChatLog;
         private bool HasSignInToday;
         public bool IsNextRechargeFirstRecharge;
-        public bool IsOpenFightPowerGift;
+        /// <summary>The fight power gifts are offered while one of them is not taken yet (state 1).</summary>
+        public bool IsOpenFightPowerGift { get { return FightPowerGiftInfoList.Exists(g => g.State != 1); } }
         public DateTime LastBattleTeamInfoUpdateTime;
         private DateTime LastCardFragmentListUpdateTime;
         private DateTime LastCardPackageUpdateTime;

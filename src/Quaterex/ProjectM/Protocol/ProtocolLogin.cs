@@ -257,6 +257,9 @@ namespace Quaterex.ProjectM.Protocol
         [ProtoContract]
         public class ScoreReward
         {
+            [ProtoMember(1)] public int NeedScore { get; set; }
+            [ProtoMember(2)] public int BoxId { get; set; }
+            [ProtoMember(3)] public bool IsTaken { get; set; }
         }
         [ProtoMember(1)] public List<TimeLimitedGachaInfoAck.ScoreReward> BonusBox { get; } = new List<TimeLimitedGachaInfoAck.ScoreReward>();
         [ProtoMember(2)] public long EndTime { get; set; }
@@ -297,6 +300,8 @@ namespace Quaterex.ProjectM.Protocol
     public class TimeLimitedScoreRewardAck
     {
         public const int CMD = 1330;
+        [ProtoMember(1)] public int Result { get; set; }
+        [ProtoMember(2)] public int RewardIndex { get; set; }
     }
     [ProtoContract]
     public class TimeLimitedScoreRewardReq

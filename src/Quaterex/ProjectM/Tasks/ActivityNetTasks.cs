@@ -157,32 +157,96 @@ namespace Quaterex.ProjectM.Tasks
         }
     }
 
+    /// <summary>
+    /// Everything the activity screen shows: each activity's info (and the mall's recharge total
+    /// that the first recharge tab reads) is asked for; the task succeeds once every reply came.
+    /// </summary>
     public class GameActivityInfoReqNetTask : NetworkTransactionTask
     {
+        private const int ReplyCount = 13;
+        private int _replies;
+
         public GameActivityInfoReqNetTask() : base(typeof(GameActivityInfoReqNetTask).Name) { }
 
         protected override void RegisterNetworkEvent()
         {
             base.RegisterNetworkEvent();
-            GameClient.instance.playerContext.EventOnRemindActivityInfoAck += OnRemindActivityInfoAck;
+            PlayerContext ctx = GameClient.instance.playerContext;
+            ctx.EventOnRemindActivityInfoAck += OnRemindActivityInfoAck;
+            ctx.EventOnMesshallInfoAck += OnMesshallInfoAck;
+            ctx.EventOnMonthVIPInfoAck += OnMonthVIPInfoAck;
+            ctx.EventOnPlayerLevelProfitInfoAck += OnPlayerLevelProfitInfoAck;
+            ctx.EventOnRechargeActiveInfoAck += OnRechargeActiveInfoAck;
+            ctx.EventOnShortTermRechargeActiveInfoAck += OnShortTermRechargeActiveInfoAck;
+            ctx.EventOnDailyRechargeInfoAck += OnDailyRechargeInfoAck;
+            ctx.EventOnConsumeActivityInfoAck += OnConsumeActivityInfoAck;
+            ctx.EventOnTimeLimitedDiscountInfoAck += OnTimeLimitedDiscountInfoAck;
+            ctx.EventOnTimeLimitedGachaInfoAck += OnTimeLimitedGachaInfoAck;
+            ctx.EventOnTreasureHuntBriefInfoAck += OnTreasureHuntBriefInfoAck;
+            ctx.EventOnVIPProfitProfitInfoAck += OnVIPProfitProfitInfoAck;
+            ctx.EventOnMallInfoAck += OnMallInfoAck;
         }
 
         protected override void UnregisterNetworkEvent()
         {
-            GameClient.instance.playerContext.EventOnRemindActivityInfoAck -= OnRemindActivityInfoAck;
+            PlayerContext ctx = GameClient.instance.playerContext;
+            ctx.EventOnRemindActivityInfoAck -= OnRemindActivityInfoAck;
+            ctx.EventOnMesshallInfoAck -= OnMesshallInfoAck;
+            ctx.EventOnMonthVIPInfoAck -= OnMonthVIPInfoAck;
+            ctx.EventOnPlayerLevelProfitInfoAck -= OnPlayerLevelProfitInfoAck;
+            ctx.EventOnRechargeActiveInfoAck -= OnRechargeActiveInfoAck;
+            ctx.EventOnShortTermRechargeActiveInfoAck -= OnShortTermRechargeActiveInfoAck;
+            ctx.EventOnDailyRechargeInfoAck -= OnDailyRechargeInfoAck;
+            ctx.EventOnConsumeActivityInfoAck -= OnConsumeActivityInfoAck;
+            ctx.EventOnTimeLimitedDiscountInfoAck -= OnTimeLimitedDiscountInfoAck;
+            ctx.EventOnTimeLimitedGachaInfoAck -= OnTimeLimitedGachaInfoAck;
+            ctx.EventOnTreasureHuntBriefInfoAck -= OnTreasureHuntBriefInfoAck;
+            ctx.EventOnVIPProfitProfitInfoAck -= OnVIPProfitProfitInfoAck;
+            ctx.EventOnMallInfoAck -= OnMallInfoAck;
             base.UnregisterNetworkEvent();
         }
 
         protected override void StartNetWorking()
         {
             base.StartNetWorking();
-            GameClient.instance.playerContext.OnRemindActivityInfoReq();
+            _replies = 0;
+            PlayerContext ctx = GameClient.instance.playerContext;
+            ctx.OnRemindActivityInfoReq();
+            ctx.OnMesshallInfoReq();
+            ctx.OnMonthVIPInfoReq();
+            ctx.OnPlayerLevelProfitInfoReq();
+            ctx.OnRechargeActiveInfoReq();
+            ctx.OnShortTermRechargeActiveInfoReq();
+            ctx.OnDailyRechargeInfoReq();
+            ctx.OnCumulativeConsumeInfoReq();
+            ctx.OnTimeLimitedDiscountInfoReq();
+            ctx.OnTimeLimitedGachaInfoReq();
+            ctx.OnTreasureHuntBriefInfoReq();
+            ctx.OnVIPProfitProfitInfoReq();
+            ctx.OnMallInfoReq();
         }
 
-        void OnRemindActivityInfoAck(ActivityRemindInfoAck ack)
+        void OnRemindActivityInfoAck(ActivityRemindInfoAck ack) { OnReply(); }
+        void OnMesshallInfoAck(MesshallInfoAck ack) { OnReply(); }
+        void OnMonthVIPInfoAck(MonthVIPInfoAck ack) { OnReply(); }
+        void OnPlayerLevelProfitInfoAck(PlayerLevelProfitInfoAck ack) { OnReply(); }
+        void OnRechargeActiveInfoAck(RechargeActiveInfoAck ack) { OnReply(); }
+        void OnShortTermRechargeActiveInfoAck(ShortTermRechargeActiveInfoAck ack) { OnReply(); }
+        void OnDailyRechargeInfoAck(DailyRechargeActiveInfoAck ack) { OnReply(); }
+        void OnConsumeActivityInfoAck(ConsumeActiveInfoAck ack) { OnReply(); }
+        void OnTimeLimitedDiscountInfoAck(MallItemListAck ack) { OnReply(); }
+        void OnTimeLimitedGachaInfoAck(TimeLimitedGachaInfoAck ack) { OnReply(); }
+        void OnTreasureHuntBriefInfoAck(TreasureHuntBriefInfoAck ack) { OnReply(); }
+        void OnVIPProfitProfitInfoAck(VIPProfitProfitInfoAck ack) { OnReply(); }
+        void OnMallInfoAck(MallInfo info) { OnReply(); }
+
+        void OnReply()
         {
-            isSuccess = true;
-            Stop();
+            if (++_replies == ReplyCount)
+            {
+                isSuccess = true;
+                Stop();
+            }
         }
     }
 
@@ -544,6 +608,42 @@ namespace Quaterex.ProjectM.Tasks
         }
     }
 
+    public class TimeLimitedScoreRewardReqNetTask : NetworkTransactionTask
+    {
+        private int _rewardIndex;
+        public TimeLimitedScoreRewardAck Msg;
+
+        public TimeLimitedScoreRewardReqNetTask(int rewardIndex) : base(typeof(TimeLimitedScoreRewardReqNetTask).Name)
+        {
+            _rewardIndex = rewardIndex;
+        }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnTimeLimitedScoreRewardAck += OnTimeLimitedScoreRewardAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnTimeLimitedScoreRewardAck -= OnTimeLimitedScoreRewardAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnTimeLimitedScoreRewardReq(_rewardIndex);
+        }
+
+        void OnTimeLimitedScoreRewardAck(TimeLimitedScoreRewardAck ack)
+        {
+            Msg = ack;
+            isSuccess = ack.Result == 0;
+            Stop();
+        }
+    }
+
     public class TimeLimitedSRGachaReqNetTask : NetworkTransactionTask
     {
         public bool IsContinuousGacha;
@@ -577,6 +677,42 @@ namespace Quaterex.ProjectM.Tasks
                 ReturnToLoginByDirtyData();
                 return;
             }
+            isSuccess = ack.Result == 0;
+            Stop();
+        }
+    }
+
+    public class TreasureHuntStepMoveReqNetTask : NetworkTransactionTask
+    {
+        private int _stepMoveNum;
+        public TreasureHuntStepMoveAck Msg;
+
+        public TreasureHuntStepMoveReqNetTask(int stepMoveNum) : base(typeof(TreasureHuntStepMoveReqNetTask).Name)
+        {
+            _stepMoveNum = stepMoveNum;
+        }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnTreasureHuntStepMoveAck += OnTreasureHuntStepMoveAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnTreasureHuntStepMoveAck -= OnTreasureHuntStepMoveAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnTreasureHuntStepMoveReq(_stepMoveNum, false);
+        }
+
+        void OnTreasureHuntStepMoveAck(TreasureHuntStepMoveAck ack)
+        {
+            Msg = ack;
             isSuccess = ack.Result == 0;
             Stop();
         }

@@ -126,6 +126,8 @@ namespace Quaterex.ProjectM.Tasks {
                 _gameActivityUiCtrl.EventOnActivityTabItemClick += this.OnActivityTabItemClick;
                 _gameActivityUiCtrl.MesshallUICtrl.EventOnButtonHaveLunchClick += this.OnHaveLunchButtonClick;
                 _gameActivityUiCtrl.MesshallUICtrl.EventOnButtonHaveSupperClick += this.OnHaveSupperButtonClick;
+                _gameActivityUiCtrl.MysteryBussinessmanIntoUICtrl.EventOnIntoButtonClick += this.OnMysteryBussinessmanIntoButtonClick;
+                _gameActivityUiCtrl.MysteryBussinessmanIntoUICtrl.EventOnCloseButtonClick += this.OnMysteryBussinessmanIntoCloseButtonClick;
             }
 
             //sub activity
@@ -458,6 +460,14 @@ namespace Quaterex.ProjectM.Tasks {
                         continue;
                     if(!spriteDict.ContainsKey(_spriteAtlasCachedIndex_)) {
                         spriteDict.Add(_spriteAtlasCachedIndex_, new SpriteInfo(_spriteAtlasCachedIndex_));
+                    }
+                }
+                // The arrival card's pictures, keyed by icon as the card reads them.
+                foreach (int cardId in currCtx.MysteryBussinessmanCtx.ShowCardIDList) {
+                    string iconRes, cardName;
+                    PlayerContext.GetDetailIconPicFromCardID(cardId, out iconRes, out cardName);
+                    if (!spriteDict.ContainsKey(iconRes)) {
+                        spriteDict.Add(iconRes, new SpriteInfo(iconRes));
                     }
                 }
             }
@@ -830,6 +840,7 @@ namespace Quaterex.ProjectM.Tasks {
                         _gameActivityUiCtrl.MysteryBussinessmanTabItem.ShowNewEventTag(false);
                         _gameActivityUiCtrl.MysteryBussinessmanUICtrl.gameObject.SetActive(true);
                         _gameActivityUiCtrl.MysteryBussinessmanUICtrl.UpdateGetItemAndInfo(_spriteDict);
+                        ShowMysteryBussinessmanIntoOnArrival();
                         break;
                     }
                 case GameActivityUIController.ActivityType.VIPProfit: {
@@ -1585,6 +1596,33 @@ namespace Quaterex.ProjectM.Tasks {
                     });
                 }
             }
+        }
+
+        private DateTime _mysteryBussinessmanIntoShownFor = DateTime.MinValue;
+
+        /// <summary>
+        /// The merchant's arrival card shows once per visit (per leave time) while he is here and
+        /// not summoned for ever.
+        /// </summary>
+        private void ShowMysteryBussinessmanIntoOnArrival() {
+            PlayerContext ctx = GameClient.instance.playerContext;
+            DateTime leaveTime = ctx.MysteryBussinessmanCtx.LeaveTime;
+            if (leaveTime == DateTime.MaxValue || leaveTime < ctx.CurrentServerTime || leaveTime == _mysteryBussinessmanIntoShownFor) {
+                return;
+            }
+            _mysteryBussinessmanIntoShownFor = leaveTime;
+            _gameActivityUiCtrl.MysteryBussinessmanIntoUICtrl.gameObject.SetActive(true);
+            _gameActivityUiCtrl.MysteryBussinessmanIntoUICtrl.UpdateShowCard(ctx.MysteryBussinessmanCtx.ShowCardIDList, _spriteDict);
+        }
+
+        private void OnMysteryBussinessmanIntoCloseButtonClick() {
+            PMCommonUtility.PlaySoundWithID("CancelButton");
+            _gameActivityUiCtrl.MysteryBussinessmanIntoUICtrl.gameObject.SetActive(false);
+        }
+
+        private void OnMysteryBussinessmanIntoButtonClick() {
+            _gameActivityUiCtrl.MysteryBussinessmanIntoUICtrl.gameObject.SetActive(false);
+            MysteryBussinessmanUICtrl_EventOnEnterButtonClick();
         }
 
         private void MysteryBussinessmanUICtrl_EventOnForeverButtonClick() {

@@ -5,7 +5,8 @@ using System.Collections.Generic;
 namespace Quaterex.ProjectM.Tasks
 {
     /// <summary>
-    /// Shows the items (or the buff) just gained; closing runs the caller's action.
+    /// Shows the items (or the buff) just gained over the screen that gained them; closing runs the
+    /// caller's action, or only closes this window when there is none.
     /// </summary>
     public class GetItemUITask : CommonScreenUITask
     {
@@ -18,13 +19,13 @@ namespace Quaterex.ProjectM.Tasks
         public void SetupForStart(List<ProDropItemInfo> itemList, Action onEnd = null)
         {
             _lines = itemList.ConvertAll(DropItemText);
-            _returnAction = onEnd;
+            _returnAction = onEnd ?? (() => { });
         }
 
         public void SetupForStart(string desc, Action onEnd = null)
         {
             _lines = new List<string> { desc };
-            _returnAction = onEnd;
+            _returnAction = onEnd ?? (() => { });
         }
 
         protected override void CollectLines(List<string> lines)

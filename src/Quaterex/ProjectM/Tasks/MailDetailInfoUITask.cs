@@ -82,7 +82,7 @@ namespace Quaterex.ProjectM.Tasks
                 Pause();
                 UITaskManager.Instance.StartUITask<GetItemUITask>(typeof(GetItemUITask).Name, getItemTask =>
                 {
-                    getItemTask.SetupForStart(items, () => { });
+                    getItemTask.SetupForStart(items);
                 });
             };
             netTask.Start();
