@@ -1616,11 +1616,17 @@ namespace Quaterex.ProjectM.Tasks {
         }
 
         private void OnMysteryBussinessmanIntoCloseButtonClick() {
+            if (IsBlockUIInput() || state != TaskState.Running) {
+                return;
+            }
             PMCommonUtility.PlaySoundWithID("CancelButton");
             _gameActivityUiCtrl.MysteryBussinessmanIntoUICtrl.gameObject.SetActive(false);
         }
 
         private void OnMysteryBussinessmanIntoButtonClick() {
+            if (IsBlockUIInput() || state != TaskState.Running) {
+                return;
+            }
             _gameActivityUiCtrl.MysteryBussinessmanIntoUICtrl.gameObject.SetActive(false);
             MysteryBussinessmanUICtrl_EventOnEnterButtonClick();
         }
