@@ -1,5 +1,5 @@
 // Stand-in for the game server: the mall's handlers. The kept MallInfoAck is the player's recharge total,
-// first recharges and free draws; the kept MallItemListAck the goods on sale. A draw takes a free draw or the
+// first recharges and free draws; MallGoods the goods on sale by mall type, the discount's too. A draw takes a free draw or the
 // gold GachaInfo names and gives a card; a purchase takes the goods' gold. A recharge order stays unpaid
 // until a test's own call (SetOrderPaid) says the platform was paid for it; only then does a recharge credit.
 using System;
@@ -103,16 +103,16 @@ namespace GameServerStub
             return used;
         }
 
+        /// <summary>The goods on sale of the asked mall type (the time-limited discount's among them).</summary>
         private IEnumerable<object> Answer(MallItemListReq req)
         {
-            MallItemListAck goods = _state.Get<MallItemListAck>();
-            yield return goods.MallItemType == req.MallItemType ? goods : new MallItemListAck { MallItemType = req.MallItemType };
+            yield return _state.MallGoods.Find(g => g.MallItemType == req.MallItemType) ?? new MallItemListAck { MallItemType = req.MallItemType };
         }
 
         /// <summary>Result -1 for goods not on sale or a count below one, -3 past a purchase limit, -2 for too little gold.</summary>
         private IEnumerable<object> Answer(MallItemPurchaseReq req)
         {
-            MallItemListAck goods = _state.Get<MallItemListAck>();
+            MallItemListAck goods = _state.MallGoods.Find(g => g.ItemList.Exists(i => i.MallItemId == req.MallItemId)) ?? new MallItemListAck();
             MallItemListAck.ProMallItem item = goods.ItemList.Find(i => i.MallItemId == req.MallItemId);
             var ack = new MallItemPurchaseAck { MallItemId = req.MallItemId, MallItemType = goods.MallItemType };
             var replies = new List<object>();
@@ -153,9 +153,13 @@ namespace GameServerStub
             yield return new MallRechargeOrderSerialAck { OrderSerial = _lastOrder };
         }
 
+        /// <summary>How long a month card bought by a recharge lasts.</summary>
+        private const int DaysOfAMonthCard = 30;
+
         /// <summary>
-        /// Credits the recharge's gold, total and VIP level when the last order was paid for it (Result 0);
-        /// -1 for an unknown recharge, -2 when the last order is unpaid or was paid for another recharge.
+        /// Credits the recharge's gold, the totals (the daily recharge's too), a month card's days and the VIP
+        /// level when the last order was paid for it (Result 0); -1 for an unknown recharge, -2 when the last
+        /// order is unpaid or was paid for another recharge.
         /// </summary>
         private IEnumerable<object> Answer(MallRechargeReq req)
         {
@@ -170,6 +174,11 @@ namespace GameServerStub
                 ack.Result = 0;
                 replies.AddRange(Give(new[] { new ProDropItemInfo { Type = (int)ItemType.GOLDMONEY, Num = (uint)conf.RechargeGoldNum } }));
                 info.RechargeNum += conf.RechargeGoldNum;
+                _state.Get<DailyRechargeActiveInfoAck>().DailyRechargeNum += conf.RechargeGoldNum;
+                if (conf.IsMonthVIP)
+                {
+                    _state.Get<MonthVIPInfoAck>().MonthVIPExpireDay += DaysOfAMonthCard;
+                }
                 ProRechargeInfo first = info.RechargeList.Find(r => r.RechargeConfigId == conf.ID);
                 if (first == null)
                 {

@@ -23,6 +23,8 @@ namespace GameServerStub
         public List<string> StartUp { get; set; } = new List<string>();
         /// <summary>The world chat the player finds on logging in.</summary>
         public List<UserChatInfoNtf> Chat { get; set; } = new List<UserChatInfoNtf>();
+        /// <summary>The mall's goods on sale, a list per mall type.</summary>
+        public List<MallItemListAck> MallGoods { get; set; } = new List<MallItemListAck>();
         public JObject Kept { get; set; } = new JObject();
 
         [JsonIgnore] private readonly Dictionary<string, object> _kept = new Dictionary<string, object>();
