@@ -28,19 +28,6 @@ namespace Quaterex.ProjectM.Tasks
             _returnAction = onEnd ?? (() => { });
         }
 
-        /// <summary>
-        /// Shown over the screen that gained the items: with no end action, closing only hides it.
-        /// </summary>
-        protected override void OnCloseButtonClick()
-        {
-            if (_returnAction == null && !IsInputIgnored())
-            {
-                Pause();
-                return;
-            }
-            base.OnCloseButtonClick();
-        }
-
         protected override void CollectLines(List<string> lines)
         {
             lines.Add(Text("GetItemUI_Title", "Get"));

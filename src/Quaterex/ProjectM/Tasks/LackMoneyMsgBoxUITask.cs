@@ -15,6 +15,8 @@ namespace Quaterex.ProjectM.Tasks
 
         public LackMoneyMsgBoxUITask() : base(typeof(LackMoneyMsgBoxUITask).Name)
         {
+            // A box over the screen that opened it: closing only closes the box.
+            _returnAction = () => { };
         }
 
         public void SetupForStart(Action returnFromRecharge, Action leaveForRecharge)

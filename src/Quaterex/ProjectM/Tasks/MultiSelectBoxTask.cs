@@ -13,6 +13,8 @@ namespace Quaterex.ProjectM.Tasks
 
         public MultiSelectBoxTask() : base(typeof(MultiSelectBoxTask).Name)
         {
+            // A box over the screen that opened it: closing only closes the box.
+            _returnAction = () => { };
         }
 
         public void SetupForStart(ClientItemInfo itemInfo, int useNum)

@@ -10,6 +10,8 @@ namespace Quaterex.ProjectM.Tasks
     {
         public PveInstanceLevelsBoxRewardUITask() : base(typeof(PveInstanceLevelsBoxRewardUITask).Name)
         {
+            // A box over the screen that opened it: closing only closes the box.
+            _returnAction = () => { };
         }
 
         protected override void CollectLines(List<string> lines)

@@ -14,6 +14,8 @@ namespace Quaterex.ProjectM.Tasks
 
         public TipsWindowUITask() : base(typeof(TipsWindowUITask).Name)
         {
+            // A box over the screen that opened it: closing only closes the box.
+            _returnAction = () => { };
         }
 
         public void SetEventOnConfirm(Action onConfirm)
