@@ -70,6 +70,7 @@ public class PveBattleUIController : BattleUIControllerBase
         mSkillBalls.Clear();
         FailureUI.SetActive(false);
         FlashMask.SetActive(false);
+        BossSkillBall.gameObject.SetActive(false);
         ShowBattleUI(true);
         UpdateSkillBallsLabel();
     }
@@ -129,9 +130,17 @@ public class PveBattleUIController : BattleUIControllerBase
         BossSkillBall.gameObject.SetActive(true);
     }
 
+    /// <summary>
+    /// The boss ball was touched: it joins the team's balls unless they are full, and goes.
+    /// </summary>
     public void BossSkillBallMoveEnd(ProfessionType endColor, bool isFullBallCapacity)
     {
         BossSkillBall.normalSprite = "SkillBall_" + (int)endColor;
+        if (!isFullBallCapacity)
+        {
+            AddSkillBalls(new List<int> { ClientDefine.GetSkillBallTypeWithProfessionType(endColor) });
+        }
+        BossSkillBall.gameObject.SetActive(false);
     }
 
     public void BossSkillBallDisappear()

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.LogicData;
 using Quaterex.ProjectM.Protocol;
+using Quaterex.ProjectM.BattleSimulater.Buf;
+using Quaterex.ProjectM.ConfigDataLoader;
 using Quaterex.ProjectM.BattleSimulater.FightActorNs;
 using Quaterex.ProjectM.BattleSimulater.Process;
 using Quaterex.ProjectM.BattleSimulater.Skill;
@@ -13,7 +15,9 @@ namespace Quaterex.ProjectM.BattleSimulater
     /// A real-time battle in fixed frames. Each actor walks to the nearest enemy (or where the
     /// player sent it), strikes it once a second with its Attack, and dies at 0 HP; the battle ends
     /// when one team has no one left. All chance comes from the seed and inputs apply in the frame
-    /// after the one they were pushed in, so seed and input list replay the same fight.
+    /// after the one they were pushed in, so seed and input list replay the same fight. Bufs (the
+    /// BufInfo table) come from active skills, from unlocked passive skills and from the team's
+    /// extra bufs; a buf may attach a further buf.
     /// </summary>
     public abstract class BattleBase
     {
@@ -37,6 +41,7 @@ namespace Quaterex.ProjectM.BattleSimulater
         protected int timeLimit;
         private readonly List<PlayerInputCmd> mPendingInputs = new List<PlayerInputCmd>();
         private readonly Queue<CardInfo>[] mReserves = { new Queue<CardInfo>(), new Queue<CardInfo>() };
+        private readonly List<int>[] mTeamBufs = { new List<int>(), new List<int>() };
         private ushort mNextActorId = 1;
         private bool mStarted;
 
@@ -73,6 +78,10 @@ namespace Quaterex.ProjectM.BattleSimulater
             OnPreTick();
             foreach (FightActor actor in actors.ToArray())
             {
+                if (actor.State != FightActor.StateId.Dead && !IsBattleEnd)
+                {
+                    TickBufs(actor);
+                }
                 if (actor.State != FightActor.StateId.Dead && !IsBattleEnd)
                 {
                     TickActor(actor);
@@ -183,6 +192,14 @@ namespace Quaterex.ProjectM.BattleSimulater
         {
         }
 
+        /// <summary>
+        /// A kill by an actor with a SkillBallOnKill buf: whether its team took a ball.
+        /// </summary>
+        protected virtual bool TakeSkillBallOnKill(FightActor killer)
+        {
+            return false;
+        }
+
         protected virtual bool AcceptInput(PlayerInputCmd cmd)
         {
             switch (cmd.CmdType)
@@ -255,6 +272,7 @@ namespace Quaterex.ProjectM.BattleSimulater
         /// </summary>
         protected void InitTeam(int team, PlayerBattleTeamInfo teamInfo, Predicate<CardInfo> holdBack)
         {
+            mTeamBufs[team].AddRange(teamInfo.ExtraBufList);
             for (int i = 0; i < teamInfo.CardInfoList.Count; i++)
             {
                 CardInfo card = teamInfo.CardInfoList[i];
@@ -312,6 +330,130 @@ namespace Quaterex.ProjectM.BattleSimulater
             actors.Add(actor);
             listener.OnFightActorEnter(actor);
             listener.OnFightActorStateEnter(actor, actor.State);
+            CardFightActor card = actor as CardFightActor;
+            if (card != null)
+            {
+                // Passive skill i is unlocked from evolution level i + 1.
+                for (int i = 0; i < card.CardInfo.ConfPassiveSkillInfoList.Count && i < card.CardInfo.EvolutionLevel; i++)
+                {
+                    ConfPassiveSkillInfo passive = card.CardInfo.ConfPassiveSkillInfoList[i];
+                    FightBuf buf = passive == null ? null : AttachBuf(actor, passive.BufId, actor, null);
+                    if (buf != null)
+                    {
+                        listener.OnFightActorPassiveSkillActive(actor, buf);
+                        AttachFollowingBuf(buf);
+                    }
+                }
+                foreach (int bufId in mTeamBufs[actor.TeamId])
+                {
+                    FightBuf buf = AttachBuf(actor, bufId, actor, null);
+                    if (buf != null)
+                    {
+                        listener.OnFightActorAttachBuf(actor, null, buf);
+                        AttachFollowingBuf(buf);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Puts a buf of the table on the actor, replacing one of the same id; null for no such buf.
+        /// The caller raises the event that tells how it came.
+        /// </summary>
+        protected FightBuf AttachBuf(FightActor actor, int bufId, FightActor caster, ActiveSkill skill)
+        {
+            ConfBufInfo info = bufId == 0 ? null : Loader.GetBufInfo(bufId);
+            if (info == null || actor.State == FightActor.StateId.Dead)
+            {
+                return null;
+            }
+            FightBuf old = actor.Bufs.Find(b => b.BufInfo.PrimaryKey == bufId);
+            if (old != null)
+            {
+                DetachBuf(old);
+                listener.OnFightActorDetachBuf(actor, old.SrcSkill, old);
+            }
+            FightBuf buf = new FightBuf { OwnerActor = actor, BufInfo = info, Caster = caster, SrcSkill = skill, TimeLeft = info.Duration, NextTick = info.Interval };
+            switch (info.BufType)
+            {
+                case BufType.AttackAdd:
+                    buf.Added = actor.Attack * info.Value / 100;
+                    actor.Attack += buf.Added;
+                    break;
+                case BufType.HPAdd:
+                    buf.Added = actor.HPMax * info.Value / 100;
+                    actor.HPMax += buf.Added;
+                    actor.CurrHP += buf.Added;
+                    break;
+            }
+            actor.Bufs.Add(buf);
+            return buf;
+        }
+
+        private void AttachFollowingBuf(FightBuf buf)
+        {
+            FightBuf next = AttachBuf(buf.OwnerActor, buf.BufInfo.AttachBufId, buf.Caster, buf.SrcSkill);
+            if (next != null)
+            {
+                listener.OnFightActorAttachBufByBuf(buf.OwnerActor, next);
+            }
+        }
+
+        private void DetachBuf(FightBuf buf)
+        {
+            FightActor actor = buf.OwnerActor;
+            actor.Bufs.Remove(buf);
+            if (buf.BufInfo.BufType == BufType.AttackAdd)
+            {
+                actor.Attack -= buf.Added;
+            }
+            else if (buf.BufInfo.BufType == BufType.HPAdd)
+            {
+                actor.HPMax -= buf.Added;
+                actor.CurrHP = Math.Min(actor.CurrHP, actor.HPMax);
+            }
+        }
+
+        /// <summary>
+        /// Over-time bufs strike or heal every Interval; a buf with a Duration goes when it runs out.
+        /// </summary>
+        private void TickBufs(FightActor actor)
+        {
+            foreach (FightBuf buf in actor.Bufs.ToArray())
+            {
+                ConfBufInfo info = buf.BufInfo;
+                if (info.Interval > 0 && (buf.NextTick -= tickTime) <= 0)
+                {
+                    buf.NextTick += info.Interval;
+                    if (info.BufType == BufType.DamageOverTime)
+                    {
+                        int damage = Math.Min(actor.CurrHP, info.Value);
+                        actor.CurrHP -= damage;
+                        listener.OnFightActorOnHitByBuf(buf, damage);
+                        if (actor.CurrHP == 0)
+                        {
+                            Kill(actor, buf.Caster);
+                            return;
+                        }
+                    }
+                    else if (info.BufType == BufType.HealOverTime)
+                    {
+                        int heal = Math.Min(actor.HPMax - actor.CurrHP, info.Value);
+                        actor.CurrHP += heal;
+                        listener.OnFightActorOnHealByBuf(actor, buf, heal);
+                    }
+                }
+                if (info.Duration > 0 && (buf.TimeLeft -= tickTime) <= 0)
+                {
+                    DetachBuf(buf);
+                    listener.OnFightActorDetachBufByTime(buf);
+                }
+            }
+        }
+
+        protected static ClientConfigDataLoader Loader
+        {
+            get { return (ClientConfigDataLoader)LogicDataHelper.ConfigDataLoader; }
         }
 
         protected void EndBattle(ProSimBattleResultType winTeam)
@@ -473,6 +615,7 @@ namespace Quaterex.ProjectM.BattleSimulater
                     int heal = Math.Min(target.HPMax - target.CurrHP, actor.Attack);
                     target.CurrHP += heal;
                     listener.OnFightActorOnHeal(actor, target, skill, heal);
+                    AttachSkillBufs(actor, target, skill);
                     continue;
                 }
                 if (!skill.IsActiveSkill() && random.Next(100) < DodgeChance)
@@ -488,6 +631,23 @@ namespace Quaterex.ProjectM.BattleSimulater
                 {
                     Kill(target, actor);
                 }
+                else
+                {
+                    AttachSkillBufs(actor, target, skill);
+                }
+            }
+        }
+
+        private void AttachSkillBufs(FightActor caster, FightActor target, ActiveSkill skill)
+        {
+            foreach (int bufId in skill.ConfActiveSkillInfo.BufIdList)
+            {
+                FightBuf buf = AttachBuf(target, bufId, caster, skill);
+                if (buf != null)
+                {
+                    listener.OnFightActorAttachBuf(target, skill, buf);
+                    AttachFollowingBuf(buf);
+                }
             }
         }
 
@@ -501,6 +661,10 @@ namespace Quaterex.ProjectM.BattleSimulater
             listener.OnFightActorStateLeave(dead, dead.State);
             dead.State = FightActor.StateId.Dead;
             listener.OnFightActorDead(dead);
+            if (killer != null && killer.TeamId != dead.TeamId && killer.Bufs.Exists(b => b.BufInfo.BufType == BufType.SkillBallOnKill))
+            {
+                listener.OnBufAddSkillBallOnKill(killer.ProfessionType, TakeSkillBallOnKill(killer), killer);
+            }
             CardFightActor card = dead as CardFightActor;
             if (card != null && mReserves[dead.TeamId].Count > 0)
             {
@@ -524,18 +688,26 @@ namespace Quaterex.ProjectM.BattleSimulater
         }
 
         /// <summary>
-        /// Walks one frame towards dest, stopping stopDistance short; true once there.
+        /// Walks one frame towards dest, stopping stopDistance short; true once there. The distance
+        /// is rounded up and a step moves at least one unit, so a walker short of its goal always
+        /// gets nearer.
         /// </summary>
         private bool Step(FightActor actor, Vector2D dest, int stopDistance)
         {
             long dx = dest.X - actor.CurrLocation.X, dy = dest.Y - actor.CurrLocation.Y;
-            long dist = (long)Math.Sqrt(dx * dx + dy * dy);
+            long dist = (long)Math.Ceiling(Math.Sqrt(dx * dx + dy * dy));
             long step = Math.Min(MoveSpeed * tickTime, dist - stopDistance);
             if (step <= 0 || dist == 0)
             {
                 return true;
             }
-            actor.CurrLocation = new Vector2D(actor.CurrLocation.X + (int)(dx * step / dist), actor.CurrLocation.Y + (int)(dy * step / dist));
+            long mx = dx * step / dist, my = dy * step / dist;
+            if (mx == 0 && my == 0)
+            {
+                mx = Math.Abs(dx) >= Math.Abs(dy) ? Math.Sign(dx) : 0;
+                my = Math.Abs(dx) >= Math.Abs(dy) ? 0 : Math.Sign(dy);
+            }
+            actor.CurrLocation = new Vector2D(actor.CurrLocation.X + (int)mx, actor.CurrLocation.Y + (int)my);
             return step == dist - stopDistance;
         }
 

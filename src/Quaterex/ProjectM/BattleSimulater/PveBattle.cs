@@ -9,11 +9,15 @@ namespace Quaterex.ProjectM.BattleSimulater
     /// <summary>
     /// The player's team against the level's waves of monsters. Each wave opens with a pause
     /// (the skill-ball draw) and then its monsters walk in on their lines; skill balls drawn at
-    /// each wave pay for the cards' active skills.
+    /// each wave pay for the cards' active skills. In a boss wave a random ball shows, changing
+    /// colour each second, until the player takes it or it fades.
     /// </summary>
     public class PveBattle : BattleBase
     {
         public const int WaveStartDelay = 3000;
+        public const int RandomBallLifeTime = 6000;
+        public const int RandomBallColorTime = 1000;
+        public const int SkillBallCapacity = 10;
 
         protected readonly IPveBattleListener pveListener;
         private readonly PlayerBattleTeamInfo mTeam;
@@ -21,6 +25,8 @@ namespace Quaterex.ProjectM.BattleSimulater
         private readonly int mMonsterLevel;
         private int mWaveStartTime = -1;
         private int mMonsterIndex;
+        private int mRandomBallTime = -1;
+        private ProfessionType mRandomBallColor;
 
         public List<ConfBattleWaveInfo> ConfWaveList { get; private set; }
         public int WaveCount { get { return ConfWaveList.Count; } }
@@ -37,11 +43,6 @@ namespace Quaterex.ProjectM.BattleSimulater
             ConfWaveList = LogicDataHelper.ConfigDataLoader.GetBattleInfo(mConfLevel.BattleId).WaveIdList.ConvertAll(id => Loader.GetBattleWaveInfo(id));
             CurrWaveIndex = -1;
             PlayerTeamSkillBalls = new List<ProfessionType>();
-        }
-
-        protected static ClientConfigDataLoader Loader
-        {
-            get { return (ClientConfigDataLoader)LogicDataHelper.ConfigDataLoader; }
         }
 
         protected int TimeInWave
@@ -61,6 +62,15 @@ namespace Quaterex.ProjectM.BattleSimulater
 
         protected override void OnPreTick()
         {
+            if (mRandomBallTime >= 0 && (mRandomBallTime += tickTime) >= RandomBallLifeTime)
+            {
+                mRandomBallTime = -1;
+                pveListener.OnRandomBallDisappear();
+            }
+            else if (mRandomBallTime > 0 && mRandomBallTime % RandomBallColorTime == 0)
+            {
+                ChangeRandomBallColor();
+            }
             if (mWaveStartTime >= 0 && TimeInWave == WaveStartDelay)
             {
                 EndWaveStartDelay();
@@ -84,7 +94,8 @@ namespace Quaterex.ProjectM.BattleSimulater
 
         protected override bool AcceptInput(PlayerInputCmd cmd)
         {
-            return cmd.CmdType == PlayerInputCmdType.START_GAME ? TimeInWave < WaveStartDelay : base.AcceptInput(cmd);
+            return cmd.CmdType == PlayerInputCmdType.START_GAME ? TimeInWave < WaveStartDelay
+                : cmd.CmdType == PlayerInputCmdType.SKILLBALL_BOSS_MOVE ? mRandomBallTime >= 0 : base.AcceptInput(cmd);
         }
 
         protected override void ApplyInput(PlayerInputCmd cmd)
@@ -92,6 +103,16 @@ namespace Quaterex.ProjectM.BattleSimulater
             if (cmd.CmdType == PlayerInputCmdType.START_GAME && TimeInWave < WaveStartDelay)
             {
                 mWaveStartTime = CurrTime - WaveStartDelay;
+            }
+            if (cmd.CmdType == PlayerInputCmdType.SKILLBALL_BOSS_MOVE && mRandomBallTime >= 0)
+            {
+                mRandomBallTime = -1;
+                bool full = PlayerTeamSkillBalls.Count >= SkillBallCapacity;
+                if (!full)
+                {
+                    PlayerTeamSkillBalls.Add(mRandomBallColor);
+                }
+                pveListener.OnRandomBallEnd(mRandomBallColor, full);
             }
             base.ApplyInput(cmd);
         }
@@ -109,7 +130,7 @@ namespace Quaterex.ProjectM.BattleSimulater
         protected override void OnActorDead(FightActor dead, FightActor killer)
         {
             MonsterFightActor monster = dead as MonsterFightActor;
-            if (monster == null || GetTeamActorList(1).Count > 1)
+            if (monster == null || GetTeamActorList(1).Count > 0)
             {
                 return;
             }
@@ -117,6 +138,26 @@ namespace Quaterex.ProjectM.BattleSimulater
             if ((isBoss ? mConfLevel.BossItemDropList.Count : mConfLevel.ItemDropList.Count) > 0)
             {
                 pveListener.OnWaveEndDropItem(monster, isBoss);
+            }
+        }
+
+        protected override bool TakeSkillBallOnKill(FightActor killer)
+        {
+            if (killer.TeamId != 0)
+            {
+                return false;
+            }
+            PlayerTeamSkillBalls.Add(killer.ProfessionType);
+            return true;
+        }
+
+        private void ChangeRandomBallColor()
+        {
+            List<FightActor> team = GetTeamActorList(0);
+            if (team.Count > 0)
+            {
+                mRandomBallColor = team[random.Next(team.Count)].ProfessionType;
+                pveListener.OnRandomBallChangeColor(mRandomBallColor);
             }
         }
 
@@ -153,6 +194,12 @@ namespace Quaterex.ProjectM.BattleSimulater
             }
             PlayerTeamSkillBalls.AddRange(balls);
             pveListener.OnPveWaveStartDelayEnd(balls, balls.Count);
+            if (wave.IsBossWave == 1)
+            {
+                mRandomBallTime = 0;
+                pveListener.OnRandomBallStart();
+                ChangeRandomBallColor();
+            }
 
             int column = 2;
             foreach (int waveMonsterId in wave.WaveMonsterIdList)

@@ -49,6 +49,7 @@ namespace Quaterex.ProjectM.Config
         [ProtoMember(14)] public int TargetParam2 { get; set; }
         [ProtoMember(15)] public int TargetParam3 { get; set; }
         [ProtoMember(16)] public ActiveSkillTargetType TargetType { get; set; }
+        [ProtoMember(17)] public List<int> BufIdList { get; set; } = new List<int>();
     }
 
     [ProtoContract]
@@ -190,6 +191,11 @@ namespace Quaterex.ProjectM.Config
         [ProtoMember(2)] public string AttachingEffectRes { get; set; }
         [ProtoMember(3)] public string AttachStartEffectRes { get; set; }
         [ProtoMember(4)] public bool SkinCollorRGB { get; set; }
+        [ProtoMember(5)] public int AttachBufId { get; set; }
+        [ProtoMember(6)] public BufType BufType { get; set; }
+        [ProtoMember(7)] public int Duration { get; set; }
+        [ProtoMember(8)] public int Interval { get; set; }
+        [ProtoMember(9)] public int Value { get; set; }
     }
 
     [ProtoContract]
@@ -817,6 +823,7 @@ namespace Quaterex.ProjectM.Config
         [ProtoMember(4)] public string SkillLockIcon { get; set; }
         [ProtoMember(5)] public string SkillName { get; set; }
         [ProtoMember(6)] public string SkillUnlockIcon { get; set; }
+        [ProtoMember(7)] public int BufId { get; set; }
     }
 
     [ProtoContract]
@@ -1248,6 +1255,7 @@ namespace Quaterex.ProjectM.Config
     public class PveLevelListInfoReward
     {
         [ProtoMember(1)] public int StarNum { get; set; }
+        [ProtoMember(2)] public int BoxId { get; set; }
     }
 
     [ProtoContract]

@@ -465,6 +465,19 @@ namespace Quaterex.ProjectM.Config
         DamageRecvAdd = 3,
     }
 
+    /// <summary>
+    /// What a buf does while attached: raises attack or HP by Value percent, takes or gives Value
+    /// HP every Interval ms, or gives its owner's team a skill ball for each kill.
+    /// </summary>
+    public enum BufType
+    {
+        AttackAdd = 0,
+        HPAdd = 1,
+        DamageOverTime = 2,
+        HealOverTime = 3,
+        SkillBallOnKill = 4,
+    }
+
     public enum AdventrueRoadType
     {
     }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.LogicData;
+using Quaterex.ProjectM.BattleSimulater.Buf;
 using Quaterex.ProjectM.BattleSimulater.Process;
 using Quaterex.ProjectM.BattleSimulater.Skill;
 
@@ -44,6 +45,7 @@ namespace Quaterex.ProjectM.BattleSimulater.FightActorNs
         internal ProcessData ProcessData;
         internal string AnimationName;
         internal int CoolDown;
+        internal List<FightBuf> Bufs = new List<FightBuf>();
 
         public bool IsVisible()
         {
