@@ -15,13 +15,13 @@ public class PveBattlePauseUIController : UIControllerBase
     }
 
     public GameObject PauseUI;
-    public UILabel WaveLabel;
-    public UIButton MusicButton;
-    public UIButton SoundButton;
-    public UIButton QuitButton;
-    public UIButton ResumeButton;
-    public UILabel MusicLabel;
-    public UILabel SoundLabel;
+    [AutoBind("PauseUI/WaveLabel")] public UILabel WaveLabel;
+    [AutoBind("PauseUI/MusicButton")] public UIButton MusicButton;
+    [AutoBind("PauseUI/SoundButton")] public UIButton SoundButton;
+    [AutoBind("PauseUI/QuitButton")] public UIButton QuitButton;
+    [AutoBind("PauseUI/ResumeButton")] public UIButton ResumeButton;
+    [AutoBind("PauseUI/MusicLabel")] public UILabel MusicLabel;
+    [AutoBind("PauseUI/SoundLabel")] public UILabel SoundLabel;
 
     public event Action<EButtonType> OnPauseUIButtonEvent;
 

@@ -29,9 +29,9 @@ namespace Quaterex.ProjectM.Core
         /// </summary>
         protected void OnPVECommonFightResultVerifyAck(PVECommonFightResultVerifyAck msg)
         {
-            // Local progress changes only on success. The level-up report and the event below run
-            // for every result.
-            if (msg.Result == (int)ResultCode.Success)
+            // Local progress changes only on a won fight (it earns stars). The level-up report and
+            // the event below run for every result.
+            if (msg.Result == (int)ResultCode.Success && msg.StarNum > 0)
             {
                 bool unlockNextInstance = false;
                 bool unlockHardLevel = false;

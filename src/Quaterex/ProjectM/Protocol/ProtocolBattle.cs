@@ -311,6 +311,7 @@ namespace Quaterex.ProjectM.Protocol
     public class InstanceChestRewardAck
     {
         public const int CMD = 1171;
+        [ProtoMember(1)] public int Result { get; set; }
     }
     [ProtoContract]
     public class InstanceChestRewardReq
@@ -597,6 +598,7 @@ namespace Quaterex.ProjectM.Protocol
     public class ProPveFightDropInfo
     {
         [ProtoMember(1)] public bool IsPlayerLevelUp { get; set; }
+        [ProtoMember(2)] public List<ProDropItemInfo> ItemDrop { get; } = new List<ProDropItemInfo>();
     }
     [ProtoContract]
     public class ProPveInstanceInfo

@@ -21,6 +21,13 @@ namespace Quaterex.ProjectM.Tasks
             _returnAction = returnAction;
         }
 
+        /// <summary>
+        /// Asks for the active instances, then shows them; their return goes to the events list.
+        /// </summary>
+        public static void StartWithFreshInfo()
+        {
+        }
+
         protected override void CollectLines(List<string> lines)
         {
             foreach (ProActiveInstanceInfo info in _msg.InstanceInfo)

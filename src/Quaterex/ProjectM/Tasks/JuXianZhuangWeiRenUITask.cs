@@ -23,6 +23,10 @@ namespace Quaterex.ProjectM.Tasks
             _returnAction = returnAction;
         }
 
+        public static void StartWithFreshInfo()
+        {
+        }
+
         protected override void CollectLines(List<string> lines)
         {
             if (_activeInfo == null)

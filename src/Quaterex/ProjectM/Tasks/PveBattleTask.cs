@@ -380,7 +380,7 @@ namespace Quaterex.ProjectM.Tasks
 		{
 			// WinTeam 0 is the player team (team 0 is the one given skill buttons). Any other
 			// value is logged as a failure.
-			if (currBattle.SimCtx.WinTeam == 0)
+			if (currBattle.IsBattleEnd && currBattle.SimCtx.WinTeam == 0)
 			{
                 DataEyeManger.instance.LevelComplete(_confLevel.Name);
 			}
@@ -1293,11 +1293,12 @@ break;
 				PveActiveFightResultVerifyNetTask returnTask = (PveActiveFightResultVerifyNetTask)task;
 				if (returnTask.isSuccess)
 				{
+					bool isWin = currBattle.SimCtx.WinTeam == 0;
 					Stop();
 					var msg = returnTask.Ack;
 					// start up the pve battle result task
 					UITaskManager.Instance.StartUITask<PveBattleResultTask>(typeof(PveBattleResultTask).Name, (rstTask) => {
-						rstTask.SetupForStart(msg);
+						rstTask.SetupForStart(msg, isWin);
 					});
 				}
 				else
@@ -1320,11 +1321,12 @@ break;
 				JuxianzhuangFightResultVerifyReqNetTask returnTask = (JuxianzhuangFightResultVerifyReqNetTask)task;
 				if (returnTask.isSuccess)
 				{
+					bool isWin = currBattle.SimCtx.WinTeam == 0;
 					Stop();
 					var msg = returnTask.Ack;
 					// start up the pve battle result task
 					UITaskManager.Instance.StartUITask<PveBattleResultTask>(typeof(PveBattleResultTask).Name, (rstTask) => {
-						rstTask.SetupForStart(msg);
+						rstTask.SetupForStart(msg, isWin);
 					});
 				}
 				else
@@ -1345,11 +1347,12 @@ break;
 				AdventurePVEFightResultVerifyReqNetTask returnTask = (AdventurePVEFightResultVerifyReqNetTask)task;
 				if (returnTask.isSuccess)
 				{
+					bool isWin = currBattle.SimCtx.WinTeam == 0;
 					Stop();
 					var msg = returnTask.Msg;
 					// start up the pve battle result task
 					UITaskManager.Instance.StartUITask<PveBattleResultTask>(typeof(PveBattleResultTask).Name, (rstTask) => {
-						rstTask.SetupForStart(msg);
+						rstTask.SetupForStart(msg, isWin);
 					});
 				}
 				else
@@ -1369,12 +1372,13 @@ break;
 
 		void StartNormalPveBattleResultTask(PVECommonFightResultVerifyAck ack)
 		{
-			// Level and difficulty are read before Stop(), because OnStop nulls _confLevel.
+			// Level, difficulty and outcome are read before Stop(), because OnStop nulls _confLevel.
 			int level = _confLevel.LevelId;
 			string difficulty = _difficult.diffcultType.ToString();
+			bool isWin = currBattle.SimCtx.WinTeam == 0;
 			
 			Stop();
-			UITaskManager.Instance.StartUITask<PveBattleResultTask>(typeof(PveBattleResultTask).Name, (rstTask)=>{rstTask.SetupForStart(ack, level, difficulty);});
+			UITaskManager.Instance.StartUITask<PveBattleResultTask>(typeof(PveBattleResultTask).Name, (rstTask)=>{rstTask.SetupForStart(ack, level, difficulty, isWin);});
 		}
 
 		#endregion

@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using GameServerStub;
+using Quaterex.ProjectM.Core;
+using Quaterex.ProjectM.Protocol;
+using UnityEngine;
+using Xunit;
+
+namespace ProjectM.Tests
+{
+    /// <summary>
+    /// The PVE chapters from the main scene: the levels' fights and results, the star boxes, sweeps
+    /// and quitting a fight.
+    /// </summary>
+    public class PveInstanceTests : IDisposable
+    {
+        private readonly GameServer _server = new GameServer();
+
+        public void Dispose()
+        {
+            _server.Stop();
+        }
+
+        public static bool Shows(string text, int frames = 600)
+        {
+            return TestGame.FramesUntil(() => Engine.Show().Contains(text), frames);
+        }
+
+        private static void OpenChapterOne()
+        {
+            Assert.True(Engine.Click("PVEButton"));
+            Assert.True(Shows("ChapterItemTemplate0/StarLabel \"3/18\""), Engine.Show());
+            Assert.True(Engine.Click("ChapterItemTemplate0"));
+            Assert.True(Shows("PveInstanceLevelsUIPrefab/StarLabel \"3/9\""), Engine.Show());
+        }
+
+        [Fact]
+        public void AChaptersLevelsAreWonAndLostAndItsStarBoxOpens()
+        {
+            TestGame.StartAndLogin(_server);
+            OpenChapterOne();
+
+            Assert.True(Engine.Click("FightButton"));
+            Assert.True(Shows("Stars: 3\nVictory\nStamina Bun x1", 4000), Engine.Show());
+            Assert.True(Engine.Click("CloseButton"));
+            Assert.True(Shows("PveInstanceLevelsUIPrefab/StarLabel \"6/9\""), Engine.Show());
+
+            Assert.True(Engine.Click("LevelItemTemplate2"));
+            Assert.True(Engine.Click("FightButton"));
+            Assert.True(Shows("Stars: 0\nDefeat\"", 6000), Engine.Show());
+            Assert.True(Engine.Click("CloseButton"));
+            Assert.True(Shows("LevelItemTemplate2/StarLabel \"0/3\""), Engine.Show());
+            Assert.False(GameClient.instance.playerContext.GetInstanceInfoById(1).DifficultEasyInfo.LevelList[2].IsCompleted);
+            Assert.True(GameClient.instance.playerContext.GetInstanceInfoById(2).IsLock);
+
+            Assert.True(Engine.Click("Box2/BoxSprite"));
+            Assert.True(Shows("Box 2: 6/6 stars"), Engine.Show());
+            int gold = GameClient.instance.playerContext.goldMoney;
+            Assert.True(Engine.Click("ConfirmButton"));
+            Assert.True(Shows("Opened\""), Engine.Show());
+            Assert.True(TestGame.FramesUntil(() => GameClient.instance.playerContext.goldMoney == gold + 20));
+            Assert.True(Engine.Click("ConfirmButton"));
+            Assert.True(Shows("Box2/BoxSprite sprite=Box_2"), Engine.Show());
+            Assert.Single(_server.Received.FindAll(m => m is InstanceChestRewardReq));
+        }
+
+        [Fact]
+        public void QuittingAFightLogsAFailureAndCompletesNothing()
+        {
+            TestGame.StartAndLogin(_server);
+            OpenChapterOne();
+            Assert.True(Engine.Click("FightButton"));
+            Assert.True(Shows("BattleScene_UI/PauseButton button=on"), Engine.Show());
+            Assert.False(Engine.Click("QuitButton"));
+
+            TextWriter console = Console.Error;
+            var log = new StringWriter();
+            Console.SetError(log);
+            try
+            {
+                Assert.True(Engine.Click("PauseButton"));
+                Assert.True(Engine.Click("QuitButton"));
+                Assert.True(Shows("LevelItemTemplate1/SelectedRoot"), Engine.Show());
+            }
+            finally
+            {
+                Console.SetError(console);
+            }
+            Assert.Contains("DataEye LevelFail The Mossy Bridge", log.ToString());
+            Assert.DoesNotContain("LevelComplete", log.ToString());
+            Assert.Contains("LevelItemTemplate1/StarLabel \"0/3\"", Engine.Show());
+        }
+
+        [Fact]
+        public void AThreeStarLevelIsSweptUntilItsChallengesAreUsedThenRefreshedForGold()
+        {
+            TestGame.StartAndLogin(_server);
+            OpenChapterOne();
+            Assert.True(Engine.Click("LevelItemTemplate0"));
+            for (int left = 4; left >= 0; left--)
+            {
+                Assert.True(Engine.Click("SweepButton"));
+                Assert.True(Shows("ChallengeCountLabel \"" + left + "/5\""), Engine.Show());
+            }
+            Assert.Contains("SweepButton button=off", Engine.Show());
+            Assert.True(Engine.Click("FightButton"));
+            Assert.True(Shows("No challenges left today"), Engine.Show());
+
+            int gold = GameClient.instance.playerContext.goldMoney;
+            Assert.True(Engine.Click("RefreshButton"));
+            Assert.True(Shows("ChallengeCountLabel \"5/5\""), Engine.Show());
+            Assert.True(TestGame.FramesUntil(() => GameClient.instance.playerContext.goldMoney == gold - 10));
+        }
+    }
+}
