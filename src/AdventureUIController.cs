@@ -122,8 +122,15 @@ namespace Controller
         [AutoBind] public GameObject RewardBox;
         [AutoBind] public GameObject TakenBox;
 
+        public int Level { get; private set; }
+        public bool Reached { get; private set; }
+        public bool Taken { get; private set; }
+
         public void SetRewardState(int level, bool reached, bool taken)
         {
+            Level = level;
+            Reached = reached;
+            Taken = taken;
             LevelLabel.text = level.ToString();
             LockedBox.SetActive(!reached);
             RewardBox.SetActive(reached && !taken);

@@ -31,21 +31,21 @@ public class PVEEventUIController : UIControllerBase
 
     [HideInInspector]
     public List<PVEEventItemController> subControllerList = new List<PVEEventItemController>();
-    [HideInInspector]
+    [HideInInspector, NonSerialized]
     public PVEEventItemController currentSelectedItem;
-    [HideInInspector]
+    [HideInInspector, NonSerialized]
     public PVEEventItemController SFExpressageController;
-    [HideInInspector]
+    [HideInInspector, NonSerialized]
     public PVEEventItemController YungongJuqiController;
-    [HideInInspector]
+    [HideInInspector, NonSerialized]
     public PVEEventItemController adventureController;
-    [HideInInspector]
+    [HideInInspector, NonSerialized]
     public PVEEventItemController chuangWangBaoZangController;
-    [HideInInspector]
+    [HideInInspector, NonSerialized]
     public PVEEventItemController daoChangController;
-    [HideInInspector]
+    [HideInInspector, NonSerialized]
     public PVEEventItemController jieBiaoController;
-    [HideInInspector]
+    [HideInInspector, NonSerialized]
     public PVEEventItemController normalJuXianZhuangController;
 
     private List<PVEEventItemController> _items = new List<PVEEventItemController>();

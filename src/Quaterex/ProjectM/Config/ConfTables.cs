@@ -67,6 +67,8 @@ namespace Quaterex.ProjectM.Config
         [ProtoMember(4)] public string BattleVictoryRes { get; set; }
         [ProtoMember(5)] public string Desc { get; set; }
         [ProtoMember(6)] public string RewardBufDesc { get; set; }
+        [ProtoMember(7)] public int BoxId { get; set; }
+        [ProtoMember(8)] public int RewardHonour { get; set; }
     }
 
     [ProtoContract]
@@ -85,6 +87,8 @@ namespace Quaterex.ProjectM.Config
         [ProtoMember(2)] public List<int> Content { get; set; } = new List<int>();
         public int ID { get { return PrimaryKey; } }
         [ProtoMember(3)] public string Name { get; set; }
+        [ProtoMember(4)] public int PveLevelId { get; set; }
+        [ProtoMember(5)] public int MonsterLevel { get; set; }
     }
 
     [ProtoContract]

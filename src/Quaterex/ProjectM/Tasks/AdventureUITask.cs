@@ -283,6 +283,8 @@ namespace Quaterex.ProjectM.Tasks
             UpdateWayDataToView();
             switch (_adventureInfo.State)
             {
+                // A refreshed adventure is back at AdvInit until its roads are asked for.
+                case Config.AdventrueState.AdvInit:
                 case Config.AdventrueState.Start:
                     {
                         _baseController.IncidentRoot.SetIncidentRoot(Controller.AdventureUIIncidentController.IncidentRootType.Init);

@@ -141,6 +141,40 @@ namespace Quaterex.ProjectM.Net.Tasks
         }
     }
 
+    public class AdventureBonusBoxReqNetTask : NetworkTransactionTask
+    {
+        private int _levelId;
+
+        public AdventureBonusBoxReqNetTask(int levelId) : base(typeof(AdventureBonusBoxReqNetTask).Name)
+        {
+            _levelId = levelId;
+        }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnAdventureBonusBoxAck += OnAdventureBonusBoxAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnAdventureBonusBoxAck -= OnAdventureBonusBoxAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnAdventureBonusBoxReq(_levelId);
+        }
+
+        void OnAdventureBonusBoxAck(AdventureBonusBoxAck ack)
+        {
+            isSuccess = ack.Result == 0;
+            Stop();
+        }
+    }
+
     public class AdventureRoadListReqNetTask : NetworkTransactionTask
     {
         public AdventureRoadListReqNetTask() : base(typeof(AdventureRoadListReqNetTask).Name) { }
