@@ -18,6 +18,7 @@ namespace ProjectM.Tests
 
         public void Dispose()
         {
+            PveInstanceTests.StopScreens();
             _server.Stop();
         }
 

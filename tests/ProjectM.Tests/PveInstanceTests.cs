@@ -3,6 +3,7 @@ using System.IO;
 using GameServerStub;
 using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.Protocol;
+using Quaterex.ProjectM.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -18,7 +19,19 @@ namespace ProjectM.Tests
 
         public void Dispose()
         {
+            StopScreens();
             _server.Stop();
+        }
+
+        /// <summary>The screens these tests open leave with the test (the boot stops only the main scene and the login).</summary>
+        public static void StopScreens()
+        {
+            foreach (string name in new[] { "PveBattleResultTask", "PveInstanceLevelsBoxRewardUITask", "PveInstanceLevelsTask", "PveInstanceTask",
+                "AdventureBonusBoxRewardUITask", "GetItemUITask", "AdventureUITask", "ChuangWangBaoZangUITask", "JuXianZhuangWeiRenUITask",
+                "KongfuRobUITask", "KongfuRobBattleResultTask", "SFExpressageUITask", "YungongJuqiUITask", "PVEEventUITask" })
+            {
+                UITaskManager.Instance.StopUITask(name);
+            }
         }
 
         public static bool Shows(string text, int frames = 600)

@@ -28,6 +28,12 @@ namespace Quaterex.ProjectM.Config
     public class ConfActiveInstanceInfo
     {
         [ProtoMember(1)] public int PrimaryKey { get; set; }
+        [ProtoMember(2)] public string Name { get; set; }
+        [ProtoMember(3)] public string Desc { get; set; }
+        [ProtoMember(4)] public List<int> LevelList { get; set; } = new List<int>();
+        [ProtoMember(5)] public List<int> NeedLevelList { get; set; } = new List<int>();
+        [ProtoMember(6)] public List<int> BoxIdList { get; set; } = new List<int>();
+        [ProtoMember(7)] public int ChallengeCount { get; set; }
     }
 
     [ProtoContract]
@@ -608,6 +614,13 @@ namespace Quaterex.ProjectM.Config
     public class ConfJuxianzhuangInstanceInfo
     {
         [ProtoMember(1)] public int PrimaryKey { get; set; }
+        [ProtoMember(2)] public string Name { get; set; }
+        [ProtoMember(3)] public string Desc { get; set; }
+        [ProtoMember(4)] public List<int> LevelList { get; set; } = new List<int>();
+        [ProtoMember(5)] public List<int> NeedLevelList { get; set; } = new List<int>();
+        [ProtoMember(6)] public List<int> BoxIdList { get; set; } = new List<int>();
+        [ProtoMember(7)] public List<int> MonsterLevelList { get; set; } = new List<int>();
+        [ProtoMember(8)] public int ChallengeCount { get; set; }
     }
 
     [ProtoContract]

@@ -611,7 +611,7 @@ namespace Quaterex.ProjectM.Tasks
         /// Reopens this screen from srcTask. It refetches the activity info first, because the
         /// countdown and availability may have changed, and pauses srcTask only on success.
         /// </summary>
-        private void ReturnBack(UITaskBase srcTask)
+        internal static void ReturnBack(UITaskBase srcTask)
         {
             // Input is blocked on the source task, since that is the screen visible while the
             // request runs.

@@ -4,7 +4,8 @@ using Quaterex.ProjectM.Protocol;
 
 namespace Quaterex.ProjectM.Tasks
 {
-    // The PVE levels screen's requests: a star box, a sweep and a refresh of today's challenges.
+    // The requests of the PVE levels screen (a star box, a sweep, a refresh of a level's challenges)
+    // and of the event level screens (their sweeps and the refresh of their challenges).
     public class InstanceChestRewardReqNetTask : NetworkTransactionTask
     {
         private int _instanceId;
@@ -117,6 +118,114 @@ namespace Quaterex.ProjectM.Tasks
         }
 
         void OnInstanceChallengeRefreshAck(InstanceChallengeRefreshAck ack)
+        {
+            isSuccess = ack.Result == 0;
+            Stop();
+        }
+    }
+
+    public class ActiveSweepReqNetTask : NetworkTransactionTask
+    {
+        private int _activeInstanceId;
+        private int _levelId;
+
+        public ActiveSweepReqNetTask(int activeInstanceId, int levelId) : base(typeof(ActiveSweepReqNetTask).Name)
+        {
+            _activeInstanceId = activeInstanceId;
+            _levelId = levelId;
+        }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnActiveSweepInfoAck += OnActiveSweepInfoAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnActiveSweepInfoAck -= OnActiveSweepInfoAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnActiveSweepReq(_activeInstanceId, _levelId);
+        }
+
+        void OnActiveSweepInfoAck(ActiveInstanceSweepAck ack)
+        {
+            isSuccess = ack.Result == 0;
+            Stop();
+        }
+    }
+
+    public class JuxianzhuangSweepReqNetTask : NetworkTransactionTask
+    {
+        private int _instanceId;
+        private int _levelId;
+        private bool _isDefaultActive;
+
+        public JuxianzhuangSweepReqNetTask(int instanceId, int levelId, bool isDefaultActive) : base(typeof(JuxianzhuangSweepReqNetTask).Name)
+        {
+            _instanceId = instanceId;
+            _levelId = levelId;
+            _isDefaultActive = isDefaultActive;
+        }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnJuxianzhuangSweepAck += OnJuxianzhuangSweepAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnJuxianzhuangSweepAck -= OnJuxianzhuangSweepAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnJuxianzhuangSweepReq(_instanceId, _levelId, _isDefaultActive);
+        }
+
+        void OnJuxianzhuangSweepAck(JuxianzhuangSweepAck ack)
+        {
+            isSuccess = ack.Result == 0;
+            Stop();
+        }
+    }
+
+    public class JuxianzhuangChallengeNumRefreshReqNetTask : NetworkTransactionTask
+    {
+        private bool _isDefaultActive;
+
+        public JuxianzhuangChallengeNumRefreshReqNetTask(bool isDefaultActive) : base(typeof(JuxianzhuangChallengeNumRefreshReqNetTask).Name)
+        {
+            _isDefaultActive = isDefaultActive;
+        }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnJuxianzhuangChallengeNumRefreshAck += OnJuxianzhuangChallengeNumRefreshAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnJuxianzhuangChallengeNumRefreshAck -= OnJuxianzhuangChallengeNumRefreshAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnJuxianzhuangChallengeNumRefreshReq(_isDefaultActive);
+        }
+
+        void OnJuxianzhuangChallengeNumRefreshAck(JuxianzhuangChallengeNumRefreshAck ack)
         {
             isSuccess = ack.Result == 0;
             Stop();

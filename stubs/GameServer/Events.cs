@@ -1,0 +1,137 @@
+// Stand-in for the game server: the events of the events list. The active instances (ActiveInstanceInfoAck)
+// and the JuXianZhuang activities (JuxianzhuangActiveInfoAck): fights, sweeps of won levels and refreshes.
+using System;
+using System.Collections.Generic;
+using Quaterex.ProjectM.Config;
+using Quaterex.ProjectM.Protocol;
+
+namespace GameServerStub
+{
+    public partial class GameServer
+    {
+        /// <summary>The event levels the player has won, which may be swept.</summary>
+        private readonly HashSet<int> _eventLevelsWon = new HashSet<int>();
+
+        private static List<ProDropItemInfo> BoxDrops(int boxId)
+        {
+            ConfStaticBox box = Data.GetStaticBoxInfo(boxId);
+            return box == null ? new List<ProDropItemInfo>() : box.Content.ConvertAll(c => new ProDropItemInfo { Type = (int)c.Type, Id = c.Id, Num = c.Num });
+        }
+
+        /// <summary>
+        /// The kept open active instance with challenges left whose levels hold levelId at a player
+        /// level reached; its box, or null.
+        /// </summary>
+        private ProActiveInstanceInfo ActiveLevel(int instanceId, int levelId, out int boxId)
+        {
+            ProActiveInstanceInfo info = _state.Get<ActiveInstanceInfoAck>().InstanceInfo.Find(i => i.ActiveInstanceId == instanceId);
+            ConfActiveInstanceInfo conf = Data.GetActiveInstanceInfo(instanceId);
+            int index = conf == null ? -1 : conf.LevelList.IndexOf(levelId);
+            boxId = index < 0 ? 0 : conf.BoxIdList[index];
+            return info == null || !info.IsOpen || index < 0 || conf.NeedLevelList[index] > Info.Level || info.ChallengeCountLeft <= 0 ? null : info;
+        }
+
+        /// <summary>A won fight takes a challenge and gives the level's box; a lost one costs nothing.</summary>
+        private IEnumerable<object> Answer(PVEActiveFightResultVerifyReq req)
+        {
+            int boxId;
+            ProActiveInstanceInfo info = ActiveLevel(req.PveInstanceId, req.PveLevelId, out boxId);
+            var ack = new PVEActiveFightResultVerifyAck { PveInstanceId = req.PveInstanceId, DropInfo = new ProPveFightDropInfo() };
+            var replies = new List<object> { ack };
+            if (info != null && req.SimCtx != null && req.SimCtx.Result == ProSimBattleResultType.Team0Win)
+            {
+                info.ChallengeCountLeft--;
+                _eventLevelsWon.Add(req.PveLevelId);
+                ack.DropInfo.ItemDrop.AddRange(BoxDrops(boxId));
+                replies.AddRange(Give(ack.DropInfo.ItemDrop));
+            }
+            ProActiveInstanceInfo kept = _state.Get<ActiveInstanceInfoAck>().InstanceInfo.Find(i => i.ActiveInstanceId == req.PveInstanceId);
+            ack.ChallengeCountLeft = kept == null ? 0 : kept.ChallengeCountLeft;
+            return replies;
+        }
+
+        /// <summary>A won level swept for a challenge gives its box; -1 otherwise.</summary>
+        private IEnumerable<object> Answer(ActiveInstanceSweepReq req)
+        {
+            int boxId;
+            ProActiveInstanceInfo info = ActiveLevel(req.PveInstanceId, req.PveLevelId, out boxId);
+            if (info == null || !_eventLevelsWon.Contains(req.PveLevelId))
+            {
+                return new object[] { new ActiveInstanceSweepAck { Result = -1 } };
+            }
+            info.ChallengeCountLeft--;
+            var replies = new List<object> { new ActiveInstanceSweepAck { ChallengeNumLeft = info.ChallengeCountLeft } };
+            replies.AddRange(Give(BoxDrops(boxId)));
+            return replies;
+        }
+
+        /// <summary>The daily (instance 1) or timed (instance 2) JuXianZhuang activity, when it runs now.</summary>
+        private ProJuxianzhuangActiveInfo JuxianzhuangActive(bool isDefault)
+        {
+            JuxianzhuangActiveInfoAck kept = _state.Get<JuxianzhuangActiveInfoAck>();
+            ProJuxianzhuangActiveInfo active = isDefault ? kept.DefaultActive : kept.DynamicActive;
+            long now = DateTime.Now.Ticks;
+            return active != null && active.ActiveStartTime <= now && now <= active.ActiveEndTime ? active : null;
+        }
+
+        /// <summary>The running activity with challenges left whose levels hold levelId at a level reached, or null.</summary>
+        private ProJuxianzhuangActiveInfo JuxianzhuangLevel(bool isDefault, int instanceId, int levelId, out int boxId)
+        {
+            ProJuxianzhuangActiveInfo active = JuxianzhuangActive(isDefault);
+            ConfJuxianzhuangInstanceInfo conf = instanceId == (isDefault ? 1 : 2) ? Data.GetJuxianzhuangInstanceInfo(instanceId) : null;
+            int index = conf == null ? -1 : conf.LevelList.IndexOf(levelId);
+            boxId = index < 0 ? 0 : conf.BoxIdList[index];
+            return active == null || index < 0 || conf.NeedLevelList[index] > Info.Level || active.ChallengeNumLeft <= 0 ? null : active;
+        }
+
+        private IEnumerable<object> Answer(JuxianzhuangFightResultVerifyReq req)
+        {
+            int boxId;
+            ProJuxianzhuangActiveInfo active = JuxianzhuangLevel(req.IsDefaultActive, req.JuxianzhuangInstanceId, req.PveLevelId, out boxId);
+            if (active == null || req.SimCtx == null)
+            {
+                return new object[] { new JuxianzhuangFightResultVerifyAck { Result = -1 } };
+            }
+            var ack = new JuxianzhuangFightResultVerifyAck { DropInfo = new ProPveFightDropInfo() };
+            var replies = new List<object> { ack };
+            if (req.SimCtx.Result == ProSimBattleResultType.Team0Win)
+            {
+                active.ChallengeNumLeft--;
+                _eventLevelsWon.Add(req.PveLevelId);
+                ack.DropInfo.ItemDrop.AddRange(BoxDrops(boxId));
+                replies.AddRange(Give(ack.DropInfo.ItemDrop));
+            }
+            ack.ChallengeNumLeft = active.ChallengeNumLeft;
+            return replies;
+        }
+
+        private IEnumerable<object> Answer(JuxianzhuangSweepReq req)
+        {
+            int boxId;
+            ProJuxianzhuangActiveInfo active = JuxianzhuangLevel(req.IsDefaultActive, req.InstanceId, req.LevelId, out boxId);
+            if (active == null || !_eventLevelsWon.Contains(req.LevelId))
+            {
+                return new object[] { new JuxianzhuangSweepAck { Result = -1 } };
+            }
+            active.ChallengeNumLeft--;
+            var replies = new List<object> { new JuxianzhuangSweepAck { ChallengeNumLeft = active.ChallengeNumLeft } };
+            replies.AddRange(Give(BoxDrops(boxId)));
+            return replies;
+        }
+
+        /// <summary>Refills the activity's challenges while the VIP level's refreshes last; -1 otherwise.</summary>
+        private IEnumerable<object> Answer(JuxianzhuangChallengeNumRefreshReq req)
+        {
+            ProJuxianzhuangActiveInfo active = JuxianzhuangActive(req.IsDefaultActive);
+            ConfVIPPrivilege vip = Data.GetVIPPrivilege(Info.VIPLevel);
+            if (active == null || vip == null || active.ChallengeNumSupply >= vip.JuxianzhuangChallengeRefreshCount)
+            {
+                yield return new JuxianzhuangChallengeNumRefreshAck { Result = -1 };
+                yield break;
+            }
+            active.ChallengeNumSupply++;
+            active.ChallengeNumLeft = Data.GetJuxianzhuangInstanceInfo(req.IsDefaultActive ? 1 : 2).ChallengeCount;
+            yield return new JuxianzhuangChallengeNumRefreshAck { ChallengeNumLeft = active.ChallengeNumLeft, ChallengeNumSupply = active.ChallengeNumSupply };
+        }
+    }
+}

@@ -1,0 +1,77 @@
+using System;
+using GameServerStub;
+using Quaterex.ProjectM.Core;
+using Quaterex.ProjectM.Protocol;
+using UnityEngine;
+using Xunit;
+
+namespace ProjectM.Tests
+{
+    /// <summary>
+    /// The events of the main scene's events list, entered at level 20: their levels, fights, sweeps
+    /// and the other actions of each screen.
+    /// </summary>
+    public class PveEventTests : IDisposable
+    {
+        private GameServer _server;
+
+        public void Dispose()
+        {
+            PveInstanceTests.StopScreens();
+            _server.Stop();
+        }
+
+        private static bool Shows(string text, int frames = 600)
+        {
+            return PveInstanceTests.Shows(text, frames);
+        }
+
+        private void Start(Action<Newtonsoft.Json.Linq.JObject> edit = null)
+        {
+            _server = new GameServer(AdventureTests.Player(edit));
+            TestGame.StartAndLogin(_server);
+        }
+
+        [Fact]
+        public void TheActiveInstancesLevelIsWonThenSweptAndItsExpTabShows()
+        {
+            Start();
+            AdventureTests.EnterEvent(4);
+            Assert.True(Shows("ChallengeCountValueLabel \"3\""), Engine.Show());
+            Assert.True(Engine.Click("LevelSelect3"));
+            Assert.True(Shows("Opens at level 22"), Engine.Show());
+            Assert.True(Engine.Click("Sweep/SweepButton"));
+            Assert.True(Shows("Win this level before sweeping it"), Engine.Show());
+
+            Assert.True(Engine.Click("ChuangWangBaoZangUIPrefab/PlayButton"));
+            Assert.True(Shows("Victory\nSilver x2000\nChallenges left: 2", 4000), Engine.Show());
+            Assert.True(Engine.Click("CloseButton"));
+            Assert.True(Shows("ChuangWangBaoZangUIPrefab/Sweep/SweepButton"), Engine.Show());
+            Assert.True(Engine.Click("Sweep/SweepButton"));
+            Assert.True(Shows("ChallengeCountValueLabel \"1\""), Engine.Show());
+            Assert.Equal(1, GameClient.instance.playerContext.MoneyInstanceChallengeCount);
+
+            Assert.True(Engine.Click("UnselectedPVEEventTab"));
+            Assert.True(Shows("NameLabel \"Energy Tea x1\""), Engine.Show());
+            Assert.Contains("ChallengeCountValueLabel \"3\"", Engine.Show());
+        }
+
+        [Fact]
+        public void TheJuXianZhuangActivitysLevelIsWonAndItsRefreshWaitsForAVIPLevel()
+        {
+            Start();
+            AdventureTests.EnterEvent(1);
+            Assert.True(Shows("2020-01-01 - 2099-12-31"), Engine.Show());
+            Assert.True(Engine.Click("Sweep/RefreshButton"));
+            Assert.True(Shows("No refreshes left today"), Engine.Show());
+            Assert.Empty(_server.Received.FindAll(m => m is JuxianzhuangChallengeNumRefreshReq));
+
+            Assert.True(Engine.Click("JuXianZhuangWeiRenUIPrefab/PlayButton"));
+            Assert.True(Shows("Victory\nStamina Bun x1\nGold x10\nChallenges left: 2", 4000), Engine.Show());
+            Assert.True(Engine.Click("CloseButton"));
+            Assert.True(Shows("JuXianZhuangWeiRenUIPrefab/ChallengeCountValueLabel \"2\""), Engine.Show());
+            Assert.True(Engine.Click("ReturnButton"));
+            Assert.True(Shows("PVEEventUIPrefab/EnterButton"), Engine.Show());
+        }
+    }
+}
