@@ -1,5 +1,6 @@
 // Stand-in for the game server: the events of the events list. The active instances (ActiveInstanceInfoAck)
 // and the JuXianZhuang activities (JuxianzhuangActiveInfoAck): fights, sweeps of won levels and refreshes.
+// The energy gauge (YungongJuqiInfoAck): each action fills the zhenqi slot, a full slot pays out.
 using System;
 using System.Collections.Generic;
 using Quaterex.ProjectM.Config;
@@ -132,6 +133,116 @@ namespace GameServerStub
             active.ChallengeNumSupply++;
             active.ChallengeNumLeft = Data.GetJuxianzhuangInstanceInfo(req.IsDefaultActive ? 1 : 2).ChallengeCount;
             yield return new JuxianzhuangChallengeNumRefreshAck { ChallengeNumLeft = active.ChallengeNumLeft, ChallengeNumSupply = active.ChallengeNumSupply };
+        }
+    
+        private const int YungongJuqiGainPercentInspired = 200;
+        private const int YungongJuqiGainPercentWeary = 50;
+
+        /// <summary>How many content lists the gauge has drawn: the next one is taken from there.</summary>
+        private int _yungongJuqiDraws;
+
+        private YungongJuqiInfoAck YungongJuqi
+        {
+            get { return _state.Get<YungongJuqiInfoAck>(); }
+        }
+
+        private void DrawYungongJuqiContents()
+        {
+            _yungongJuqiDraws++;
+            YungongJuqi.ContentList.Clear();
+            for (int i = 0; i < 5; i++)
+            {
+                YungongJuqi.ContentList.Add(101 + (_yungongJuqiDraws + i * 2) % 10);
+            }
+        }
+
+        /// <summary>
+        /// An action: its zhenqi (doubled or halved by the state) goes into the slot, a full slot pays
+        /// its fill as zhenqi; the action may bring a state for its rounds. 1 with no actions left,
+        /// -1 for a list out of date.
+        /// </summary>
+        private IEnumerable<object> Answer(YungongJuqiSelectContentReq req)
+        {
+            YungongJuqiInfoAck y = YungongJuqi;
+            if (y.ActiveCountLeft <= 0)
+            {
+                yield return new YungongJuqiSelectContentAck { Result = 1 };
+                yield break;
+            }
+            if (req.Index < 0 || req.Index >= y.ContentList.Count || y.ContentList[req.Index] != req.ContentId)
+            {
+                yield return new YungongJuqiSelectContentAck { Result = -1 };
+                yield break;
+            }
+            ConfYungongJuqiContentInfo content = Data.GetYungongJuqiContent(req.ContentId);
+            int percent = y.State == 3 ? YungongJuqiGainPercentInspired : y.State == 5 ? YungongJuqiGainPercentWeary : 100;
+            var ack = new YungongJuqiSelectContentAck { ZhenqiSlotAdd = content.AddZhenqiCount * percent / 100 };
+            y.ActiveCountLeft--;
+            y.ZhenqiSlotCurrValue += ack.ZhenqiSlotAdd;
+            ProCurrencyInfo zhenqi = null;
+            if (y.ZhenqiSlotCurrValue >= y.ZhenqiSlotMaxValue)
+            {
+                y.ZhenqiSlotCurrValue -= y.ZhenqiSlotMaxValue;
+                ack.Result = (int)YungongJuqiSelectContentAck.ResultCode.BOX_OVERFLOW_SUCCESS;
+                ack.ZhenqiPoint = y.ZhenqiSlotMaxValue;
+                zhenqi = AddCurrency((MoneyItemID)4, y.ZhenqiSlotMaxValue);
+            }
+            if (y.StateLeftRound > 0 && --y.StateLeftRound == 0)
+            {
+                y.State = 0;
+            }
+            ConfYungongJuqiStateInfo state = content.StateId == 0 ? null : Data.GetYungongJuqiStateInfo(content.StateId);
+            if (state != null)
+            {
+                y.State = state.PrimaryKey;
+                y.StateLeftRound = state.ExtraParam[0];
+                ack.StateChange = true;
+            }
+            DrawYungongJuqiContents();
+            ack.ActiveCountLeft = y.ActiveCountLeft;
+            ack.State = y.State;
+            ack.StateLeftRound = y.StateLeftRound;
+            ack.SelectXiulianDanStatusCount = y.SelectXiulianDanStatusCount;
+            ack.ZhenqiSlotCurrValue = y.ZhenqiSlotCurrValue;
+            ack.ZhenqiSlotMaxValue = y.ZhenqiSlotMaxValue;
+            ack.ContentIdList.AddRange(y.ContentList);
+            yield return ack;
+            if (zhenqi != null)
+            {
+                var ntf = new PlayerCurrencyInfoNtf();
+                ntf.Currency.Add(zhenqi);
+                yield return ntf;
+            }
+        }
+
+        /// <summary>A new list of actions for the gold the VIP level asks, while its refreshes last; -1 otherwise.</summary>
+        private IEnumerable<object> Answer(YungongJuqiContentRefreshReq req)
+        {
+            YungongJuqiInfoAck y = YungongJuqi;
+            ConfVIPPrivilege vip = Data.GetVIPPrivilege(Info.VIPLevel);
+            if (vip == null || y.ContentRefreshNum >= vip.YungongJuqiContentRefreshCountMax || !PayGold(vip.YungongJuqiContentRefreshCost[y.ContentRefreshNum]))
+            {
+                return new object[] { new YungongJuqiContentRefreshAck { Result = -1 } };
+            }
+            y.ContentRefreshNum++;
+            DrawYungongJuqiContents();
+            var ack = new YungongJuqiContentRefreshAck { ContentRefreshNum = y.ContentRefreshNum };
+            ack.ContentList.AddRange(y.ContentList);
+            return new object[] { ack, Money() };
+        }
+
+        /// <summary>One more action for the gold the VIP level asks, while its purchases last; -1 otherwise.</summary>
+        private IEnumerable<object> Answer(YungongJuqiActiveCountPurchaseReq req)
+        {
+            YungongJuqiInfoAck y = YungongJuqi;
+            ConfVIPPrivilege vip = Data.GetVIPPrivilege(Info.VIPLevel);
+            if (vip == null || y.ActiveCountPurchaseNum >= vip.YungongJuqiActiveCountPurchaseMaxNum || !PayGold(vip.YungongJuqiActiveCountPurchaseCost[y.ActiveCountPurchaseNum]))
+            {
+                return new object[] { new YungongJuqiActiveCountPurchaseAck { Result = -1 } };
+            }
+            y.ActiveCountPurchaseNum++;
+            y.ActiveCountLeft++;
+            return new object[] { new YungongJuqiActiveCountPurchaseAck { ActiveCountLeft = y.ActiveCountLeft, ActiveCountPurchaseNum = y.ActiveCountPurchaseNum }, Money() };
         }
     }
 }

@@ -73,5 +73,25 @@ namespace ProjectM.Tests
             Assert.True(Engine.Click("ReturnButton"));
             Assert.True(Shows("PVEEventUIPrefab/EnterButton"), Engine.Show());
         }
+    
+        [Fact]
+        public void TheEnergyGaugesActionFillsItsSlotAndBringsItsStateAndActionsAreBoughtForGold()
+        {
+            Start(p => p["Kept"]["YungongJuqiInfoAck"]["ActiveCountLeft"] = 1);
+            AdventureTests.EnterEvent(6);
+            Assert.True(Shows("YungongJuqiActionCountLabel \"1/5\""), Engine.Show());
+            Assert.True(Engine.Click("YungongJuqiAction4"));
+            Assert.True(Shows("ZhenqiSlotValueLabel \"25/100\""), Engine.Show());
+            Assert.Contains("StateNameLabel \"Inspired\"", Engine.Show());
+            Assert.Contains("YungongJuqiAction1/ZhenqiValueLabel \"30\"", Engine.Show());
+
+            Assert.True(Engine.Click("YungongJuqiAction1"));
+            Assert.True(Shows("PurchaseCostLabel \"10\""), Engine.Show());
+            int gold = GameClient.instance.playerContext.goldMoney;
+            Assert.True(Engine.Click("PurchaseActionCountConfirmButton"));
+            Assert.True(Shows("YungongJuqiActionCountLabel \"1/5\""), Engine.Show());
+            Assert.True(TestGame.FramesUntil(() => GameClient.instance.playerContext.goldMoney == gold - 10));
+            Assert.Single(_server.Received.FindAll(m => m is YungongJuqiSelectContentReq));
+        }
     }
 }

@@ -1155,6 +1155,7 @@ namespace Quaterex.ProjectM.Config
         public int ID { get { return PrimaryKey; } }
         [ProtoMember(4)] public string IconRes { get; set; }
         [ProtoMember(5)] public string Name { get; set; }
+        [ProtoMember(6)] public int StateId { get; set; }
     }
 
     [ProtoContract]

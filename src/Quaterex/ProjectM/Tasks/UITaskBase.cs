@@ -238,9 +238,19 @@ namespace Quaterex.ProjectM.Tasks
             PostUpdateDynamicDataToView();
         }
 
+        /// <summary>
+        /// Refreshes the data, then the view; when the new data needs sprites not loaded yet, they
+        /// are loaded first and the view is shown as the load completes (OnLoadResComplete).
+        /// </summary>
         protected void UpdateDynamicDataAndView()
         {
             UpdateDynamicDataCache();
+            if (IsNeedReloadDynamicRes())
+            {
+                BlockUIInput();
+                StartLoadDynamicRes(OnDynamicResLoadFinished);
+                return;
+            }
             UpdateDynamicDataToView(_storedUpdateViewParam);
         }
     }
