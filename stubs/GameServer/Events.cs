@@ -1,6 +1,7 @@
 // Stand-in for the game server: the events of the events list. The active instances (ActiveInstanceInfoAck)
 // and the JuXianZhuang activities (JuxianzhuangActiveInfoAck): fights, sweeps of won levels and refreshes.
 // The energy gauge (YungongJuqiInfoAck): each action fills the zhenqi slot, a full slot pays out.
+// The express (SFExpressInfoAck, the offered SFExpressTaskListAck): heroes sent on a task come back with its box.
 using System;
 using System.Collections.Generic;
 using Quaterex.ProjectM.Config;
@@ -243,6 +244,111 @@ namespace GameServerStub
             y.ActiveCountPurchaseNum++;
             y.ActiveCountLeft++;
             return new object[] { new YungongJuqiActiveCountPurchaseAck { ActiveCountLeft = y.ActiveCountLeft, ActiveCountPurchaseNum = y.ActiveCountPurchaseNum }, Money() };
+        }
+    
+        private SFExpressTaskListAck ExpressTasks
+        {
+            get { return _state.Get<SFExpressTaskListAck>(); }
+        }
+
+        /// <summary>The slots; a task whose time has come is done.</summary>
+        private IEnumerable<object> Answer(SFExpressInfoReq req)
+        {
+            SFExpressInfoAck kept = _state.Get<SFExpressInfoAck>();
+            kept.TaskSlotList.FindAll(s => s.State == SFExpressTaskSlotState.sfexpressSlotSealing && s.CompleteTime <= DateTime.Now.Ticks)
+                .ForEach(s => s.State = SFExpressTaskSlotState.sfexpressSlotComplete);
+            yield return kept;
+        }
+
+        /// <summary>The tasks offered to a free slot; the offer unchanged for any other slot.</summary>
+        private IEnumerable<object> Answer(SFExpressTaskListReq req)
+        {
+            yield return ExpressTasks;
+        }
+
+        /// <summary>A new offer for one of the day's free refreshes; the offer unchanged when none is left.</summary>
+        private IEnumerable<object> Answer(SFExpressRefreshReq req)
+        {
+            SFExpressTaskListAck offer = ExpressTasks;
+            if (!req.IsGoldRefresh && offer.FreeRefreshNumLeft > 0)
+            {
+                offer.FreeRefreshNumLeft--;
+                var all = new List<int>();
+                for (int id = 1; Data.GetSFExpressTaskInfo(id) != null; id++)
+                {
+                    all.Add(id);
+                }
+                int next = offer.TaskList.Count == 0 ? 0 : all.IndexOf(offer.TaskList[offer.TaskList.Count - 1]) + 1;
+                offer.TaskList.Clear();
+                for (int i = 0; i < 3 && i < all.Count; i++)
+                {
+                    offer.TaskList.Add(all[(next + i) % all.Count]);
+                }
+            }
+            var ack = new SFExpressRefreshAck { FreeRefreshNumLeft = offer.FreeRefreshNumLeft, GoldRefreshNum = offer.GoldRefreshNum };
+            ack.TaskList.AddRange(offer.TaskList);
+            yield return ack;
+        }
+
+        /// <summary>
+        /// Sends the player's free heroes on an offered task from a free slot; its stars follow the
+        /// chance they give. -1 for a slot not free, a task not offered or a hero not free.
+        /// </summary>
+        private IEnumerable<object> Answer(SFExpressTaskSlotStartReq req)
+        {
+            SFExpressInfoAck kept = _state.Get<SFExpressInfoAck>();
+            ProSFExpressTaskSlotInfo slot = kept.TaskSlotList.Find(s => s.Index == req.Index);
+            ConfSFExpressTaskInfo task = Data.GetSFExpressTaskInfo(req.TaskId);
+            List<ProCardInfo> cards = _state.Get<CardsListAck>().Cards.FindAll(c => req.CardInsId.Contains(c.InstanceId) && !c.IsSFExpress);
+            if (slot == null || slot.State != 1 || slot.TaskId != 0 || task == null || !ExpressTasks.TaskList.Contains(req.TaskId)
+                || req.CardInsId.Count == 0 || cards.Count != req.CardInsId.Count)
+            {
+                yield return new SFExpressTaskSlotStartAck { Result = -1 };
+                yield break;
+            }
+            int points = 0;
+            cards.ForEach(c => points += Data.GetCardSubStartInfo(Data.GetCardInfo(c.CardId).SubStar).SFExpressPoint);
+            int chance = task.TaskType == SFExpressTaskType.SFExpressTaskType_SpecificCard ? 100 : Math.Min(100, points * 100 / task.SubStarNeed1);
+            cards.ForEach(c => c.IsSFExpress = true);
+            ExpressTasks.TaskList.Remove(req.TaskId);
+            slot.State = SFExpressTaskSlotState.sfexpressSlotSealing;
+            slot.TaskId = req.TaskId;
+            slot.CompleteStar = chance >= 100 ? 3 : chance >= 60 ? 2 : 1;
+            slot.CompleteTime = DateTime.Now.Ticks + task.Duration * TimeSpan.TicksPerSecond;
+            slot.CardInsId.Clear();
+            slot.CardInsId.AddRange(req.CardInsId);
+            var info = new ProSFExpressTaskSlotInfo { Index = slot.Index, State = slot.State, TaskId = slot.TaskId, CompleteStar = slot.CompleteStar, CompleteTime = slot.CompleteTime };
+            info.CardInsId.AddRange(slot.CardInsId);
+            yield return new SFExpressTaskSlotStartAck { Info = info };
+        }
+
+        /// <summary>
+        /// A task whose time has come: its box, once per star, and the heroes back; -1 before.
+        /// </summary>
+        private IEnumerable<object> Answer(SFExpressTaskSlotEndReq req)
+        {
+            ProSFExpressTaskSlotInfo slot = _state.Get<SFExpressInfoAck>().TaskSlotList.Find(s => s.Index == req.Index);
+            if (slot == null || slot.TaskId == 0 || slot.CompleteTime > DateTime.Now.Ticks)
+            {
+                yield return new SFExpressTaskSlotEndAck { Result = -1, Index = req.Index };
+                yield break;
+            }
+            var drops = new List<ProDropItemInfo>();
+            for (int i = 0; i < slot.CompleteStar; i++)
+            {
+                drops.AddRange(BoxDrops(Data.GetSFExpressTaskInfo(slot.TaskId).BoxId));
+            }
+            _state.Get<CardsListAck>().Cards.FindAll(c => slot.CardInsId.Contains(c.InstanceId)).ForEach(c => c.IsSFExpress = false);
+            slot.State = 1;
+            slot.TaskId = 0;
+            slot.CompleteStar = 1;
+            slot.CompleteTime = 0;
+            slot.CardInsId.Clear();
+            yield return new SFExpressTaskSlotEndAck { Index = req.Index };
+            foreach (object reply in Give(drops))
+            {
+                yield return reply;
+            }
         }
     }
 }

@@ -93,5 +93,33 @@ namespace ProjectM.Tests
             Assert.True(TestGame.FramesUntil(() => GameClient.instance.playerContext.goldMoney == gold - 10));
             Assert.Single(_server.Received.FindAll(m => m is YungongJuqiSelectContentReq));
         }
+    
+        [Fact]
+        public void TheExpressSendsHeroesOnATaskAndTheyComeBackWithItsRewardWhenItsTimeIsUp()
+        {
+            Start();
+            AdventureTests.EnterEvent(0);
+            Assert.True(Shows("SlotItemTemplate0/TextLabel \"Slot 1: free\""), Engine.Show());
+            Assert.True(Engine.Click("SlotItemTemplate0/ActionButton"));
+            Assert.True(Shows("TaskItemTemplate0/TextLabel \"Tea for the Ferry (1s)\""), Engine.Show());
+            Assert.True(Engine.Click("TaskItemTemplate0"));
+            Assert.True(Shows("StartButton button=off"), Engine.Show());
+            Assert.True(Engine.Click("CardItemTemplate0"));
+            Assert.True(Shows("PredictLabel \"66%\""), Engine.Show());
+            Assert.True(Engine.Click("StartButton"));
+            Assert.True(Shows("SlotItemTemplate0/ActionButton/ActionLabel \"Wait\""), Engine.Show());
+            Assert.True(Engine.Click("SlotItemTemplate0/ActionButton"));
+            Assert.True(Shows("The heroes are still on the road"), Engine.Show());
+            Assert.True(GameClient.instance.playerContext.clientCardInfoList[0].IsInSFExpress);
+
+            // The client's server clock moves once a second.
+            System.Threading.Thread.Sleep(2100);
+            Engine.RunFrames(2);
+            int money = GameClient.instance.playerContext.gameMoney;
+            Assert.True(Engine.Click("SlotItemTemplate0/ActionButton"));
+            Assert.True(Shows("SlotItemTemplate0/TextLabel \"Slot 1: free\""), Engine.Show());
+            Assert.True(TestGame.FramesUntil(() => GameClient.instance.playerContext.gameMoney == money + 2 * 1500));
+            Assert.False(GameClient.instance.playerContext.clientCardInfoList[0].IsInSFExpress);
+        }
     }
 }

@@ -971,6 +971,10 @@ namespace Quaterex.ProjectM.Config
         [ProtoMember(1)] public int PrimaryKey { get; set; }
         [ProtoMember(2)] public int SubStarNeed1 { get; set; }
         [ProtoMember(3)] public SFExpressTaskType TaskType { get; set; }
+        [ProtoMember(4)] public string Name { get; set; }
+        [ProtoMember(5)] public string Desc { get; set; }
+        [ProtoMember(6)] public int Duration { get; set; }
+        [ProtoMember(7)] public int BoxId { get; set; }
     }
 
     [ProtoContract]

@@ -383,6 +383,7 @@ namespace Quaterex.ProjectM.Config
     public enum SFExpressTaskType
     {
         SFExpressTaskType_SpecificCard = 0,
+        SFExpressTaskType_SubStar = 1,
     }
 
     public enum CheckerboardType

@@ -1,5 +1,6 @@
 using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.Protocol;
+using System.Collections.Generic;
 
 namespace Quaterex.ProjectM.Tasks
 {
@@ -302,6 +303,141 @@ namespace Quaterex.ProjectM.Tasks
                 return;
             }
             isSuccess = true;
+            Stop();
+        }
+    }
+
+    public class SFExpressTaskListReqNetTask : NetworkTransactionTask
+    {
+        private int _index;
+
+        public SFExpressTaskListReqNetTask(int index) : base(typeof(SFExpressTaskListReqNetTask).Name)
+        {
+            _index = index;
+        }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnSFExpressTaskListAck += OnSFExpressTaskListAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnSFExpressTaskListAck -= OnSFExpressTaskListAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnSFExpressTaskListReq(_index);
+        }
+
+        void OnSFExpressTaskListAck(SFExpressTaskListAck ack)
+        {
+            isSuccess = true;
+            Stop();
+        }
+    }
+
+    public class SFExpressRefreshReqNetTask : NetworkTransactionTask
+    {
+        public SFExpressRefreshReqNetTask() : base(typeof(SFExpressRefreshReqNetTask).Name) { }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnSFExpressRefreshAck += OnSFExpressRefreshAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnSFExpressRefreshAck -= OnSFExpressRefreshAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnSFExpressRefreshReq(false);
+        }
+
+        void OnSFExpressRefreshAck(SFExpressRefreshAck ack)
+        {
+            isSuccess = true;
+            Stop();
+        }
+    }
+
+    public class SFExpressTaskSlotStartReqNetTask : NetworkTransactionTask
+    {
+        private int _index;
+        private int _taskId;
+        private List<ulong> _cards;
+
+        public SFExpressTaskSlotStartReqNetTask(int index, int taskId, List<ulong> cards) : base(typeof(SFExpressTaskSlotStartReqNetTask).Name)
+        {
+            _index = index;
+            _taskId = taskId;
+            _cards = cards;
+        }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnSFExpressTaskSlotStartAck += OnSFExpressTaskSlotStartAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnSFExpressTaskSlotStartAck -= OnSFExpressTaskSlotStartAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnSFExpressTaskSlotStartReq(_index, _taskId, _cards);
+        }
+
+        void OnSFExpressTaskSlotStartAck(SFExpressTaskSlotStartAck ack)
+        {
+            isSuccess = ack.Result == 0;
+            Stop();
+        }
+    }
+
+    public class SFExpressTaskSlotEndReqNetTask : NetworkTransactionTask
+    {
+        private int _index;
+
+        public SFExpressTaskSlotEndReqNetTask(int index) : base(typeof(SFExpressTaskSlotEndReqNetTask).Name)
+        {
+            _index = index;
+        }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnSFExpressTaskSlotEndAck += OnSFExpressTaskSlotEndAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnSFExpressTaskSlotEndAck -= OnSFExpressTaskSlotEndAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnSFExpressTaskSlotEndReq(_index);
+        }
+
+        void OnSFExpressTaskSlotEndAck(SFExpressTaskSlotEndAck ack)
+        {
+            isSuccess = ack.Result == 0;
             Stop();
         }
     }
