@@ -2,8 +2,14 @@
 // and the JuXianZhuang activities (JuxianzhuangActiveInfoAck): fights, sweeps of won levels and refreshes.
 // The energy gauge (YungongJuqiInfoAck): each action fills the zhenqi slot, a full slot pays out.
 // The express (SFExpressInfoAck, the offered SFExpressTaskListAck): heroes sent on a task come back with its box.
+// The rob (KongfuFragmentListAck, the robbers in KongfuRobPlayerListAck): a fight the server plays out may win a piece.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Quaterex.ProjectM.BattleSimulater;
+using Quaterex.ProjectM.Core;
+using Quaterex.ProjectM.LogicData;
 using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.Protocol;
 
@@ -348,6 +354,130 @@ namespace GameServerStub
             foreach (object reply in Give(drops))
             {
                 yield return reply;
+            }
+        }
+    
+        private const int RobWinGameMoney = 500;
+        private const int RobLoseGameMoney = 100;
+
+        /// <summary>The piece being robbed and the robbers last offered for it.</summary>
+        private int _robKongfuId;
+        private int _robPieceIndex;
+        private int _robRefreshes;
+        private readonly List<ProKongfuRobPlayerInfo> _robbers = new List<ProKongfuRobPlayerInfo>();
+
+        /// <summary>Offers three robbers of the kept ones, each refresh from the next.</summary>
+        private KongfuRobPlayerListAck OfferRobbers()
+        {
+            List<ProKongfuRobPlayerInfo> all = _state.Get<KongfuRobPlayerListAck>().PlayerList;
+            _robbers.Clear();
+            for (int i = 0; i < 3 && i < all.Count; i++)
+            {
+                _robbers.Add(all[(_robRefreshes + i) % all.Count]);
+            }
+            var ack = new KongfuRobPlayerListAck();
+            ack.PlayerList.AddRange(_robbers);
+            return ack;
+        }
+
+        /// <summary>The robbers holding a piece of a martial art; -1 for no such piece.</summary>
+        private IEnumerable<object> Answer(KongfuRobPlayerListReq req)
+        {
+            ConfKongfu kongfu = Data.GetKongfuInfo(req.KongfuId);
+            if (kongfu == null || req.KongfuFragmentIndex < 0 || req.KongfuFragmentIndex >= kongfu.CombineCount)
+            {
+                yield return new KongfuRobPlayerListAck { Result = -1 };
+                yield break;
+            }
+            _robKongfuId = req.KongfuId;
+            _robPieceIndex = req.KongfuFragmentIndex;
+            yield return OfferRobbers();
+        }
+
+        /// <summary>Other robbers for the same piece; -1 before a piece is chosen.</summary>
+        private IEnumerable<object> Answer(KongfuRobRefreshReq req)
+        {
+            if (_robKongfuId == 0)
+            {
+                yield return new KongfuRobPlayerListAck { Result = -1 };
+                yield break;
+            }
+            _robRefreshes++;
+            yield return OfferRobbers();
+        }
+
+        /// <summary>
+        /// Fights an offered robber: the server plays the fight out from its seed (the client plays
+        /// the same); a win gives the piece and more silver. -1 for a robber not offered.
+        /// </summary>
+        private IEnumerable<object> Answer(KognfuRobPVPFightReq req)
+        {
+            if (_robKongfuId == 0 || req.Index >= _robbers.Count)
+            {
+                yield return new KognfuRobPVPFightAck { Result = -1 };
+                yield break;
+            }
+            var fight = new ProPVPFightInfo { RandomSeed = new Random().Next(1, int.MaxValue) };
+            fight.Team0.AddRange(_state.Get<CardBattleTeamInfoAck>().Cards);
+            fight.Team1.AddRange(_robbers[(int)req.Index].Team);
+            bool won = Team0Wins(fight);
+            var drop = new ProPVPFightDropInfo { GameMoney = won ? RobWinGameMoney : RobLoseGameMoney };
+            Info.GameMoney += drop.GameMoney;
+            KongfuFragmentListAck pieces = _state.Get<KongfuFragmentListAck>();
+            ProKongfuFragmentInfo kongfu = pieces.Fragment.Find(f => f.KongfuId == _robKongfuId);
+            if (won)
+            {
+                drop.RandomDrop.Add(new ProDropItemInfo { Type = (int)ItemType.KongfuFragment, Id = _robKongfuId, Num = 1 });
+                if (kongfu == null)
+                {
+                    pieces.Fragment.Add(kongfu = new ProKongfuFragmentInfo { KongfuId = _robKongfuId });
+                }
+                ProKongfuFragmentSlotInfo piece = kongfu.Fragment.Find(f => f.Index == _robPieceIndex);
+                if (piece == null)
+                {
+                    kongfu.Fragment.Add(piece = new ProKongfuFragmentSlotInfo { Index = _robPieceIndex });
+                }
+                piece.Num++;
+            }
+            _robKongfuId = 0;
+            _robbers.Clear();
+            yield return new KognfuRobPVPFightAck { AvoidFightEndTime = pieces.AvoidFightEndTime, FightInfo = fight, DropInfo = drop };
+            yield return Money();
+            if (won)
+            {
+                yield return new KongfuFragmentUpdateNtf { Fragment = kongfu };
+            }
+        }
+
+        /// <summary>Plays a server-decided fight out the way the client's PvpBattleTask does.</summary>
+        private static bool Team0Wins(ProPVPFightInfo fight)
+        {
+            if (LogicDataHelper.ConfigDataLoader == null)
+            {
+                LogicDataHelper.ConfigDataLoader = Data;
+            }
+            if (BattleBase.ProcessDataLoader == null)
+            {
+                BattleBase.ProcessDataLoader = new ClientProcessDataLoader(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ProcessData.json")));
+            }
+            var team0 = new PlayerBattleTeamInfo();
+            var team1 = new PlayerBattleTeamInfo();
+            PlayerContext.InitTeamInfoFromSlotInfo(team0, fight.Team0);
+            PlayerContext.InitTeamInfoFromSlotInfo(team1, fight.Team1);
+            var battle = new PvpBattle(ConstDefine.BattleTickFrameTime, fight.RandomSeed, new PvpBattleSimCtx(), DispatchProxy.Create<IPvpBattleListener, Unheard>(), team0, team1);
+            for (int frame = 0; frame < 100000 && !battle.IsBattleEnd; frame++)
+            {
+                battle.TickFrame();
+            }
+            return battle.IsBattleEnd && battle.SimCtx.WinTeam == ProSimBattleResultType.Team0Win;
+        }
+
+        /// <summary>A fight no one watches.</summary>
+        public class Unheard : DispatchProxy
+        {
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                return null;
             }
         }
     }

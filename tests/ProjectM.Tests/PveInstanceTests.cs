@@ -28,7 +28,7 @@ namespace ProjectM.Tests
         {
             foreach (string name in new[] { "PveBattleResultTask", "PveInstanceLevelsBoxRewardUITask", "PveInstanceLevelsTask", "PveInstanceTask",
                 "AdventureBonusBoxRewardUITask", "GetItemUITask", "AdventureUITask", "ChuangWangBaoZangUITask", "JuXianZhuangWeiRenUITask",
-                "KongfuRobUITask", "KongfuRobBattleResultTask", "SFExpressageUITask", "YungongJuqiUITask", "PVEEventUITask" })
+                "PvpBattleTask", "KongfuRobUITask", "SFExpressageUITask", "YungongJuqiUITask", "PVEEventUITask" })
             {
                 UITaskManager.Instance.StopUITask(name);
             }

@@ -20,6 +20,8 @@ namespace Quaterex.ProjectM.Protocol
         public const int CMD = 1189;
         [ProtoMember(1)] public int Result { get; set; }
         [ProtoMember(2)] public long AvoidFightEndTime { get; set; }
+        [ProtoMember(3)] public ProPVPFightInfo FightInfo { get; set; }
+        [ProtoMember(4)] public ProPVPFightDropInfo DropInfo { get; set; }
     }
     [ProtoContract]
     public class KognfuRobPVPFightReq
@@ -129,6 +131,8 @@ namespace Quaterex.ProjectM.Protocol
     public class KongfuRobPlayerListAck
     {
         public const int CMD = 1207;
+        [ProtoMember(1)] public int Result { get; set; }
+        [ProtoMember(2)] public List<ProKongfuRobPlayerInfo> PlayerList { get; } = new List<ProKongfuRobPlayerInfo>();
     }
     [ProtoContract]
     public class KongfuRobPlayerListReq
@@ -178,6 +182,13 @@ namespace Quaterex.ProjectM.Protocol
         public const int CMD = 1215;
         [ProtoMember(1)] public uint BattleTeamSlotIndex { get; set; }
         [ProtoMember(2)] public uint KongfuSlotIndex { get; set; }
+    }
+    [ProtoContract]
+    public class ProKongfuRobPlayerInfo
+    {
+        [ProtoMember(1)] public string Name { get; set; }
+        [ProtoMember(2)] public int Level { get; set; }
+        [ProtoMember(3)] public List<ProBattleSlotInfo> Team { get; } = new List<ProBattleSlotInfo>();
     }
     [ProtoContract]
     public class ProKongfuFragmentInfo

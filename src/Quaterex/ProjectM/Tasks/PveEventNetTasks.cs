@@ -441,4 +441,115 @@ namespace Quaterex.ProjectM.Tasks
             Stop();
         }
     }
+
+    public class KongfuFragmentListReqNetTask : NetworkTransactionTask
+    {
+        public KongfuFragmentListReqNetTask() : base(typeof(KongfuFragmentListReqNetTask).Name) { }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnKongfuFragmentListAck += OnKongfuFragmentListAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnKongfuFragmentListAck -= OnKongfuFragmentListAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnKongfuFragmentListReq();
+        }
+
+        void OnKongfuFragmentListAck(KongfuFragmentListAck ack)
+        {
+            isSuccess = true;
+            Stop();
+        }
+    }
+
+    /// <summary>The robbers holding a fragment (kongfuId given), or a new list of them (no kongfuId).</summary>
+    public class KongfuRobPlayerListReqNetTask : NetworkTransactionTask
+    {
+        private int _kongfuId;
+        private int _fragmentIndex;
+        public KongfuRobPlayerListAck Ack;
+
+        public KongfuRobPlayerListReqNetTask(int kongfuId = 0, int fragmentIndex = 0) : base(typeof(KongfuRobPlayerListReqNetTask).Name)
+        {
+            _kongfuId = kongfuId;
+            _fragmentIndex = fragmentIndex;
+        }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnKongfuRobPlayerListAck += OnKongfuRobPlayerListAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnKongfuRobPlayerListAck -= OnKongfuRobPlayerListAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            if (_kongfuId != 0)
+            {
+                GameClient.instance.playerContext.OnKongfuRobPlayerListReq(_kongfuId, _fragmentIndex);
+            }
+            else
+            {
+                GameClient.instance.playerContext.OnKongfuRobRefreshReq();
+            }
+        }
+
+        void OnKongfuRobPlayerListAck(KongfuRobPlayerListAck ack)
+        {
+            Ack = ack;
+            isSuccess = ack.Result == 0;
+            Stop();
+        }
+    }
+
+    public class KongfuRobPVPFightReqNetTask : NetworkTransactionTask
+    {
+        private uint _index;
+        public KognfuRobPVPFightAck Ack;
+
+        public KongfuRobPVPFightReqNetTask(uint index) : base(typeof(KongfuRobPVPFightReqNetTask).Name)
+        {
+            _index = index;
+        }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnKongfuRobPVPFightAck += OnKongfuRobPVPFightAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnKongfuRobPVPFightAck -= OnKongfuRobPVPFightAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnKognfuRobPVPFightReq(_index);
+        }
+
+        void OnKongfuRobPVPFightAck(KognfuRobPVPFightAck ack)
+        {
+            Ack = ack;
+            isSuccess = ack.Result == 0;
+            Stop();
+        }
+    }
 }
