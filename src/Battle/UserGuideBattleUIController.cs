@@ -16,10 +16,10 @@ public class UserGuideBattleUIController : UIControllerBase
     }
 
     public GameObject XiaomanDialog;
-    public UILabel XiaomanText;
+    [AutoBind("XiaomanDialog/XiaomanText")] public UILabel XiaomanText;
     public GameObject TouchGuide;
-    public GameObject TouchFrom;
-    public GameObject TouchTo;
+    [AutoBind("TouchGuide/TouchFrom")] public GameObject TouchFrom;
+    [AutoBind("TouchGuide/TouchTo")] public GameObject TouchTo;
 
     public GuideType currentGuideType { get; private set; }
     public int xiaomanId { get; private set; }
@@ -29,6 +29,8 @@ public class UserGuideBattleUIController : UIControllerBase
     void Awake()
     {
         UIEventListener.Get(XiaomanDialog).onClick = go => { if (EventOnGuideEnd != null) EventOnGuideEnd(); };
+        XiaomanDialog.SetActive(false);
+        TouchGuide.SetActive(false);
     }
 
     public void ShowXiaomanGuide(int id, Vector3 position)

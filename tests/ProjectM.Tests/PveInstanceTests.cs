@@ -42,8 +42,8 @@ namespace ProjectM.Tests
         private static void OpenChapterOne()
         {
             Assert.True(Engine.Click("PVEButton"));
-            Assert.True(Shows("ChapterItemTemplate0/StarLabel \"3/18\""), Engine.Show());
-            Assert.True(Engine.Click("ChapterItemTemplate0"));
+            Assert.True(Shows("ChapterItemTemplate1/StarLabel \"3/18\""), Engine.Show());
+            Assert.True(Engine.Click("ChapterItemTemplate1"));
             Assert.True(Shows("PveInstanceLevelsUIPrefab/StarLabel \"3/9\""), Engine.Show());
         }
 

@@ -7,7 +7,8 @@ namespace Assets.Scripts.Core
 {
     /// <summary>
     /// The assets a battle shows: the models of the team's cards and of every wave's monsters,
-    /// and the effects of the cards' active skills.
+    /// and the effects of the cards' active skills and of the bufs their skills, their passive
+    /// skills and the team bring.
     /// </summary>
     public static class BattleResouceFilter
     {
@@ -22,8 +23,11 @@ namespace Assets.Scripts.Core
                 if (skill != null)
                 {
                     res.AddRange(new[] { skill.CastingStartEffect, skill.CastingStartEffectSlave, skill.CastingEffect, skill.FallingObjectEffect, skill.OnHitEffect });
+                    skill.BufIdList.ForEach(id => AddBufEffects(loader, id, res));
                 }
+                card.ConfPassiveSkillInfoList.ForEach(passive => AddBufEffects(loader, passive == null ? 0 : passive.BufId, res));
             }
+            team.ExtraBufList.ForEach(id => AddBufEffects(loader, id, res));
             foreach (int waveId in loader.GetBattleInfo(battleId).WaveIdList)
             {
                 foreach (int waveMonsterId in loader.GetBattleWaveInfo(waveId).WaveMonsterIdList)
@@ -34,6 +38,21 @@ namespace Assets.Scripts.Core
             }
             res.RemoveAll(string.IsNullOrEmpty);
             return res;
+        }
+
+        /// <summary>A buf's effects, and those of the buf it brings.</summary>
+        private static void AddBufEffects(ClientConfigDataLoader loader, int bufId, List<string> res)
+        {
+            ConfBufInfo buf = loader.GetBufInfo(bufId);
+            if (buf != null)
+            {
+                res.Add(buf.AttachingEffectRes);
+                res.Add(buf.AttachStartEffectRes);
+                if (buf.AttachBufId != bufId)
+                {
+                    AddBufEffects(loader, buf.AttachBufId, res);
+                }
+            }
         }
     }
 }

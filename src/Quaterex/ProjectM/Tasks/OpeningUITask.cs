@@ -3,7 +3,8 @@ using System.Collections.Generic;
 namespace Quaterex.ProjectM.Tasks
 {
     /// <summary>
-    /// The opening a new player sees once after the first login; closing it enters the main scene.
+    /// The opening a new player sees once after the first login; closing it plays the opening fight
+    /// (DemoPvpBattleTask), which enters the main scene as it ends.
     /// </summary>
     public class OpeningUITask : CommonScreenUITask
     {
@@ -12,7 +13,7 @@ namespace Quaterex.ProjectM.Tasks
             _returnAction = () =>
             {
                 Stop();
-                UITaskManager.Instance.StartUITask<MainSceneUITask>(typeof(MainSceneUITask).Name, mainTask => mainTask.SetupForStart(true));
+                UITaskManager.Instance.StartUITask<DemoPvpBattleTask>(typeof(DemoPvpBattleTask).Name, demoTask => demoTask.SetupForStart());
             };
         }
 

@@ -12,12 +12,14 @@ namespace Quaterex.ProjectM.Tasks
     /// A chapter's levels by difficulty, with stars, locks and the star boxes. Clicking the selected
     /// level again, or the fight button, starts its battle; a level of three stars can be swept, a
     /// level whose challenges are used can be refreshed for gold; a box shows its reward and opens.
+    /// While a user guide at this screen names UserGuidePveBattleTask, the fight is that guided one.
     /// </summary>
     public class PveInstanceLevelsTask : UITaskBase
     {
         private int _instanceId;
         private int _levelId;
         private string _difficulty;
+        private bool _isGuideBattle;
 
         public PveInstanceLevelsTask() : base(typeof(PveInstanceLevelsTask).Name)
         {
@@ -138,6 +140,13 @@ namespace Quaterex.ProjectM.Tasks
                 fragments.Add(isFragment);
             }
             _ctrl.SetSelectedLevel(level, names, sprites, fragments);
+
+            ConfUserGuideData guide = UserGuideUITask.QueryUserGuide(UserGuideUITask.GetLocationByUITaskName(typeof(PveInstanceLevelsTask).Name));
+            _isGuideBattle = guide != null && guide.Param == typeof(UserGuidePveBattleTask).Name;
+            if (guide != null && guide.IsActivateByUILoading)
+            {
+                UserGuideUITask.LaunchUserGuide(guide, null, BlockUIInput, UnblockUIInput);
+            }
         }
 
         /// <summary>
@@ -211,6 +220,11 @@ namespace Quaterex.ProjectM.Tasks
             }
             PMCommonUtility.PlaySoundWithID("FunctionButton");
             Stop();
+            if (_isGuideBattle)
+            {
+                UITaskManager.Instance.StartUITask<UserGuidePveBattleTask>(typeof(UserGuidePveBattleTask).Name, task => task.SetupForStart(instance, difficulty, level));
+                return;
+            }
             UITaskManager.Instance.StartUITask<PveBattleTask>(typeof(PveBattleTask).Name, task => task.SetupForStart(instance, difficulty, level));
         }
 

@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using GameServerStub;
+using Quaterex.ProjectM.Protocol;
+using UnityEngine;
+using Xunit;
+
+namespace ProjectM.Tests
+{
+    /// <summary>
+    /// The scripted battles from their starts: the opening fight of a first login and the guided
+    /// battles of the prologue.
+    /// </summary>
+    public class GuideAndDemoBattleTests : IDisposable
+    {
+        private GameServer _server;
+
+        public void Dispose()
+        {
+            PveInstanceTests.StopScreens();
+            Quaterex.ProjectM.Tasks.UITaskManager.Instance.StopUITask("CardSelectUITask");
+            _server.Stop();
+        }
+
+        [Fact]
+        public void AFirstLoginPlaysTheOpeningFightWithItsStoriesAndThenEntersTheMainScene()
+        {
+            _server = new GameServer(AdventureTests.Player(p =>
+            {
+                p["PlayerInfo"]["Level"] = 1;
+                p["PlayerInfo"]["Exp"] = 0;
+                p["PlayerInfo"]["LastUserGuideId"] = 0;
+            }));
+            TestGame.StartAndLogin(_server);
+            Assert.True(PveInstanceTests.Shows("OpeningUI/CloseButton"), Engine.Show());
+            Assert.True(Engine.Click("OpeningUI/CloseButton"));
+            Assert.True(PveInstanceTests.Shows("The escort of Captain Lei is ambushed"), Engine.Show());
+            Assert.True(Engine.Click("StoryBoard/ConfirmButton"));
+            Assert.True(PveInstanceTests.Shows("Hold the line!"), Engine.Show());
+            Assert.True(Engine.Click("StoryBoard/ConfirmButton"));
+
+            Assert.True(PveInstanceTests.Shows("A stranger in grey", 3000), Engine.Show());
+            Assert.Contains("DemoPvpBattleUI/Damage_", Engine.Show());
+            Assert.True(Engine.Click("StoryBoard/ConfirmButton"));
+            Assert.True(PveInstanceTests.Shows("CardSelectUI", 3000), Engine.Show());
+            Assert.DoesNotContain("DemoPvpBattleUI", Engine.Show());
+        }
+
+        [Fact]
+        public void TheProloguesGuideTurnsItsFightIntoTheGuidedBattleWhichWaitsForTheAskedButton()
+        {
+            _server = new GameServer(AdventureTests.Player(p =>
+            {
+                p["PlayerInfo"]["LastUserGuideId"] = 12;
+                p["Kept"]["InstanceInfoAck"]["Chapters"][2]["EasyLevelInfo"][2] = JToken(new { IsLock = false, IsCompleted = false, StarNum = 0 });
+            }));
+            TestGame.StartAndLogin(_server);
+            Assert.True(Engine.Click("PVEButton"));
+            Assert.True(PveInstanceTests.Shows("ChapterItemTemplate0/NameLabel \"Prologue: The Road Begins\""), Engine.Show());
+            Assert.True(Engine.Click("ChapterItemTemplate0"));
+            Assert.True(PveInstanceTests.Shows("UserGuideUI/ContentLabel \"Xiaoman: your heroes can fight on their own."), Engine.Show());
+            Assert.True(Engine.Click("UserGuideUI/CloseButton"));
+            Assert.True(Engine.Click("FightButton"));
+
+            Assert.True(PveInstanceTests.Shows("UserGuideBattle_UI/XiaomanDialog", 3000), Engine.Show());
+            Assert.True(Engine.Click("XiaomanDialog"));
+            Engine.RunFrames(300);
+            Assert.DoesNotContain("PveBattleResult", Engine.Show());
+            Assert.True(Engine.Click("AutoButton"));
+            Assert.True(PveInstanceTests.Shows("Let Them Fight (Easy)\nStars: 3\nVictory", 4000), Engine.Show());
+            Assert.Contains(_server.Received, m => m is UserGuideReq && ((UserGuideReq)m).UserGuideId == 13);
+        }
+
+        private static Newtonsoft.Json.Linq.JToken JToken(object value)
+        {
+            return Newtonsoft.Json.Linq.JToken.FromObject(value);
+        }
+    }
+}
