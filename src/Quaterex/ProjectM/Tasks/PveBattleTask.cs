@@ -379,7 +379,7 @@ namespace Quaterex.ProjectM.Tasks
         protected override void OnStop()
 		{
 			// WinTeam 0 is the player team (team 0 is the one given skill buttons). Any other
-			// value is logged as a failure.
+			// value, or a fight quit before its end, is logged as a failure.
 			if (currBattle.IsBattleEnd && currBattle.SimCtx.WinTeam == 0)
 			{
                 DataEyeManger.instance.LevelComplete(_confLevel.Name);
