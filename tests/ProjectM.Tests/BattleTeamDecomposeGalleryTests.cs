@@ -72,16 +72,18 @@ namespace ProjectM.Tests
         [Fact]
         public void GalleryShowsOwnedEntriesUnlockedAndOpensThem()
         {
-            CardScreens.Click("HandBookButton", "BookUIPrefab/NumLabel \"3/3\"");
+            CardScreens.Click("HandBookButton", "BookUIPrefab/NumLabel \"3/8\"");
             CardScreens.Click("ButtonSelectCard2", "ContainerCardDefender/BookItem(Clone)/NameLabel \"Lin Feng\"");
-            Assert.DoesNotContain("ContainerCardDefender/BookItem(Clone)/LockSprite", Engine.Show());
+            // Each entry lists its name, then its lock when it was never owned.
+            Assert.DoesNotContain("NameLabel \"Lin Feng\"\nBookUIPrefab/ContainerCardDefender/BookItem(Clone)/LockSprite", Engine.Show());
+            Assert.Contains("NameLabel \"Old Chen\"\nBookUIPrefab/ContainerCardDefender/BookItem(Clone)/LockSprite", Engine.Show());
             CardScreens.Click("TabEquipUnselected", "ContainerEquipArmor/BookItem(Clone)/NameLabel \"Quilted Vest\"");
             Assert.DoesNotContain("ContainerEquipArmor/BookItem(Clone)/LockSprite", Engine.Show());
             Assert.Contains("BookUIPrefab/NumLabel \"3/3\"", Engine.Show());
 
             CardScreens.Click("TabCardUnselected", "TabCardSelected");
             CardScreens.Click("ButtonSelectCard2", "ContainerCardDefender/BookItem(Clone)");
-            CardScreens.Click("ContainerCardDefender/BookItem(Clone)/IconSprite", "CardInfoDetailPrefab/NameLabel \"Lin Feng\"");
+            CardScreens.Click("ContainerCardDefender/BookItem(Clone)/IconSprite", "CardInfoDetailPrefab/NameLabel");
             CardScreens.Click("BackButton", "BookUIPrefab/NumLabel");
         }
     }

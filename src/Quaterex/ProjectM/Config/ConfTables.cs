@@ -28,6 +28,12 @@ namespace Quaterex.ProjectM.Config
     public class ConfActiveInstanceInfo
     {
         [ProtoMember(1)] public int PrimaryKey { get; set; }
+        [ProtoMember(2)] public string Name { get; set; }
+        [ProtoMember(3)] public string Desc { get; set; }
+        [ProtoMember(4)] public List<int> LevelList { get; set; } = new List<int>();
+        [ProtoMember(5)] public List<int> NeedLevelList { get; set; } = new List<int>();
+        [ProtoMember(6)] public List<int> BoxIdList { get; set; } = new List<int>();
+        [ProtoMember(7)] public int ChallengeCount { get; set; }
     }
 
     [ProtoContract]
@@ -49,6 +55,7 @@ namespace Quaterex.ProjectM.Config
         [ProtoMember(14)] public int TargetParam2 { get; set; }
         [ProtoMember(15)] public int TargetParam3 { get; set; }
         [ProtoMember(16)] public ActiveSkillTargetType TargetType { get; set; }
+        [ProtoMember(17)] public List<int> BufIdList { get; set; } = new List<int>();
     }
 
     [ProtoContract]
@@ -68,6 +75,8 @@ namespace Quaterex.ProjectM.Config
         [ProtoMember(4)] public string BattleVictoryRes { get; set; }
         [ProtoMember(5)] public string Desc { get; set; }
         [ProtoMember(6)] public string RewardBufDesc { get; set; }
+        [ProtoMember(7)] public int BoxId { get; set; }
+        [ProtoMember(8)] public int RewardHonour { get; set; }
     }
 
     [ProtoContract]
@@ -86,6 +95,8 @@ namespace Quaterex.ProjectM.Config
         [ProtoMember(2)] public List<int> Content { get; set; } = new List<int>();
         public int ID { get { return PrimaryKey; } }
         [ProtoMember(3)] public string Name { get; set; }
+        [ProtoMember(4)] public int PveLevelId { get; set; }
+        [ProtoMember(5)] public int MonsterLevel { get; set; }
     }
 
     [ProtoContract]
@@ -192,6 +203,11 @@ namespace Quaterex.ProjectM.Config
         [ProtoMember(2)] public string AttachingEffectRes { get; set; }
         [ProtoMember(3)] public string AttachStartEffectRes { get; set; }
         [ProtoMember(4)] public bool SkinCollorRGB { get; set; }
+        [ProtoMember(5)] public int AttachBufId { get; set; }
+        [ProtoMember(6)] public BufType BufType { get; set; }
+        [ProtoMember(7)] public int Duration { get; set; }
+        [ProtoMember(8)] public int Interval { get; set; }
+        [ProtoMember(9)] public int Value { get; set; }
     }
 
     [ProtoContract]
@@ -601,6 +617,13 @@ namespace Quaterex.ProjectM.Config
     public class ConfJuxianzhuangInstanceInfo
     {
         [ProtoMember(1)] public int PrimaryKey { get; set; }
+        [ProtoMember(2)] public string Name { get; set; }
+        [ProtoMember(3)] public string Desc { get; set; }
+        [ProtoMember(4)] public List<int> LevelList { get; set; } = new List<int>();
+        [ProtoMember(5)] public List<int> NeedLevelList { get; set; } = new List<int>();
+        [ProtoMember(6)] public List<int> BoxIdList { get; set; } = new List<int>();
+        [ProtoMember(7)] public List<int> MonsterLevelList { get; set; } = new List<int>();
+        [ProtoMember(8)] public int ChallengeCount { get; set; }
     }
 
     [ProtoContract]
@@ -825,6 +848,7 @@ namespace Quaterex.ProjectM.Config
         [ProtoMember(4)] public string SkillLockIcon { get; set; }
         [ProtoMember(5)] public string SkillName { get; set; }
         [ProtoMember(6)] public string SkillUnlockIcon { get; set; }
+        [ProtoMember(7)] public int BufId { get; set; }
     }
 
     [ProtoContract]
@@ -955,6 +979,10 @@ namespace Quaterex.ProjectM.Config
         [ProtoMember(1)] public int PrimaryKey { get; set; }
         [ProtoMember(2)] public int SubStarNeed1 { get; set; }
         [ProtoMember(3)] public SFExpressTaskType TaskType { get; set; }
+        [ProtoMember(4)] public string Name { get; set; }
+        [ProtoMember(5)] public string Desc { get; set; }
+        [ProtoMember(6)] public int Duration { get; set; }
+        [ProtoMember(7)] public int BoxId { get; set; }
     }
 
     [ProtoContract]
@@ -1140,6 +1168,7 @@ namespace Quaterex.ProjectM.Config
         public int ID { get { return PrimaryKey; } }
         [ProtoMember(4)] public string IconRes { get; set; }
         [ProtoMember(5)] public string Name { get; set; }
+        [ProtoMember(6)] public int StateId { get; set; }
     }
 
     [ProtoContract]
@@ -1265,6 +1294,7 @@ namespace Quaterex.ProjectM.Config
     public class PveLevelListInfoReward
     {
         [ProtoMember(1)] public int StarNum { get; set; }
+        [ProtoMember(2)] public int BoxId { get; set; }
     }
 
     [ProtoContract]

@@ -1,5 +1,6 @@
 using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.Protocol;
+using System.Collections.Generic;
 
 namespace Quaterex.ProjectM.Tasks
 {
@@ -302,6 +303,252 @@ namespace Quaterex.ProjectM.Tasks
                 return;
             }
             isSuccess = true;
+            Stop();
+        }
+    }
+
+    public class SFExpressTaskListReqNetTask : NetworkTransactionTask
+    {
+        private int _index;
+
+        public SFExpressTaskListReqNetTask(int index) : base(typeof(SFExpressTaskListReqNetTask).Name)
+        {
+            _index = index;
+        }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnSFExpressTaskListAck += OnSFExpressTaskListAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnSFExpressTaskListAck -= OnSFExpressTaskListAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnSFExpressTaskListReq(_index);
+        }
+
+        void OnSFExpressTaskListAck(SFExpressTaskListAck ack)
+        {
+            isSuccess = true;
+            Stop();
+        }
+    }
+
+    public class SFExpressRefreshReqNetTask : NetworkTransactionTask
+    {
+        public SFExpressRefreshReqNetTask() : base(typeof(SFExpressRefreshReqNetTask).Name) { }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnSFExpressRefreshAck += OnSFExpressRefreshAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnSFExpressRefreshAck -= OnSFExpressRefreshAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnSFExpressRefreshReq(false);
+        }
+
+        void OnSFExpressRefreshAck(SFExpressRefreshAck ack)
+        {
+            isSuccess = true;
+            Stop();
+        }
+    }
+
+    public class SFExpressTaskSlotStartReqNetTask : NetworkTransactionTask
+    {
+        private int _index;
+        private int _taskId;
+        private List<ulong> _cards;
+
+        public SFExpressTaskSlotStartReqNetTask(int index, int taskId, List<ulong> cards) : base(typeof(SFExpressTaskSlotStartReqNetTask).Name)
+        {
+            _index = index;
+            _taskId = taskId;
+            _cards = cards;
+        }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnSFExpressTaskSlotStartAck += OnSFExpressTaskSlotStartAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnSFExpressTaskSlotStartAck -= OnSFExpressTaskSlotStartAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnSFExpressTaskSlotStartReq(_index, _taskId, _cards);
+        }
+
+        void OnSFExpressTaskSlotStartAck(SFExpressTaskSlotStartAck ack)
+        {
+            isSuccess = ack.Result == 0;
+            Stop();
+        }
+    }
+
+    public class SFExpressTaskSlotEndReqNetTask : NetworkTransactionTask
+    {
+        private int _index;
+
+        public SFExpressTaskSlotEndReqNetTask(int index) : base(typeof(SFExpressTaskSlotEndReqNetTask).Name)
+        {
+            _index = index;
+        }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnSFExpressTaskSlotEndAck += OnSFExpressTaskSlotEndAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnSFExpressTaskSlotEndAck -= OnSFExpressTaskSlotEndAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnSFExpressTaskSlotEndReq(_index);
+        }
+
+        void OnSFExpressTaskSlotEndAck(SFExpressTaskSlotEndAck ack)
+        {
+            isSuccess = ack.Result == 0;
+            Stop();
+        }
+    }
+
+    public class KongfuFragmentListReqNetTask : NetworkTransactionTask
+    {
+        public KongfuFragmentListReqNetTask() : base(typeof(KongfuFragmentListReqNetTask).Name) { }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnKongfuFragmentListAck += OnKongfuFragmentListAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnKongfuFragmentListAck -= OnKongfuFragmentListAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnKongfuFragmentListReq();
+        }
+
+        void OnKongfuFragmentListAck(KongfuFragmentListAck ack)
+        {
+            isSuccess = true;
+            Stop();
+        }
+    }
+
+    /// <summary>The robbers holding a fragment (kongfuId given), or a new list of them (no kongfuId).</summary>
+    public class KongfuRobPlayerListReqNetTask : NetworkTransactionTask
+    {
+        private int _kongfuId;
+        private int _fragmentIndex;
+        public KongfuRobPlayerListAck Ack;
+
+        public KongfuRobPlayerListReqNetTask(int kongfuId = 0, int fragmentIndex = 0) : base(typeof(KongfuRobPlayerListReqNetTask).Name)
+        {
+            _kongfuId = kongfuId;
+            _fragmentIndex = fragmentIndex;
+        }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnKongfuRobPlayerListAck += OnKongfuRobPlayerListAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnKongfuRobPlayerListAck -= OnKongfuRobPlayerListAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            if (_kongfuId != 0)
+            {
+                GameClient.instance.playerContext.OnKongfuRobPlayerListReq(_kongfuId, _fragmentIndex);
+            }
+            else
+            {
+                GameClient.instance.playerContext.OnKongfuRobRefreshReq();
+            }
+        }
+
+        void OnKongfuRobPlayerListAck(KongfuRobPlayerListAck ack)
+        {
+            Ack = ack;
+            isSuccess = ack.Result == 0;
+            Stop();
+        }
+    }
+
+    public class KongfuRobPVPFightReqNetTask : NetworkTransactionTask
+    {
+        private uint _index;
+        public KognfuRobPVPFightAck Ack;
+
+        public KongfuRobPVPFightReqNetTask(uint index) : base(typeof(KongfuRobPVPFightReqNetTask).Name)
+        {
+            _index = index;
+        }
+
+        protected override void RegisterNetworkEvent()
+        {
+            base.RegisterNetworkEvent();
+            GameClient.instance.playerContext.EventOnKongfuRobPVPFightAck += OnKongfuRobPVPFightAck;
+        }
+
+        protected override void UnregisterNetworkEvent()
+        {
+            GameClient.instance.playerContext.EventOnKongfuRobPVPFightAck -= OnKongfuRobPVPFightAck;
+            base.UnregisterNetworkEvent();
+        }
+
+        protected override void StartNetWorking()
+        {
+            base.StartNetWorking();
+            GameClient.instance.playerContext.OnKognfuRobPVPFightReq(_index);
+        }
+
+        void OnKongfuRobPVPFightAck(KognfuRobPVPFightAck ack)
+        {
+            Ack = ack;
+            isSuccess = ack.Result == 0;
             Stop();
         }
     }
