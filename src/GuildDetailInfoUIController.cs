@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// The guild screen: the guild's level, notice and members, the player's contribution, the tabs,
 /// and the pop-ups over it (member detail, promotion tip, log, notice change, explanation, token
-/// hand-in, instance choice, reward choice, unlock tip).
+/// hand-in, instance choice, reward choice, unlock tip) and the way to the prayer hall.
 /// </summary>
 public class GuildDetailInfoUIController : UIControllerBase
 {
@@ -30,6 +30,7 @@ public class GuildDetailInfoUIController : UIControllerBase
     [AutoBind] public UIButton GuildTabItem;
     [AutoBind] public UIButton ShopTabItem;
     [AutoBind] public UIButton GuilPveBattleTableItem;
+    [AutoBind] public UIButton PrayButton;
 
     [AutoBind] public GuildExplainUI GuildExplainRoot;
     [AutoBind] public GuildAnnouncementChangerUI GuildAnnouncementChangerUIRoot;
@@ -50,6 +51,7 @@ public class GuildDetailInfoUIController : UIControllerBase
     public event Action EventOnGuildTabItemClick;
     public event Action EventOnShopTabItemClick;
     public event Action EventOnGuilPveBattleTableItemClick;
+    public event Action EventOnPrayButtonClick;
     public event Action<GuildMemberInfoUIController> EventOnGuildMemberInfoUIButtonClick;
 
     private List<GuildMemberInfoUIController> _members = new List<GuildMemberInfoUIController>();
@@ -66,6 +68,8 @@ public class GuildDetailInfoUIController : UIControllerBase
         UIEventListener.Get(GuildTabItem.gameObject).onClick += go => EventOnGuildTabItemClick?.Invoke();
         UIEventListener.Get(ShopTabItem.gameObject).onClick += go => EventOnShopTabItemClick?.Invoke();
         UIEventListener.Get(GuilPveBattleTableItem.gameObject).onClick += go => EventOnGuilPveBattleTableItemClick?.Invoke();
+        UIEventListener.Get(PrayButton.gameObject).onClick += go => EventOnPrayButtonClick?.Invoke();
+        HideAndClean();
     }
 
     public override void ClearContext()
@@ -80,6 +84,7 @@ public class GuildDetailInfoUIController : UIControllerBase
         EventOnGuildTabItemClick = null;
         EventOnShopTabItemClick = null;
         EventOnGuilPveBattleTableItemClick = null;
+        EventOnPrayButtonClick = null;
         EventOnGuildMemberInfoUIButtonClick = null;
     }
 

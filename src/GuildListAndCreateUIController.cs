@@ -18,6 +18,7 @@ public class GuildListAndCreateUIController : UIControllerBase
     private void Awake()
     {
         UIEventListener.Get(MainUIButton.gameObject).onClick += go => EventOnMainUIButtonClick?.Invoke();
+        HideGuildCreate();
     }
 
     public override void ClearContext()

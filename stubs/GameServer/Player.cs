@@ -185,6 +185,13 @@ namespace GameServerStub
             return max + 1;
         }
 
+        /// <summary>Every row of a configuration table, for tables the loader gives no list of.</summary>
+        private static List<T> Rows<T>(string table)
+        {
+            string path = System.IO.Path.Combine(System.AppContext.BaseDirectory, "ConfigData", table + ".bin");
+            return Quaterex.ProjectM.ConfigDataLoader.ClientConfigDataLoader.LoadProtoConfigData<T>(System.IO.File.ReadAllBytes(path)) ?? new List<T>();
+        }
+
         /// <summary>Adds to one of the kept currencies (PlayerCurrencyInfoNtf) and returns its new value.</summary>
         private ProCurrencyInfo AddCurrency(MoneyItemID type, int num)
         {

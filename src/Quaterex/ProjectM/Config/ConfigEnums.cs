@@ -207,6 +207,7 @@ namespace Quaterex.ProjectM.Config
         YungongJuqiActiveCountMax = 51,
         YungongJuqiQigongBoxNum = 52,
         strengthMax = 53,
+        GuildPrayCountPurchaseGold = 54,
     }
 
     public enum DailyTaskType

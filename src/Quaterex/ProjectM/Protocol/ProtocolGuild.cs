@@ -174,6 +174,9 @@ namespace Quaterex.ProjectM.Protocol
         [ProtoMember(2)] public int GuildLevel { get; set; }
         [ProtoMember(3)] public int PrayCountLeft { get; set; }
         [ProtoMember(4)] public int TodayPrayPoint { get; set; }
+        [ProtoMember(5)] public BestPrayResultOfWeek BestResult { get; set; }
+        [ProtoMember(6)] public List<int> KongfuList { get; } = new List<int>();
+        [ProtoMember(7)] public int PrayPoint { get; set; }
     }
     [ProtoContract]
     public class GuildPrayCountPurchaseAck
@@ -203,6 +206,7 @@ namespace Quaterex.ProjectM.Protocol
         [ProtoMember(1)] public int GoldMoneyBuyPrayCount { get; set; }
         [ProtoMember(2)] public int PrayCountLeft { get; set; }
         [ProtoMember(3)] public int TodayPrayPoint { get; set; }
+        [ProtoMember(4)] public BestPrayResultOfWeek BestResult { get; set; }
     }
     [ProtoContract]
     public class GuildPrayInfoReq
@@ -213,6 +217,8 @@ namespace Quaterex.ProjectM.Protocol
     public class GuildPrayRankListAck
     {
         public const int CMD = 1159;
+        [ProtoMember(1)] public bool IsGuildRankList { get; set; }
+        [ProtoMember(2)] public List<ProGuildPrayRankInfo> RankList { get; } = new List<ProGuildPrayRankInfo>();
     }
     [ProtoContract]
     public class GuildPrayRankListReq
@@ -339,6 +345,13 @@ namespace Quaterex.ProjectM.Protocol
         [ProtoMember(5)] public string OperatorName { get; set; }
         [ProtoMember(6)] public int OperatorTitle { get; set; }
         [ProtoMember(7)] public long Time { get; set; }
+    }
+    [ProtoContract]
+    public class ProGuildPrayRankInfo
+    {
+        [ProtoMember(1)] public string Name { get; set; }
+        [ProtoMember(2)] public string GuildName { get; set; }
+        [ProtoMember(3)] public int PrayPoint { get; set; }
     }
     [ProtoContract]
     public class ProGuildInstanceDamageRankInfo

@@ -110,6 +110,7 @@ namespace Quaterex.ProjectM.Tasks
                 _guildDetailInfoUIController.EventOnGuildResignButtonClick += OnGuildResignButtonClick;
                 _guildDetailInfoUIController.EventOnGuildTabItemClick += OnGuildTabItemClick;
                 _guildDetailInfoUIController.EventOnShopTabItemClick += OnShopTabItemClick;
+                _guildDetailInfoUIController.EventOnPrayButtonClick += OnPrayButtonClick;
 
                 _guildDetailInfoUIController.EventOnGuilPveBattleTableItemClick += OnGuilPveBattleTableItemClick;
                 _guildDetailInfoUIController.GuilPveBattleUIRoot.EventOnCloseButtonClick += GuilPveBattleUIRoot_EventOnCloseButtonClick;
@@ -501,6 +502,24 @@ namespace Quaterex.ProjectM.Tasks
                 onGuildInfoReqNetTask.Start();
             });
         }
+        private void OnPrayButtonClick()
+        {
+            if (_dataLoading || state != TaskState.Running)
+            {
+                return;
+            }
+            BlockUIInput();
+            GuildPrayUITask.DoNetworkBeforeSetup(this, (UITaskBase srcTask) =>
+            {
+                srcTask.UnblockUIInput();
+                srcTask.Pause();
+                UITaskManager.Instance.StartUITask<GuildPrayUITask>(typeof(GuildPrayUITask).Name, (GuildPrayUITask prayTask) =>
+                {
+                    prayTask.SetupForStart(() => srcTask.Resume());
+                });
+            });
+        }
+
         private void OnShopTabItemClick()
         {
             Debug.Log("GuildDetailInfoUITask::OnShopTabItemClick");

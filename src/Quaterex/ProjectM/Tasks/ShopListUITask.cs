@@ -69,6 +69,35 @@ namespace Quaterex.ProjectM.Tasks
             }
         }
 
+        /// <summary>
+        /// In the guild shop, confirm refreshes the goods for guild contribution.
+        /// </summary>
+        protected override void OnConfirmButtonClick()
+        {
+            if (_mode != "GuildShop")
+            {
+                base.OnConfirmButtonClick();
+                return;
+            }
+            if (IsInputIgnored() || _shopList == null)
+            {
+                return;
+            }
+            PlayerContext ctx = GameClient.instance.playerContext;
+            if (_shopList.ContributeRefreshNum >= ctx.GuildShopRefreshCountMax)
+            {
+                TipsBoxTask.Show(Text("GuildShop_RefreshCountMax", "No refreshes left today"));
+            }
+            else if (ctx.guildContribute < ctx.GuildShopRefreshCost)
+            {
+                TipsBoxTask.Show(Text("GuildShop_NotEnoughContribute", "Not enough guild contribution ({0})", ctx.GuildShopRefreshCost));
+            }
+            else
+            {
+                ctx.OnGuildShopRefreshReq();
+            }
+        }
+
         protected override void CollectLines(List<string> lines)
         {
             if (_shopList == null)
