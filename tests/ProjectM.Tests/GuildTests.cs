@@ -25,6 +25,19 @@ namespace ProjectM.Tests
             return new GameServer(path);
         }
 
+        /// <summary>
+        /// Stops the screens these tests open, which would otherwise outlive the test's GameClient.
+        /// </summary>
+        public static void StopScreens(GameServer server)
+        {
+            foreach (string name in new[] { "PvpBattleTask", "PvpArenaRelplayListUITask", "PvpArenaUITask", "DaoChangUITask", "GuildPrayUITask",
+                "ShopListUITask", "GuildPveBattleResultTask", "GuildPveBattleTask", "GuildPveUITask", "GuildDetailInfoUITak", "GuildListAndCreateUITak", "TipsBoxTask" })
+            {
+                Quaterex.ProjectM.Tasks.UITaskManager.Instance.StopUITask(name);
+            }
+            server.Stop();
+        }
+
         /// <summary>The player leads guild g1 (IronLotus) with two members and guild contribution.</summary>
         public static void LeadsIronLotus(JObject player)
         {
@@ -41,7 +54,7 @@ namespace ProjectM.Tests
                     new { UserId = "u-wu", Name = "ElderWu", Level = 18, BattleTeamCardId = 1002, TitleId = 3, LastOnlineTime = DateTime.Now.AddDays(-2).Ticks },
                 },
             });
-            player["Kept"]["PlayerCurrencyInfoNtf"]["Currency"][0]["Value"] = 100;
+            player["Kept"]["PlayerCurrencyInfoNtf"]["Currency"].First(c => (int)c["Type"] == 3)["Value"] = 100;
         }
     }
 
@@ -51,7 +64,7 @@ namespace ProjectM.Tests
 
         public void Dispose()
         {
-            _server.Stop();
+            Level20Player.StopScreens(_server);
         }
 
         private static bool Shows(string text)

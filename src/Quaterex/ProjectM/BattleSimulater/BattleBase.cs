@@ -533,6 +533,12 @@ namespace Quaterex.ProjectM.BattleSimulater
             long step = Math.Min(MoveSpeed * tickTime, dist - stopDistance);
             if (step <= 0 || dist == 0)
             {
+                // The root is rounded down, so an actor just beyond its reach takes a unit step in.
+                if (dx * dx + dy * dy > (long)stopDistance * stopDistance)
+                {
+                    actor.CurrLocation = new Vector2D(actor.CurrLocation.X + Math.Sign(dx), actor.CurrLocation.Y + Math.Sign(dy));
+                    return false;
+                }
                 return true;
             }
             actor.CurrLocation = new Vector2D(actor.CurrLocation.X + (int)(dx * step / dist), actor.CurrLocation.Y + (int)(dy * step / dist));

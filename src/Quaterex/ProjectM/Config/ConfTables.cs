@@ -96,6 +96,8 @@ namespace Quaterex.ProjectM.Config
     public class ConfArenaFightStaticReward
     {
         [ProtoMember(1)] public int PrimaryKey { get; set; }
+        [ProtoMember(2)] public int GameMoney { get; set; }
+        [ProtoMember(3)] public int ArenaCredit { get; set; }
     }
 
     [ProtoContract]
@@ -108,6 +110,11 @@ namespace Quaterex.ProjectM.Config
     public class ConfArenaNPCInfo
     {
         [ProtoMember(1)] public int PrimaryKey { get; set; }
+        [ProtoMember(2)] public string Name { get; set; }
+        [ProtoMember(3)] public int Level { get; set; }
+        [ProtoMember(4)] public int FightPower { get; set; }
+        [ProtoMember(5)] public List<int> CardIds { get; set; } = new List<int>();
+        [ProtoMember(6)] public int CardLevel { get; set; }
     }
 
     [ProtoContract]
@@ -116,6 +123,7 @@ namespace Quaterex.ProjectM.Config
         [ProtoMember(1)] public int PrimaryKey { get; set; }
         [ProtoMember(2)] public int RankMax { get; set; }
         [ProtoMember(3)] public int RankMin { get; set; }
+        [ProtoMember(4)] public List<DailyTaskInfoReward> Reward { get; set; } = new List<DailyTaskInfoReward>();
     }
 
     [ProtoContract]

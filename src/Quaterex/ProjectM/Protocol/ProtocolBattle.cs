@@ -188,6 +188,7 @@ namespace Quaterex.ProjectM.Protocol
         [ProtoMember(1)] public int ChallengeNumLeft { get; set; }
         [ProtoMember(2)] public int ChallengeNumSupply { get; set; }
         [ProtoMember(3)] public int CurrentRank { get; set; }
+        [ProtoMember(4)] public List<ProArenaPlayerInfo> PlayerList { get; } = new List<ProArenaPlayerInfo>();
     }
     [ProtoContract]
     public class ArenaInfoReq
@@ -203,6 +204,9 @@ namespace Quaterex.ProjectM.Protocol
         [ProtoMember(3)] public int NewRank { get; set; }
         [ProtoMember(4)] public int OldHighestRank { get; set; }
         [ProtoMember(5)] public int OldRank { get; set; }
+        [ProtoMember(6)] public int Result { get; set; }
+        [ProtoMember(7)] public ProPVPFightInfo FightInfo { get; set; }
+        [ProtoMember(8)] public ProPVPFightDropInfo DropInfo { get; set; }
     }
     [ProtoContract]
     public class ArenaPVPFightReq
@@ -492,6 +496,8 @@ namespace Quaterex.ProjectM.Protocol
     public class PVPRecordReplayAck
     {
         public const int CMD = 1271;
+        [ProtoMember(1)] public int Result { get; set; }
+        [ProtoMember(2)] public ProPVPFightInfo FightInfo { get; set; }
     }
     [ProtoContract]
     public class PVPRecordReplayReq
@@ -518,6 +524,16 @@ namespace Quaterex.ProjectM.Protocol
         [ProtoMember(1)] public int ActiveInstanceId { get; set; }
         [ProtoMember(2)] public int ChallengeCountLeft { get; set; }
         [ProtoMember(3)] public bool IsOpen { get; set; }
+    }
+    [ProtoContract]
+    public class ProArenaPlayerInfo
+    {
+        [ProtoMember(1)] public string UserId { get; set; }
+        [ProtoMember(2)] public string Name { get; set; }
+        [ProtoMember(3)] public int Level { get; set; }
+        [ProtoMember(4)] public int Rank { get; set; }
+        [ProtoMember(5)] public int FightPower { get; set; }
+        [ProtoMember(6)] public int LeaderCardId { get; set; }
     }
     [ProtoContract]
     public class ProDaoChangPlayerRankInfo

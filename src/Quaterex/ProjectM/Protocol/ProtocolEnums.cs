@@ -48,9 +48,9 @@ namespace Quaterex.ProjectM.Protocol
     }
     public enum PVPFightType
     {
-        PFT_Arena,
-        PFT_KongfuRob,
-        MonthCheng,
+        PFT_Arena = 1,
+        PFT_KongfuRob = 2,
+        MonthCheng = 3,
     }
     public enum MallItemType
     {

@@ -1,0 +1,92 @@
+using System;
+using System.Linq;
+using GameServerStub;
+using Quaterex.ProjectM.Protocol;
+using UnityEngine;
+using Xunit;
+
+namespace ProjectM.Tests
+{
+    public class ArenaTests : IDisposable
+    {
+        private GameServer _server;
+
+        public void Dispose()
+        {
+            Level20Player.StopScreens(_server);
+        }
+
+        private static bool Shows(string text, int frames = 300)
+        {
+            return TestGame.FramesUntil(() => Engine.Show().Contains(text), frames);
+        }
+
+        /// <summary>Fights the opponent of that row to its result screen and closes it.</summary>
+        private static void Fight(string row, string resultGroup)
+        {
+            Assert.True(TestGame.FramesUntil(() => Engine.Click(row)));
+            Assert.True(Shows("PvpBattleUI/" + resultGroup, 3000), Engine.Show());
+            Assert.True(Shows("ButtonConfirm button=on"));
+            Engine.Click("ButtonConfirm");
+        }
+
+        [Fact]
+        public void ABeatenOpponentGivesUpTheirRankALostFightNotAndARecordReplays()
+        {
+            _server = Level20Player.Server();
+            TestGame.StartAndLogin(_server);
+            Engine.Click("PVPButton");
+            Assert.True(Shows("EnemyItemTemplate0/InfoLabel \"Rank 100  BanditLi Lv.8  power 300\""));
+            Assert.Contains("RankLabel \"Rank 120\"", Engine.Show());
+
+            Fight("EnemyItemTemplate0", "WinGroup");
+            Assert.True(Shows("RankLabel \"Rank 100\""));
+            Assert.Contains("CreditLabel \"Arena credit 40\"", Engine.Show());
+            Assert.Contains("EnemyItemTemplate1/InfoLabel \"Rank 50  MasterGu", Engine.Show());
+            Fight("EnemyItemTemplate1", "FailGroup");
+            Assert.True(Shows("ChallengeCountLabel \"Challenges left 3/5\""));
+            Assert.Contains("RankLabel \"Rank 100\"", Engine.Show());
+
+            Engine.Click("RecordButton");
+            Assert.True(Shows("RecordItemTemplate1/InfoLabel"));
+            Assert.Contains("vs MasterGu Lv.30  Lost  rank 0", Engine.Show());
+            Assert.Contains("vs BanditLi Lv.8  Won  rank +20", Engine.Show());
+            Fight("RecordItemTemplate0", "FailGroup");
+            Assert.True(Shows("PvpArenaRelplayListUI/CloseButton"));
+            Engine.Click("PvpArenaRelplayListUI/CloseButton");
+            Assert.True(Shows("PvpArenaUI/RankLabel"));
+            Assert.Equal(2, _server.Received.OfType<ArenaPVPFightReq>().Count());
+        }
+
+        [Fact]
+        public void WithNoChallengesLeftNoneIsSentUntilGoldBuysMore()
+        {
+            _server = Level20Player.Server(p => p["Kept"]["ArenaInfoAck"]["ChallengeNumLeft"] = 0);
+            TestGame.StartAndLogin(_server);
+            Engine.Click("PVPButton");
+            Assert.True(TestGame.FramesUntil(() => Engine.Click("EnemyItemTemplate0")));
+            Assert.True(Shows("No challenges left today"));
+            Assert.Empty(_server.Received.OfType<ArenaPVPFightReq>());
+
+            Engine.Click("ChallengeRefreshButton");
+            Assert.True(Shows("ChallengeCountLabel \"Challenges left 5/5\""));
+            Engine.Click("ChallengeRefreshButton");
+            Assert.True(Shows("No more challenge refreshes today"));
+            Engine.Click("PvpArenaUI/MainUIButton");
+            Assert.True(Shows("GoldMoneyLabel \"280\""));
+        }
+
+        [Fact]
+        public void ArenaShopListsTheCreditGoods()
+        {
+            _server = Level20Player.Server();
+            TestGame.StartAndLogin(_server);
+            Engine.Click("PVPButton");
+            Assert.True(TestGame.FramesUntil(() => Engine.Click("ShopButton")));
+            Assert.True(Shows("ShopItemTemplate1/InfoLabel \"Tiger Palm x1  200 credit\""));
+            Engine.Click("ShopItemTemplate0");
+            Assert.True(Shows("Not enough arena credit"));
+            Assert.Empty(_server.Received.OfType<ShopExchangeReq>());
+        }
+    }
+}
