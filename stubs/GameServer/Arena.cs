@@ -1,11 +1,17 @@
 // Stand-in for the game server: the arena (job 10) and the PvP records every PvP fight leaves. The kept
 // ArenaInfoAck is the player's rank and challenges; the opponents are the ArenaNPCInfo rows ranked just
-// above the player. The side with the greater fight power wins. PVPRecordListAck keeps the records;
-// each record's fight is kept for its replay while the server runs.
+// above the player. A fight's winner is found by fighting it out in the game's own PvP battle, as the
+// client will show it. PVPRecordListAck keeps the records; each record's fight is kept for its replay
+// while the server runs.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using Quaterex.ProjectM.BattleSimulater;
 using Quaterex.ProjectM.Config;
+using Quaterex.ProjectM.Core;
+using Quaterex.ProjectM.LogicData;
 using Quaterex.ProjectM.Protocol;
 
 namespace GameServerStub
@@ -75,6 +81,38 @@ namespace GameServerStub
             return fight;
         }
 
+        /// <summary>A battle listener that listens to nothing.</summary>
+        public class SilentListener : DispatchProxy
+        {
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>Fights the fight out with the game's own PvP battle: whether team 0 wins.</summary>
+        private static bool Team0Wins(ProPVPFightInfo fight)
+        {
+            if (LogicDataHelper.ConfigDataLoader == null)
+            {
+                LogicDataHelper.ConfigDataLoader = Data;
+            }
+            if (BattleBase.ProcessDataLoader == null)
+            {
+                BattleBase.ProcessDataLoader = new ClientProcessDataLoader(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ProcessData.json")));
+            }
+            var team0 = new PlayerBattleTeamInfo();
+            var team1 = new PlayerBattleTeamInfo();
+            PlayerContext.InitTeamInfoFromSlotInfo(team0, fight.Team0);
+            PlayerContext.InitTeamInfoFromSlotInfo(team1, fight.Team1);
+            var battle = new PvpBattle(ConstDefine.BattleTickFrameTime, fight.RandomSeed, new PvpBattleSimCtx(), DispatchProxy.Create<IPvpBattleListener, SilentListener>(), team0, team1);
+            for (int frame = 0; frame < 100000 && !battle.IsBattleEnd; frame++)
+            {
+                battle.TickFrame();
+            }
+            return battle.SimCtx.WinTeam == ProSimBattleResultType.Team0Win;
+        }
+
         /// <summary>Keeps a record of a fight the player (team 0) fought, and its fight for the replay.</summary>
         private PVPFightNewRecordNtf Record(PVPFightType type, ProPVPFightInfo fight, string enemyName, int enemyLevel, bool won, int rankChange)
         {
@@ -126,7 +164,8 @@ namespace GameServerStub
                 yield return ack;
                 yield break;
             }
-            bool won = Info.FightPower >= npc.FightPower;
+            ack.FightInfo = NewFight(Team(npc.CardIds, npc.CardLevel));
+            bool won = Team0Wins(ack.FightInfo);
             Arena.ChallengeNumLeft--;
             if (won && npc.PrimaryKey < Arena.CurrentRank)
             {
@@ -134,7 +173,6 @@ namespace GameServerStub
             }
             ack.ChallengeNumLeft = Arena.ChallengeNumLeft;
             ack.NewRank = Arena.CurrentRank;
-            ack.FightInfo = NewFight(Team(npc.CardIds, npc.CardLevel));
             ack.DropInfo = new ProPVPFightDropInfo();
             var rewards = new List<object>();
             ConfArenaFightStaticReward reward = Rows<ConfArenaFightStaticReward>("ArenaFightStaticReward")

@@ -320,16 +320,16 @@ namespace Quaterex.ProjectM.Config
     public enum DaoChangActivityState
     {
         Apply = 0,
+        Registering = Apply,
+        _Application = Apply,
         Fight = 1,
+        Processing = Fight,
+        _Release = Fight,
         Finish = 2,
         Prepare = 3,
-        Processing = 4,
-        Registering = 5,
+        Start = Prepare,
         Rest = 6,
         Settlement = 7,
-        Start = 8,
-        _Application = 9,
-        _Release = 10,
     }
 
     public enum UserGuideTriggerStage
