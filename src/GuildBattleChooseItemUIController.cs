@@ -8,7 +8,7 @@ using UnityEngine;
 
 /// <summary>
 /// One guild instance in the battle choice list: its name, picture and progress, and the go,
-/// prize, reset and unlock buttons by its status (0 locked by guild level, 1 open, else to unlock).
+/// prize, reset and unlock buttons by its status (0 locked by guild level, 1 to open, 2 opened).
 /// </summary>
 public class GuildBattleChooseItemUIController : UIControllerBase
 {
@@ -50,7 +50,7 @@ public class GuildBattleChooseItemUIController : UIControllerBase
         mProGuildInstanceInfo = info;
         mClientPveInstanceInfo = new ClientPveInstanceInfo(LogicDataHelper.ConfigDataLoader.GetPveInstanceInfo(info.InstanceId));
         NameLabel.text = mClientPveInstanceInfo.InstanceName;
-        string picture = info.Status == 1 ? mClientPveInstanceInfo.PicturePath : mClientPveInstanceInfo.LockPicturePath;
+        string picture = info.Status == 2 ? mClientPveInstanceInfo.PicturePath : mClientPveInstanceInfo.LockPicturePath;
         SpriteInfo icon = null;
         if (!string.IsNullOrEmpty(picture))
         {
@@ -60,9 +60,9 @@ public class GuildBattleChooseItemUIController : UIControllerBase
         PictureSprite.gameObject.SetActive(true);
         ProgressLabel.text = info.ProgressPercent / 100 + "%";
         ChallengeCountLabel.text = info.ChallengeCountLeft.ToString();
-        GotoButton.gameObject.SetActive(info.Status == 1);
+        GotoButton.gameObject.SetActive(info.Status == 2);
         PrizeItemButton.gameObject.SetActive(info.PassRewardList.Count > 0);
-        ResetButton.gameObject.SetActive(info.Status == 1 && info.ProgressPercent >= 10000);
-        UnlockButton.gameObject.SetActive(info.Status != 1);
+        ResetButton.gameObject.SetActive(info.Status == 2 && info.ProgressPercent >= 10000);
+        UnlockButton.gameObject.SetActive(info.Status != 2);
     }
 }

@@ -67,7 +67,7 @@ public class GuildPveQuanFuRankingandFirstKillUIController : UIControllerBase
     {
         string iconPath, itemName;
         SpriteInfo icon = null;
-        if (PlayerContext.GetDetailIconPicFromCardID(cardId, out iconPath, out itemName) && iconPath != null)
+        if (cardId != 0 && PlayerContext.GetDetailIconPicFromCardID(cardId, out iconPath, out itemName) && iconPath != null)
         {
             sprites.TryGetValue(iconPath, out icon);
         }

@@ -68,6 +68,10 @@ public class GuildPveUIController : UIControllerBase
             PveInstanceLevelsBoxItemController b = box;
             UIEventListener.Get(b.gameObject).onClick += go => EventOnPveInstaceLevelsBoxItemClick?.Invoke(b);
         }
+        GuildPveInstanceReward.Hide();
+        GuildPveInstanceRanking.HideGuildPveDamageRanking();
+        GuildPveBattleQuanFuRankingandFirstKillGuildUIController.Hide();
+        HideTipsGuildPVEUI();
     }
 
     public override void ClearContext()

@@ -31,7 +31,7 @@ namespace ProjectM.Tests
         public static void StopScreens(GameServer server)
         {
             foreach (string name in new[] { "PvpBattleTask", "PvpArenaRelplayListUITask", "PvpArenaUITask", "DaoChangUITask", "GuildPrayUITask",
-                "ShopListUITask", "GuildPveBattleResultTask", "GuildPveBattleTask", "GuildPveUITask", "GuildDetailInfoUITak", "GuildListAndCreateUITak", "TipsBoxTask" })
+                "ShopListUITask", "GuildPveBattleResultTask", "PveBattleTask", "GuildPveUITask", "GuildDetailInfoUITak", "GuildListAndCreateUITak", "TipsBoxTask" })
             {
                 Quaterex.ProjectM.Tasks.UITaskManager.Instance.StopUITask(name);
             }

@@ -206,9 +206,11 @@ namespace Quaterex.ProjectM.Tasks
                                     // screen does not stay on the stack under it.
                                     Stop();
 
+                                    // The fetched info holds new instance objects, so the
+                                    // instance is taken from it and not from the one kept before.
                                     UITaskManager.Instance.StartUITask<GuildPveUITask>(typeof(GuildPveUITask).Name, (guildUITask) =>
                                     {
-                                        guildUITask.SetupForStart(GameClient.instance.playerContext.CurrGuildInstanceId, GameClient.instance.playerContext.CurrGuildInstanceInfo, () =>
+                                        guildUITask.SetupForStart(GameClient.instance.playerContext.CurrGuildInstanceId, GameClient.instance.playerContext.GetGuildInstanceInfoForInstanceID(GameClient.instance.playerContext.CurrGuildInstanceId), () =>
                                         {
                                             // The guild view pauses itself once set up and opens
                                             // the detail screen on the "PveInfo" page above it.
