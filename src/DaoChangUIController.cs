@@ -9,7 +9,7 @@ using UnityEngine;
 using RewardList = System.Collections.Generic.List<Quaterex.ProjectM.ClientLogicData.ClientDaoChangActivity.DaoChangRewardItemInfo>;
 
 /// <summary>
-/// The arena screen: one panel per activity state (prepare, apply, fight, rest, settlement, not
+/// The DaoChang screen: one panel per activity state (prepare, apply, fight, rest, settlement, not
 /// signed up), the dialogs over them, and the buttons every state shares. The panels are parts of
 /// this screen, so they are nested here.
 /// </summary>
