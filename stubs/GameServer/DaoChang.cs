@@ -93,7 +93,7 @@ namespace GameServerStub
             {
                 DaoChang.ChallengeCountPurchaseCount++;
                 DaoChang.ReleaseChallengeCount = Math.Min(Const(ConfigableConstId.DaoChangDefaultChallengeNum),
-                    Const(ConfigableConstId.DAOCHANG_BUY_CHALLENGE_COUNT_REWARD));
+                    DaoChang.ReleaseChallengeCount + Const(ConfigableConstId.DAOCHANG_BUY_CHALLENGE_COUNT_REWARD));
             }
             yield return new DaoChangChallengeCountPurchaseAck { Result = result, ChallengeCountPurchaseCount = DaoChang.ChallengeCountPurchaseCount };
             if (result == 0)

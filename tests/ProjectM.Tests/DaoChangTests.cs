@@ -96,5 +96,25 @@ namespace ProjectM.Tests
             Assert.True(Shows("vs LuoFeng Lv.20  Won"));
             Assert.Equal("u-luo", _server.Received.OfType<DaoChangPVPFightResultVerifyReq>().Single().UserId);
         }
+
+        [Fact]
+        public void WithNoFightsLeftGoldBuysOneMore()
+        {
+            _server = Level20Player.Server(p =>
+            {
+                InTheFightDays(p);
+                p["Kept"]["DaoChangInfoAck"]["ReleaseChallengeCount"] = 0;
+            });
+            TestGame.StartAndLogin(_server);
+            Assert.True(TestGame.FramesUntil(() => Engine.Click("DaoChangButton")));
+            Assert.True(TestGame.FramesUntil(() => Engine.Click("BuyFightCountButton")));
+            Assert.True(Shows("Spend 20 gold for 1 more challenges? (0/5)"));
+            Engine.Click("TipsWindowUI/ConfirmButton");
+
+            Assert.True(Shows("FightRoot/FightCountLabel \"1/5\""));
+            Assert.Contains("FightRoot/BeginFightButton", Engine.Show());
+            Engine.Click("CommonRoot/MainUIButton");
+            Assert.True(Shows("GoldMoneyLabel \"280\""));
+        }
     }
 }
