@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// A shop: its goods as EquipKongfuItemExchangeListItemUIController rows, the player's amount of the
-/// shop's currency and the button back.
+/// shop's currency, the guild shop's refresh button and the button back.
 /// </summary>
 public class ShopListUIController : UIControllerBase
 {
@@ -12,10 +12,13 @@ public class ShopListUIController : UIControllerBase
     public UIButton ReturnButton;
     [AutoBind]
     public UILabel CurrencyValueLabel;
+    [AutoBind]
+    public UIButton RefreshButton;
     [AutoBind("ShopScrollView/ShopGrid/ShopItem")]
     public EquipKongfuItemExchangeListItemUIController ShopItem;
 
     public event Action EventOnReturnButtonClick;
+    public event Action EventOnRefreshButtonClick;
     public event Action<EquipKongfuItemExchangeListItemUIController> EventOnItemIconClick;
     public event Action<EquipKongfuItemExchangeListItemUIController> EventOnExchangeButtonClick;
 
@@ -24,11 +27,13 @@ public class ShopListUIController : UIControllerBase
     void Awake()
     {
         OnClick(ReturnButton, () => EventOnReturnButtonClick);
+        OnClick(RefreshButton, () => EventOnRefreshButtonClick);
     }
 
     public override void ClearContext()
     {
         EventOnReturnButtonClick = null;
+        EventOnRefreshButtonClick = null;
         EventOnItemIconClick = null;
         EventOnExchangeButtonClick = null;
         _rows.ForEach(row => row.ClearContext());

@@ -1,6 +1,7 @@
 // Stand-in for the game server: the shops (1 arena, 2 card soul, 3 guild, 4 mystery merchant): each offers
-// the rows of its table (ArenaShop, MysteryShop, GuildShop, MysteryBussinessman), paid in gold or in the
-// shop's currency, once a day each (the arena shop: as its row says).
+// the rows of its table (ArenaShop, MysteryShop, GuildShop, MysteryBussinessman; the guild shop the deal of
+// its refreshes, Guild.cs), paid in gold or in the shop's currency, once a day each (the arena shop: as its
+// row says).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,22 +41,14 @@ namespace GameServerStub
             }
         }
 
-        private static List<T> Rows<T>(string table)
-        {
-            using (FileStream file = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "ConfigData", table + ".bin")))
-            {
-                return ProtoBuf.Serializer.Deserialize<List<T>>(file);
-            }
-        }
-
         /// <summary>The shop of that type as the server keeps it (refresh handlers may change its fields).</summary>
         private ShopListAck Shop(int shopType)
         {
             ShopListAck shop;
             if (!_shops.TryGetValue(shopType, out shop))
             {
-                shop = new ShopListAck { ShopType = shopType };
-                List<ShopOffer> offers = Offers(shopType);
+                shop = shopType == 3 ? GuildShopList() : new ShopListAck { ShopType = shopType };
+                List<ShopOffer> offers = shopType == 3 ? new List<ShopOffer>() : Offers(shopType);
                 for (int i = 0; i < offers.Count; i++)
                 {
                     shop.Item.Add(new ShopListAck.ShopItem { Index = i, ShopItemId = offers[i].Id });

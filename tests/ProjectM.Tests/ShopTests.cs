@@ -51,15 +51,17 @@ namespace ProjectM.Tests
             Assert.Equal(0, _server.Received.OfType<ShopExchangeReq>().Count(r => r.ShopItemId != 1));
         }
 
-        /// <summary>The card soul shop (its way in belongs to the card screens) prices in the player's card soul.</summary>
+        /// <summary>The card soul shop, reached from the decompose screen, prices in the player's card soul.</summary>
         [Fact]
         public void TheCardSoulShopSellsForCardSoul()
         {
-            UITaskManager.Instance.StartUITask<ShopListUITask>(typeof(ShopListUITask).Name, task => task.SetupForStart("CardSoulShop"));
+            BagScreen.Click("ExplodeButton", "DecomposeUI/CardSoulShop");
+            Assert.True(Engine.Click("DecomposeUI/CardSoulShop"));
             Assert.True(TestGame.FramesUntil(() => BagScreen.Shows("ShopListUI/CurrencyValueLabel \"40\"")), Engine.Show());
             Assert.True(TestGame.FramesUntil(() => BagScreen.Shows("ShopItem3/ExchangeButton button=on")), Engine.Show());
 
-            BagScreen.Click("ShopItem1/ExchangeButton", "TipsBoxUI/Text \"Bought Jade Pendant\"");
+            // The goods' sprites load first; the screen takes no click until they are in.
+            Assert.True(TestGame.FramesUntil(() => BagScreen.Shows("TipsBoxUI/Text \"Bought Jade Pendant\"") || (Engine.Click("ShopItem1/ExchangeButton") && false)), Engine.Show());
             Assert.True(BagScreen.Shows("ShopListUI/CurrencyValueLabel \"10\""));
             Assert.True(BagScreen.Shows("ShopItem3/ExchangeButton button=off"));
             Assert.True(BagScreen.Shows("ShopItem0/ExchangeButton button=on"));

@@ -207,6 +207,7 @@ namespace Quaterex.ProjectM.Config
         YungongJuqiActiveCountMax = 51,
         YungongJuqiQigongBoxNum = 52,
         strengthMax = 53,
+        GuildPrayCountPurchaseGold = 54,
     }
 
     public enum DailyTaskType
@@ -319,16 +320,16 @@ namespace Quaterex.ProjectM.Config
     public enum DaoChangActivityState
     {
         Apply = 0,
+        Registering = Apply,
+        _Application = Apply,
         Fight = 1,
+        Processing = Fight,
+        _Release = Fight,
         Finish = 2,
         Prepare = 3,
-        Processing = 4,
-        Registering = 5,
+        Start = Prepare,
         Rest = 6,
         Settlement = 7,
-        Start = 8,
-        _Application = 9,
-        _Release = 10,
     }
 
     public enum UserGuideTriggerStage

@@ -16,6 +16,7 @@ namespace Quaterex.ProjectM.Tasks
     {
         private string _mode;
         private List<ClientShopItemInfo> _goods = new List<ClientShopItemInfo>();
+        private ShopListAck _shopList;
 
         public ShopListUITask() : base(typeof(ShopListUITask).Name)
         {
@@ -75,6 +76,10 @@ namespace Quaterex.ProjectM.Tasks
 
         private void OnShopListAck(ShopListAck msg)
         {
+            if (msg.ShopType == ShopType)
+            {
+                _shopList = msg;
+            }
             if (msg.ShopType == ShopType && _shopCtrl != null && state == TaskState.Running)
             {
                 Refresh();
@@ -96,6 +101,7 @@ namespace Quaterex.ProjectM.Tasks
                 _shopCtrl.EventOnReturnButtonClick += OnUIMainUIButtonClick;
                 _shopCtrl.EventOnItemIconClick += OnItemIconClick;
                 _shopCtrl.EventOnExchangeButtonClick += OnExchangeButtonClick;
+                _shopCtrl.EventOnRefreshButtonClick += OnRefreshButtonClick;
             }
             UpdateDynamicDataToView();
             UnblockUIInput();
@@ -130,6 +136,7 @@ namespace Quaterex.ProjectM.Tasks
         {
             PlayerContext ctx = GameClient.instance.playerContext;
             _shopCtrl.SetCurrencyValue(ShopType == 4 ? ctx.goldMoney : (ShopType == 3 ? ctx.guildContribute : ctx.CardSoul));
+            _shopCtrl.RefreshButton.gameObject.SetActive(ShopType == 3);
             List<EquipKongfuItemExchangeListItemUIController> rows = _shopCtrl.ShowRows(_goods.Count);
             for (int i = 0; i < _goods.Count; i++)
             {
@@ -147,6 +154,30 @@ namespace Quaterex.ProjectM.Tasks
                 return;
             }
             UpdateDynamicDataToView();
+        }
+
+        /// <summary>
+        /// In the guild shop, the refresh button renews the goods for guild contribution.
+        /// </summary>
+        private void OnRefreshButtonClick()
+        {
+            if (IsBlockUIInput() || state != TaskState.Running || _shopList == null)
+            {
+                return;
+            }
+            PlayerContext ctx = GameClient.instance.playerContext;
+            if (_shopList.ContributeRefreshNum >= ctx.GuildShopRefreshCountMax)
+            {
+                TipsBoxTask.Show(LogicDataHelper.ConfigDataLoader.GetStringTableInfo("GuildShop_RefreshCountMax", "No refreshes left today").Value);
+            }
+            else if (ctx.guildContribute < ctx.GuildShopRefreshCost)
+            {
+                TipsBoxTask.Show(string.Format(LogicDataHelper.ConfigDataLoader.GetStringTableInfo("GuildShop_NotEnoughContribute", "Not enough guild contribution ({0})").Value, ctx.GuildShopRefreshCost));
+            }
+            else
+            {
+                ctx.OnGuildShopRefreshReq();
+            }
         }
 
         private void OnItemIconClick(EquipKongfuItemExchangeListItemUIController row)
