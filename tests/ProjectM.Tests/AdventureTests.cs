@@ -22,20 +22,6 @@ namespace ProjectM.Tests
             _server.Stop();
         }
 
-        /// <summary>The default player at level 20 (every event open), changed by edit; the path of its file.</summary>
-        public static string Player(Action<JObject> edit = null)
-        {
-            JObject player = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "player.json")));
-            player["PlayerInfo"]["Level"] = 20;
-            if (edit != null)
-            {
-                edit(player);
-            }
-            string path = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid() + ".json");
-            File.WriteAllText(path, player.ToString());
-            return path;
-        }
-
         /// <summary>From the main scene to the event of the list's item index.</summary>
         public static void EnterEvent(int index)
         {
@@ -59,7 +45,7 @@ namespace ProjectM.Tests
         [Fact]
         public void AnAdventureWalksThroughAFightAndChestsToTheBoxOfItsFifthPoint()
         {
-            _server = new GameServer(Player());
+            _server = new GameServer();
             TestGame.StartAndLogin(_server);
             EnterEvent(3);
             Assert.True(PveInstanceTests.Shows("InitRoot/StartAdventureButton"), Engine.Show());
@@ -98,7 +84,7 @@ namespace ProjectM.Tests
         [Fact]
         public void AnEndedAdventureStartsAnewAtItsStartPanelOnceItsReachedBoxesAreOpened()
         {
-            _server = new GameServer(Player(p => p["Kept"]["AdventrueInfoAck"] = JObject.FromObject(new { State = 4, CurrentLevel = 6, RefreshCountLeftNum = 1 })));
+            _server = new GameServer(TestGame.PlayerFile(p => p["Kept"]["AdventrueInfoAck"] = JObject.FromObject(new { State = 4, CurrentLevel = 6, RefreshCountLeftNum = 1 })));
             TestGame.StartAndLogin(_server);
             EnterEvent(3);
             Assert.True(PveInstanceTests.Shows("ActivityLostRoot/ResidueNumberLabel \"1\""), Engine.Show());

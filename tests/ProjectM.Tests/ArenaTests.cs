@@ -33,7 +33,7 @@ namespace ProjectM.Tests
         [Fact]
         public void ABeatenOpponentGivesUpTheirRankALostFightNotAndARecordReplays()
         {
-            _server = Level20Player.Server();
+            _server = new GameServer();
             TestGame.StartAndLogin(_server);
             Engine.Click("PVPButton");
             Assert.True(Shows("EnemyItemTemplate0/InfoLabel \"Rank 100  BanditLi Lv.8  power 300\""));
@@ -61,7 +61,7 @@ namespace ProjectM.Tests
         [Fact]
         public void WithNoChallengesLeftNoneIsSentUntilGoldBuysMore()
         {
-            _server = Level20Player.Server(p => p["Kept"]["ArenaInfoAck"]["ChallengeNumLeft"] = 0);
+            _server = new GameServer(TestGame.PlayerFile(p => p["Kept"]["ArenaInfoAck"]["ChallengeNumLeft"] = 0));
             TestGame.StartAndLogin(_server);
             Engine.Click("PVPButton");
             Assert.True(TestGame.FramesUntil(() => Engine.Click("EnemyItemTemplate0")));
@@ -79,7 +79,7 @@ namespace ProjectM.Tests
         [Fact]
         public void ArenaShopListsTheCreditGoods()
         {
-            _server = Level20Player.Server();
+            _server = new GameServer();
             TestGame.StartAndLogin(_server);
             Engine.Click("PVPButton");
             Assert.True(TestGame.FramesUntil(() => Engine.Click("ShopButton")));

@@ -40,7 +40,7 @@ namespace ProjectM.Tests
         [Fact]
         public void TheSignUpDaysShowTheButtonAndTheSignUpIsKept()
         {
-            _server = Level20Player.Server();
+            _server = new GameServer();
             TestGame.StartAndLogin(_server);
             Assert.True(TestGame.FramesUntil(() => Engine.Click("DaoChangButton")));
             Assert.True(Shows("ApplyRoot/RewardItemTemplate0/IconSprite sprite=Kongfu3002"));
@@ -57,7 +57,7 @@ namespace ProjectM.Tests
         [Fact]
         public void ATeamBreakingTheActivitysLimitsIsNotSignedUp()
         {
-            _server = Level20Player.Server(p => p["Kept"]["DaoChangInfoAck"]["CurrentActivityId"] = 2);
+            _server = new GameServer(TestGame.PlayerFile(p => p["Kept"]["DaoChangInfoAck"]["CurrentActivityId"] = 2));
             TestGame.StartAndLogin(_server);
             Assert.True(TestGame.FramesUntil(() => Engine.Click("DaoChangButton")));
             Assert.True(TestGame.FramesUntil(() => Engine.Click("SignUpButton")));
@@ -74,7 +74,7 @@ namespace ProjectM.Tests
         [Fact]
         public void InTheFightDaysTheNextTeamMemberIsFoughtAndTheRankingMoves()
         {
-            _server = Level20Player.Server(InTheFightDays);
+            _server = new GameServer(TestGame.PlayerFile(InTheFightDays));
             TestGame.StartAndLogin(_server);
             Assert.True(TestGame.FramesUntil(() => Engine.Click("DaoChangButton")));
             Assert.True(Shows("FightRoot/FightCountLabel \"5/5\""));
@@ -100,11 +100,11 @@ namespace ProjectM.Tests
         [Fact]
         public void WithNoFightsLeftGoldBuysOneMore()
         {
-            _server = Level20Player.Server(p =>
+            _server = new GameServer(TestGame.PlayerFile(p =>
             {
                 InTheFightDays(p);
                 p["Kept"]["DaoChangInfoAck"]["ReleaseChallengeCount"] = 0;
-            });
+            }));
             TestGame.StartAndLogin(_server);
             Assert.True(TestGame.FramesUntil(() => Engine.Click("DaoChangButton")));
             Assert.True(TestGame.FramesUntil(() => Engine.Click("BuyFightCountButton")));

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using GameServerStub;
+using Newtonsoft.Json.Linq;
 using Quaterex.ProjectM.Protocol;
 using UnityEngine;
 using Xunit;
@@ -9,7 +10,8 @@ namespace ProjectM.Tests
 {
     public class EquipmentTests : IDisposable
     {
-        private readonly GameServer _server = new GameServer();
+        /// <summary>A level-5 player: enhancing stops at level 10.</summary>
+        private readonly GameServer _server = new GameServer(TestGame.PlayerFile(p => p["PlayerInfo"]["Level"] = 5));
 
         public EquipmentTests()
         {

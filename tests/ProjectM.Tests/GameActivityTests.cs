@@ -26,7 +26,7 @@ namespace ProjectM.Tests
         /// <summary>A VIP 5 player with 5000 gold who recharged 300 (30 today) and holds a month card.</summary>
         private void UseRichPlayer()
         {
-            _server = new GameServer(TestPlayer.File(p =>
+            _server = new GameServer(TestGame.PlayerFile(p =>
             {
                 p["PlayerInfo"]["VIPLevel"] = 5;
                 p["PlayerInfo"]["GoldMoney"] = 5000;

@@ -56,7 +56,7 @@ namespace ProjectM.Tests
             FramesUntil(() => ended);
 
             Assert.Equal("Tester", _player.bjName);
-            Assert.Equal(5, (int)_player.bjLevel);
+            Assert.Equal(20, (int)_player.bjLevel);
             Assert.Equal(25000, (int)_player.gameMoney);
             Assert.Equal(new List<int> { 1001, 1002, 1003, 1002, 1003 }, _player.clientCardInfoList.ConvertAll(c => c.CardId));
         }

@@ -25,7 +25,7 @@ namespace ProjectM.Tests
         [Fact]
         public void AFirstLoginPlaysTheOpeningFightWithItsStoriesAndThenEntersTheMainScene()
         {
-            _server = new GameServer(AdventureTests.Player(p =>
+            _server = new GameServer(TestGame.PlayerFile(p =>
             {
                 p["PlayerInfo"]["Level"] = 1;
                 p["PlayerInfo"]["Exp"] = 0;
@@ -49,7 +49,7 @@ namespace ProjectM.Tests
         [Fact]
         public void TheProloguesGuideTurnsItsFightIntoTheGuidedBattleWhichWaitsForTheAskedButton()
         {
-            _server = new GameServer(AdventureTests.Player(p =>
+            _server = new GameServer(TestGame.PlayerFile(p =>
             {
                 p["PlayerInfo"]["LastUserGuideId"] = 12;
                 p["Kept"]["InstanceInfoAck"]["Chapters"][2]["EasyLevelInfo"][2] = JToken(new { IsLock = false, IsCompleted = false, StarNum = 0 });

@@ -44,7 +44,7 @@ namespace ProjectM.Tests
         [Fact]
         public void AnOpenedInstanceIsFoughtToItsResultItsCardChosenAndItsFirstKillKept()
         {
-            _server = Level20Player.Server(LeadsWithChapterOneCleared);
+            _server = new GameServer(TestGame.PlayerFile(LeadsWithChapterOneCleared));
             TestGame.StartAndLogin(_server);
             OpenGuildInstances();
             Assert.Contains("ItemTemplate0/UnlockButton", Engine.Show());
@@ -71,11 +71,11 @@ namespace ProjectM.Tests
         [Fact]
         public void AGuildWithTooFewTokensDoesNotOpenTheInstance()
         {
-            _server = Level20Player.Server(p =>
+            _server = new GameServer(TestGame.PlayerFile(p =>
             {
                 LeadsWithChapterOneCleared(p);
                 p["Kept"]["GuildInfoAck"]["DetailInfo"]["TotalGIToken"] = 50;
-            });
+            }));
             TestGame.StartAndLogin(_server);
             OpenGuildInstances();
             Engine.Click("ItemTemplate0/UnlockButton");
@@ -88,7 +88,7 @@ namespace ProjectM.Tests
         [Fact]
         public void APassedInstancesRewardIsChosenOnce()
         {
-            _server = Level20Player.Server(p =>
+            _server = new GameServer(TestGame.PlayerFile(p =>
             {
                 LeadsWithChapterOneCleared(p);
                 p["Kept"]["GuildInstanceInfoAck"]["Chapters"][0] = JObject.FromObject(new
@@ -98,7 +98,7 @@ namespace ProjectM.Tests
                     ProgressPercent = 10000,
                     PassRewardList = new[] { new { Type = 4, Id = 2001, Num = 1 }, new { Type = 6, Id = 3002, Num = 1 }, new { Type = 3, Id = 4001, Num = 5 } },
                 });
-            });
+            }));
             TestGame.StartAndLogin(_server);
             OpenGuildInstances();
             Engine.Click("ItemTemplate0/PrizeItemButton");

@@ -10,21 +10,10 @@ using Xunit;
 namespace ProjectM.Tests
 {
     /// <summary>
-    /// The default player raised to level 20 (where the arena, DaoChang and the guild are open),
-    /// with the changes a test asks for.
+    /// What the arena, DaoChang and guild tests share: the guild the player leads, and the screens to stop.
     /// </summary>
     static class Level20Player
     {
-        public static GameServer Server(Action<JObject> edit = null)
-        {
-            JObject player = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "player.json")));
-            player["PlayerInfo"]["Level"] = 20;
-            edit?.Invoke(player);
-            string path = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid() + ".json");
-            File.WriteAllText(path, player.ToString());
-            return new GameServer(path);
-        }
-
         /// <summary>
         /// Stops the screens these tests open, which would otherwise outlive the test's GameClient.
         /// </summary>
@@ -75,7 +64,7 @@ namespace ProjectM.Tests
         [Fact]
         public void SearchApplyResignAndCreateFromTheMainScene()
         {
-            _server = Level20Player.Server();
+            _server = new GameServer();
             TestGame.StartAndLogin(_server);
             Assert.True(Engine.Click("GuildButton"));
             Assert.True(Shows("GuildListUIRoot/SearchButton"));
@@ -109,7 +98,7 @@ namespace ProjectM.Tests
         [Fact]
         public void CreatingWithTooLittleGoldOffersARecharge()
         {
-            _server = Level20Player.Server(p => p["PlayerInfo"]["GoldMoney"] = 150);
+            _server = new GameServer(TestGame.PlayerFile(p => p["PlayerInfo"]["GoldMoney"] = 150));
             TestGame.StartAndLogin(_server);
             Engine.Click("GuildButton");
             Assert.True(TestGame.FramesUntil(() => Engine.Click("CreateGuildButton")));
@@ -123,7 +112,7 @@ namespace ProjectM.Tests
         [Fact]
         public void TheLeaderSetsTheNoticePromotesAMemberAndReadsItInTheLog()
         {
-            _server = Level20Player.Server(Level20Player.LeadsIronLotus);
+            _server = new GameServer(TestGame.PlayerFile(Level20Player.LeadsIronLotus));
             TestGame.StartAndLogin(_server);
             Engine.Click("GuildButton");
             Assert.True(TestGame.FramesUntil(() => Engine.Click("AnnouncementButton")));
@@ -143,7 +132,7 @@ namespace ProjectM.Tests
         [Fact]
         public void PrayingSpendsAPrayerAndBuyingOneCostsGold()
         {
-            _server = Level20Player.Server(Level20Player.LeadsIronLotus);
+            _server = new GameServer(TestGame.PlayerFile(Level20Player.LeadsIronLotus));
             TestGame.StartAndLogin(_server);
             Engine.Click("GuildButton");
             Assert.True(TestGame.FramesUntil(() => Engine.Click("GuildDetailInfoUIPrefab/PrayButton")));
@@ -170,7 +159,7 @@ namespace ProjectM.Tests
         [Fact]
         public void TheGuildShopRefreshCostsContributionUntilTheDaysRefreshesAreUsed()
         {
-            _server = Level20Player.Server(Level20Player.LeadsIronLotus);
+            _server = new GameServer(TestGame.PlayerFile(Level20Player.LeadsIronLotus));
             TestGame.StartAndLogin(_server);
             Engine.Click("GuildButton");
             Assert.True(TestGame.FramesUntil(() => Engine.Click("ShopTabItem")));

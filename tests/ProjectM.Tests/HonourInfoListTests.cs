@@ -8,18 +8,9 @@ using Xunit;
 
 namespace ProjectM.Tests
 {
-    /// <summary>A copy of the default player.json changed for one test, written to a temporary file.</summary>
+    /// <summary>What the mail, info list and activity tests share.</summary>
     static class TestPlayer
     {
-        public static string File(Action<JObject> change)
-        {
-            JObject player = JObject.Parse(System.IO.File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "player.json")));
-            change(player);
-            string path = Path.Combine(Path.GetTempPath(), "ProjectM-player-" + Guid.NewGuid() + ".json");
-            System.IO.File.WriteAllText(path, player.ToString());
-            return path;
-        }
-
         /// <summary>Clicks the object once it shows, then runs frames until the text shows.</summary>
         public static void ClickAndWait(string path, string shows)
         {
@@ -30,7 +21,7 @@ namespace ProjectM.Tests
 
     public class HonourInfoListTests : IDisposable
     {
-        private readonly GameServer _server = new GameServer(TestPlayer.File(p => p["PlayerInfo"]["Level"] = 12));
+        private readonly GameServer _server = new GameServer(TestGame.PlayerFile(p => p["PlayerInfo"]["Level"] = 12));
 
         public void Dispose()
         {

@@ -21,16 +21,6 @@ namespace ProjectM.Tests
                 _server.Stop();
         }
 
-        /// <summary>The default player with changes, served from a player.json of the test's own.</summary>
-        private GameServer ServerWith(Action<JObject> change)
-        {
-            JObject player = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "player.json")));
-            change(player);
-            string path = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid() + ".json");
-            File.WriteAllText(path, player.ToString());
-            return _server = new GameServer(path);
-        }
-
         private static void Shows(string text)
         {
             Assert.True(TestGame.FramesUntil(() => Engine.Show().Contains(text)), "missing " + text + " in\n" + Engine.Show());
@@ -102,7 +92,7 @@ namespace ProjectM.Tests
         [Fact]
         public void GoldBuysStrengthEnergyAndCoinsByTheTables()
         {
-            ServerWith(p => ((JArray)p["Kept"]["ItemUpdateNtf"]["ItemList"]).Clear());
+            _server = new GameServer(TestGame.PlayerFile(p => ((JArray)p["Kept"]["ItemUpdateNtf"]["ItemList"]).Clear()));
             TestGame.StartAndLogin(_server);
             PlayerContext player = GameClient.instance.playerContext;
             int strength = player.strength, energy = player.energy, coins = player.gameMoney;
@@ -181,9 +171,9 @@ namespace ProjectM.Tests
         [Fact]
         public void AHigherLevelVipPlayerReachesTheMainScene()
         {
-            ServerWith(p => { p["PlayerInfo"]["Level"] = 20; p["PlayerInfo"]["VIPLevel"] = 3; });
+            _server = new GameServer(TestGame.PlayerFile(p => { p["PlayerInfo"]["Level"] = 25; p["PlayerInfo"]["VIPLevel"] = 3; }));
             TestGame.StartAndLogin(_server);
-            Shows("MainSceneUI/LevelLabel \"20\"");
+            Shows("MainSceneUI/LevelLabel \"25\"");
             Shows("MainSceneUI/VIPLevelLabel \"3\"");
         }
     }

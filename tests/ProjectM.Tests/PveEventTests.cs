@@ -28,7 +28,7 @@ namespace ProjectM.Tests
 
         private void Start(Action<Newtonsoft.Json.Linq.JObject> edit = null)
         {
-            _server = new GameServer(AdventureTests.Player(edit));
+            _server = new GameServer(TestGame.PlayerFile(edit));
             TestGame.StartAndLogin(_server);
         }
 

@@ -20,7 +20,7 @@ namespace ProjectM.Tests
             TestGame.StartAndLogin(_server);
 
             Assert.True(TestGame.FramesUntil(() => Engine.Show().Contains("MainSceneUI/NameLabel \"Tester\"")));
-            Assert.Contains("MainSceneUI/LevelLabel \"5\"", Engine.Show());
+            Assert.Contains("MainSceneUI/LevelLabel \"20\"", Engine.Show());
         }
     }
 }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using GameServerStub;
+using Newtonsoft.Json.Linq;
 using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.SDK;
 using Quaterex.ProjectM.Tasks;
@@ -74,6 +75,16 @@ namespace ProjectM.Tests
             var init = GameClient.instance.InitlizeForGameStart(ok => Assert.True(ok));
             while (init.MoveNext()) { }
             return GameClient.instance.playerContext;
+        }
+
+        /// <summary>A copy of the default player.json changed for one test; the path of its file.</summary>
+        public static string PlayerFile(Action<JObject> change = null)
+        {
+            JObject player = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "player.json")));
+            change?.Invoke(player);
+            string path = Path.Combine(Path.GetTempPath(), "ProjectM-player-" + Guid.NewGuid() + ".json");
+            File.WriteAllText(path, player.ToString());
+            return path;
         }
 
         /// <summary>Runs frames until done holds, up to the given count; whether it came to hold.</summary>
