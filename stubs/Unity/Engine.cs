@@ -358,6 +358,7 @@ namespace UnityEngine
                 CopyFields(pair.Key, pair.Value, map);
             }
             copy.name = src.name + "(Clone)";
+            copy.fromAsset = assets.ContainsValue(src);
             foreach (var g in Tree(copy))
             {
                 g.inScene = true;

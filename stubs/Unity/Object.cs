@@ -48,6 +48,8 @@ namespace UnityEngine
         internal bool activeSelfValue = true;
         internal bool inScene;
         public bool placeholder;
+        /// <summary>A copy of a loaded asset: the prefab that a placeholder holding it hands its components to.</summary>
+        internal bool fromAsset;
         public string tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
@@ -118,7 +120,9 @@ namespace UnityEngine
             Engine.Collect(this, type, includeInactive, found);
             if (found.Count == 0 && placeholder && Engine.CanCreate(type))
             {
-                found.Add(AddComponent(type));
+                // As a prefab would hold it: on the loaded prefab under this object, if there is one.
+                GameObject prefab = transform.Cast<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.fromAsset);
+                found.Add((prefab ?? this).AddComponent(type));
             }
             return found.ToArray();
         }

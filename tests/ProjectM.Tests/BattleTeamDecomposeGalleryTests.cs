@@ -75,8 +75,8 @@ namespace ProjectM.Tests
             CardScreens.Click("HandBookButton", "BookUIPrefab/NumLabel \"3/8\"");
             CardScreens.Click("ButtonSelectCard2", "ContainerCardDefender/BookItem(Clone)/NameLabel \"Lin Feng\"");
             // Each entry lists its name, then its lock when it was never owned.
-            Assert.DoesNotContain("NameLabel \"Lin Feng\"\nBookUIPrefab/ContainerCardDefender/BookItem(Clone)/LockSprite", Engine.Show());
-            Assert.Contains("NameLabel \"Old Chen\"\nBookUIPrefab/ContainerCardDefender/BookItem(Clone)/LockSprite", Engine.Show());
+            Assert.DoesNotMatch("NameLabel \"Lin Feng\"\n[^\n]*ContainerCardDefender/BookItem\\(Clone\\)/LockSprite", Engine.Show());
+            Assert.Matches("NameLabel \"Old Chen\"\n[^\n]*ContainerCardDefender/BookItem\\(Clone\\)/LockSprite", Engine.Show());
             CardScreens.Click("TabEquipUnselected", "ContainerEquipArmor/BookItem(Clone)/NameLabel \"Quilted Vest\"");
             Assert.DoesNotContain("ContainerEquipArmor/BookItem(Clone)/LockSprite", Engine.Show());
             Assert.Contains("BookUIPrefab/NumLabel \"3/3\"", Engine.Show());

@@ -71,7 +71,7 @@ namespace ProjectM.Tests
             CardScreens.Click("Card1001", "CardInfoDetailPrefab/NameLabel \"Lin Feng\"");
 
             string[] models = Engine.Show().Split('\n').Where(l => l.EndsWith("(Clone)") && !l.StartsWith("MainScene")).ToArray();
-            Assert.Equal(new[] { "CardInfoCharacterShow/Hero1(Clone)" }, models);
+            Assert.Equal(new[] { "CardInfoCharacterShow/CardInfoCharacterShow/Hero1(Clone)" }, models);
         }
 
         [Fact]

@@ -166,6 +166,7 @@ namespace ProjectM.Tests
             Assert.True(Engine.Click("GoldMoneyButton"));
             Assert.True(TestGame.FramesUntil(() => Engine.Click("RechargeUI/CloseButton")));
             Shows("MainSceneUI/NameLabel");
+            Assert.DoesNotContain("BonusBox0", Engine.Show());
         }
 
         [Fact]
