@@ -171,18 +171,6 @@ namespace Quaterex.ProjectM.Tasks
             return IsBlockUIInput() || state != TaskState.Running;
         }
 
-        private void Refresh()
-        {
-            UpdateDynamicDataCache();
-            if (IsNeedReloadDynamicRes())
-            {
-                BlockUIInput();
-                StartLoadDynamicRes(OnDynamicResLoadFinished);
-                return;
-            }
-            UpdateDynamicDataToView();
-        }
-
         private void SwitchMode(string mode)
         {
             if (IsInputIgnored())
@@ -192,7 +180,7 @@ namespace Quaterex.ProjectM.Tasks
             PMCommonUtility.PlaySoundWithID("CommonButton");
             _mode = mode;
             _selected.Clear();
-            Refresh();
+            UpdateDynamicDataAndView();
         }
 
         private void OnReturnButtonClick()
@@ -338,7 +326,7 @@ namespace Quaterex.ProjectM.Tasks
             }
             if (state == TaskState.Running)
             {
-                Refresh();
+                UpdateDynamicDataAndView();
             }
         }
     }

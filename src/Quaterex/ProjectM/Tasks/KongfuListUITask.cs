@@ -105,18 +105,6 @@ namespace Quaterex.ProjectM.Tasks
             return IsBlockUIInput() || state != TaskState.Running;
         }
 
-        private void Refresh()
-        {
-            UpdateDynamicDataCache();
-            if (IsNeedReloadDynamicRes())
-            {
-                BlockUIInput();
-                StartLoadDynamicRes(OnDynamicResLoadFinished);
-                return;
-            }
-            UpdateDynamicDataToView();
-        }
-
         private void SwitchMode(bool decomposing)
         {
             if (IsInputIgnored())
@@ -126,7 +114,7 @@ namespace Quaterex.ProjectM.Tasks
             PMCommonUtility.PlaySoundWithID("CommonButton");
             _decomposing = decomposing;
             _selected.Clear();
-            Refresh();
+            UpdateDynamicDataAndView();
         }
 
         private void OnReturnButtonClick()
@@ -199,7 +187,7 @@ namespace Quaterex.ProjectM.Tasks
                 }
                 if (state == TaskState.Running)
                 {
-                    Refresh();
+                    UpdateDynamicDataAndView();
                 }
             };
             task.Start();

@@ -82,7 +82,7 @@ namespace Quaterex.ProjectM.Tasks
             }
             if (msg.ShopType == ShopType && _shopCtrl != null && state == TaskState.Running)
             {
-                Refresh();
+                UpdateDynamicDataAndView();
             }
         }
 
@@ -144,18 +144,6 @@ namespace Quaterex.ProjectM.Tasks
             }
         }
 
-        private void Refresh()
-        {
-            UpdateDynamicDataCache();
-            if (IsNeedReloadDynamicRes())
-            {
-                BlockUIInput();
-                StartLoadDynamicRes(OnDynamicResLoadFinished);
-                return;
-            }
-            UpdateDynamicDataToView();
-        }
-
         /// <summary>
         /// In the guild shop, the refresh button renews the goods for guild contribution.
         /// </summary>
@@ -211,7 +199,7 @@ namespace Quaterex.ProjectM.Tasks
                 TipsBoxTask.Show(string.Format(LogicDataHelper.ConfigDataLoader.GetStringTableInfo(key, key).Value, good.Name));
                 if (state == TaskState.Running)
                 {
-                    Refresh();
+                    UpdateDynamicDataAndView();
                 }
             };
             task.Start();
