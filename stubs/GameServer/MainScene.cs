@@ -1,5 +1,5 @@
 // Stand-in for the game server: the main scene's requests: rename, strength and energy refills, buying
-// coins, daily tasks and their bonus boxes, sign-in.
+// coins, daily tasks and their bonus boxes, sign-in, the user guide's steps.
 using System.Collections.Generic;
 using System.Linq;
 using Quaterex.ProjectM.Config;
@@ -125,6 +125,13 @@ namespace GameServerStub
             var replies = Give(box.Reward.Select(r => new ProDropItemInfo { Id = r.Id, Num = r.Num, Type = (int)r.Type }));
             replies.Add(ack);
             return replies;
+        }
+
+        /// <summary>Keeps the guide step the player finished, for the next login's PlayerInfoAck.</summary>
+        private IEnumerable<object> Answer(UserGuideReq req)
+        {
+            Info.LastUserGuideId = req.UserGuideId;
+            yield return new UserGuideAck();
         }
 
         /// <summary>Signs in for today: one more day, that day's reward (SignInInfo), and the sign-in state again.</summary>

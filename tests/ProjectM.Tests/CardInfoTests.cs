@@ -115,8 +115,7 @@ namespace ProjectM.Tests
             CardScreens.OpenCard(1001, "Lin Feng");
             // The true qi a point costs shows with its own icon and name.
             CardScreens.Click("JingMaiTabButton", "ItemSprite sprite=ZhenQiIcon");
-            // The tab loads its sprites first; the screen takes no click until they are in.
-            Assert.True(TestGame.FramesUntil(() => Engine.Show().Contains("CurrentXueWeiLabel \"Cloud Gate\"") || (Engine.Click("JingMaiChongXueButton") && false)));
+            Assert.True(TestGame.ClickUntil("JingMaiChongXueButton", "CurrentXueWeiLabel \"Cloud Gate\""));
             Assert.Equal(5, CardScreens.Player.Zhenqi);
             Assert.Equal(1, CardScreens.Player.GetClientCardInfoById(1001).XueweiId);
 

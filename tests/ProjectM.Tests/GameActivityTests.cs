@@ -101,8 +101,7 @@ namespace ProjectM.Tests
             Assert.Contains("RankItemTemplate2/playerNameLabel \"Tester\"", Engine.Show());
             Assert.Equal(cards + 1, Quaterex.ProjectM.Core.GameClient.instance.playerContext.clientCardInfoList.Count);
             Engine.Click("CutSceneCtrl/ConfirmButton");
-            // The tab loads its new sprites first; the screen takes no click until they are in.
-            Assert.True(TestGame.FramesUntil(() => Engine.Show().Contains("TimeLimitedGachaScoreRewardUI/ContentLabel \"Score box 1: needs 10 points\nEnergy Tea x2\nReady to open\"") || (Engine.Click("ScoreBox1") && false)));
+            Assert.True(TestGame.ClickUntil("ScoreBox1", "TimeLimitedGachaScoreRewardUI/ContentLabel \"Score box 1: needs 10 points\nEnergy Tea x2\nReady to open\""));
             TestPlayer.ClickAndWait("TimeLimitedGachaScoreRewardUI/ConfirmButton", "GetItemUI/ContentLabel \"Get\nEnergy Tea x2\"");
             Assert.Contains("ScoreBox1/BoxSprite sprite=Box_Got", Engine.Show());
             Engine.Click("GetItemUI/CloseButton");

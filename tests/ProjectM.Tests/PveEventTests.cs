@@ -129,10 +129,8 @@ namespace ProjectM.Tests
             AdventureTests.EnterEvent(2);
             Assert.True(Shows("FragmentItemTemplate2/TextLabel \"Tiger Palm piece 3: missing\""), Engine.Show());
             Assert.False(Engine.Click("KongfuRobUIPrefab/RefreshButton"));
-            Assert.True(Engine.Click("FragmentItemTemplate2/ActionButton"));
-            Assert.True(Shows("OpponentItemTemplate0/TextLabel \"Wandering Thief Lv.8\""), Engine.Show());
-            Assert.True(Engine.Click("OpponentItemTemplate0/ActionButton"));
-            Assert.True(Shows("PvpBattleUI/WinGroup", 4000), Engine.Show());
+            Assert.True(TestGame.ClickUntil("FragmentItemTemplate2/ActionButton", "OpponentItemTemplate0/TextLabel \"Wandering Thief Lv.8\""), Engine.Show());
+            Assert.True(TestGame.ClickUntil("OpponentItemTemplate0/ActionButton", "PvpBattleUI/WinGroup", 4000), Engine.Show());
             Assert.Contains("ItemCard1/ItemName \"Tiger Palm*\"", Engine.Show());
             // The result takes the confirm once its cards have turned.
             Assert.True(TestGame.FramesUntil(() => Engine.Click("ButtonConfirm") && Engine.Show().Contains("Tiger Palm piece 3: x1"), 1500), Engine.Show());

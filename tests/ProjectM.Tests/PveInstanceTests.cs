@@ -59,8 +59,7 @@ namespace ProjectM.Tests
             Assert.True(Shows("PveInstanceLevelsUIPrefab/StarLabel \"6/9\""), Engine.Show());
 
             Assert.True(Engine.Click("LevelItemTemplate2"));
-            // The level's sprites load first; the screen takes no click until they are in.
-            Assert.True(TestGame.FramesUntil(() => Engine.Show().Contains("Stars: 0\nDefeat\"") || (Engine.Click("FightButton") && false), 6000), Engine.Show());
+            Assert.True(TestGame.ClickUntil("FightButton", "Stars: 0\nDefeat\"", 6000), Engine.Show());
             Assert.True(Engine.Click("CloseButton"));
             Assert.True(Shows("LevelItemTemplate2/StarLabel \"0/3\""), Engine.Show());
             Assert.False(GameClient.instance.playerContext.GetInstanceInfoById(1).DifficultEasyInfo.LevelList[2].IsCompleted);

@@ -60,8 +60,7 @@ namespace ProjectM.Tests
             Assert.True(TestGame.FramesUntil(() => BagScreen.Shows("ShopListUI/CurrencyValueLabel \"40\"")), Engine.Show());
             Assert.True(TestGame.FramesUntil(() => BagScreen.Shows("ShopItem3/ExchangeButton button=on")), Engine.Show());
 
-            // The goods' sprites load first; the screen takes no click until they are in.
-            Assert.True(TestGame.FramesUntil(() => BagScreen.Shows("TipsBoxUI/Text \"Bought Jade Pendant\"") || (Engine.Click("ShopItem1/ExchangeButton") && false)), Engine.Show());
+            Assert.True(TestGame.ClickUntil("ShopItem1/ExchangeButton", "TipsBoxUI/Text \"Bought Jade Pendant\""), Engine.Show());
             Assert.True(BagScreen.Shows("ShopListUI/CurrencyValueLabel \"10\""));
             Assert.True(BagScreen.Shows("ShopItem3/ExchangeButton button=off"));
             Assert.True(BagScreen.Shows("ShopItem0/ExchangeButton button=on"));

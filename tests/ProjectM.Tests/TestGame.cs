@@ -101,6 +101,15 @@ namespace ProjectM.Tests
         }
 
         /// <summary>
+        /// Clicks the path until the text shows, up to the given frames: a screen that loads its sprites takes
+        /// no click until they are in.
+        /// </summary>
+        public static bool ClickUntil(string path, string shows, int frames = 600)
+        {
+            return FramesUntil(() => Engine.Show().Contains(shows) || (Engine.Click(path) && false), frames);
+        }
+
+        /// <summary>
         /// A fresh install started the way the README says, logged in to the server as account "hero1"
         /// and standing on the main scene.
         /// </summary>
