@@ -58,12 +58,19 @@ namespace GameServerStub
             return shop;
         }
 
-        /// <summary>The shop's goods and, for the shops paid in a currency, the player's amount of it.</summary>
+        /// <summary>
+        /// The shop's goods and, for the shops paid in a currency, the player's amount of it; the mystery
+        /// merchant's also tells when the merchant leaves (the kept MysteryBussinessmanOccurNtf).
+        /// </summary>
         private IEnumerable<object> Answer(ShopListReq req)
         {
             ShopListAck shop = Shop(req.ShopType);
             ShopOffer paid = Offers(req.ShopType).FirstOrDefault(o => o.Price > 0);
             shop.NeedCurrency = paid == null ? null : AddCurrency((MoneyItemID)paid.Currency, 0);
+            if (req.ShopType == 4)
+            {
+                shop.MysteryBussinessmanLeaveTime = _state.Get<MysteryBussinessmanOccurNtf>().MysteryBussinessmanLeaveTime;
+            }
             yield return shop;
         }
 

@@ -155,6 +155,8 @@ namespace ProjectM.Tests
             Engine.Click("TipsWindowUI/ConfirmButton");
             Assert.True(TestGame.FramesUntil(() => Engine.Show().Contains("MoneyNumberLabel \"4000\"")), Engine.Show());
             Assert.DoesNotContain("ForeverButton", Engine.Show());
+            // His shop opens while he stays.
+            Assert.True(TestGame.ClickUntil("GameActivityMysteryBussinessmanUIPrefab(Clone)/EnterButton", "ShopItem0/NameLabel \"Stamina Bun\""), Engine.Show());
         }
 
         [Fact]
