@@ -18,7 +18,6 @@ namespace ProjectM.Tests
 
         public void Dispose()
         {
-            PveInstanceTests.StopScreens();
             _server.Stop();
         }
 

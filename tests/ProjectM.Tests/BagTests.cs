@@ -25,29 +25,11 @@ namespace ProjectM.Tests
             return line.Substring(0, line.LastIndexOf("/NameLabel"));
         }
 
-        /// <summary>Clicks the path and runs frames until the text shows.</summary>
-        public static void Click(string path, string until)
-        {
-            Assert.True(Engine.Click(path), path + " not shown:\n" + Engine.Show());
-            Assert.True(TestGame.FramesUntil(() => Shows(until)), until + " not shown:\n" + Engine.Show());
-        }
-
         public static PlayerContext Player
         {
             get { return GameClient.instance.playerContext; }
         }
 
-        /// <summary>Stops the screens a test of these jobs may leave, so that the next test starts its own.</summary>
-        public static void StopScreens()
-        {
-            foreach (string name in new[] { "ItemListUITask", "ItemInfoUITask", "LookForDropUITask", "GetItemUITask", "PveInstanceLevelsTask",
-                "EquipListUITask", "KongfuListUITask", "EquipEnhanceReformUITask", "EquipKongfuDetailUITask", "ShopListUITask", "GuildDetailInfoUITak", "TipsBoxTask" })
-            {
-                UITaskManager.Instance.StopUITask(name);
-            }
-            // The bag keeps its count dialog's layer when it stops.
-            SceneManager.instance.DestroyLayer("SelectItemNumPrefab");
-        }
     }
 
     public class BagTests : IDisposable
@@ -57,25 +39,24 @@ namespace ProjectM.Tests
         public BagTests()
         {
             TestGame.StartAndLogin(_server);
-            BagScreen.Click("PackageButton", "ItemListUI/MainUIButton");
+            TestGame.ClickAndWait("PackageButton", "ItemListUI/MainUIButton");
         }
 
         public void Dispose()
         {
-            BagScreen.StopScreens();
             _server.Stop();
         }
 
         [Fact]
         public void AStaminaBunRestoresStrengthUpToAsManyAsAreHeld()
         {
-            BagScreen.Click(BagScreen.RowOf("Stamina Bun") + "/ItemUseButton", "UseItemUI/ReleaseTimesValueLabel \"1/3\"");
+            TestGame.ClickAndWait(BagScreen.RowOf("Stamina Bun") + "/ItemUseButton", "UseItemUI/ReleaseTimesValueLabel \"1/3\"");
             Assert.True(BagScreen.Shows("UseItemUI/TipsLabel \"At most 10 can be used at a time\""));
-            BagScreen.Click("UseItemUI/AddTenButton", "UseItemUI/NumberValueLabel \"3\"");
-            BagScreen.Click("UseItemUI/AddOneButton", "TipsBoxUI/Text \"That is as many as can be used now\"");
+            TestGame.ClickAndWait("UseItemUI/AddTenButton", "UseItemUI/NumberValueLabel \"3\"");
+            TestGame.ClickAndWait("UseItemUI/AddOneButton", "TipsBoxUI/Text \"That is as many as can be used now\"");
             Assert.True(BagScreen.Shows("UseItemUI/NumberValueLabel \"3\""));
 
-            BagScreen.Click("UseItemUI/ConfirmButton", "TipsBoxUI/Text \"Stamina restored\"");
+            TestGame.ClickAndWait("UseItemUI/ConfirmButton", "TipsBoxUI/Text \"Stamina restored\"");
             Assert.Equal(60 + 3 * 50, BagScreen.Player.strength);
             Assert.Equal(0u, BagScreen.Player.GetItemCountById(4001));
             Assert.False(BagScreen.Shows("NameLabel \"Stamina Bun\""));
@@ -85,8 +66,8 @@ namespace ProjectM.Tests
         [Fact]
         public void AChestOpensWithItsKeyAndNotWithout()
         {
-            BagScreen.Click(BagScreen.RowOf("Bronze Chest") + "/ItemUseButton", "UseItemUI/ReleaseTimesValueLabel \"1/1\"");
-            BagScreen.Click("UseItemUI/ConfirmButton", "GetItemUI/ContentLabel \"Get\nSilver x2000\nRefining Stone x2\nJade Pendant x3\"");
+            TestGame.ClickAndWait(BagScreen.RowOf("Bronze Chest") + "/ItemUseButton", "UseItemUI/ReleaseTimesValueLabel \"1/1\"");
+            TestGame.ClickAndWait("UseItemUI/ConfirmButton", "GetItemUI/ContentLabel \"Get\nSilver x2000\nRefining Stone x2\nJade Pendant x3\"");
             Assert.Equal(27000, BagScreen.Player.gameMoney);
             Assert.Equal(6u, BagScreen.Player.GetItemCountById(4006));
 
@@ -96,15 +77,15 @@ namespace ProjectM.Tests
             Assert.True(BagScreen.Shows("ItemListUI/MainUIButton"));
             Assert.False(BagScreen.Shows("GetItemUI"));
 
-            BagScreen.Click(BagScreen.RowOf("Bronze Chest") + "/ItemUseButton", "TipsBoxUI/Text \"A Bronze Key is needed to open this chest\"");
+            TestGame.ClickAndWait(BagScreen.RowOf("Bronze Chest") + "/ItemUseButton", "TipsBoxUI/Text \"A Bronze Key is needed to open this chest\"");
             Assert.Single(_server.Received.OfType<ItemUseReq>());
         }
 
         [Fact]
         public void FindListsTheLevelsThatDropTheItemAndOpensOne()
         {
-            BagScreen.Click(BagScreen.RowOf("Stamina Bun") + "/IconSprite", "ItemInfoUI/FindButton");
-            BagScreen.Click("ItemInfoUI/FindButton", "DropLevelItem2 button=on \"Chapter 1: Bamboo Valley Easy: Chief of the Ridge\"");
+            TestGame.ClickAndWait(BagScreen.RowOf("Stamina Bun") + "/IconSprite", "ItemInfoUI/FindButton");
+            TestGame.ClickAndWait("ItemInfoUI/FindButton", "DropLevelItem2 button=on \"Chapter 1: Bamboo Valley Easy: Chief of the Ridge\"");
             Assert.True(BagScreen.Shows("DropLevelItem0 button=on \"Chapter 1: Bamboo Valley Easy: Bandits at the Ford\""));
 
             Assert.True(Engine.Click("LookForDropUI/DropLevelGrid/DropLevelItem1"));

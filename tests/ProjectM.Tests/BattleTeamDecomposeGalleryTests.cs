@@ -17,36 +17,35 @@ namespace ProjectM.Tests
 
         public void Dispose()
         {
-            CardScreens.StopScreens();
             _server.Stop();
         }
 
         [Fact]
         public void AnEmptySlotTakesACardThroughItsCardScreen()
         {
-            CardScreens.Click("FormationButton", "BattleTeamUI/Slot2 button=on \"Slot 3: (empty)\"");
-            CardScreens.Click("Slot2", "CardListUI/ContentLabel \"Slot 3\"");
-            CardScreens.Click("Card1003", "CardInfoDetailPrefab/IntoBattleButton");
-            CardScreens.Click("IntoBattleButton", "BattleTeamUI/Slot2 button=on \"> Slot 3: Mei Lan Lv.1\"");
+            TestGame.ClickAndWait("FormationButton", "BattleTeamUI/Slot2 button=on \"Slot 3: (empty)\"");
+            TestGame.ClickAndWait("Slot2", "CardListUI/ContentLabel \"Slot 3\"");
+            TestGame.ClickAndWait("Card1003", "CardInfoDetailPrefab/IntoBattleButton");
+            TestGame.ClickAndWait("IntoBattleButton", "BattleTeamUI/Slot2 button=on \"> Slot 3: Mei Lan Lv.1\"");
 
             // A card already in the team can't take another slot.
-            CardScreens.Click("Slot0", "CardListUI/ContentLabel \"Slot 1\"");
-            CardScreens.Click("Card1003", "CardInfoDetailPrefab/IntoBattleButton");
-            CardScreens.Click("IntoBattleButton", "TipsBoxUI/Text \"That hero is already in the team\"");
+            TestGame.ClickAndWait("Slot0", "CardListUI/ContentLabel \"Slot 1\"");
+            TestGame.ClickAndWait("Card1003", "CardInfoDetailPrefab/IntoBattleButton");
+            TestGame.ClickAndWait("IntoBattleButton", "TipsBoxUI/Text \"That hero is already in the team\"");
             Assert.Single(_server.Received.FindAll(m => m is BattleTeamChangeCardReq));
         }
 
         [Fact]
         public void DecomposeGivesHeroSoulsAndRefusesALockedCard()
         {
-            CardScreens.Click("ExplodeButton", "DecomposeUI/Card1005 button=on \"[ ] Mei Lan Lv.1 (locked)  +20\"");
+            TestGame.ClickAndWait("ExplodeButton", "DecomposeUI/Card1005 button=on \"[ ] Mei Lan Lv.1 (locked)  +20\"");
             Assert.DoesNotContain("DecomposeUI/Card1001", Engine.Show());
-            CardScreens.Click("Card1005", "[x] Mei Lan");
-            CardScreens.Click("ConfirmButton", "TipsBoxUI/Text \"Unlock the hero first\"");
+            TestGame.ClickAndWait("Card1005", "[x] Mei Lan");
+            TestGame.ClickAndWait("ConfirmButton", "TipsBoxUI/Text \"Unlock the hero first\"");
 
-            CardScreens.Click("Card1005", "[ ] Mei Lan");
-            CardScreens.Click("Card1004", "[x] Su Yan");
-            CardScreens.Click("ConfirmButton", "DecomposeUI/ContentLabel \"Hero Soul: 60\"");
+            TestGame.ClickAndWait("Card1005", "[ ] Mei Lan");
+            TestGame.ClickAndWait("Card1004", "[x] Su Yan");
+            TestGame.ClickAndWait("ConfirmButton", "DecomposeUI/ContentLabel \"Hero Soul: 60\"");
             Assert.DoesNotContain("DecomposeUI/Card1004", Engine.Show());
             Assert.Null(CardScreens.Player.GetClientCardInfoById(1004));
         }
@@ -54,10 +53,10 @@ namespace ProjectM.Tests
         [Fact]
         public void RebornTakesTheCardBackToLevelOneAndGivesBackWhatItTook()
         {
-            CardScreens.Click("ExplodeButton", "DecomposeUI/RebornTab");
-            CardScreens.Click("RebornTab", "DecomposeUI/Card1004 button=on \"[ ] Su Yan Lv.4\"");
-            CardScreens.Click("Card1004", "[x] Su Yan");
-            CardScreens.Click("ConfirmButton", "DecomposeUI/Card1004 button=on \"[ ] Su Yan Lv.1\"");
+            TestGame.ClickAndWait("ExplodeButton", "DecomposeUI/RebornTab");
+            TestGame.ClickAndWait("RebornTab", "DecomposeUI/Card1004 button=on \"[ ] Su Yan Lv.4\"");
+            TestGame.ClickAndWait("Card1004", "[x] Su Yan");
+            TestGame.ClickAndWait("ConfirmButton", "DecomposeUI/Card1004 button=on \"[ ] Su Yan Lv.1\"");
 
             Assert.Equal(0, CardScreens.Player.GetClientCardInfoById(1004).EvolutionLevel);
             Assert.Equal(150 + 50 + 100 + 150, CardScreens.Player.legacyPoint);
@@ -65,26 +64,26 @@ namespace ProjectM.Tests
             Assert.Equal(26000, (int)CardScreens.Player.gameMoney);
 
             // Nothing is left to give back now.
-            CardScreens.Click("Card1004", "[x] Su Yan");
-            CardScreens.Click("ConfirmButton", "TipsBoxUI/Text \"This hero has nothing to give back\"");
+            TestGame.ClickAndWait("Card1004", "[x] Su Yan");
+            TestGame.ClickAndWait("ConfirmButton", "TipsBoxUI/Text \"This hero has nothing to give back\"");
         }
 
         [Fact]
         public void GalleryShowsOwnedEntriesUnlockedAndOpensThem()
         {
-            CardScreens.Click("HandBookButton", "BookUIPrefab/NumLabel \"3/8\"");
-            CardScreens.Click("ButtonSelectCard2", "ContainerCardDefender/BookItem(Clone)/NameLabel \"Lin Feng\"");
+            TestGame.ClickAndWait("HandBookButton", "BookUIPrefab/NumLabel \"3/8\"");
+            TestGame.ClickAndWait("ButtonSelectCard2", "ContainerCardDefender/BookItem(Clone)/NameLabel \"Lin Feng\"");
             // Each entry lists its name, then its lock when it was never owned.
             Assert.DoesNotMatch("NameLabel \"Lin Feng\"\n[^\n]*ContainerCardDefender/BookItem\\(Clone\\)/LockSprite", Engine.Show());
             Assert.Matches("NameLabel \"Old Chen\"\n[^\n]*ContainerCardDefender/BookItem\\(Clone\\)/LockSprite", Engine.Show());
-            CardScreens.Click("TabEquipUnselected", "ContainerEquipArmor/BookItem(Clone)/NameLabel \"Quilted Vest\"");
+            TestGame.ClickAndWait("TabEquipUnselected", "ContainerEquipArmor/BookItem(Clone)/NameLabel \"Quilted Vest\"");
             Assert.DoesNotContain("ContainerEquipArmor/BookItem(Clone)/LockSprite", Engine.Show());
             Assert.Contains("BookUIPrefab/NumLabel \"3/3\"", Engine.Show());
 
-            CardScreens.Click("TabCardUnselected", "TabCardSelected");
-            CardScreens.Click("ButtonSelectCard2", "ContainerCardDefender/BookItem(Clone)");
-            CardScreens.Click("ContainerCardDefender/BookItem(Clone)/IconSprite", "CardInfoDetailPrefab/NameLabel");
-            CardScreens.Click("BackButton", "BookUIPrefab/NumLabel");
+            TestGame.ClickAndWait("TabCardUnselected", "TabCardSelected");
+            TestGame.ClickAndWait("ButtonSelectCard2", "ContainerCardDefender/BookItem(Clone)");
+            TestGame.ClickAndWait("ContainerCardDefender/BookItem(Clone)/IconSprite", "CardInfoDetailPrefab/NameLabel");
+            TestGame.ClickAndWait("BackButton", "BookUIPrefab/NumLabel");
         }
     }
 }

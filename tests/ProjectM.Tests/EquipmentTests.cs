@@ -20,23 +20,22 @@ namespace ProjectM.Tests
 
         public void Dispose()
         {
-            BagScreen.StopScreens();
             _server.Stop();
         }
 
         private static void OpenEquipment()
         {
-            BagScreen.Click("EquipmentButton", "EquipListUI/SellButton");
+            TestGame.ClickAndWait("EquipmentButton", "EquipListUI/SellButton");
         }
 
         [Fact]
         public void SellingOffersOnlyUnwornPiecesAndPaysTheirPrice()
         {
             OpenEquipment();
-            BagScreen.Click("EquipListUI/SellButton", "EquipListUI/TipLabel \"Choose the equipment to sell\"");
+            TestGame.ClickAndWait("EquipListUI/SellButton", "EquipListUI/TipLabel \"Choose the equipment to sell\"");
             Assert.False(BagScreen.Shows("NameLabel \"Willow Sword\""));
-            BagScreen.Click(BagScreen.RowOf("Quilted Vest") + "/SelectButton", "IconMark");
-            BagScreen.Click("EquipListUI/ConfirmButton", "TipsBoxUI/Text \"Sold for 500 silver\"");
+            TestGame.ClickAndWait(BagScreen.RowOf("Quilted Vest") + "/SelectButton", "IconMark");
+            TestGame.ClickAndWait("EquipListUI/ConfirmButton", "TipsBoxUI/Text \"Sold for 500 silver\"");
 
             Assert.Equal(25500, BagScreen.Player.gameMoney);
             Assert.False(BagScreen.Shows("NameLabel \"Quilted Vest\""), Engine.Show());
@@ -47,10 +46,10 @@ namespace ProjectM.Tests
         public void DecomposingGivesRefiningStonesByStar()
         {
             OpenEquipment();
-            BagScreen.Click("EquipListUI/DecomposeButton", "EquipListUI/CancelButton");
-            BagScreen.Click("EquipListUI/ConfirmButton", "TipsBoxUI/Text \"Choose at least one\"");
-            BagScreen.Click(BagScreen.RowOf("Jade Pendant") + "/SelectButton", "IconMark");
-            BagScreen.Click("EquipListUI/ConfirmButton", "TipsBoxUI/Text \"Decomposed into refining stones\"");
+            TestGame.ClickAndWait("EquipListUI/DecomposeButton", "EquipListUI/CancelButton");
+            TestGame.ClickAndWait("EquipListUI/ConfirmButton", "TipsBoxUI/Text \"Choose at least one\"");
+            TestGame.ClickAndWait(BagScreen.RowOf("Jade Pendant") + "/SelectButton", "IconMark");
+            TestGame.ClickAndWait("EquipListUI/ConfirmButton", "TipsBoxUI/Text \"Decomposed into refining stones\"");
 
             Assert.Equal(4u + 3u, BagScreen.Player.GetItemCountById(4006));
             Assert.False(BagScreen.Shows("NameLabel \"Jade Pendant\""));
@@ -60,9 +59,9 @@ namespace ProjectM.Tests
         public void SettingAPieceMovesItToTheChosenCard()
         {
             OpenEquipment();
-            BagScreen.Click("EquipListUI/SetButton", "EquipButton");
-            BagScreen.Click(BagScreen.RowOf("Willow Sword") + "/EquipButton", "CardChooser/CardButton1 button=on \"Su Yan\"");
-            BagScreen.Click("CardChooser/CardButton1", "TipsBoxUI/Text \"Su Yan now wears Willow Sword\"");
+            TestGame.ClickAndWait("EquipListUI/SetButton", "EquipButton");
+            TestGame.ClickAndWait(BagScreen.RowOf("Willow Sword") + "/EquipButton", "CardChooser/CardButton1 button=on \"Su Yan\"");
+            TestGame.ClickAndWait("CardChooser/CardButton1", "TipsBoxUI/Text \"Su Yan now wears Willow Sword\"");
 
             Assert.True(BagScreen.Shows(BagScreen.RowOf("Willow Sword") + "/EquipedWithCardNameLabel \"Su Yan\""));
             Assert.Equal(2001ul, BagScreen.Player.battleTeamCardList[1].equipList[0].InstanceId);
@@ -73,11 +72,11 @@ namespace ProjectM.Tests
         public void FragmentsCombineOnlyWhenEnoughAreHeld()
         {
             OpenEquipment();
-            BagScreen.Click("EquipListUI/FragmentButton", "LVValueLabel \"12/10\"");
-            BagScreen.Click(BagScreen.RowOf("Jade Pendant") + "/SelectButton", "TipsBoxUI/Text \"Not enough fragments: 4/10\"");
+            TestGame.ClickAndWait("EquipListUI/FragmentButton", "LVValueLabel \"12/10\"");
+            TestGame.ClickAndWait(BagScreen.RowOf("Jade Pendant") + "/SelectButton", "TipsBoxUI/Text \"Not enough fragments: 4/10\"");
             Assert.Empty(_server.Received.OfType<EquipFragmentCombineReq>());
 
-            BagScreen.Click(BagScreen.RowOf("Quilted Vest") + "/SelectButton", "TipsBoxUI/Text \"Combined: Quilted Vest\"");
+            TestGame.ClickAndWait(BagScreen.RowOf("Quilted Vest") + "/SelectButton", "TipsBoxUI/Text \"Combined: Quilted Vest\"");
             Assert.True(BagScreen.Shows(BagScreen.RowOf("Quilted Vest") + "/LVValueLabel \"2/10\""));
             Assert.Equal(2, BagScreen.Player.clientEquipDict.Values.Count(e => e.EquipId == 2002));
         }
@@ -86,17 +85,17 @@ namespace ProjectM.Tests
         public void EnhancingShowsWhatItGaveAndStopsAtTwiceThePlayersLevel()
         {
             OpenEquipment();
-            BagScreen.Click(BagScreen.RowOf("Willow Sword") + "/EquipEnhanceButton", "EquipEnhanceReformUI/NextAttackValueLabel \"55\"");
+            TestGame.ClickAndWait(BagScreen.RowOf("Willow Sword") + "/EquipEnhanceButton", "EquipEnhanceReformUI/NextAttackValueLabel \"55\"");
             Assert.True(BagScreen.Shows("EquipEnhanceReformUI/ConsumeValueLabel \"900\""));
 
-            BagScreen.Click("EquipEnhanceReformUI/EnhaceButton", "EnhanceResultNormal/LevelUpValueLabel \"+1\"");
+            TestGame.ClickAndWait("EquipEnhanceReformUI/EnhaceButton", "EnhanceResultNormal/LevelUpValueLabel \"+1\"");
             Assert.True(BagScreen.Shows("EnhanceResultNormal/AttackValueLabel \"+5\""));
             Assert.True(BagScreen.Shows("EquipEnhanceReformUI/BasicLevelValueLabel \"3/10\""));
             Assert.Equal(24100, BagScreen.Player.gameMoney);
 
-            BagScreen.Click("EquipEnhanceReformUI/AutoEnhaceButton", "EnhanceResultCritical/LevelUpValueLabel \"+7\"");
+            TestGame.ClickAndWait("EquipEnhanceReformUI/AutoEnhaceButton", "EnhanceResultCritical/LevelUpValueLabel \"+7\"");
             Assert.True(BagScreen.Shows("EquipEnhanceReformUI/BasicLevelValueLabel \"10/10\""));
-            BagScreen.Click("EquipEnhanceReformUI/EnhaceButton", "TipsBoxUI/Text \"Enhance level cannot pass twice your level\"");
+            TestGame.ClickAndWait("EquipEnhanceReformUI/EnhaceButton", "TipsBoxUI/Text \"Enhance level cannot pass twice your level\"");
             Assert.Equal(2, _server.Received.OfType<EquipEnhanceReq>().Count());
         }
 
@@ -104,14 +103,14 @@ namespace ProjectM.Tests
         public void AReformRollIsKeptOnlyWhenAccepted()
         {
             OpenEquipment();
-            BagScreen.Click(BagScreen.RowOf("Willow Sword") + "/EquipEnhanceButton", "EquipEnhanceReformUI/ReformTab");
-            BagScreen.Click("EquipEnhanceReformUI/ReformTab", "ReformPropertyHP/ValueLabel \"0/100\"");
-            BagScreen.Click("EquipEnhanceReformUI/Reform1Button", "EquipEnhanceReformUI/GiveUpButton");
-            BagScreen.Click("EquipEnhanceReformUI/GiveUpButton", "EquipEnhanceReformUI/Reform1Button");
+            TestGame.ClickAndWait(BagScreen.RowOf("Willow Sword") + "/EquipEnhanceButton", "EquipEnhanceReformUI/ReformTab");
+            TestGame.ClickAndWait("EquipEnhanceReformUI/ReformTab", "ReformPropertyHP/ValueLabel \"0/100\"");
+            TestGame.ClickAndWait("EquipEnhanceReformUI/Reform1Button", "EquipEnhanceReformUI/GiveUpButton");
+            TestGame.ClickAndWait("EquipEnhanceReformUI/GiveUpButton", "EquipEnhanceReformUI/Reform1Button");
             Assert.True(BagScreen.Shows("ReformPropertyHP/ValueLabel \"0/100\""));
 
-            BagScreen.Click("EquipEnhanceReformUI/Reform1Button", "EquipEnhanceReformUI/AcceptButton");
-            BagScreen.Click("EquipEnhanceReformUI/AcceptButton", "TipsBoxUI/Text \"Reform saved\"");
+            TestGame.ClickAndWait("EquipEnhanceReformUI/Reform1Button", "EquipEnhanceReformUI/AcceptButton");
+            TestGame.ClickAndWait("EquipEnhanceReformUI/AcceptButton", "TipsBoxUI/Text \"Reform saved\"");
             int hp = BagScreen.Player.clientEquipDict[2001].ReformInfo.HP;
             Assert.InRange(hp, 0, 60);
             Assert.True(BagScreen.Shows("ReformPropertyHP/ValueLabel \"" + hp + "/100\""));
@@ -119,7 +118,7 @@ namespace ProjectM.Tests
 
             // Five advanced rolls want ten stones and 100 gold.
             Assert.True(Engine.Click("EquipEnhanceReformUI/ReformCheckBox2"));
-            BagScreen.Click("EquipEnhanceReformUI/Reform5Button", "TipsBoxUI/Text \"Not enough refining stones\"");
+            TestGame.ClickAndWait("EquipEnhanceReformUI/Reform5Button", "TipsBoxUI/Text \"Not enough refining stones\"");
             Assert.Equal(2, _server.Received.OfType<EquipReformReq>().Count());
         }
 
@@ -127,24 +126,24 @@ namespace ProjectM.Tests
         public void ADetailShowsTheCardsItLinksWith()
         {
             OpenEquipment();
-            BagScreen.Click(BagScreen.RowOf("Willow Sword") + "/IconSprite", "LinkItem0/LinkCardNameLabel \"Lin Feng\"");
+            TestGame.ClickAndWait(BagScreen.RowOf("Willow Sword") + "/IconSprite", "LinkItem0/LinkCardNameLabel \"Lin Feng\"");
             Assert.True(BagScreen.Shows("EquipKongfuDetailUI/StarLabel \"Star 3\""));
             Assert.False(BagScreen.Shows("LinkItem1"));
-            BagScreen.Click("EquipKongfuDetailUI/CloseButton", "EquipListUI/SellButton");
+            TestGame.ClickAndWait("EquipKongfuDetailUI/CloseButton", "EquipListUI/SellButton");
 
-            BagScreen.Click("EquipListUI/ReturnButton", "MainSceneUI/KongfuButton");
-            BagScreen.Click("KongfuButton", "KongfuListUI/DecomposeButton");
-            BagScreen.Click(BagScreen.RowOf("Still Lake Breathing") + "/IconSprite", "LinkItem2/LinkCardNameLabel \"Mei Lan\"");
+            TestGame.ClickAndWait("EquipListUI/ReturnButton", "MainSceneUI/KongfuButton");
+            TestGame.ClickAndWait("KongfuButton", "KongfuListUI/DecomposeButton");
+            TestGame.ClickAndWait(BagScreen.RowOf("Still Lake Breathing") + "/IconSprite", "LinkItem2/LinkCardNameLabel \"Mei Lan\"");
         }
 
         [Fact]
         public void DecomposingAMartialArtTakesOnlyUnwornOnesForCardSoul()
         {
-            BagScreen.Click("KongfuButton", "KongfuListUI/DecomposeButton");
-            BagScreen.Click("KongfuListUI/DecomposeButton", "KongfuListUI/CancelButton");
+            TestGame.ClickAndWait("KongfuButton", "KongfuListUI/DecomposeButton");
+            TestGame.ClickAndWait("KongfuListUI/DecomposeButton", "KongfuListUI/CancelButton");
             Assert.False(BagScreen.Shows("NameLabel \"Still Lake Breathing\""));
-            BagScreen.Click(BagScreen.RowOf("Tiger Palm") + "/SelectButton", "IconMark");
-            BagScreen.Click("KongfuListUI/ConfirmButton", "TipsBoxUI/Text \"Decomposed into hero soul\"");
+            TestGame.ClickAndWait(BagScreen.RowOf("Tiger Palm") + "/SelectButton", "IconMark");
+            TestGame.ClickAndWait("KongfuListUI/ConfirmButton", "TipsBoxUI/Text \"Decomposed into hero soul\"");
 
             Assert.Equal(40 + 3, BagScreen.Player.CardSoul);
             Assert.False(BagScreen.Shows("NameLabel \"Tiger Palm\""));

@@ -15,11 +15,6 @@ namespace ProjectM.Tests
 
         public void Dispose()
         {
-            foreach (string task in new[] { "GameActivityUITask", "GetItemUITask", "TipsBoxTask", "TipsWindowUITask", "LackMoneyMsgBoxUITask",
-                "TreasureHuntUITask", "TimeLimitedGachaScoreRewardUITask" })
-            {
-                UITaskManager.Instance.StopUITask(task);
-            }
             _server.Stop();
         }
 
@@ -39,8 +34,8 @@ namespace ProjectM.Tests
         private void OpenActivities(string tab)
         {
             TestGame.StartAndLogin(_server);
-            TestPlayer.ClickAndWait("ActivityButton", "GameActivityUI/MesshallUICtrl");
-            TestPlayer.ClickAndWait("GameActivityUI/" + tab + "TabItem", "SubActivityRoot/GameActivity");
+            TestGame.ClickAndWait("ActivityButton", "GameActivityUI/MesshallUICtrl");
+            TestGame.ClickAndWait("GameActivityUI/" + tab + "TabItem", "SubActivityRoot/GameActivity");
         }
 
         private static void ShowsTip(string text)
@@ -59,11 +54,11 @@ namespace ProjectM.Tests
                 Assert.Contains("TabItem/Label \"" + label + "\"", Engine.Show());
             }
 
-            TestPlayer.ClickAndWait("ItemTemplate1/GetButton", "GetItemUI/ContentLabel \"Get\nGold x50\"");
+            TestGame.ClickAndWait("ItemTemplate1/GetButton", "GetItemUI/ContentLabel \"Get\nGold x50\"");
             Assert.Contains("ItemTemplate1/GotSprite", Engine.Show());
             Engine.Click("GetItemUI/CloseButton");
-            TestPlayer.ClickAndWait("GameActivityUI/FightPowerGiftTabItem", "RowTemplate0/ProgressLabel \"100/100\"");
-            TestPlayer.ClickAndWait("RowTemplate0/GetButton", "GetItemUI/ContentLabel \"Get\nStamina Bun x1\nSilver x5000\"");
+            TestGame.ClickAndWait("GameActivityUI/FightPowerGiftTabItem", "RowTemplate0/ProgressLabel \"100/100\"");
+            TestGame.ClickAndWait("RowTemplate0/GetButton", "GetItemUI/ContentLabel \"Get\nStamina Bun x1\nSilver x5000\"");
             Assert.Contains("GameActivityFightPowerGiftUIPrefab(Clone)/RowTemplate0/TakenSprite", Engine.Show());
             Assert.Equal(350, Quaterex.ProjectM.Core.GameClient.instance.playerContext.goldMoney);
         }
@@ -73,18 +68,18 @@ namespace ProjectM.Tests
             OpenActivities("FirstRecharge");
             Assert.Contains("BonusItemTemplate0/NameLabel \"Willow Sword\"", Engine.Show());
             Assert.Contains("BonusItemTemplate2/NameLabel \"Stamina Bun\"", Engine.Show());
-            TestPlayer.ClickAndWait("GameActivityUI/AccumulatedRechargeTabItem", "RowTemplate0/ProgressLabel \"0/60\"");
+            TestGame.ClickAndWait("GameActivityUI/AccumulatedRechargeTabItem", "RowTemplate0/ProgressLabel \"0/60\"");
             Assert.Contains("RowTemplate0/GetButton button=off", Engine.Show());
 
             Dispose();
             UseRichPlayer();
             OpenActivities("AccumulatedRecharge");
             Assert.DoesNotContain("FirstRechargeTabItem", Engine.Show());
-            TestPlayer.ClickAndWait("RowTemplate0/GetButton", "GetItemUI/ContentLabel \"Get\nSilver x20000\"");
+            TestGame.ClickAndWait("RowTemplate0/GetButton", "GetItemUI/ContentLabel \"Get\nSilver x20000\"");
             Engine.Click("GetItemUI/CloseButton");
-            TestPlayer.ClickAndWait("GameActivityUI/ShortTermRechargeTabItem", "labelShortTermRechargeNum \"300\"");
-            TestPlayer.ClickAndWait("GameActivityUI/DailyRechargeTabItem", "RowTemplate1/ProgressLabel \"30/30\"");
-            TestPlayer.ClickAndWait("RowTemplate1/GetButton", "GetItemUI/ContentLabel \"Get\nSilver x30000\"");
+            TestGame.ClickAndWait("GameActivityUI/ShortTermRechargeTabItem", "labelShortTermRechargeNum \"300\"");
+            TestGame.ClickAndWait("GameActivityUI/DailyRechargeTabItem", "RowTemplate1/ProgressLabel \"30/30\"");
+            TestGame.ClickAndWait("RowTemplate1/GetButton", "GetItemUI/ContentLabel \"Get\nSilver x30000\"");
         }
 
         [Fact]
@@ -95,18 +90,18 @@ namespace ProjectM.Tests
             Assert.Contains("RankItemTemplate0/playerNameLabel \"Moon Blade\"", Engine.Show());
             Assert.Contains("ScoreBox1/BoxSprite sprite=Box_NotUnlock", Engine.Show());
 
-            TestPlayer.ClickAndWait("OneGetButton", "OneGachaGetCtrl/CardNameLabel");
+            TestGame.ClickAndWait("OneGetButton", "OneGachaGetCtrl/CardNameLabel");
             Assert.Contains("ScoreLabel \"10\"", Engine.Show());
             Assert.Contains("RankItemTemplate1/playerNameLabel \"Quiet Fox\"", Engine.Show());
             Assert.Contains("RankItemTemplate2/playerNameLabel \"Tester\"", Engine.Show());
             Assert.Equal(cards + 1, Quaterex.ProjectM.Core.GameClient.instance.playerContext.clientCardInfoList.Count);
             Engine.Click("CutSceneCtrl/ConfirmButton");
             Assert.True(TestGame.ClickUntil("ScoreBox1", "TimeLimitedGachaScoreRewardUI/ContentLabel \"Score box 1: needs 10 points\nEnergy Tea x2\nReady to open\""));
-            TestPlayer.ClickAndWait("TimeLimitedGachaScoreRewardUI/ConfirmButton", "GetItemUI/ContentLabel \"Get\nEnergy Tea x2\"");
+            TestGame.ClickAndWait("TimeLimitedGachaScoreRewardUI/ConfirmButton", "GetItemUI/ContentLabel \"Get\nEnergy Tea x2\"");
             Assert.Contains("ScoreBox1/BoxSprite sprite=Box_Got", Engine.Show());
             Engine.Click("GetItemUI/CloseButton");
 
-            TestPlayer.ClickAndWait("TenGetButton", "LackMoneyMsgBoxUI/ContentLabel \"Not enough gold (300). Recharge now?\"");
+            TestGame.ClickAndWait("TenGetButton", "LackMoneyMsgBoxUI/ContentLabel \"Not enough gold (300). Recharge now?\"");
             Assert.Single(_server.Received.OfType<TimeLimitedGachaReq>());
         }
 
@@ -114,8 +109,8 @@ namespace ProjectM.Tests
         public void TheVipPlanAndTheMonthCardAreRefusedWithoutTheirVipLevelAndCard()
         {
             OpenActivities("VIPProfit");
-            TestPlayer.ClickAndWait("BuyButton", "TipsBoxUI/Text \"VIP level too low\"");
-            TestPlayer.ClickAndWait("GameActivityUI/MonthVIPTabItem", "labelMonthVIPSlogan \"30 RMB today, 300 gold");
+            TestGame.ClickAndWait("BuyButton", "TipsBoxUI/Text \"VIP level too low\"");
+            TestGame.ClickAndWait("GameActivityUI/MonthVIPTabItem", "labelMonthVIPSlogan \"30 RMB today, 300 gold");
             Engine.Click("buttonMonthVIPGetBonus");
             ShowsTip("Buy the month card first");
             Assert.Empty(_server.Received.OfType<VIPProfitQualificateBuyReq>());
@@ -127,13 +122,13 @@ namespace ProjectM.Tests
         {
             UseRichPlayer();
             OpenActivities("VIPProfit");
-            TestPlayer.ClickAndWait("BuyButton", "TipsBoxUI/Text \"Bought\"");
-            TestPlayer.ClickAndWait("GiftTemplate0/IconSprite", "GetItemUI/ContentLabel \"Get\nHero Soul x2\"");
+            TestGame.ClickAndWait("BuyButton", "TipsBoxUI/Text \"Bought\"");
+            TestGame.ClickAndWait("GiftTemplate0/IconSprite", "GetItemUI/ContentLabel \"Get\nHero Soul x2\"");
             Engine.Click("GetItemUI/CloseButton");
             Assert.True(TestGame.FramesUntil(() => Engine.Show().Contains("GiftTemplate0/NameLabel \"Day 2\"")), Engine.Show());
 
-            TestPlayer.ClickAndWait("GameActivityUI/MonthVIPTabItem", "labelMonthVIPAvailableDays \"20\"");
-            TestPlayer.ClickAndWait("buttonMonthVIPGetBonus", "GetItemUI/ContentLabel \"Get\nGold x100\nStamina Bun x1\"");
+            TestGame.ClickAndWait("GameActivityUI/MonthVIPTabItem", "labelMonthVIPAvailableDays \"20\"");
+            TestGame.ClickAndWait("buttonMonthVIPGetBonus", "GetItemUI/ContentLabel \"Get\nGold x100\nStamina Bun x1\"");
             Assert.Contains("buttonMonthVIPAlreadyGotBonus button=on", Engine.Show());
         }
 
@@ -143,7 +138,7 @@ namespace ProjectM.Tests
             OpenActivities("MysteryBussinessman");
             Assert.Contains("MysteryBussinessmanIntoUICtrl/CardSprite03 sprite=Icon1003", Engine.Show());
             Engine.Click("MysteryBussinessmanIntoUICtrl/CloseButton");
-            TestPlayer.ClickAndWait("ForeverButton", "TipsWindowUI/ContentLabel \"Summon the mystery merchant for ever?\"");
+            TestGame.ClickAndWait("ForeverButton", "TipsWindowUI/ContentLabel \"Summon the mystery merchant for ever?\"");
             Engine.Click("TipsWindowUI/ConfirmButton");
             ShowsTip("Summoning the merchant for ever needs VIP level 5");
 
@@ -151,7 +146,7 @@ namespace ProjectM.Tests
             UseRichPlayer();
             OpenActivities("MysteryBussinessman");
             Engine.Click("MysteryBussinessmanIntoUICtrl/CloseButton");
-            TestPlayer.ClickAndWait("ForeverButton", "TipsWindowUI/ConfirmButton");
+            TestGame.ClickAndWait("ForeverButton", "TipsWindowUI/ConfirmButton");
             Engine.Click("TipsWindowUI/ConfirmButton");
             Assert.True(TestGame.FramesUntil(() => Engine.Show().Contains("MoneyNumberLabel \"4000\"")), Engine.Show());
             Assert.DoesNotContain("ForeverButton", Engine.Show());
@@ -164,29 +159,29 @@ namespace ProjectM.Tests
         {
             OpenActivities("TimeLimitedDiscount");
             Assert.Contains("LabelCountDownTimerTitle \"Discount ends in\"", Engine.Show());
-            TestPlayer.ClickAndWait("TimeLimitedDiscountItemSource(Clone)/PriceButton", "BuyItemUI/TotalCostGoldValueLabel \"50\"");
-            TestPlayer.ClickAndWait("BuyItemUI/AddOneButton", "BuyItemUI/TotalCostGoldValueLabel \"100\"");
+            TestGame.ClickAndWait("TimeLimitedDiscountItemSource(Clone)/PriceButton", "BuyItemUI/TotalCostGoldValueLabel \"50\"");
+            TestGame.ClickAndWait("BuyItemUI/AddOneButton", "BuyItemUI/TotalCostGoldValueLabel \"100\"");
             Engine.Click("BuyItemUI/ConfirmButton");
             ShowsTip("Bought");
             Assert.True(TestGame.FramesUntil(() => Engine.Show().Contains("LabelCurrentGoldCount \"200\"")), Engine.Show());
 
-            TestPlayer.ClickAndWait("GameActivityUI/CumulativeConsumeTabItem", "RowTemplate0/ProgressLabel \"100/100\"");
-            TestPlayer.ClickAndWait("RowTemplate0/GetButton", "GetItemUI/ContentLabel \"Get\nEnergy Tea x2\"");
+            TestGame.ClickAndWait("GameActivityUI/CumulativeConsumeTabItem", "RowTemplate0/ProgressLabel \"100/100\"");
+            TestGame.ClickAndWait("RowTemplate0/GetButton", "GetItemUI/ContentLabel \"Get\nEnergy Tea x2\"");
         }
 
         [Fact]
         public void TheTreasureHuntWalksItsBoardEatingFoodToTheRewardAndThenIsOver()
         {
             OpenActivities("TreasureHunt");
-            TestPlayer.ClickAndWait("BeginButton", "TreasureHuntUI/ContentLabel \"Treasure hunt\nFinal reward: Willow Sword\nFood left: 4\n> 1 Village gate");
-            TestPlayer.ClickAndWait("TreasureHuntUI/ConfirmButton", "TipsBoxUI/Text \"A kind cook gives you a Stamina Bun.\"");
+            TestGame.ClickAndWait("BeginButton", "TreasureHuntUI/ContentLabel \"Treasure hunt\nFinal reward: Willow Sword\nFood left: 4\n> 1 Village gate");
+            TestGame.ClickAndWait("TreasureHuntUI/ConfirmButton", "TipsBoxUI/Text \"A kind cook gives you a Stamina Bun.\"");
             Assert.Contains("Food left: 3\n  1 Village gate\n> 2 Bun stall", Engine.Show());
             for (int step = 3; step <= 5; step++)
             {
-                TestPlayer.ClickAndWait("TreasureHuntUI/ConfirmButton", "> " + step + " ");
+                TestGame.ClickAndWait("TreasureHuntUI/ConfirmButton", "> " + step + " ");
             }
             ShowsTip("The treasure lies at the bottom of the old well!");
-            TestPlayer.ClickAndWait("TreasureHuntUI/ConfirmButton", "TipsBoxUI/Text \"The activity is over\"");
+            TestGame.ClickAndWait("TreasureHuntUI/ConfirmButton", "TipsBoxUI/Text \"The activity is over\"");
         }
     }
 }

@@ -17,8 +17,6 @@ namespace ProjectM.Tests
 
         public void Dispose()
         {
-            PveInstanceTests.StopScreens();
-            Quaterex.ProjectM.Tasks.UITaskManager.Instance.StopUITask("CardSelectUITask");
             _server.Stop();
         }
 

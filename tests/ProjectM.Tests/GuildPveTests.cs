@@ -14,7 +14,7 @@ namespace ProjectM.Tests
 
         public void Dispose()
         {
-            Level20Player.StopScreens(_server);
+            _server.Stop();
         }
 
         private static bool Shows(string text, int frames = 300)

@@ -14,19 +14,6 @@ namespace ProjectM.Tests
     /// </summary>
     static class Level20Player
     {
-        /// <summary>
-        /// Stops the screens these tests open, which would otherwise outlive the test's GameClient.
-        /// </summary>
-        public static void StopScreens(GameServer server)
-        {
-            foreach (string name in new[] { "PvpBattleTask", "PvpArenaRelplayListUITask", "PvpArenaUITask", "DaoChangUITask", "GuildPrayUITask",
-                "ShopListUITask", "GuildPveBattleResultTask", "PveBattleTask", "GuildPveUITask", "GuildDetailInfoUITak", "GuildListAndCreateUITak", "TipsBoxTask" })
-            {
-                Quaterex.ProjectM.Tasks.UITaskManager.Instance.StopUITask(name);
-            }
-            server.Stop();
-        }
-
         /// <summary>The player leads guild g1 (IronLotus) with two members and guild contribution.</summary>
         public static void LeadsIronLotus(JObject player)
         {
@@ -53,7 +40,7 @@ namespace ProjectM.Tests
 
         public void Dispose()
         {
-            Level20Player.StopScreens(_server);
+            _server.Stop();
         }
 
         private static bool Shows(string text)

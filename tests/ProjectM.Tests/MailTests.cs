@@ -14,10 +14,6 @@ namespace ProjectM.Tests
 
         public void Dispose()
         {
-            foreach (string task in new[] { "MailListUITask", "MailDetailInfoUITask", "GetItemUITask", "TipsBoxTask" })
-            {
-                UITaskManager.Instance.StopUITask(task);
-            }
             _server.Stop();
         }
 
@@ -25,20 +21,20 @@ namespace ProjectM.Tests
         public void MailsAreReadTheirAttachmentsCollectedOneThenAllAndThenNoneIsLeft()
         {
             TestGame.StartAndLogin(_server);
-            TestPlayer.ClickAndWait("MailButton", "MailGrid/Mail3/MailButton");
+            TestGame.ClickAndWait("MailButton", "MailGrid/Mail3/MailButton");
 
-            TestPlayer.ClickAndWait("Mail3/MailButton", "Thank you for your patience");
+            TestGame.ClickAndWait("Mail3/MailButton", "Thank you for your patience");
             Assert.Contains("Stamina Bun x2", Engine.Show());
             Assert.Contains("Mail3/MailStateSprite sprite=MailOpened", Engine.Show());
-            TestPlayer.ClickAndWait("MailDetailInfoUI/ConfirmButton", "GetItemUI/ContentLabel \"Get\nStamina Bun x2\nSilver x1000\"");
+            TestGame.ClickAndWait("MailDetailInfoUI/ConfirmButton", "GetItemUI/ContentLabel \"Get\nStamina Bun x2\nSilver x1000\"");
             Assert.True(TestGame.FramesUntil(() => !Engine.Show().Contains("Mail3")));
             Assert.Contains("MainSceneUI/GameMoneyLabel \"26000\"", Engine.Show());
             Engine.Click("GetItemUI/CloseButton");
 
-            TestPlayer.ClickAndWait("ButtonGetAllMail", "GetItemUI/ContentLabel \"Get\nGold x50\"");
+            TestGame.ClickAndWait("ButtonGetAllMail", "GetItemUI/ContentLabel \"Get\nGold x50\"");
             Assert.Contains("MainSceneUI/GoldMoneyLabel \"350\"", Engine.Show());
             Engine.Click("GetItemUI/CloseButton");
-            TestPlayer.ClickAndWait("ButtonGetAllMail", "TipsBoxUI/Text \"No mail holds an attachment to collect\"");
+            TestGame.ClickAndWait("ButtonGetAllMail", "TipsBoxUI/Text \"No mail holds an attachment to collect\"");
             Assert.Single(_server.Received.OfType<MailAttachmentReq>());
             Assert.Equal(2, _server.Received.OfType<MailAttachmentCollectionAllReq>().Count());
         }
@@ -47,9 +43,9 @@ namespace ProjectM.Tests
         public void AMailWithoutAttachmentIsOnlyReadAndConfirmCloses()
         {
             TestGame.StartAndLogin(_server);
-            TestPlayer.ClickAndWait("MailButton", "MailGrid/Mail1/MailButton");
+            TestGame.ClickAndWait("MailButton", "MailGrid/Mail1/MailButton");
 
-            TestPlayer.ClickAndWait("Mail1/MailButton", "MailDetailInfoUI/ContentLabel \"Welcome to the valley\nYour journey starts");
+            TestGame.ClickAndWait("Mail1/MailButton", "MailDetailInfoUI/ContentLabel \"Welcome to the valley\nYour journey starts");
             Assert.DoesNotContain("Attachment:", Engine.Show());
             Engine.Click("MailDetailInfoUI/ConfirmButton");
             Assert.True(TestGame.FramesUntil(() => !Engine.Show().Contains("MailDetailInfoUI/ContentLabel")));

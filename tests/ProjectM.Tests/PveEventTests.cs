@@ -17,7 +17,6 @@ namespace ProjectM.Tests
 
         public void Dispose()
         {
-            PveInstanceTests.StopScreens();
             _server.Stop();
         }
 

@@ -19,19 +19,7 @@ namespace ProjectM.Tests
 
         public void Dispose()
         {
-            StopScreens();
             _server.Stop();
-        }
-
-        /// <summary>The screens these tests open leave with the test (the boot stops only the main scene and the login).</summary>
-        public static void StopScreens()
-        {
-            foreach (string name in new[] { "PveBattleResultTask", "PveInstanceLevelsBoxRewardUITask", "PveInstanceLevelsTask", "PveInstanceTask",
-                "AdventureBonusBoxRewardUITask", "GetItemUITask", "AdventureUITask", "ChuangWangBaoZangUITask", "JuXianZhuangWeiRenUITask",
-                "PvpBattleTask", "KongfuRobUITask", "SFExpressageUITask", "YungongJuqiUITask", "PVEEventUITask" })
-            {
-                UITaskManager.Instance.StopUITask(name);
-            }
         }
 
         public static bool Shows(string text, int frames = 600)

@@ -28,7 +28,6 @@ namespace ProjectM.Tests
 
         public void Dispose()
         {
-            BagScreen.StopScreens();
             _server.Stop();
             File.Delete(_playerFile);
         }
@@ -36,13 +35,13 @@ namespace ProjectM.Tests
         [Fact]
         public void TheGuildShopSellsOnceADayWhatTheContributionPays()
         {
-            BagScreen.Click("GuildButton", "ShopTabItem");
-            BagScreen.Click("ShopTabItem", "ShopItem0/NameLabel \"Refining Stone\"");
+            TestGame.ClickAndWait("GuildButton", "ShopTabItem");
+            TestGame.ClickAndWait("ShopTabItem", "ShopItem0/NameLabel \"Refining Stone\"");
             Assert.True(BagScreen.Shows("ShopListUI/CurrencyValueLabel \"150\""));
             Assert.True(BagScreen.Shows("ShopItem3/ExchangeButton button=off"));
             Assert.True(Engine.Click("ShopItem3/ExchangeButton"));
 
-            BagScreen.Click("ShopItem0/ExchangeButton", "TipsBoxUI/Text \"Bought Refining Stone\"");
+            TestGame.ClickAndWait("ShopItem0/ExchangeButton", "TipsBoxUI/Text \"Bought Refining Stone\"");
             Assert.True(BagScreen.Shows("ShopListUI/CurrencyValueLabel \"130\""));
             Assert.True(BagScreen.Shows("ShopItem0/IconMark"));
             Assert.False(BagScreen.Shows("ShopItem1/IconMark"));
@@ -55,7 +54,7 @@ namespace ProjectM.Tests
         [Fact]
         public void TheCardSoulShopSellsForCardSoul()
         {
-            BagScreen.Click("ExplodeButton", "DecomposeUI/CardSoulShop");
+            TestGame.ClickAndWait("ExplodeButton", "DecomposeUI/CardSoulShop");
             Assert.True(Engine.Click("DecomposeUI/CardSoulShop"));
             Assert.True(TestGame.FramesUntil(() => BagScreen.Shows("ShopListUI/CurrencyValueLabel \"40\"")), Engine.Show());
             Assert.True(TestGame.FramesUntil(() => BagScreen.Shows("ShopItem3/ExchangeButton button=on")), Engine.Show());

@@ -100,6 +100,13 @@ namespace ProjectM.Tests
             return done();
         }
 
+        /// <summary>Clicks the object once it shows, then runs frames until the text shows.</summary>
+        public static void ClickAndWait(string path, string shows)
+        {
+            Assert.True(FramesUntil(() => Engine.Click(path)), "no " + path + " in\n" + Engine.Show());
+            Assert.True(FramesUntil(() => Engine.Show().Contains(shows)), "no " + shows + " in\n" + Engine.Show());
+        }
+
         /// <summary>
         /// Clicks the path until the text shows, up to the given frames: a screen that loads its sprites takes
         /// no click until they are in.
