@@ -158,11 +158,6 @@ namespace Quaterex.ProjectM.Tasks
             _ctrl.SetDropItems(names, sprites, fragments);
         }
 
-        protected bool IsInputIgnored()
-        {
-            return IsBlockUIInput() || state != TaskState.Running;
-        }
-
         protected static void ShowTip(string key, params object[] args)
         {
             TipsBoxTask.Show(string.Format(LogicDataHelper.ConfigDataLoader.GetStringTableInfo(key, key).Value, args), 2);

@@ -88,11 +88,6 @@ namespace Quaterex.ProjectM.Tasks
             _items[index].OnClick();
         }
 
-        protected bool IsInputIgnored()
-        {
-            return IsBlockUIInput() || state != TaskState.Running;
-        }
-
         protected virtual void OnCloseButtonClick()
         {
             if (IsInputIgnored())
@@ -111,11 +106,6 @@ namespace Quaterex.ProjectM.Tasks
         protected virtual void OnConfirmButtonClick()
         {
             OnCloseButtonClick();
-        }
-
-        protected static string Text(string key, string defaultFormat, params object[] args)
-        {
-            return string.Format(LogicDataHelper.ConfigDataLoader.GetStringTableInfo(key, defaultFormat).Value, args);
         }
 
         protected static string DropItemText(ProDropItemInfo item)

@@ -117,11 +117,6 @@ namespace Quaterex.ProjectM.Tasks
             }
         }
 
-        private bool IsInputIgnored()
-        {
-            return IsBlockUIInput() || state != TaskState.Running;
-        }
-
         private static void ShowText(string key)
         {
             TipsBoxTask.Show(LogicDataHelper.ConfigDataLoader.GetStringTableInfo(key, key).Value);

@@ -107,11 +107,6 @@ namespace Quaterex.ProjectM.Tasks
             return sprite;
         }
 
-        private static string Text(string key, string defaultValue, params object[] args)
-        {
-            return string.Format(LogicDataHelper.ConfigDataLoader.GetStringTableInfo(key, defaultValue).Value, args);
-        }
-
         private void OnCloseButtonClick()
         {
             if (IsBlockUIInput() || state != TaskState.Running)

@@ -161,16 +161,6 @@ namespace Quaterex.ProjectM.Tasks
             }
         }
 
-        private static string Text(string key, string defaultValue, params object[] args)
-        {
-            return string.Format(LogicDataHelper.ConfigDataLoader.GetStringTableInfo(key, defaultValue).Value, args);
-        }
-
-        private bool IsInputIgnored()
-        {
-            return IsBlockUIInput() || state != TaskState.Running;
-        }
-
         private void SwitchMode(string mode)
         {
             if (IsInputIgnored())

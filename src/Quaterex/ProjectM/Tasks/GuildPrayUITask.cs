@@ -145,11 +145,6 @@ namespace Quaterex.ProjectM.Tasks
             }
         }
 
-        private bool IsInputIgnored()
-        {
-            return IsBlockUIInput() || state != TaskState.Running;
-        }
-
         private void OnBackButtonClick()
         {
             if (IsInputIgnored())

@@ -100,11 +100,6 @@ namespace Quaterex.ProjectM.Tasks
             }
         }
 
-        private bool IsInputIgnored()
-        {
-            return IsBlockUIInput() || state != TaskState.Running;
-        }
-
         private void SwitchMode(bool decomposing)
         {
             if (IsInputIgnored())

@@ -37,11 +37,6 @@ namespace Quaterex.ProjectM.Tasks
             get { return _uiCtrl as KongfuRobUIController; }
         }
 
-        private static string Text(string key, string defaultFormat, params object[] args)
-        {
-            return string.Format(LogicDataHelper.ConfigDataLoader.GetStringTableInfo(key, defaultFormat).Value, args);
-        }
-
         /// <summary>The pieces are asked for as the screen opens.</summary>
         protected override bool OnStart()
         {
@@ -98,11 +93,6 @@ namespace Quaterex.ProjectM.Tasks
             }
             _ctrl.SetFragments(_avoidBattleEndTime > DateTime.Now.Ticks ? Text("KongfuRob_AvoidBattle", "Safe until {0:HH:mm}", new DateTime(_avoidBattleEndTime)) : string.Empty, texts, actions);
             _ctrl.SetOpponents(_opponents.ConvertAll(o => Text("KongfuRob_Opponent", "{0} Lv.{1}", o.Name, o.Level)), _opponents.ConvertAll(o => Text("KongfuRob_Fight", "Fight")));
-        }
-
-        private bool IsInputIgnored()
-        {
-            return IsBlockUIInput() || state != TaskState.Running;
         }
 
         private void ShowNetFail(NetworkTransactionTask task)

@@ -166,11 +166,6 @@ namespace Quaterex.ProjectM.Tasks
             return drops;
         }
 
-        private bool IsInputIgnored()
-        {
-            return IsBlockUIInput() || state != TaskState.Running;
-        }
-
         private void OnDifficultyTabClick(InstanceDifficultType difficulty)
         {
             if (IsInputIgnored())

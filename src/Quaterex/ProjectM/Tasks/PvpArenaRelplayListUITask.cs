@@ -78,11 +78,6 @@ namespace Quaterex.ProjectM.Tasks
                 record.GetPVPRecordFightResult() ? win : lose, record.GetPVPRecordRankChange()));
         }
 
-        private bool IsInputIgnored()
-        {
-            return IsBlockUIInput() || state != TaskState.Running;
-        }
-
         private void OnCloseButtonClick()
         {
             if (IsInputIgnored())

@@ -100,22 +100,12 @@ namespace Quaterex.ProjectM.Tasks
             _arenaCtrl.UpdateEnemyList(_arenaInfo.PlayerList, enemy => Text("PvpArena_Enemy", "Rank {0}  {1} Lv.{2}  power {3}", enemy.Rank, enemy.Name, enemy.Level, enemy.FightPower));
         }
 
-        private static string Text(string key, string defaultFormat, params object[] args)
-        {
-            return string.Format(LogicDataHelper.ConfigDataLoader.GetStringTableInfo(key, defaultFormat).Value, args);
-        }
-
         private static string DropItemText(ProDropItemInfo item)
         {
             string icon, itemName;
             bool isFragment = false;
             PlayerContext.GetDetailFromDropItemInfo(item, out icon, out itemName, ref isFragment);
             return itemName + " x" + item.Num;
-        }
-
-        private bool IsInputIgnored()
-        {
-            return IsBlockUIInput() || state != TaskState.Running;
         }
 
         private void OnArenaInfoAck(ArenaInfoAck ack)

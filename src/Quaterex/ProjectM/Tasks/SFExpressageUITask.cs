@@ -72,11 +72,6 @@ namespace Quaterex.ProjectM.Tasks
             UnblockUIInput();
         }
 
-        private static string Text(string key, string defaultFormat, params object[] args)
-        {
-            return string.Format(LogicDataHelper.ConfigDataLoader.GetStringTableInfo(key, defaultFormat).Value, args);
-        }
-
         private static ConfSFExpressTaskInfo Task(int taskId)
         {
             return ((ConfigDataLoader.ClientConfigDataLoader)LogicDataHelper.ConfigDataLoader).GetSFExpressTaskInfo(taskId);
@@ -129,11 +124,6 @@ namespace Quaterex.ProjectM.Tasks
         private static string HeroText(ClientCardInfo card)
         {
             return card.ConfCardInfo.CharacterName + " Lv." + card.Level;
-        }
-
-        private bool IsInputIgnored()
-        {
-            return IsBlockUIInput() || state != TaskState.Running;
         }
 
         private void ShowPage(string mode)

@@ -1,4 +1,5 @@
 using Quaterex.ProjectM.Core;
+using Quaterex.ProjectM.LogicData;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -158,6 +159,18 @@ namespace Quaterex.ProjectM.Tasks
         /// <summary>
         /// Goes back to the main screen, which waits paused while other screens show.
         /// </summary>
+        /// <summary>Whether a click is to be ignored: input is blocked, or the screen is not running.</summary>
+        protected bool IsInputIgnored()
+        {
+            return IsBlockUIInput() || state != TaskState.Running;
+        }
+
+        /// <summary>The string table's text for the key (or the default format), formatted with the arguments.</summary>
+        protected static string Text(string key, string defaultFormat, params object[] args)
+        {
+            return string.Format(LogicDataHelper.ConfigDataLoader.GetStringTableInfo(key, defaultFormat).Value, args);
+        }
+
         protected virtual void OnUIMainUIButtonClick()
         {
             if (IsBlockUIInput() || state != TaskState.Running)
