@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// A shop: its goods as EquipKongfuItemExchangeListItemUIController rows, the player's amount of the
-/// shop's currency, the guild shop's refresh button and the button back.
+/// shop's currency, the refresh button (the guild shop's and the mystery merchant's) and the button back.
 /// </summary>
 public class ShopListUIController : UIControllerBase
 {

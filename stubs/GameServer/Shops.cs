@@ -47,7 +47,7 @@ namespace GameServerStub
             ShopListAck shop;
             if (!_shops.TryGetValue(shopType, out shop))
             {
-                shop = shopType == 3 ? GuildShopList() : new ShopListAck { ShopType = shopType };
+                shop = shopType == 3 ? GuildShopList() : new ShopListAck { ShopType = shopType, FreeRefreshNum = shopType == 4 ? MysteryBussinessmanFreeRefreshes : 0 };
                 List<ShopOffer> offers = shopType == 3 ? new List<ShopOffer>() : Offers(shopType);
                 for (int i = 0; i < offers.Count; i++)
                 {
@@ -71,6 +71,36 @@ namespace GameServerStub
             {
                 shop.MysteryBussinessmanLeaveTime = _state.Get<MysteryBussinessmanOccurNtf>().MysteryBussinessmanLeaveTime;
             }
+            yield return shop;
+        }
+
+        /// <summary>How many free refreshes the mystery merchant gives a day.</summary>
+        private const int MysteryBussinessmanFreeRefreshes = 1;
+
+        /// <summary>
+        /// Restocks the mystery merchant: a free refresh while the day's last, else the VIP level's gold price
+        /// for the refreshes bought so far; past the VIP level's count, or short of gold, the stock stays.
+        /// </summary>
+        private IEnumerable<object> Answer(MysteryBussinessmanRefreshReq req)
+        {
+            ShopListAck shop = Shop(4);
+            ConfVIPPrivilege vip = Data.GetVIPPrivilege(Info.VIPLevel);
+            bool refreshed = shop.FreeRefreshNum > 0;
+            if (refreshed)
+            {
+                shop.FreeRefreshNum--;
+            }
+            else if (shop.GoldRefreshNum < vip.MysteryBussinessmanRefreshCount && PayGold(vip.MysteryBussinessmanRefreshCost[shop.GoldRefreshNum]))
+            {
+                shop.GoldRefreshNum++;
+                refreshed = true;
+            }
+            if (refreshed)
+            {
+                shop.Item.ForEach(i => { i.TodayExchangeNum = 0; i.IsSellout = false; });
+            }
+            shop.MysteryBussinessmanLeaveTime = _state.Get<MysteryBussinessmanOccurNtf>().MysteryBussinessmanLeaveTime;
+            yield return Money();
             yield return shop;
         }
 

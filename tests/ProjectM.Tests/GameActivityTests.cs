@@ -150,8 +150,11 @@ namespace ProjectM.Tests
             Engine.Click("TipsWindowUI/ConfirmButton");
             Assert.True(TestGame.FramesUntil(() => Engine.Show().Contains("MoneyNumberLabel \"4000\"")), Engine.Show());
             Assert.DoesNotContain("ForeverButton", Engine.Show());
-            // His shop opens while he stays.
+            // His shop opens while he stays, and a refresh restocks what was bought.
             Assert.True(TestGame.ClickUntil("GameActivityMysteryBussinessmanUIPrefab(Clone)/EnterButton", "ShopItem0/NameLabel \"Stamina Bun\""), Engine.Show());
+            Assert.True(TestGame.ClickUntil("ShopItem0/ExchangeButton", "ShopItem0/ExchangeButton button=off"), Engine.Show());
+            TestGame.ClickAndWait("ShopListUI/RefreshButton", "ShopItem0/ExchangeButton button=on");
+            Assert.Single(_server.Received.OfType<MysteryBussinessmanRefreshReq>());
         }
 
         [Fact]

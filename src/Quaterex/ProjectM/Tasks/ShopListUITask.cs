@@ -136,7 +136,7 @@ namespace Quaterex.ProjectM.Tasks
         {
             PlayerContext ctx = GameClient.instance.playerContext;
             _shopCtrl.SetCurrencyValue(ShopType == 4 ? ctx.goldMoney : (ShopType == 3 ? ctx.guildContribute : ctx.CardSoul));
-            _shopCtrl.RefreshButton.gameObject.SetActive(ShopType == 3);
+            _shopCtrl.RefreshButton.gameObject.SetActive(ShopType == 3 || ShopType == 4);
             List<EquipKongfuItemExchangeListItemUIController> rows = _shopCtrl.ShowRows(_goods.Count);
             for (int i = 0; i < _goods.Count; i++)
             {
@@ -145,22 +145,38 @@ namespace Quaterex.ProjectM.Tasks
         }
 
         /// <summary>
-        /// In the guild shop, the refresh button renews the goods for guild contribution.
+        /// The refresh button renews the goods: the guild shop's for guild contribution, the mystery
+        /// merchant's for a free refresh while there is one, else for gold.
         /// </summary>
         private void OnRefreshButtonClick()
         {
-            if (IsBlockUIInput() || state != TaskState.Running || _shopList == null)
+            if (IsInputIgnored() || _shopList == null)
             {
                 return;
             }
             PlayerContext ctx = GameClient.instance.playerContext;
-            if (_shopList.ContributeRefreshNum >= ctx.GuildShopRefreshCountMax)
+            if (ShopType == 4)
             {
-                TipsBoxTask.Show(LogicDataHelper.ConfigDataLoader.GetStringTableInfo("GuildShop_RefreshCountMax", "No refreshes left today").Value);
+                if (_shopList.FreeRefreshNum == 0 && _shopList.GoldRefreshNum >= ctx.MysteryBussinessmanShopRefreshCountMax)
+                {
+                    TipsBoxTask.Show(Text("MysteryBussinessman_RefreshCountMax", "No refreshes left today"));
+                }
+                else if (_shopList.FreeRefreshNum == 0 && ctx.goldMoney < ctx.MysteryBussinessmanShopRefreshCost)
+                {
+                    TipsBoxTask.Show(Text("EquipInfoUI_NeedMoreGoldMoney", "Not enough gold"));
+                }
+                else
+                {
+                    ctx.OnMysteryBussinessmanRefreshReq();
+                }
+            }
+            else if (_shopList.ContributeRefreshNum >= ctx.GuildShopRefreshCountMax)
+            {
+                TipsBoxTask.Show(Text("GuildShop_RefreshCountMax", "No refreshes left today"));
             }
             else if (ctx.guildContribute < ctx.GuildShopRefreshCost)
             {
-                TipsBoxTask.Show(string.Format(LogicDataHelper.ConfigDataLoader.GetStringTableInfo("GuildShop_NotEnoughContribute", "Not enough guild contribution ({0})").Value, ctx.GuildShopRefreshCost));
+                TipsBoxTask.Show(Text("GuildShop_NotEnoughContribute", "Not enough guild contribution ({0})", ctx.GuildShopRefreshCost));
             }
             else
             {
