@@ -169,16 +169,8 @@ namespace GameServerStub
                 {
                     return new[] { kept };
                 }
-                Type ackType = ackName == null ? null : PlayerState.MessageType(ackName);
-                if (ackType == null)
-                {
-                    Console.Error.WriteLine("GameServer: no answer to " + name);
-                    return new object[0];
-                }
-                Console.Error.WriteLine("GameServer: no handler for " + name + "; its ack copies the request");
-                object reply = Activator.CreateInstance(ackType);
-                CopyFields(msg, reply);
-                return new object[] { reply };
+                Console.Error.WriteLine("GameServer: no answer to " + name);
+                return new object[0];
             }
         }
 
