@@ -94,13 +94,7 @@ namespace Quaterex.ProjectM.Tasks
             {
                 return;
             }
-            if (_returnAction == null)
-            {
-                OnUIMainUIButtonClick();
-                return;
-            }
-            Pause();
-            _returnAction();
+            ReturnTo(_returnAction);
         }
 
         protected virtual void OnConfirmButtonClick()

@@ -180,13 +180,7 @@ namespace Quaterex.ProjectM.Tasks
                 return;
             }
             PMCommonUtility.PlaySoundWithID("CancelButton");
-            if (_returnAction == null)
-            {
-                OnUIMainUIButtonClick();
-                return;
-            }
-            Pause();
-            _returnAction();
+            ReturnTo(_returnAction);
         }
 
         private void OnItemIconClick(EquipKongfuListItemUIController row)

@@ -171,6 +171,18 @@ namespace Quaterex.ProjectM.Tasks
             return string.Format(LogicDataHelper.ConfigDataLoader.GetStringTableInfo(key, defaultFormat).Value, args);
         }
 
+        /// <summary>Leaves this screen for the caller's return action, or for the main scene when there is none.</summary>
+        protected void ReturnTo(Action returnAction)
+        {
+            if (returnAction == null)
+            {
+                OnUIMainUIButtonClick();
+                return;
+            }
+            Pause();
+            returnAction();
+        }
+
         protected virtual void OnUIMainUIButtonClick()
         {
             if (IsBlockUIInput() || state != TaskState.Running)
