@@ -9,8 +9,8 @@ namespace GameServerStub
 {
     public partial class GameServer
     {
-        /// <summary>The longest name the server takes.</summary>
-        private const int MaxNameLength = 12;
+        /// <summary>The longest name the server takes: room for the longest the random-name table draws (17).</summary>
+        private const int MaxNameLength = 18;
 
         private IEnumerable<object> Answer(PlayerNameChangeReq req)
         {

@@ -1,6 +1,6 @@
 // Stand-in for the Unity player: it loads the boot scene (one GameObject carrying GameClient), runs the
 // frame loop at 30 frames a second, and turns typed lines into touches and screen prints:
-//   click <path> | input <path> <text> | show | wait <frames> | quit
+//   click <path> | input <path> [text] | show | wait <frames> | quit
 // and stands in for the platform SDK's native side: "native <method> [message]" delivers a native callback
 // to the provider's object (SDKManager.GameObjectName), as the platform's UnitySendMessage would.
 using System;
@@ -53,7 +53,7 @@ namespace ProjectM.Player
                         Console.WriteLine("no such object showing");
                     break;
                 case "input":
-                    if (parts.Length < 3 || !Engine.Type(parts[1], parts[2]))
+                    if (parts.Length < 2 || !Engine.Type(parts[1], parts.Length > 2 ? parts[2] : ""))
                         Console.WriteLine("no such input showing");
                     break;
                 case "show":
@@ -83,7 +83,7 @@ namespace ProjectM.Player
                 case "":
                     break;
                 default:
-                    Console.WriteLine("commands: click <path> | input <path> <text> | show | wait <frames> | native <method> [message] | quit");
+                    Console.WriteLine("commands: click <path> | input <path> [text] | show | wait <frames> | native <method> [message] | quit");
                     break;
             }
             return 0;

@@ -170,6 +170,23 @@ namespace ProjectM.Tests
         }
 
         [Fact]
+        public void TooLittleGoldLeavesForRechargeAndItsCloseComesBackToAWorkingMainScene()
+        {
+            _server = new GameServer(TestGame.PlayerFile(p => { p["PlayerInfo"]["GoldMoney"] = 5; ((JArray)p["Kept"]["ItemUpdateNtf"]["ItemList"]).Clear(); }));
+            TestGame.StartAndLogin(_server);
+            // The energy box stops the main scene on its way to recharge; the coins box only pauses it.
+            Assert.True(Engine.Click("ButtonAddEnergy"));
+            TestGame.ClickAndWait("TipsWindowUI/ConfirmButton", "Not enough gold (5)");
+            TestGame.ClickAndWait("LackMoneyMsgBoxUI/ConfirmButton", "RechargeUI/CloseButton");
+            Assert.True(Engine.Click("RechargeUI/CloseButton"));
+            TestGame.ClickAndWait("GameMoneyButton", "ButtonZhaoCaiJinBaoConfirm");
+            TestGame.ClickAndWait("ButtonZhaoCaiJinBaoConfirm", "Not enough gold (5)");
+            TestGame.ClickAndWait("LackMoneyMsgBoxUI/ConfirmButton", "RechargeUI/CloseButton");
+            Assert.True(Engine.Click("RechargeUI/CloseButton"));
+            TestGame.ClickAndWait("PVEButton", "Chapter 1: Bamboo Valley");
+        }
+
+        [Fact]
         public void AHigherLevelVipPlayerReachesTheMainScene()
         {
             _server = new GameServer(TestGame.PlayerFile(p => { p["PlayerInfo"]["Level"] = 25; p["PlayerInfo"]["VIPLevel"] = 3; }));

@@ -555,8 +555,6 @@ namespace Quaterex.ProjectM.Tasks
                 _mainSceneUICtrl.EventOnFormationButtonClick += OnFormationButtonClick;
                 _mainSceneUICtrl.EventOnSignInyButtonClick += OnSignInButtonClick;
                 _mainSceneUICtrl.EventOnFirstRechargeButtonClick += OnFirstRechargeButtonClick;
-                // The energy button opens the strength refresh window and the strength button
-                // opens the energy refresh window, exactly as wired.
                 _mainSceneUICtrl.EventOnButtonAddEnergy += ShowWindowForEnergyRefresh;
                 _mainSceneUICtrl.EventOnButtonAddStrength += ShowWindowForStrengthRefresh;
                 _mainSceneUICtrl.EventOnDaoChangButtonClick += OnDaoChangButtonClick;

@@ -156,9 +156,6 @@ namespace Quaterex.ProjectM.Tasks
         {
         }
 
-        /// <summary>
-        /// Goes back to the main screen, which waits paused while other screens show.
-        /// </summary>
         /// <summary>Whether a click is to be ignored: input is blocked, or the screen is not running.</summary>
         protected bool IsInputIgnored()
         {
@@ -183,18 +180,22 @@ namespace Quaterex.ProjectM.Tasks
             returnAction();
         }
 
+        /// <summary>
+        /// Goes back to the main screen, which waits paused while other screens show. Run as a caller's
+        /// return action (this screen no longer running), it brings the main screen back over whatever
+        /// the action opened: resumed, or started again where it was stopped.
+        /// </summary>
         protected virtual void OnUIMainUIButtonClick()
         {
-            if (IsBlockUIInput() || state != TaskState.Running)
+            if (state == TaskState.Running)
             {
-                return;
+                if (IsBlockUIInput())
+                {
+                    return;
+                }
+                Pause();
             }
-            Pause();
-            Task mainScene = UITaskManager.Instance.GetUITask("MainSceneUITask");
-            if (mainScene != null)
-            {
-                mainScene.Resume();
-            }
+            UITaskManager.Instance.StartUITask<MainSceneUITask>(typeof(MainSceneUITask).Name);
         }
 
         protected virtual void StartLoadDynamicRes(Action<Task> onFinished)
