@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
+using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.Core;
+using Quaterex.ProjectM.LogicData;
 using UnityEngine;
 
 /// <summary>
 /// The VIP profit panel: the gold owned, the stage's explanation and price, the buy and recharge
 /// buttons, and one row per remaining daily gift. Clicking a gift that can't be taken yet shows a
-/// message until it is confirmed.
+/// message saying why until it is confirmed; the message starts hidden.
 /// </summary>
 public class GameActivityVIPProfitGiftUIController : UIControllerBase
 {
@@ -17,6 +19,7 @@ public class GameActivityVIPProfitGiftUIController : UIControllerBase
     [AutoBind] public UIButton BuyButton;
     [AutoBind] public UIButton RechargeButton;
     [AutoBind] public GameObject GItemMsg;
+    [AutoBind("GItemMsg/MsgLabel")] public UILabel GItemMsgLabel;
     [AutoBind] public UIButton GItemMsgConfirmButton;
     [AutoBind] public GetItemUIItemController GiftTemplate;
 
@@ -31,6 +34,7 @@ public class GameActivityVIPProfitGiftUIController : UIControllerBase
         UIEventListener.Get(BuyButton.gameObject).onClick += go => eventOnVIPProfitFunctionBuyButtonClick?.Invoke();
         UIEventListener.Get(GItemMsgConfirmButton.gameObject).onClick += go => eventOnGItemMsgConfirmButtonClick?.Invoke();
         UIEventListener.Get(RechargeButton.gameObject).onClick += go => eventOnRechargeButtonClick?.Invoke();
+        GItemMsg.SetActive(false);
     }
 
     public override void ClearContext()
@@ -46,7 +50,8 @@ public class GameActivityVIPProfitGiftUIController : UIControllerBase
     public void SetNeedVIPLevelLabelValid(bool valid) { NeedVIPLevelLabel.gameObject.SetActive(valid); }
     public void SetBuyButtonValid(bool valid) { BuyButton.gameObject.SetActive(valid); }
     public void SetBuyPriceNumber(int price) { BuyPriceLabel.text = price.ToString(); }
-    public void ShowGItemMsg() { GItemMsg.SetActive(true); }
+    /// <summary>Shown once the first stage's last gift is taken: the next gift needs the second stage.</summary>
+    public void ShowGItemMsg() { ShowGItemMsg(StringTableKeyId.GameActivityUI_VIPProfitNeedBuySecondStage); }
     public void HideGItemMsg() { GItemMsg.SetActive(false); }
 
     /// <summary>
@@ -68,9 +73,19 @@ public class GameActivityVIPProfitGiftUIController : UIControllerBase
                 }
                 else
                 {
-                    GItemMsg.SetActive(true);
+                    PlayerContext ctx = GameClient.instance.playerContext;
+                    bool stageOwned = gift.IsFirstStageGift ? ctx.FirstStageVIP : ctx.SecondStageVIP;
+                    ShowGItemMsg(ctx.HasTakeTodayVIPProfitReward ? StringTableKeyId.GameActivityUI_VIPProfitGetRewardTwice
+                        : !stageOwned ? (gift.IsFirstStageGift ? StringTableKeyId.GameActivityUI_VIPProfitNeedBuyFirstStage : StringTableKeyId.GameActivityUI_VIPProfitNeedBuySecondStage)
+                        : StringTableKeyId.GameActivityUI_VIPProfitTitleTipsInfo);
                 }
             });
         }
+    }
+
+    private void ShowGItemMsg(string key)
+    {
+        GItemMsgLabel.text = LogicDataHelper.ConfigDataLoader.GetStringTableInfo(key, key).Value;
+        GItemMsg.SetActive(true);
     }
 }
