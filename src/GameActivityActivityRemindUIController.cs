@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
 using Quaterex.ProjectM.Config;
+using Quaterex.ProjectM.LogicData;
 using Quaterex.ProjectM.Protocol;
 using UnityEngine;
 
 /// <summary>
 /// The list of open activities to remind of: one row per activity with a go button that reports
-/// the row's place in the list.
+/// the row's place in the list. A row's name is the StringTable's GameActivityUI_Remind row for its function.
 /// </summary>
 public class GameActivityActivityRemindUIController : UIControllerBase
 {
@@ -28,7 +29,8 @@ public class GameActivityActivityRemindUIController : UIControllerBase
         UIViewHelper.Fill(RowTemplate, _rows, items.Count);
         for (int i = 0; i < items.Count; i++)
         {
-            _rows[i].transform.Find("Label").GetComponent<UILabel>().text = ((UIFunctionType)items[i].FunctionType).ToString();
+            string name = ((UIFunctionType)items[i].FunctionType).ToString();
+            _rows[i].transform.Find("Label").GetComponent<UILabel>().text = LogicDataHelper.ConfigDataLoader.GetStringTableInfo("GameActivityUI_Remind" + name, name).Value;
         }
         for (int i = old; i < _rows.Count; i++)
         {

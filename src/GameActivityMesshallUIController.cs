@@ -51,14 +51,20 @@ public class GameActivityMesshallUIController : UIControllerBase
     {
         PlayerContext ctx = GameClient.instance.playerContext;
         LunchState = State(ctx.IsLunchFinished, MealHour(ConfigableConstId.MealRewardTimeLunch), MealHour(ConfigableConstId.MealRewardTimeSupper));
-        LunchStateLabel.text = LunchState.ToString();
+        LunchStateLabel.text = StateText(LunchState);
     }
 
     public void UpdateSupperState()
     {
         PlayerContext ctx = GameClient.instance.playerContext;
         SupperState = State(ctx.IsSupperFinished, MealHour(ConfigableConstId.MealRewardTimeSupper), 24);
-        SupperStateLabel.text = SupperState.ToString();
+        SupperStateLabel.text = StateText(SupperState);
+    }
+
+    /// <summary>A state's text is the StringTable's GameActivityUI_ row named after it.</summary>
+    private static string StateText(MealState state)
+    {
+        return LogicDataHelper.ConfigDataLoader.GetStringTableInfo("GameActivityUI_" + state, state.ToString()).Value;
     }
 
     private static int MealHour(ConfigableConstId id)
