@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// One level reward of the escort agency: the level it needs and its get button or taken mark.
+/// One level reward of the escort agency: the level it needs, its gold, and its get button or taken mark.
 /// </summary>
 public class GameActivityBiaoJuProfitItemController : UIControllerBase
 {
@@ -14,6 +14,7 @@ public class GameActivityBiaoJuProfitItemController : UIControllerBase
     }
 
     [AutoBind] public UILabel NeedLevelLabel;
+    [AutoBind] public UILabel GoldMoneyNumLabel;
     [AutoBind] public UIButton GetButton;
     [AutoBind] public GameObject GotSprite;
 
@@ -36,6 +37,7 @@ public class GameActivityBiaoJuProfitItemController : UIControllerBase
     {
         ProfitData = new ProfitItemData { Index = index, NeedLevel = needLevel, GoldMoneyNum = goldMoneyNum };
         NeedLevelLabel.text = needLevel.ToString();
+        GoldMoneyNumLabel.text = goldMoneyNum.ToString();
         SetRewardGetState(got ? 1 : 0);
         GetButton.isEnabled = reachable;
     }
