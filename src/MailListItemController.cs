@@ -1,14 +1,18 @@
 using System;
+using Quaterex.ProjectM.LogicData;
 using Quaterex.ProjectM.Protocol;
 using UnityEngine;
 
 /// <summary>
-/// One mail row: read or unread, with or without an attachment; a click hands the row over.
+/// One mail row: its title (from the MailInfo row), read or unread, with or without an attachment; a click
+/// hands the row over.
 /// </summary>
 public class MailListItemController : UIControllerBase
 {
     [AutoBind]
     public UIButton MailButton;
+    [AutoBind]
+    public UILabel MailTitleLabel;
     [AutoBind]
     public UISprite MailStateSprite;
     [AutoBind]
@@ -31,6 +35,7 @@ public class MailListItemController : UIControllerBase
     public void SetMailInfo(ProMailBriefInfo mail)
     {
         MailInstanceId = mail.InstanceId;
+        MailTitleLabel.text = LogicDataHelper.ConfigDataLoader.GetMailInfo(mail.ConfigId).Title;
         MailStateSprite.spriteName = mail.IsRead ? "MailOpened" : "MailClosed";
         AttachmentIcon.SetActive(mail.IsAttach);
     }
