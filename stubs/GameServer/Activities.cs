@@ -171,7 +171,7 @@ namespace GameServerStub
             List<ConfPlayerFightPowerGift> gifts = Data.GetFightPowerGiftMap().Values.ToList();
             ConfPlayerFightPowerGift gift = req.Index >= 0 && req.Index < gifts.Count ? gifts[req.Index] : null;
             var ack = new FightPowerGiftAck { PlayerFightPowerGiftTaken = taken.PlayerFightPowerGiftTaken };
-            ack.Result = gift == null ? -3 : (taken.PlayerFightPowerGiftTaken & (1L << req.Index)) != 0 ? -1 : Info.FightPower < gift.FightPower ? -2 : 0;
+            ack.Result = gift == null ? -3 : (taken.PlayerFightPowerGiftTaken & (1L << req.Index)) != 0 ? -1 : TeamFightPower < gift.FightPower ? -2 : 0;
             if (ack.Result != 0)
             {
                 return new object[] { ack };

@@ -2,7 +2,10 @@
 // team, decompose, reborn) and the gallery, answered from the player's cards and the card tables.
 using System.Collections.Generic;
 using System.Linq;
+using Quaterex.ProjectM.ClientLogicData;
 using Quaterex.ProjectM.Config;
+using Quaterex.ProjectM.Core;
+using Quaterex.ProjectM.LogicData;
 using Quaterex.ProjectM.Protocol;
 
 namespace GameServerStub
@@ -17,6 +20,18 @@ namespace GameServerStub
         private List<ProBattleSlotInfo> Team
         {
             get { return _state.Get<CardBattleTeamInfoAck>().Cards; }
+        }
+
+        /// <summary>The fight power the client shows: the team's cards' Power summed, as PlayerContext.RecalcFightPower sums it.</summary>
+        private int TeamFightPower
+        {
+            get
+            {
+                LogicDataHelper.ConfigDataLoader ??= Data;
+                var team = new PlayerBattleTeamInfo();
+                PlayerContext.InitTeamInfoFromSlotInfo(team, Team);
+                return team.CardInfoList.Sum(c => ((ClientCardInfo)c).Power);
+            }
         }
 
         private ProCardInfo Card(ulong instanceId)

@@ -178,6 +178,7 @@ namespace GameServerStub
         {
             var info = new PlayerInfoAck();
             CopyFields(_state.PlayerInfo, info);
+            info.FightPower = TeamFightPower;
             info.ServerCurrentTime = DateTime.Now.Ticks;
             yield return info;
             yield return ConfigDataMD5();

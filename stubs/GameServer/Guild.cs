@@ -38,7 +38,7 @@ namespace GameServerStub
                 UserId = Info.Name,
                 Name = Info.Name,
                 Level = Info.Level,
-                FightPower = Info.FightPower,
+                FightPower = TeamFightPower,
                 BattleTeamCardId = leader == null ? 0 : leader.Card.Card.CardId,
                 LastOnlineTime = DateTime.Now.Ticks,
                 TitleId = (int)title,
