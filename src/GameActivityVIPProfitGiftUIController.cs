@@ -20,7 +20,7 @@ public class GameActivityVIPProfitGiftUIController : UIControllerBase
     [AutoBind] public UIButton RechargeButton;
     [AutoBind] public GameObject GItemMsg;
     [AutoBind("GItemMsg/MsgLabel")] public UILabel GItemMsgLabel;
-    [AutoBind] public UIButton GItemMsgConfirmButton;
+    [AutoBind("GItemMsg/GItemMsgConfirmButton")] public UIButton GItemMsgConfirmButton;
     [AutoBind] public GetItemUIItemController GiftTemplate;
 
     public event Action eventOnVIPProfitFunctionBuyButtonClick;

@@ -63,6 +63,20 @@ namespace ProjectM.Tests
             Assert.Equal(350, Quaterex.ProjectM.Core.GameClient.instance.playerContext.goldMoney);
         }
         [Fact]
+        public void AFightPowerGiftIsDecidedOnTheTeamsShownPowerNotOnAKeptFigure()
+        {
+            _server = new GameServer(TestGame.PlayerFile(p => p["PlayerInfo"]["FightPower"] = 5000));
+            OpenActivities("FightPowerGift");
+            Assert.Contains("RowTemplate1/ProgressLabel \"141/1000\"", Engine.Show());
+            var ctx = Quaterex.ProjectM.Core.GameClient.instance.playerContext;
+            int result = 1;
+            ctx.EventOnFightPowerGiftAck += ack => result = ack.Result;
+            ctx.OnFightPowerGiftReq(1);
+            Assert.True(TestGame.FramesUntil(() => result != 1));
+            Assert.Equal(-2, result);
+        }
+
+        [Fact]
         public void TheFirstRechargeShowsItsGiftsUntilARechargeAndTheRechargeBoxesCountTheSameTotal()
         {
             OpenActivities("FirstRecharge");
@@ -115,6 +129,13 @@ namespace ProjectM.Tests
             ShowsTip("Buy the month card first");
             Assert.Empty(_server.Received.OfType<VIPProfitQualificateBuyReq>());
             Assert.Empty(_server.Received.OfType<MonthVIPBounusReq>());
+
+            // A gift that can't be taken says why, in a message hidden until then and after its confirmation.
+            TestGame.ClickAndWait("GameActivityUI/VIPProfitTabItem", "GiftTemplate0/NameLabel \"Day 1\"");
+            Assert.DoesNotContain("GItemMsg", Engine.Show());
+            Assert.True(TestGame.ClickUntil("GiftTemplate0/IconSprite", "GItemMsg/MsgLabel \"Buy the first stage first\""), Engine.Show());
+            Engine.Click("GItemMsg/GItemMsgConfirmButton");
+            Assert.True(TestGame.FramesUntil(() => !Engine.Show().Contains("GItemMsg")), Engine.Show());
         }
 
         [Fact]
