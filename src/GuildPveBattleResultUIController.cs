@@ -292,7 +292,7 @@ public class GuildPveBattleResultUIController : UIControllerBase
     }
 
     /// <summary>
-    /// Meant to be called when the win pattern scale tween ends. It starts the reveal chain and
+    /// Called when the win pattern scale tween ends. It starts the reveal chain and
     /// restarts both particle effects from the beginning.
     /// </summary>
     public void OnWinPatternTweenScaleFinished()
@@ -347,6 +347,7 @@ public class GuildPveBattleResultUIController : UIControllerBase
         mParticleCelebrate.gameObject.transform.parent = gameObject.transform;
 
         ButtonConfirm.gameObject.GetComponentsInChildren<UILabel>(true)[0].text = LogicDataHelper.ConfigDataLoader.GetStringTableInfo("BattleResultUI_Confirm").Value;
+        SpriteWinPatten.GetComponent<TweenScale>().AddOnFinished(OnWinPatternTweenScaleFinished);
 
         RegAnyClickEvent();
     }

@@ -360,6 +360,7 @@ public class PvpBattleResultUIController : UIControllerBase
         buttonCheckFormation.gameObject.GetComponentsInChildren<UILabel>(true)[0].text = LogicDataHelper.ConfigDataLoader.GetStringTableInfo("BattleResultUI_CheckFormation", string.Empty).Value;
         labelFailHint.text = LogicDataHelper.ConfigDataLoader.GetStringTableInfo("BattleResultUI_GohomeAndPractice", string.Empty).Value;
         labelWinHint.text = LogicDataHelper.ConfigDataLoader.GetStringTableInfo("BattleResultUI_WinHint", string.Empty).Value;
+        spriteWinPattern.GetComponent<TweenScale>().AddOnFinished(OnWinPatternTweenScaleFinished);
 
         RegAnyClickEvent();
     }

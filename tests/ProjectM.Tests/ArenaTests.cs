@@ -21,11 +21,11 @@ namespace ProjectM.Tests
             return TestGame.FramesUntil(() => Engine.Show().Contains(text), frames);
         }
 
-        /// <summary>Fights the opponent of that row to its result screen and closes it.</summary>
-        private static void Fight(string row, string resultGroup)
+        /// <summary>Fights the opponent of that row until its result screen shows that, and closes it.</summary>
+        private static void Fight(string row, string shows)
         {
             Assert.True(TestGame.FramesUntil(() => Engine.Click(row)));
-            Assert.True(Shows("PvpBattleUI/" + resultGroup, 3000), Engine.Show());
+            Assert.True(Shows("PvpBattleUI/" + shows, 3000), Engine.Show());
             Assert.True(Shows("ButtonConfirm button=on"));
             Engine.Click("ButtonConfirm");
         }
@@ -38,14 +38,16 @@ namespace ProjectM.Tests
             Engine.Click("PVPButton");
             Assert.True(Shows("EnemyItemTemplate0/InfoLabel \"Rank 100  BanditLi Lv.8  power 300\""));
             Assert.Contains("RankLabel \"Rank 120\"", Engine.Show());
+            Assert.DoesNotContain("ChallengeRefreshButton", Engine.Show());
 
-            Fight("EnemyItemTemplate0", "WinGroup");
+            Fight("EnemyItemTemplate0", "LabelGoldCount \"1000\"");
             Assert.True(Shows("RankLabel \"Rank 100\""));
             Assert.Contains("CreditLabel \"Arena credit 40\"", Engine.Show());
             Assert.Contains("EnemyItemTemplate1/InfoLabel \"Rank 50  MasterGu", Engine.Show());
             Fight("EnemyItemTemplate1", "FailGroup");
             Assert.True(Shows("ChallengeCountLabel \"Challenges left 3/5\""));
             Assert.Contains("RankLabel \"Rank 100\"", Engine.Show());
+            Assert.DoesNotContain("ChallengeRefreshButton", Engine.Show());
 
             Engine.Click("RecordButton");
             Assert.True(Shows("RecordItemTemplate1/InfoLabel"));
@@ -70,8 +72,7 @@ namespace ProjectM.Tests
 
             Engine.Click("ChallengeRefreshButton");
             Assert.True(Shows("ChallengeCountLabel \"Challenges left 5/5\""));
-            Engine.Click("ChallengeRefreshButton");
-            Assert.True(Shows("No more challenge refreshes today"));
+            Assert.DoesNotContain("ChallengeRefreshButton", Engine.Show());
             Engine.Click("PvpArenaUI/MainUIButton");
             Assert.True(Shows("GoldMoneyLabel \"280\""));
         }
