@@ -97,6 +97,7 @@ namespace Quaterex.ProjectM.Tasks
                 Text("PvpArena_ChallengeNumLeft", "Challenges left {0}/{1}", Ctx.arenaRemainChallengeCount, Ctx.arenaMaxChallengeCount),
                 Text("PvpArena_Credit", "Arena credit {0}", Ctx.pvpCredit),
                 Text("PvpArena_Reward", "Daily reward: {0}", rewardText));
+            _arenaCtrl.ChallengeRefreshButton.gameObject.SetActive(Ctx.arenaRemainChallengeCount <= 0);
             _arenaCtrl.UpdateEnemyList(_arenaInfo.PlayerList, enemy => Text("PvpArena_Enemy", "Rank {0}  {1} Lv.{2}  power {3}", enemy.Rank, enemy.Name, enemy.Level, enemy.FightPower));
         }
 
@@ -151,8 +152,8 @@ namespace Quaterex.ProjectM.Tasks
         }
 
         /// <summary>
-        /// With no challenges left, a full set is bought for the VIP level's gold price while
-        /// refreshes remain.
+        /// Offered only with no challenges left (the view hides it otherwise): a full set is bought
+        /// for the VIP level's gold price while refreshes remain.
         /// </summary>
         private void OnChallengeRefreshButtonClick()
         {
