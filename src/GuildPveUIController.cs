@@ -142,9 +142,24 @@ public class GuildPveUIController : UIControllerBase
         ChallengeCountLabel.text = instance.ChallengeCountLeft.ToString();
     }
 
+    /// <summary>
+    /// One progress box per level of the list, up to three: of n boxes, box i holds the static box
+    /// reward + i and opens once the instance's progress (in hundredths of a percent) reaches (i + 1) / n.
+    /// </summary>
     public void SetInstanceProgressRewardInfo(int reward, ProGuildInstanceInfo instance, ConfGuildInstanceLevelListInfo levelList)
     {
         ProgressRewardLabel.text = instance.ProgressPercent / 100 + "%";
+        PveInstanceLevelsBoxItemController[] boxes = { ProgressBox1, ProgressBox2, ProgressBox3 };
+        int count = Math.Min(boxes.Length, levelList.SortLevelList.Count);
+        for (int i = 0; i < boxes.Length; i++)
+        {
+            boxes[i].gameObject.SetActive(i < count);
+            if (i < count)
+            {
+                int progress = 10000 * (i + 1) / count;
+                boxes[i].SetBox(i, reward + i, progress, instance.ProgressPercent >= progress ? BoxState.UnlockNotGet : BoxState.NotUnlock);
+            }
+        }
     }
 
     public void SetDropItemList(List<ProDropItemInfo> drops, Dictionary<string, SpriteInfo> sprites) { UIViewHelper.ShowDropItems(DropItemTemplate, _dropItems, drops, sprites); }
