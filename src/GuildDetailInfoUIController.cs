@@ -18,11 +18,11 @@ public class GuildDetailInfoUIController : UIControllerBase
     [AutoBind] public GuildMemberInfoUIController MemberItemTemplate;
     [AutoBind] public GameObject MemberInfoRoot;
     [AutoBind] public GameObject TipsHandinFlagWin;
-    [AutoBind] public UILabel HandinFlagLabel;
+    [AutoBind("TipsHandinFlagWin/HandinFlagLabel")] public UILabel HandinFlagLabel;
 
     [AutoBind] public UIButton MainUIButton;
     [AutoBind] public UIButton ExplainButton;
-    [AutoBind] public UIButton TipsHandinFlagConfirmButton;
+    [AutoBind("TipsHandinFlagWin/ConfirmButton")] public UIButton TipsHandinFlagConfirmButton;
     [AutoBind] public UIButton AnnouncementButton;
     [AutoBind] public UIButton DismissButton;
     [AutoBind] public UIButton LogButton;

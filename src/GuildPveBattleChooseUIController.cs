@@ -14,7 +14,7 @@ public class GuildPveBattleChooseUIController : UIControllerBase
     [AutoBind] public UIButton CloseButton;
     [AutoBind] public UIButton ExplainButton;
     [AutoBind] public GameObject ExplainRoot;
-    [AutoBind] public UIButton ExplainRootCloseButton;
+    [AutoBind("ExplainRoot/CloseButton")] public UIButton ExplainRootCloseButton;
 
     public event Action<GuildPveBattleChooseUIController> EventOnCloseButtonClick;
     public event Action<GuildPveBattleChooseUIController> EventOnExplainButtonClick;
@@ -31,6 +31,7 @@ public class GuildPveBattleChooseUIController : UIControllerBase
         UIEventListener.Get(CloseButton.gameObject).onClick += go => EventOnCloseButtonClick?.Invoke(this);
         UIEventListener.Get(ExplainButton.gameObject).onClick += go => EventOnExplainButtonClick?.Invoke(this);
         UIEventListener.Get(ExplainRootCloseButton.gameObject).onClick += go => EventOnExplainRootCloseButtonClick?.Invoke(this);
+        HideExplain();
     }
 
     public override void ClearContext()
