@@ -1,7 +1,8 @@
 // Stand-in for the game server: DaoChang (job 10). The kept DaoChangInfoAck is the activity as the server
 // keeps it: its state (the server does not move it on with the clock), the player's sign-up, team and
-// challenges. Its times are set from today's date on each DaoChangInfoReq; a fight's winner is found by
-// fighting it out as the client will show it, and each fight is kept as a PvP record.
+// challenges, the super buff's end (none when player.json gives none). Its phases' times are set from
+// today's date on each DaoChangInfoReq; a fight's winner is found by fighting it out as the client will
+// show it, and each fight is kept as a PvP record, the enemy at the level player.json's DaoChangLevels gives.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,17 +19,19 @@ namespace GameServerStub
         }
 
         /// <summary>
-        /// The activity started today in the sign-up state, a day earlier in the fight state (its
-        /// sign-up day behind it); nothing to recover and no super buff.
+        /// The activity starts tomorrow in the prepare state, started today in the sign-up state, its
+        /// sign-up days ago in the fight and rest states, its sign-up and fight days ago in the
+        /// settlement state; nothing to recover.
         /// </summary>
         private IEnumerable<object> Answer(DaoChangInfoReq req)
         {
             ConfDaoChangActivityTimeInfo time = Data.GetDaoChangActivityTimeInfo();
-            DateTime start = DateTime.Today.AddDays(DaoChang.State == (int)DaoChangActivityState.Apply ? 0 : -time.ApplicationPeriodDays);
+            var state = (DaoChangActivityState)DaoChang.State;
+            DateTime start = DateTime.Today.AddDays(state == DaoChangActivityState.Prepare ? 1 : state == DaoChangActivityState.Apply ? 0
+                : -time.ApplicationPeriodDays - (state == DaoChangActivityState.Settlement ? time.FightPeriodDays : 0));
             DaoChang.CurrentActivityStartTime = start.Ticks;
             DaoChang.NextActivityStartTime = start.AddDays(time.ApplicationPeriodDays + time.FightPeriodDays + time.SettlementPeriodDays).Ticks;
             DaoChang.ChallengeCountRecoverTime = DateTime.MaxValue.Ticks;
-            DaoChang.SuperBuffEndTime = DateTime.MaxValue.Ticks;
             yield return DaoChang;
         }
 
@@ -51,6 +54,7 @@ namespace GameServerStub
         /// <summary>
         /// A fight against a player of the team list: -1 outside the fight state or for someone not
         /// on the list, -2 with no fights left. A win is worth 2 points; the list comes back by score.
+        /// The super buff is open while its end time is ahead.
         /// </summary>
         private IEnumerable<object> Answer(DaoChangPVPFightResultVerifyReq req)
         {
@@ -58,13 +62,15 @@ namespace GameServerStub
             ProDaoChangPlayerRankInfo enemy = DaoChang.TeamUserIdList.Contains(req.UserId) ? players.Find(p => p.UserId == req.UserId) : null;
             ProDaoChangPlayerRankInfo self = players.Find(p => p.Name == Info.Name);
             int result = DaoChang.State != (int)DaoChangActivityState.Fight || enemy == null || self == null ? -1 : DaoChang.ReleaseChallengeCount <= 0 ? -2 : 0;
-            var ack = new DaoChangPVPFightResultVerifyAck { Result = result, ChallengeNumLeft = DaoChang.ReleaseChallengeCount, SuperBuffEndTime = DateTime.MaxValue.Ticks };
+            var ack = new DaoChangPVPFightResultVerifyAck { Result = result, ChallengeNumLeft = DaoChang.ReleaseChallengeCount,
+                SuperBuffEndTime = DaoChang.SuperBuffEndTime, SuperBuffOpen = DaoChang.SuperBuffEndTime > DateTime.Now.Ticks };
             if (result != 0)
             {
                 yield return ack;
                 yield break;
             }
-            ack.FightInfo = NewFight(NpcTeam(enemy.CardIdList, 1));
+            int level = _state.DaoChangLevels.TryGetValue(enemy.UserId, out level) ? level : 1;
+            ack.FightInfo = NewFight(NpcTeam(enemy.CardIdList, level));
             ack.DropInfo = new ProPVPFightDropInfo();
             bool won = Team0Wins(ack.FightInfo);
             ProDaoChangPlayerRankInfo winner = won ? self : enemy, loser = won ? enemy : self;
@@ -77,7 +83,7 @@ namespace GameServerStub
             ack.ChallengeNumLeft = DaoChang.ReleaseChallengeCount;
             ack.PlayerList.AddRange(players);
             yield return ack;
-            yield return Record(PVPFightType.MonthCheng, ack.FightInfo, enemy.Name, Info.Level, won, 0);
+            yield return Record(PVPFightType.MonthCheng, ack.FightInfo, enemy.Name, level, won, 0);
         }
 
         /// <summary>

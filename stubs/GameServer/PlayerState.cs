@@ -25,6 +25,8 @@ namespace GameServerStub
         public List<UserChatInfoNtf> Chat { get; set; } = new List<UserChatInfoNtf>();
         /// <summary>The mall's goods on sale, a list per mall type.</summary>
         public List<MallItemListAck> MallGoods { get; set; } = new List<MallItemListAck>();
+        /// <summary>The levels of the DaoChang activity's other players by user id (its rank list carries none), 1 if not given.</summary>
+        public Dictionary<string, int> DaoChangLevels { get; set; } = new Dictionary<string, int>();
         public JObject Kept { get; set; } = new JObject();
 
         [JsonIgnore] private readonly Dictionary<string, object> _kept = new Dictionary<string, object>();

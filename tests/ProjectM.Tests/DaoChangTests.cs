@@ -93,7 +93,7 @@ namespace ProjectM.Tests
             Assert.True(Shows("FightRoot/FightCountLabel \"4/5\""));
             Assert.Contains("Tester 3 6", Engine.Show());
             Engine.Click("CheckFightRecordButton");
-            Assert.True(Shows("vs LuoFeng Lv.20  Won"));
+            Assert.True(Shows("vs LuoFeng Lv.1  Won"));
             Assert.Equal("u-luo", _server.Received.OfType<DaoChangPVPFightResultVerifyReq>().Single().UserId);
         }
 
