@@ -178,7 +178,7 @@ namespace GameServerStub
         {
             var info = new PlayerInfoAck();
             CopyFields(_state.PlayerInfo, info);
-            info.ServerCurrentTime = DateTime.Now.Ticks;
+            info.ServerCurrentTime = Info.ServerCurrentTime = DateTime.Now.Ticks;
             yield return info;
             yield return ConfigDataMD5();
             yield return StrengthEnergy();

@@ -40,7 +40,8 @@ namespace GameServerStub
                 Level = Info.Level,
                 FightPower = Info.FightPower,
                 BattleTeamCardId = leader == null ? 0 : leader.Card.Card.CardId,
-                LastOnlineTime = DateTime.Now.Ticks,
+                // Online since the login: no later than the server time the client counts from.
+                LastOnlineTime = Info.ServerCurrentTime,
                 TitleId = (int)title,
             };
         }
