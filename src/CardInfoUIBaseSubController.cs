@@ -142,11 +142,21 @@ public class CardInfoUIBaseSubController : UIControllerBase
     public void SetCardBackground(SpriteInfo sprite) { UIViewHelper.SetSprite(CardSprite, sprite); }
 
     /// <summary>
-    /// The change, join-team and find buttons show only when their names are in the caller's list.
+    /// The change, join-team and find buttons show only when their names are in the caller's list; the
+    /// owned card's actions (lock, cultivation, enhance, evolution, overfly, meridians) only on a card owned.
     /// </summary>
-    public void SetVisibleButtons(string buttons)
+    public void SetVisibleButtons(string buttons, bool owned)
     {
         buttons = buttons ?? string.Empty;
+        foreach (UIButton action in new[] { CultivationButton, StartEvolutionButton, StartEnhanceButton, StartAutoEnhanceButton, StartOverflyButton, JingMaiChongXueButton })
+        {
+            action.gameObject.SetActive(owned);
+        }
+        if (!owned)
+        {
+            LockButton.gameObject.SetActive(false);
+            UnlockButton.gameObject.SetActive(false);
+        }
         ChangeCardButton.gameObject.SetActive(buttons.Contains("ChangeCardButton"));
         IntoBattleButton.gameObject.SetActive(buttons.Contains("IntoBattleButton"));
         FindButton.gameObject.SetActive(buttons.Contains("FindButton"));

@@ -1,7 +1,7 @@
 // Stand-in for the game server: the shops (1 arena, 2 card soul, 3 guild, 4 mystery merchant): each offers
 // the rows of its table (ArenaShop, MysteryShop, GuildShop, MysteryBussinessman; the guild shop the deal of
 // its refreshes, Guild.cs), paid in gold or in the shop's currency, once a day each (the arena shop: as its
-// row says).
+// row says), until a refresh of the card soul shop or the mystery merchant deals them again.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,7 +55,60 @@ namespace GameServerStub
                 }
                 _shops[shopType] = shop;
             }
+            // The card soul shop regains a free refresh every MysteryShopFreeRefreshCD seconds, up to the VIP level's count.
+            for (; shopType == 2 && shop.FreeRefreshNum < CardSoulShopFreeRefreshes && DateTime.Now.Ticks > shop.NextFreeRefreshTime; shop.NextFreeRefreshTime += CardSoulShopFreeRefreshCD)
+            {
+                shop.FreeRefreshNum++;
+            }
             return shop;
+        }
+
+        private int CardSoulShopFreeRefreshes
+        {
+            get { return Data.GetVIPPrivilege(Info.VIPLevel).MysteryShopFreeRefreshMaxNum; }
+        }
+
+        private long CardSoulShopFreeRefreshCD
+        {
+            get { return TimeSpan.TicksPerSecond * Data.GetConfigableConst(ConfigableConstId.ConfigableConstId_MysteryShopFreeRefreshCD).Value; }
+        }
+
+        /// <summary>
+        /// Deals the card soul shop's goods again for a free refresh (its regain timer starts when the first
+        /// is taken), a refresh token (the MysteryShopRefreshItemId item) or the MysteryShopGoldRefreshCost gold,
+        /// as asked, up to the VIP level's gold refreshes; a refresh it can't pay leaves the goods as they were.
+        /// </summary>
+        private IEnumerable<object> Answer(ShopMysteryRefreshReq req)
+        {
+            ShopListAck shop = Shop(2);
+            var replies = new List<object>();
+            bool refreshed;
+            if (req.IsGoldRefresh)
+            {
+                refreshed = shop.GoldRefreshNum < Data.GetVIPPrivilege(Info.VIPLevel).MysteryShopGoldRefreshMaxNum
+                    && PayGold(Data.GetConfigableConst(ConfigableConstId.ConfigableConstId_MysteryShopGoldRefreshCost).Value);
+                shop.GoldRefreshNum += refreshed ? 1 : 0;
+                replies.Add(Money());
+            }
+            else if (req.IsItemRefresh)
+            {
+                replies.Add(TakeItem(Data.GetConfigableConst(ConfigableConstId.ConfigableConstId_MysteryShopRefreshItemId).Value, 1));
+                refreshed = replies[0] != null;
+            }
+            else if (refreshed = shop.FreeRefreshNum > 0)
+            {
+                if (shop.FreeRefreshNum-- == CardSoulShopFreeRefreshes)
+                {
+                    shop.NextFreeRefreshTime = DateTime.Now.Ticks + CardSoulShopFreeRefreshCD;
+                }
+            }
+            if (refreshed)
+            {
+                shop.Item.ForEach(i => { i.TodayExchangeNum = 0; i.IsSellout = false; });
+            }
+            replies.RemoveAll(r => r == null);
+            replies.Add(shop);
+            return replies;
         }
 
         /// <summary>

@@ -83,6 +83,8 @@ namespace ProjectM.Tests
             TestGame.ClickAndWait("TabCardUnselected", "TabCardSelected");
             TestGame.ClickAndWait("ButtonSelectCard2", "ContainerCardDefender/BookItem(Clone)");
             TestGame.ClickAndWait("ContainerCardDefender/BookItem(Clone)/IconSprite", "CardInfoDetailPrefab/NameLabel");
+            // A preview offers none of an owned card's actions.
+            Assert.DoesNotMatch("LockButton|StartEnhanceButton|StartEvolutionButton|CultivationButton", Engine.Show());
             TestGame.ClickAndWait("BackButton", "BookUIPrefab/NumLabel");
         }
     }

@@ -63,6 +63,29 @@ namespace ProjectM.Tests
             Assert.True(BagScreen.Shows("ShopListUI/CurrencyValueLabel \"10\""));
             Assert.True(BagScreen.Shows("ShopItem3/ExchangeButton button=off"));
             Assert.True(BagScreen.Shows("ShopItem0/ExchangeButton button=on"));
+            TestGame.ClickAndWait("ShopListUI/ReturnButton", "DecomposeUI/CardSoulShop");
+        }
+
+        /// <summary>Two free refreshes (the VIP level's), the one refresh token, three for gold (20 each), then none.</summary>
+        [Fact]
+        public void TheCardSoulShopRefreshesFreeThenForATokenThenForGold()
+        {
+            TestGame.ClickAndWait("ExplodeButton", "DecomposeUI/CardSoulShop");
+            TestGame.ClickAndWait("DecomposeUI/CardSoulShop", "ShopListUI/CurrencyValueLabel \"40\"");
+            Assert.True(TestGame.ClickUntil("ShopItem0/ExchangeButton", "TipsBoxUI/Text \"Bought"), Engine.Show());
+            Assert.True(BagScreen.Shows("ShopItem0/ExchangeButton button=off"));
+            int acks = 0;
+            BagScreen.Player.EventOnShopListAck += ack => acks++;
+            for (int i = 1; i <= 6; i++)
+            {
+                Assert.True(Engine.Click("ShopListUI/RefreshButton"));
+                Assert.True(TestGame.FramesUntil(() => acks == i), "refresh " + i);
+            }
+            Assert.True(BagScreen.Shows("ShopItem0/ExchangeButton button=on"));
+            Assert.Equal(0u, BagScreen.Player.GetItemCountById(4003));
+            Assert.Equal(300 - 3 * 20, BagScreen.Player.goldMoney);
+            TestGame.ClickAndWait("ShopListUI/RefreshButton", "TipsBoxUI/Text \"No refreshes left today\"");
+            Assert.Equal(new[] { 0, 0, 1, 2, 2, 2 }, _server.Received.OfType<ShopMysteryRefreshReq>().Select(r => r.IsItemRefresh ? 1 : (r.IsGoldRefresh ? 2 : 0)));
         }
     }
 }

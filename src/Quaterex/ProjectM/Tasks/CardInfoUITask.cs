@@ -952,8 +952,8 @@ namespace Quaterex.ProjectM.Tasks
             _baseController.SetCardLVValue(_cardInfo.Level);
             _baseController.SetCardName(_cardInfo.CardName);
             _baseController.SetOverflyLevel(_cardInfo.OverFlyLevel);
-            _baseController.SetVisibleButtons(_loadButtons);
             _baseController.SetCardLock(_cardInfo.IsLock);
+            _baseController.SetVisibleButtons(_loadButtons, _cardInstanceId != 0);
         }
 
         private void UpdateCardDetailDataToView()

@@ -154,7 +154,8 @@ namespace Quaterex.ProjectM.Tasks
         private void OpenCardSoulShop()
         {
             Pause();
-            UITaskManager.Instance.StartUITask<ShopListUITask>(typeof(ShopListUITask).Name, shopTask => shopTask.SetupForStart("CardSoulShop"));
+            UITaskManager.Instance.StartUITask<ShopListUITask>(typeof(ShopListUITask).Name, shopTask => shopTask.SetupForStart("CardSoulShop",
+                () => UITaskManager.Instance.StartUITask<DecomposeUITask>(typeof(DecomposeUITask).Name)));
         }
     }
 }

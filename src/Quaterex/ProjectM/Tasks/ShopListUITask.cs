@@ -10,11 +10,13 @@ namespace Quaterex.ProjectM.Tasks
 {
     /// <summary>
     /// Asks the server for a shop's list ("GuildShop", "MysteryBussinessman", else the card soul
-    /// shop) and shows its goods as they arrive; a good's exchange button buys one.
+    /// shop) and shows its goods as they arrive; a good's exchange button buys one. Return goes to the
+    /// caller's return action, or to the main scene.
     /// </summary>
     public class ShopListUITask : UITaskBase
     {
         private string _mode;
+        private System.Action _returnAction;
         private List<ClientShopItemInfo> _goods = new List<ClientShopItemInfo>();
         private ShopListAck _shopList;
 
@@ -22,9 +24,10 @@ namespace Quaterex.ProjectM.Tasks
         {
         }
 
-        public void SetupForStart(string mode)
+        public void SetupForStart(string mode, System.Action returnAction = null)
         {
             _mode = mode;
+            _returnAction = returnAction;
         }
 
         /// <summary>The shop type of the mode: 3 the guild shop, 4 the mystery merchant, 2 the card soul shop.</summary>
@@ -98,7 +101,7 @@ namespace Quaterex.ProjectM.Tasks
             if (_uiCtrl == null)
             {
                 _uiCtrl = _uiLayer.GetComponentsInChildren<ShopListUIController>(true)[0];
-                _shopCtrl.EventOnReturnButtonClick += OnUIMainUIButtonClick;
+                _shopCtrl.EventOnReturnButtonClick += () => { if (!IsInputIgnored()) ReturnTo(_returnAction); };
                 _shopCtrl.EventOnItemIconClick += OnItemIconClick;
                 _shopCtrl.EventOnExchangeButtonClick += OnExchangeButtonClick;
                 _shopCtrl.EventOnRefreshButtonClick += OnRefreshButtonClick;
@@ -136,7 +139,7 @@ namespace Quaterex.ProjectM.Tasks
         {
             PlayerContext ctx = GameClient.instance.playerContext;
             _shopCtrl.SetCurrencyValue(ShopType == 4 ? ctx.goldMoney : (ShopType == 3 ? ctx.guildContribute : ctx.CardSoul));
-            _shopCtrl.RefreshButton.gameObject.SetActive(ShopType == 3 || ShopType == 4);
+            _shopCtrl.RefreshButton.gameObject.SetActive(ShopType >= 2);
             List<EquipKongfuItemExchangeListItemUIController> rows = _shopCtrl.ShowRows(_goods.Count);
             for (int i = 0; i < _goods.Count; i++)
             {
@@ -146,7 +149,8 @@ namespace Quaterex.ProjectM.Tasks
 
         /// <summary>
         /// The refresh button renews the goods: the guild shop's for guild contribution, the mystery
-        /// merchant's for a free refresh while there is one, else for gold.
+        /// merchant's for a free refresh while there is one, else for gold; the card soul shop's for a free
+        /// refresh, then a refresh token, then gold.
         /// </summary>
         private void OnRefreshButtonClick()
         {
@@ -155,7 +159,26 @@ namespace Quaterex.ProjectM.Tasks
                 return;
             }
             PlayerContext ctx = GameClient.instance.playerContext;
-            if (ShopType == 4)
+            if (ShopType == 2)
+            {
+                if (!ctx.CheckCardSoulShopRefreshNeedGold())
+                {
+                    ctx.OnCardSoulShopListRefreshReq(_shopList.FreeRefreshNum == 0, false);
+                }
+                else if (!ctx.CheckCardSoulShopGoldRefresh())
+                {
+                    TipsBoxTask.Show(Text("MysteryBussinessman_RefreshCountMax", "No refreshes left today"));
+                }
+                else if (ctx.goldMoney < ctx.CardSoulShopGoldRefreshCost)
+                {
+                    TipsBoxTask.Show(Text("EquipInfoUI_NeedMoreGoldMoney", "Not enough gold"));
+                }
+                else
+                {
+                    ctx.OnCardSoulShopListRefreshReq(false, true);
+                }
+            }
+            else if (ShopType == 4)
             {
                 if (_shopList.FreeRefreshNum == 0 && _shopList.GoldRefreshNum >= ctx.MysteryBussinessmanShopRefreshCountMax)
                 {
