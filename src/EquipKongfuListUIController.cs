@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// The equipment or martial-art list: one EquipKongfuListItemUIController row per piece or fragment,
 /// the buttons that switch what the rows are for (sell, decompose, set on a card, fragments), the
-/// confirm and cancel of a choice, and a chooser of the team's cards.
+/// confirm and cancel of a choice, the reform of the martial art being enhanced, and a chooser of the team's cards.
 /// </summary>
 public class EquipKongfuListUIController : UIControllerBase
 {
@@ -24,6 +24,8 @@ public class EquipKongfuListUIController : UIControllerBase
     [AutoBind]
     public UIButton CancelButton;
     [AutoBind]
+    public UIButton ReformButton;
+    [AutoBind]
     public UILabel TipLabel;
     [AutoBind("ListScrollView/ListGrid/ListItem")]
     public EquipKongfuListItemUIController ListItem;
@@ -39,6 +41,7 @@ public class EquipKongfuListUIController : UIControllerBase
     public event Action EventOnFragmentButtonClick;
     public event Action EventOnConfirmButtonClick;
     public event Action EventOnCancelButtonClick;
+    public event Action EventOnReformButtonClick;
     public event Action<int> EventOnCardButtonClick;
     public event Action<EquipKongfuListItemUIController> EventOnItemIconClick;
     public event Action<EquipKongfuListItemUIController> EventOnItemEquipButtonClick;
@@ -57,6 +60,7 @@ public class EquipKongfuListUIController : UIControllerBase
         OnClick(FragmentButton, () => EventOnFragmentButtonClick);
         OnClick(ConfirmButton, () => EventOnConfirmButtonClick);
         OnClick(CancelButton, () => EventOnCancelButtonClick);
+        OnClick(ReformButton, () => EventOnReformButtonClick);
         CardChooser.SetActive(false);
     }
 
@@ -69,6 +73,7 @@ public class EquipKongfuListUIController : UIControllerBase
         EventOnFragmentButtonClick = null;
         EventOnConfirmButtonClick = null;
         EventOnCancelButtonClick = null;
+        EventOnReformButtonClick = null;
         EventOnCardButtonClick = null;
         EventOnItemIconClick = null;
         EventOnItemEquipButtonClick = null;
@@ -89,6 +94,7 @@ public class EquipKongfuListUIController : UIControllerBase
         }
         ConfirmButton.gameObject.SetActive(choosing && canConfirm);
         CancelButton.gameObject.SetActive(choosing);
+        ReformButton.gameObject.SetActive(false);
         TipLabel.text = tip;
         CardChooser.SetActive(false);
     }
@@ -104,6 +110,7 @@ public class EquipKongfuListUIController : UIControllerBase
             row.EventOnIconSpriteClick += r => { if (EventOnItemIconClick != null) EventOnItemIconClick(r); };
             row.EventOnEquipButtonClick += r => { if (EventOnItemEquipButtonClick != null) EventOnItemEquipButtonClick(r); };
             row.EventOnEquipEnhanceButtonClick += r => { if (EventOnItemEnhanceButtonClick != null) EventOnItemEnhanceButtonClick(r); };
+            row.EventOnKongfuEnhanceButtonClick += r => { if (EventOnItemEnhanceButtonClick != null) EventOnItemEnhanceButtonClick(r); };
             row.EventOnSelectButtonClick += r => { if (EventOnItemSelectButtonClick != null) EventOnItemSelectButtonClick(r); };
         }
         return _rows.GetRange(0, count);
