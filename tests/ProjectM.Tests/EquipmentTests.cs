@@ -99,6 +99,29 @@ namespace ProjectM.Tests
             Assert.Equal(2, _server.Received.OfType<EquipEnhanceReq>().Count());
         }
 
+        /// <summary>At level 20 the cap is 40: the enhance cost table reaches it.</summary>
+        [Fact]
+        public void EnhancingGoesOnPastLevelTenToTwiceAHigherLevel()
+        {
+            var server = new GameServer(TestGame.PlayerFile(p =>
+            {
+                p["PlayerInfo"]["GameMoney"] = 300000;
+                p["Kept"]["EquipListAck"]["Equip"][0]["EnhanceLevel"] = 10;
+            }));
+            try
+            {
+                TestGame.StartAndLogin(server);
+                OpenEquipment();
+                TestGame.ClickAndWait(BagScreen.RowOf("Willow Sword") + "/EquipEnhanceButton", "EquipEnhanceReformUI/ConsumeValueLabel \"3300\"");
+                TestGame.ClickAndWait("EquipEnhanceReformUI/AutoEnhaceButton", "EquipEnhanceReformUI/BasicLevelValueLabel \"40/40\"");
+                Assert.Equal(300000 - 300 * Enumerable.Range(11, 30).Sum(), BagScreen.Player.gameMoney);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
         [Fact]
         public void AReformRollIsKeptOnlyWhenAccepted()
         {

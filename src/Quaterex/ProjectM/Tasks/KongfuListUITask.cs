@@ -124,6 +124,8 @@ namespace Quaterex.ProjectM.Tasks
                     fragmentRows[i].SetIsFragment(true);
                     fragmentRows[i].SetName(fragment.ConfKongfuInfo.Name);
                     fragmentRows[i].SetLevel(fragment.CurrCount, fragment.CombineCount);
+                    fragmentRows[i].SetSubStar(fragment.SubStar);
+                    fragmentRows[i].Reform.SetActive(false);
                     fragmentRows[i].SetMark(string.Empty);
                     EquipListUITask.ClearOwnerName(fragmentRows[i], null);
                     fragmentRows[i].InstanceId = (ulong)fragment.KongfuId;
