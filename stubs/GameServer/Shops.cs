@@ -107,7 +107,7 @@ namespace GameServerStub
                 shop.Item.ForEach(i => { i.TodayExchangeNum = 0; i.IsSellout = false; });
             }
             replies.RemoveAll(r => r == null);
-            replies.Add(shop);
+            replies.AddRange(Answer(new ShopListReq { ShopType = 2 }));
             return replies;
         }
 

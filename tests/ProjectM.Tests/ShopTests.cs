@@ -82,6 +82,7 @@ namespace ProjectM.Tests
                 Assert.True(TestGame.FramesUntil(() => acks == i), "refresh " + i);
             }
             Assert.True(BagScreen.Shows("ShopItem0/ExchangeButton button=on"));
+            Assert.True(BagScreen.Shows("ShopListUI/CurrencyValueLabel \"30\""));
             Assert.Equal(0u, BagScreen.Player.GetItemCountById(4003));
             Assert.Equal(300 - 3 * 20, BagScreen.Player.goldMoney);
             TestGame.ClickAndWait("ShopListUI/RefreshButton", "TipsBoxUI/Text \"No refreshes left today\"");
