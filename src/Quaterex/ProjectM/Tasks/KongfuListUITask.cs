@@ -88,10 +88,11 @@ namespace Quaterex.ProjectM.Tasks
         {
             PlayerContext ctx = GameClient.instance.playerContext;
             _kongfus = ctx.clientKongfuDict.Values.Where(k => _subType == KongfuSubType.KONGFU_SUBTYPE_NON || k.ConfKongfuInfo.SubType == _subType)
-                .Where(k => (_mode != ModeDecompose && _mode != ModeEnhance) || !k.IsEquiped()).Where(k => k != _target).ToList();
+                .Where(k => (_mode != ModeDecompose && _mode != ModeEnhance) || !k.IsEquiped()).ToList();
             ctx.SortKongfu(_kongfus, SortType.Default);
             if (_mode == ModeEnhance)
             {
+                _kongfus.Remove(_target);
                 _kongfus.Insert(0, _target);
             }
             _fragments = ctx.clientKongfuFragmentList.Where(f => f.CurrCount > 0).ToList();
@@ -137,7 +138,7 @@ namespace Quaterex.ProjectM.Tasks
             List<EquipKongfuListItemUIController> rows = _listCtrl.ShowRows(_kongfus.Count);
             for (int i = 0; i < _kongfus.Count; i++)
             {
-                rows[i].InitWithKongfuInstance(_kongfus[i], _spriteDict, _kongfus[i] == _target ? string.Empty : button);
+                rows[i].InitWithKongfuInstance(_kongfus[i], _spriteDict, _mode == ModeEnhance && _kongfus[i] == _target ? string.Empty : button);
                 rows[i].SetIsFragment(false);
                 rows[i].SetMark(_selected.Contains(_kongfus[i].InstanceId) ? "Selected" : string.Empty);
                 EquipListUITask.ClearOwnerName(rows[i], _kongfus[i].GetOwner());
