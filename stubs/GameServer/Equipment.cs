@@ -109,25 +109,29 @@ namespace GameServerStub
             {
                 return new object[] { new EquipSetAck { Result = -1 } };
             }
-            foreach (ProCardDetailInfo card in TeamCards)
+            Wear(card => new[] { card.Equip, card.AccompanyEquip }, slot.Card.Equip, equip, (int)req.EquipSlotIndex, e => e.InstanceId);
+            return new object[] { _state.Get<CardBattleTeamInfoAck>(), new EquipSetAck() };
+        }
+
+        /// <summary>Takes the piece off every team card's lists that hold it (an empty piece in its place), then
+        /// puts it in the slot list at the index.</summary>
+        private void Wear<T>(Func<ProCardDetailInfo, List<T>[]> lists, List<T> slot, T piece, int index, Func<T, ulong> id) where T : new()
+        {
+            foreach (List<T> worn in TeamCards.SelectMany(lists))
             {
-                foreach (List<ProEquipInfo> worn in new[] { card.Equip, card.AccompanyEquip })
+                for (int i = 0; i < worn.Count; i++)
                 {
-                    for (int i = 0; i < worn.Count; i++)
+                    if (id(worn[i]) == id(piece))
                     {
-                        if (worn[i].InstanceId == equip.InstanceId)
-                        {
-                            worn[i] = new ProEquipInfo();
-                        }
+                        worn[i] = new T();
                     }
                 }
             }
-            while (slot.Card.Equip.Count <= req.EquipSlotIndex)
+            while (slot.Count <= index)
             {
-                slot.Card.Equip.Add(new ProEquipInfo());
+                slot.Add(new T());
             }
-            slot.Card.Equip[(int)req.EquipSlotIndex] = equip;
-            return new object[] { _state.Get<CardBattleTeamInfoAck>(), new EquipSetAck() };
+            slot[index] = piece;
         }
 
         /// <summary>Takes CombineCount fragments of the equipment and gives one piece of it.</summary>

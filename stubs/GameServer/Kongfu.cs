@@ -91,24 +91,7 @@ namespace GameServerStub
             {
                 return Refused(req, "unknown slot or martial art");
             }
-            foreach (ProCardDetailInfo card in TeamCards)
-            {
-                foreach (List<ProKongfuInfo> worn in new[] { card.Kongfu, card.AccompanyKongfu })
-                {
-                    for (int i = 0; i < worn.Count; i++)
-                    {
-                        if (worn[i].InstanceId == kongfu.InstanceId)
-                        {
-                            worn[i] = new ProKongfuInfo();
-                        }
-                    }
-                }
-            }
-            while (slot.Card.Kongfu.Count <= req.KongfuSlotIndex)
-            {
-                slot.Card.Kongfu.Add(new ProKongfuInfo());
-            }
-            slot.Card.Kongfu[(int)req.KongfuSlotIndex] = kongfu;
+            Wear(card => new[] { card.Kongfu, card.AccompanyKongfu }, slot.Card.Kongfu, kongfu, (int)req.KongfuSlotIndex, k => k.InstanceId);
             return new object[] { _state.Get<CardBattleTeamInfoAck>(), new KongfuSetAck() };
         }
     }
