@@ -15,7 +15,7 @@ public class GuildDetailInfoUIController : UIControllerBase
     [AutoBind] public UILabel NoticeLabel;
     [AutoBind] public UILabel TotalGITokenLabel;
     [AutoBind] public UILabel ContributeLabel;
-    [AutoBind] public GuildMemberInfoUIController MemberItemTemplate;
+    [AutoBind("MemberInfoRoot/MemberItemTemplate")] public GuildMemberInfoUIController MemberItemTemplate;
     [AutoBind] public GameObject MemberInfoRoot;
     [AutoBind] public GameObject TipsHandinFlagWin;
     [AutoBind("TipsHandinFlagWin/HandinFlagLabel")] public UILabel HandinFlagLabel;

@@ -66,23 +66,23 @@ public class GuildPveBattleResultUIController : UIControllerBase
 
     [AutoBind]
     public GameObject GuildBattleRecord;
-    [AutoBind]
+    [AutoBind("GuildBattleRecord/GuildBattleRecordRoot")]
     public GameObject GuildBattleRecordRoot;
-    [AutoBind]
+    [AutoBind("GuildBattleRecord/GuildBattleRecordRoot/TotalHistoryBest")]
     public GameObject TotalHistoryBest;
-    [AutoBind]
+    [AutoBind("GuildBattleRecord/GuildBattleRecordRoot/FirstKill")]
     public GameObject FirstKill;
-    [AutoBind]
+    [AutoBind("GuildBattleRecord/GuildBattleRecordRoot/PveLevelEnd")]
     public GameObject PveLevelEnd;
-    [AutoBind]
+    [AutoBind("GuildBattleRecord/GuildBattleRecordRoot/BattleRecordRewardLabel")]
     public UILabel BattleRecordRewardLabel;
-    [AutoBind]
+    [AutoBind("GuildBattleRecord/GuildBattleRecordRoot/BattleRecordInfoLabel")]
     public UILabel BattleRecordInfoLabel;
-    [AutoBind]
+    [AutoBind("GuildBattleRecord/GuildBattleRecordRoot/BattleRecordConfirmButton")]
     public UIButton BattleRecordConfirmButton;
-    [AutoBind]
+    [AutoBind("GuildBattleRecord/GuildBattleRecordRoot/BattleRecordGoldSprite")]
     public GameObject BattleRecordGoldSprite;
-    [AutoBind]
+    [AutoBind("GuildBattleRecord/GuildBattleRecordRoot/BattleRecordBangGongSprite")]
     public GameObject BattleRecordBangGongSprite;
     private List<FlippingCardController> mFlippingCards = new List<FlippingCardController>();
     private List<PveBattleResultBonusItem> mBonusItems = new List<PveBattleResultBonusItem>();
