@@ -26,8 +26,8 @@ public class GuildPveUIController : UIControllerBase
     [AutoBind] public GameObject QuickPassSuccedRoot;
     [AutoBind] public UILabel QuickPassMessageLabel;
     [AutoBind] public GameObject TipsGuildPVERoot;
-    [AutoBind] public UILabel TipsChallengerLabel;
-    [AutoBind] public UIButton TipsGuildInfoConfirmButton;
+    [AutoBind("TipsGuildPVERoot/TipsChallengerLabel")] public UILabel TipsChallengerLabel;
+    [AutoBind("TipsGuildPVERoot/ConfirmButton")] public UIButton TipsGuildInfoConfirmButton;
     [AutoBind] public PveInstanceLevelsBoxItemController ProgressBox1;
     [AutoBind] public PveInstanceLevelsBoxItemController ProgressBox2;
     [AutoBind] public PveInstanceLevelsBoxItemController ProgressBox3;
@@ -72,6 +72,7 @@ public class GuildPveUIController : UIControllerBase
         GuildPveInstanceRanking.HideGuildPveDamageRanking();
         GuildPveBattleQuanFuRankingandFirstKillGuildUIController.Hide();
         HideTipsGuildPVEUI();
+        SetQuckPassSucced(false);
     }
 
     public override void ClearContext()
