@@ -24,7 +24,7 @@ namespace Controller
             [AutoBind] public UIButton MainUIButton;
             [AutoBind] public UIButton ReturnButton;
             [AutoBind] public GameObject AdventureInfoUI;
-            [AutoBind] public UIButton AdventureInfoUICloseButton;
+            [AutoBind("AdventureInfoUI/CloseButton")] public UIButton AdventureInfoUICloseButton;
             [AutoBind] public UILabel HonourNumLabel;
             [AutoBind] public UILabel RebirthNumLabel;
             public event Action eventOnInfoButtonClick;
