@@ -37,7 +37,7 @@ public class YungongJuqiUIController : UIControllerBase
     [AutoBind]
     public UIButton InfoButton;
 
-    [AutoBind]
+    [AutoBind("YungongJuqiInfoRoot/YungongJuqiInfoUICloseButton")]
     public UIButton YungongJuqiInfoUICloseButton;
 
     [AutoBind]
@@ -67,16 +67,16 @@ public class YungongJuqiUIController : UIControllerBase
     [AutoBind]
     public GameObject TipsContentRefreshUI;
 
-    [AutoBind]
+    [AutoBind("TipsContentRefreshUI/ContentRefreshConfirmButton")]
     public UIButton ContentRefreshConfirmButton;
 
-    [AutoBind]
+    [AutoBind("TipsContentRefreshUI/ContentRefreshCancelButton")]
     public UIButton ContentRefreshCancelButton;
 
-    [AutoBind]
+    [AutoBind("TipsContentRefreshUI/ContentRefreshCostLabel")]
     public UILabel ContentRefreshCostLabel;
 
-    [AutoBind]
+    [AutoBind("TipsContentRefreshUI/TodayRefreshCountLabel")]
     public UILabel TodayRefreshCountLabel;
 
     [AutoBind]
@@ -88,46 +88,46 @@ public class YungongJuqiUIController : UIControllerBase
     [AutoBind]
     public GameObject StateInfoRoot;
 
-    [AutoBind]
+    [AutoBind("StateInfoRoot/StateNameLabel")]
     public UILabel StateNameLabel;
 
-    [AutoBind]
+    [AutoBind("StateInfoRoot/StateInfoLabel")]
     public UILabel StateInfoLabel;
 
-    [AutoBind]
+    [AutoBind("StateInfoRoot/StateRemainingRoundLabel")]
     public UILabel StateRemainingRoundLabel;
 
-    [AutoBind]
+    [AutoBind("StateInfoRoot/XiuLianDanGroup")]
     public GameObject XiuLianDanGroup;
 
     [AutoBind]
     public GameObject StateCutInRoot;
 
-    [AutoBind]
+    [AutoBind("StateCutInRoot/CutInSprite")]
     public UISprite CutInSprite;
 
-    [AutoBind]
+    [AutoBind("StateCutInRoot/CutInStateNameLabel")]
     public UILabel CutInStateNameLabel;
 
-    [AutoBind]
+    [AutoBind("StateCutInRoot/CutInStateDescLabel")]
     public UILabel CutInStateDescLabel;
 
     [AutoBind]
     public GameObject TipsPurchaseActionCountUI;
 
-    [AutoBind]
+    [AutoBind("TipsPurchaseActionCountUI/PurchaseActionCountConfirmButton")]
     public UIButton PurchaseActionCountConfirmButton;
 
-    [AutoBind]
+    [AutoBind("TipsPurchaseActionCountUI/PurchaseActionCountCancelButton")]
     public UIButton PurchaseActionCountCancelButton;
 
-    [AutoBind]
+    [AutoBind("TipsPurchaseActionCountUI/PurchaseCostLabel")]
     public UILabel PurchaseCostLabel;
 
-    [AutoBind]
+    [AutoBind("TipsPurchaseActionCountUI/PurchaseCountLabel")]
     public UILabel PurchaseCountLabel;
 
-    [AutoBind]
+    [AutoBind("TipsPurchaseActionCountUI/TodayPurchaseCountLabel")]
     public UILabel TodayPurchaseCountLabel;
 
     [AutoBind]
@@ -222,6 +222,9 @@ public class YungongJuqiUIController : UIControllerBase
         UIEventListener.Get(ContentRefreshButton.gameObject).onClick += OnContentRefreshButtonClick;
         UIEventListener.Get(ContentRefreshConfirmButton.gameObject).onClick += OnContentRefreshConfirmClick;
         UIEventListener.Get(ContentRefreshCancelButton.gameObject).onClick += OnContentRefreshCancelClick;
+        NGUITools.SetActive(YungongJuqiInfoRoot, false);
+        NGUITools.SetActive(TipsContentRefreshUI, false);
+        NGUITools.SetActive(TipsPurchaseActionCountUI, false);
 
         YungongJuqiActionList.Add(YungongJuqiAction1);
         YungongJuqiActionList.Add(YungongJuqiAction2);
