@@ -11,12 +11,12 @@ public class GuildPveQuanFuRankingandFirstKillUIController : UIControllerBase
 {
     [AutoBind] public GameObject RankingRoot;
     [AutoBind] public GameObject FirstKillRoot;
-    [AutoBind] public GuildPveQuanFuRankingItemUIController ItemTemplate;
-    [AutoBind] public UISprite FirstKillerIcon;
-    [AutoBind] public UILabel FirstKillerGuildLabel;
-    [AutoBind] public UILabel FirstKillerNameLabel;
-    [AutoBind] public UILabel FirstKillerLevelLabel;
-    [AutoBind] public UILabel FirstKillTimeLabel;
+    [AutoBind("RankingRoot/ItemTemplate")] public GuildPveQuanFuRankingItemUIController ItemTemplate;
+    [AutoBind("FirstKillRoot/FirstKillerIcon")] public UISprite FirstKillerIcon;
+    [AutoBind("FirstKillRoot/FirstKillerGuildLabel")] public UILabel FirstKillerGuildLabel;
+    [AutoBind("FirstKillRoot/FirstKillerNameLabel")] public UILabel FirstKillerNameLabel;
+    [AutoBind("FirstKillRoot/FirstKillerLevelLabel")] public UILabel FirstKillerLevelLabel;
+    [AutoBind("FirstKillRoot/FirstKillTimeLabel")] public UILabel FirstKillTimeLabel;
     [AutoBind] public UIToggle RankingTab;
     [AutoBind] public UIToggle FirstKillTab;
     [AutoBind] public UIButton CloseButton;
