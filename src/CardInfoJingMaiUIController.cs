@@ -80,6 +80,7 @@ public class CardInfoJingMaiUIController : UIControllerBase
         UIEventListener.Get(JingMaiConfirmButton.gameObject).onClick += go => EventOnJingMaiConfirmButtonClick?.Invoke(this);
         UIEventListener.Get(JingMaiAllClearCloseButton.gameObject).onClick += go => EventOnJingMaiAllClearCloseButtonClick?.Invoke(this);
         UIEventListener.Get(JinMaiInfoUICloseButton.gameObject).onClick += go => EventOnJinMaiInfoUICloseButtonClick?.Invoke(this);
+        foreach (GameObject win in new[] { InfoWin, RewardWin, PropertyAddWin, SuccessTipWin, AllClearWin }) { win.SetActive(false); }
     }
 
     public override void ClearContext()
