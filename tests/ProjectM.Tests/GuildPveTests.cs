@@ -64,7 +64,8 @@ namespace ProjectM.Tests
 
             Engine.Click("LevelItemTemplate0");
             Engine.Click("RankingListButton");
-            Assert.True(Shows("FirstKillerNameLabel \"Tester\""));
+            Assert.True(TestGame.FramesUntil(() => Engine.Click("FirstKillTab")));
+            Assert.True(Shows("FirstKillRoot/FirstKillerNameLabel \"Tester\""));
             Assert.Contains("FirstKillTimeLabel \"" + DateTime.Now.Year + "-", Engine.Show());
         }
 
