@@ -36,6 +36,19 @@ public class BattleSceneController : MonoBehaviour
     public event Action<GameObject> OnCutInAnimFinishedEvent;
     public event Action OnAllCoinFlyToEndEvent;
 
+    /// <summary>
+    /// The army's half of the field (columns 3-5, x > 0) takes the touches that move a card; it lies
+    /// behind the fighters, so a touch on one of them hits the fighter.
+    /// </summary>
+    private void Awake()
+    {
+        GameObject armyArea = new GameObject("ArmyArea");
+        armyArea.tag = ClientDefine.TAG_ARMY_AREA;
+        armyArea.transform.parent = transform;
+        armyArea.transform.localPosition = new Vector3(3f, 0f, 1f);
+        armyArea.AddComponent<BoxCollider>().size = new Vector3(6f, 6f, 0f);
+    }
+
     public void SetBattleSceneBackground(GameObject background)
     {
         background.transform.parent = transform;
@@ -44,6 +57,8 @@ public class BattleSceneController : MonoBehaviour
     public void AddCharacterToScene(GameObject character, FightActor actor)
     {
         character.name = (actor.TeamId == 0 ? "Army" : "Enemy") + actor.ActorId;
+        // Set up as its prefab holds it: a touch's look-ups (is it a gold coin?) find only that.
+        character.placeholder = false;
         character.transform.parent = transform;
         character.transform.localPosition = PMCommonUtility.TransferSimulatorPointToScene(actor.CurrLocation);
     }

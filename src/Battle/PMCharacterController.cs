@@ -179,6 +179,8 @@ public class PMCharacterController : MonoBehaviour
         OnCharBlockEvent = null;
         OnEnemyOnBoardEvent = null;
         fightActor = null;
+        // The fighter has left the field: touches pass through it while it fades.
+        GetComponent<CapsuleCollider>().enabled = false;
         foreach (GameObject effect in mLoopEffects.Values)
         {
             Destroy(effect);

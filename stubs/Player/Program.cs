@@ -1,6 +1,7 @@
 // Stand-in for the Unity player: it loads the boot scene (one GameObject carrying GameClient), runs the
 // frame loop at 30 frames a second, and turns typed lines into touches and screen prints:
 //   click <path> | input <path> <text> | show | wait <frames> | quit
+// and "drag <from> <to>": a finger from one object to another, or to a world point "x,y" (the battle field).
 // and stands in for the platform SDK's native side: "native <method> [message]" delivers a native callback
 // to the provider's object (SDKManager.GameObjectName), as the platform's UnitySendMessage would.
 using System;
@@ -50,6 +51,10 @@ namespace ProjectM.Player
             {
                 case "click":
                     if (parts.Length < 2 || !Engine.Click(parts[1]))
+                        Console.WriteLine("no such object showing");
+                    break;
+                case "drag":
+                    if (parts.Length < 3 || !Engine.Drag(parts[1], parts[2]))
                         Console.WriteLine("no such object showing");
                     break;
                 case "input":

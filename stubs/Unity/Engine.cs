@@ -25,6 +25,7 @@ namespace UnityEngine
             for (int i = 0; i < n; i++)
             {
                 Time.Advance();
+                Input.Advance();
                 var behaviours = Behaviours();
                 foreach (var b in behaviours.Where(x => !x.started && x.isActiveAndEnabled && !x.destroyed))
                 {

@@ -32,8 +32,10 @@ namespace UnityEngine
 
     public class CapsuleCollider : Component
     {
+        public bool enabled = true;
         public Vector3 center;
         public float height = 2f;
+        public float radius = 0.5f;
     }
 
     public class Camera : Behaviour
@@ -48,6 +50,7 @@ namespace UnityEngine
             }
         }
         public Vector3 WorldToScreenPoint(Vector3 position) { return position; }
+        public Ray ScreenPointToRay(Vector3 position) { return new Ray(position, new Vector3(0f, 0f, 1f)); }
     }
 
     public class ParticleSystem : Component

@@ -1,7 +1,8 @@
 // Stand-in for the screen and touches: what a host or a test uses to see the active UI and to touch
 // it. A click reaches the object's click handlers (UIEventListener, UIButton, UIToggle) as NGUI's
-// touch would; a disabled button takes no click.
+// touch would; a disabled button takes no click. A drag goes through Input, one touch phase a frame.
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -18,6 +19,31 @@ namespace UnityEngine
                 return go != null;
             }
             Send(go, "OnClick");
+            return true;
+        }
+
+        /// <summary>
+        /// Drags a finger from the active object at one path to another's, or to a world point "x,y", as a
+        /// touch would: down, two moves, held still, up, one a frame. False if an end shows nothing.
+        /// </summary>
+        public static bool Drag(string from, string to)
+        {
+            var start = Touchable(from);
+            var target = Touchable(to);
+            string[] xy = to.Split(',');
+            float x = 0f, y = 0f;
+            bool isPoint = xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+                && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+            if (start == null || (target == null && !isPoint))
+            {
+                return false;
+            }
+            Vector3 begin = start.transform.position, end = target != null ? target.transform.position : new Vector3(x, y, 0f);
+            Input.queued.Enqueue(new Touch { position = begin, phase = TouchPhase.Began });
+            Input.queued.Enqueue(new Touch { position = (begin + end) * 0.5f, phase = TouchPhase.Moved });
+            Input.queued.Enqueue(new Touch { position = end, phase = TouchPhase.Moved });
+            Input.queued.Enqueue(new Touch { position = end, phase = TouchPhase.Stationary });
+            Input.queued.Enqueue(new Touch { position = end, phase = TouchPhase.Ended });
             return true;
         }
 

@@ -69,6 +69,43 @@ namespace ProjectM.Tests
             Assert.Contains(_server.Received, m => m is UserGuideReq && ((UserGuideReq)m).UserGuideId == 13);
         }
 
+        [Fact]
+        public void TheFirstGuidedBattleWaitsForTheAskedDragAndPlaysOnToItsResult()
+        {
+            _server = new GameServer(TestGame.PlayerFile(p =>
+            {
+                p["PlayerInfo"]["LastUserGuideId"] = 10;
+                p["Kept"]["InstanceInfoAck"]["Chapters"][2]["EasyLevelInfo"][0] = JToken(new { IsLock = false, IsCompleted = false, StarNum = 0 });
+                p["Kept"]["InstanceInfoAck"]["Chapters"][2]["EasyLevelInfo"][1] = JToken(new { IsLock = true, IsCompleted = false, StarNum = 0 });
+                p["Kept"]["InstanceInfoAck"]["Chapters"][2]["EasyLevelInfo"][2] = JToken(new { IsLock = true, IsCompleted = false, StarNum = 0 });
+            }));
+            TestGame.StartAndLogin(_server);
+            PlayerPrefs.DeleteKey("PvEAutoFight"); // an earlier test's fight may have left auto-fight on
+            Assert.True(Engine.Click("PVEButton"));
+            Assert.True(PveInstanceTests.Shows("ChapterItemTemplate0"), Engine.Show());
+            Assert.True(Engine.Click("ChapterItemTemplate0"));
+            Assert.True(PveInstanceTests.Shows("UserGuideUI/CloseButton"), Engine.Show());
+            Assert.True(Engine.Click("UserGuideUI/CloseButton"));
+            Assert.True(Engine.Click("FightButton"));
+            Assert.True(PveInstanceTests.Shows("UserGuideBattle_UI/XiaomanDialog", 3000), Engine.Show());
+            Assert.True(Engine.Click("XiaomanDialog"));
+            Assert.True(PveInstanceTests.Shows("TouchGuide/TouchTo", 3000), Engine.Show());
+
+            // The warrior is asked to move: a drag onto an enemy is refused and the guide waits on.
+            Assert.True(Engine.Drag("Army1", "Enemy3"));
+            Engine.RunFrames(10);
+            Assert.Contains("TouchGuide/TouchTo", Engine.Show());
+            Assert.True(Engine.Drag("Army1", "1,-2"));
+            Assert.True(TestGame.FramesUntil(() => !Engine.Show().Contains("TouchGuide")), Engine.Show());
+            Assert.True(PveInstanceTests.Shows("TouchGuide/TouchTo", 3000), Engine.Show());
+            Assert.True(Engine.Drag("Army2", "Enemy5"));
+            Assert.True(PveInstanceTests.Shows("XiaomanDialog", 3000), Engine.Show());
+            Assert.True(Engine.Click("XiaomanDialog"));
+            Assert.True(PveInstanceTests.Shows("TouchGuide", 3000), Engine.Show());
+            Assert.True(Engine.Click("SkillButton1"));
+            Assert.True(PveInstanceTests.Shows("First Steps (Easy)\nStars: 3\nVictory", 4000), Engine.Show());
+        }
+
         private static Newtonsoft.Json.Linq.JToken JToken(object value)
         {
             return Newtonsoft.Json.Linq.JToken.FromObject(value);

@@ -289,6 +289,12 @@ namespace Quaterex.ProjectM.BattleSimulater
             FightActor card = GetTeamActorList(0).Find(a => ((CardFightActor)a).CardInfo.CardId == mWaiting.pveUserGuideCardId);
             if (mWaiting.type == UserGuidePveBattleScriptItem.Type.USERGUIDE_SKILL && card != null && card.ActiveSkill != null)
             {
+                // A blow under way would keep the asked skill from being cast while the battle waits.
+                if (card.Process != null)
+                {
+                    listener.OnFightActorProcessCancel(card, card.Process);
+                    card.Process = null;
+                }
                 PlayerTeamSkillBalls.Clear();
                 for (int i = 0; i < card.ActiveSkill.ConfActiveSkillInfo.Cost; i++)
                 {
