@@ -12,10 +12,12 @@ namespace ProjectM.Tests
         public class Recorder : DispatchProxy
         {
             public List<string> Calls = new List<string>();
+            public List<object[]> Args = new List<object[]>();
 
             protected override object Invoke(MethodInfo method, object[] args)
             {
                 Calls.Add(method.Name);
+                Args.Add(args);
                 return null;
             }
         }
@@ -69,6 +71,37 @@ namespace ProjectM.Tests
             Assert.Equal(battle.SimCtx.WinTeam, replay.SimCtx.WinTeam);
             Assert.Equal(battle.CurrTime, replay.CurrTime);
             Assert.Equal(calls, replayCalls);
+        }
+
+        [Fact]
+        public void TheAdventuresHonourBufsGiveTheTeamHealthAttackAndHealing()
+        {
+            PlayerBattleTeamInfo team = Team(1001);
+            for (int id = 1; id <= 3; id++)
+            {
+                team.ExtraBufList.Add(ConfigDataLoaderTests.Loader.GetAdventrueHonourBufInfo(id).BufId);
+            }
+            int[] startHP = new int[2];
+            System.Func<PlayerBattleTeamInfo, Recorder> fight = t =>
+            {
+                IPveBattleListener listener = DispatchProxy.Create<IPveBattleListener, Recorder>();
+                PveBattle battle = new PveBattle(1, ConstDefine.BattleTickFrameTime, 7, 1, new PveBattleSimCtx(), listener, 101, t);
+                for (int frame = 0; frame < 60000 && !battle.IsBattleEnd; frame++)
+                {
+                    battle.TickFrame();
+                    if (frame == 0)
+                        startHP[t == team ? 1 : 0] = battle.GetTeamActorList(0)[0].CurrHP;
+                }
+                return (Recorder)(object)listener;
+            };
+            Recorder plain = fight(Team(1001)), honoured = fight(team);
+            System.Func<Recorder, string, int, object> first = (r, call, arg) => r.Args[r.Calls.IndexOf(call)][arg];
+
+            // Iron Wall gives health, Swift Blade attack, Healing Breeze heals over time; each comes on entering.
+            Assert.Equal(plain.Calls.FindAll(c => c == "OnFightActorAttachBuf").Count + 3, honoured.Calls.FindAll(c => c == "OnFightActorAttachBuf").Count);
+            Assert.Equal(startHP[0] * 110 / 100, startHP[1]);
+            Assert.True((int)first(honoured, "OnFightActorOnHit", 3) > (int)first(plain, "OnFightActorOnHit", 3));
+            Assert.Contains("OnFightActorOnHealByBuf", honoured.Calls);
         }
 
         [Fact]
