@@ -107,6 +107,11 @@ namespace GameServerStub
             };
             ack.PveExtraBuf.AddRange(a.PveExtraBuf);
             yield return ack;
+            if (a.State == (int)AdventrueState.FightPointWinRes)
+            {
+                // The choose ack carries no honour: the adventure's info tells the screen what the road gave.
+                yield return a;
+            }
         }
 
         /// <summary>

@@ -59,7 +59,10 @@ namespace ProjectM.Tests
             Assert.True(PveInstanceTests.Shows("HonourValueLabel \"5x3=15 +10\""), Engine.Show());
             TakeReward();
 
-            foreach (int road in new[] { 0, 0, 1, 0 })
+            Assert.True(Engine.Click("PathItemTemplate0"));
+            Assert.True(PveInstanceTests.Shows("HonourValueLabel \"0x0=0 +3\""), Engine.Show());
+            TakeReward();
+            foreach (int road in new[] { 0, 1, 0 })
             {
                 Assert.True(Engine.Click("PathItemTemplate" + road));
                 TakeReward();
