@@ -272,13 +272,22 @@ namespace GameServerStub
             yield return ExpressTasks;
         }
 
-        /// <summary>A new offer for one of the day's free refreshes; the offer unchanged when none is left.</summary>
+        /// <summary>The gold a refresh of the express costs, times the day's gold refreshes so far plus one (no table says).</summary>
+        private const int ExpressGoldRefreshCost = 10;
+
+        /// <summary>
+        /// A new offer for one of the day's free refreshes, or for gold once asked; the offer unchanged when
+        /// no free refresh is left or the gold is short.
+        /// </summary>
         private IEnumerable<object> Answer(SFExpressRefreshReq req)
         {
             SFExpressTaskListAck offer = ExpressTasks;
-            if (!req.IsGoldRefresh && offer.FreeRefreshNumLeft > 0)
+            bool free = !req.IsGoldRefresh && offer.FreeRefreshNumLeft > 0;
+            bool paid = req.IsGoldRefresh && PayGold(ExpressGoldRefreshCost * (offer.GoldRefreshNum + 1));
+            if (free || paid)
             {
-                offer.FreeRefreshNumLeft--;
+                offer.FreeRefreshNumLeft -= free ? 1 : 0;
+                offer.GoldRefreshNum += paid ? 1 : 0;
                 var all = new List<int>();
                 for (int id = 1; Data.GetSFExpressTaskInfo(id) != null; id++)
                 {
@@ -290,6 +299,10 @@ namespace GameServerStub
                 {
                     offer.TaskList.Add(all[(next + i) % all.Count]);
                 }
+            }
+            if (paid)
+            {
+                yield return Money();
             }
             var ack = new SFExpressRefreshAck { FreeRefreshNumLeft = offer.FreeRefreshNumLeft, GoldRefreshNum = offer.GoldRefreshNum };
             ack.TaskList.AddRange(offer.TaskList);

@@ -122,6 +122,28 @@ namespace ProjectM.Tests
         }
     
         [Fact]
+        public void TheExpressRefreshesForGoldOnceItsFreeRefreshIsUsedAndIsRefusedWithoutGold()
+        {
+            Start(p => p["PlayerInfo"]["GoldMoney"] = 25);
+            AdventureTests.EnterEvent(0);
+            Assert.True(Shows("SlotItemTemplate0/ActionButton"), Engine.Show());
+            Assert.True(Engine.Click("SlotItemTemplate0/ActionButton"));
+            Assert.True(Shows("RefreshInfoLabel \"Free refreshes: 1\""), Engine.Show());
+            Assert.True(Engine.Click("RefreshButton"));
+            Assert.True(Shows("RefreshInfoLabel \"No free refresh left today: a refresh costs gold\""), Engine.Show());
+            Assert.Contains("TaskItemTemplate0/TextLabel \"Medicine for the Village (20s)\"", Engine.Show());
+
+            Assert.True(Engine.Click("RefreshButton"));
+            Assert.True(Shows("TaskItemTemplate0/TextLabel \"Escort the Merchant (30s)\""), Engine.Show());
+            Assert.True(TestGame.FramesUntil(() => GameClient.instance.playerContext.goldMoney == 15));
+            Assert.True(Engine.Click("RefreshButton"));
+            Assert.True(Shows("TipsBoxUI/Text \"Not enough gold\""), Engine.Show());
+            Assert.Contains("TaskItemTemplate0/TextLabel \"Escort the Merchant (30s)\"", Engine.Show());
+            Assert.Equal(15, GameClient.instance.playerContext.goldMoney);
+            Assert.Equal(new[] { false, true, true }, _server.Received.FindAll(m => m is SFExpressRefreshReq).ConvertAll(m => ((SFExpressRefreshReq)m).IsGoldRefresh));
+        }
+
+        [Fact]
         public void AMissingPieceIsRobbedInAFightTheServerDecidesAndTheClientPlays()
         {
             Start();

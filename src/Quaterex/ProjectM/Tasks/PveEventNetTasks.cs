@@ -343,7 +343,12 @@ namespace Quaterex.ProjectM.Tasks
 
     public class SFExpressRefreshReqNetTask : NetworkTransactionTask
     {
-        public SFExpressRefreshReqNetTask() : base(typeof(SFExpressRefreshReqNetTask).Name) { }
+        private bool _isGoldRefresh;
+
+        public SFExpressRefreshReqNetTask(bool isGoldRefresh) : base(typeof(SFExpressRefreshReqNetTask).Name)
+        {
+            _isGoldRefresh = isGoldRefresh;
+        }
 
         protected override void RegisterNetworkEvent()
         {
@@ -360,7 +365,7 @@ namespace Quaterex.ProjectM.Tasks
         protected override void StartNetWorking()
         {
             base.StartNetWorking();
-            GameClient.instance.playerContext.OnSFExpressRefreshReq(false);
+            GameClient.instance.playerContext.OnSFExpressRefreshReq(_isGoldRefresh);
         }
 
         void OnSFExpressRefreshAck(SFExpressRefreshAck ack)

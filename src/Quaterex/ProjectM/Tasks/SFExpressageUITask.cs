@@ -99,7 +99,8 @@ namespace Quaterex.ProjectM.Tasks
             {
                 _ctrl.ShowPage(1);
                 _ctrl.SetTasks(Player.SFExpressCtx.TaskList.ConvertAll(id => Text("SFExpress_Task", "{0} ({1}s)", Task(id).Name, Task(id).Duration)),
-                    Text("SFExpress_FreeRefresh", "Free refreshes: {0}", Player.SFExpressCtx.FreeReffreshNumLeft));
+                    Player.SFExpressCtx.FreeReffreshNumLeft > 0 ? Text("SFExpress_FreeRefresh", "Free refreshes: {0}", Player.SFExpressCtx.FreeReffreshNumLeft)
+                        : Text("SFExpress_GoldRefresh", "No free refresh left today: a refresh costs gold"));
             }
             else
             {
@@ -228,12 +229,18 @@ namespace Quaterex.ProjectM.Tasks
             {
                 return;
             }
-            if (Player.SFExpressCtx.FreeReffreshNumLeft <= 0)
+            // Once the free refreshes are used, a refresh is bought with gold; one the server did not
+            // count was refused for want of gold.
+            bool isGoldRefresh = Player.SFExpressCtx.FreeReffreshNumLeft <= 0;
+            int goldRefreshes = Player.SFExpressCtx.GoldRefreshNum;
+            Send(new SFExpressRefreshReqNetTask(isGoldRefresh), () =>
             {
-                TipsBoxTask.Show(Text("SFExpress_NoFreeRefresh", "No free refresh left today"), 2);
-                return;
-            }
-            Send(new SFExpressRefreshReqNetTask(), () => UpdateDynamicDataToView(), "NetTaskFail");
+                if (isGoldRefresh && Player.SFExpressCtx.GoldRefreshNum == goldRefreshes)
+                {
+                    TipsBoxTask.Show(Text("EquipInfoUI_NeedMoreGoldMoney", "Not enough gold"), 2);
+                }
+                UpdateDynamicDataToView();
+            }, "NetTaskFail");
         }
 
         private void OnBackButtonClick()
