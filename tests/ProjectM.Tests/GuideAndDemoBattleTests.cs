@@ -40,8 +40,12 @@ namespace ProjectM.Tests
             Assert.True(PveInstanceTests.Shows("A stranger in grey", 3000), Engine.Show());
             Assert.Contains("DemoPvpBattleUI/Damage_", Engine.Show());
             Assert.True(Engine.Click("StoryBoard/ConfirmButton"));
-            Assert.True(PveInstanceTests.Shows("CardSelectUI", 3000), Engine.Show());
+            Assert.True(PveInstanceTests.Shows("The ambush is over", 3000), Engine.Show());
             Assert.DoesNotContain("DemoPvpBattleUI", Engine.Show());
+            Assert.True(Engine.Click("StoryBoard/ConfirmButton"));
+            Assert.True(PveInstanceTests.Shows("Choose who walks with you"), Engine.Show());
+            Assert.True(Engine.Click("StoryBoard/ConfirmButton"));
+            Assert.True(PveInstanceTests.Shows("CardSelectUI"), Engine.Show());
         }
 
         [Fact]
