@@ -41,8 +41,12 @@ namespace ProjectM.Tests
             TestGame.StartAndLogin(_server);
             OpenChapterOne();
 
+            // The level's end story plays once; an earlier test may have seen it.
+            PlayerPrefs.DeleteKey(ClientDefine.GetStoryBoardPlayerPrefKey(102, "BattleEnd", 0));
             Assert.True(Engine.Click("FightButton"));
-            Assert.True(Shows("Stars: 3\nVictory\nStamina Bun x1", 4000), Engine.Show());
+            Assert.True(Shows("StoryBoard/ContentLabel \"The mossy bridge holds", 4000), Engine.Show());
+            Assert.True(Engine.Click("StoryBoard/ConfirmButton"));
+            Assert.True(Shows("Stars: 3\nVictory\nStamina Bun x1"), Engine.Show());
             Assert.True(Engine.Click("CloseButton"));
             Assert.True(Shows("PveInstanceLevelsUIPrefab/StarLabel \"6/9\""), Engine.Show());
 
