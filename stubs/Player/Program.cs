@@ -1,6 +1,7 @@
 // Stand-in for the Unity player: it loads the boot scene (one GameObject carrying GameClient), runs the
 // frame loop at 30 frames a second, and turns typed lines into touches and screen prints:
 //   click <path> | input <path> [text] | show | wait <frames> | quit
+// and "drag <from> <to>": a finger from one object to another, or to a world point "x,y" (the battle field).
 // and stands in for the platform SDK's native side: "native <method> [message]" delivers a native callback
 // to the provider's object (SDKManager.GameObjectName), as the platform's UnitySendMessage would.
 using System;
@@ -52,6 +53,10 @@ namespace ProjectM.Player
                     if (parts.Length < 2 || !Engine.Click(parts[1]))
                         Console.WriteLine("no such object showing");
                     break;
+                case "drag":
+                    if (parts.Length < 3 || !Engine.Drag(parts[1], parts[2]))
+                        Console.WriteLine("no such object showing");
+                    break;
                 case "input":
                     if (parts.Length < 2 || !Engine.Type(parts[1], parts.Length > 2 ? parts[2] : ""))
                         Console.WriteLine("no such input showing");
@@ -83,7 +88,7 @@ namespace ProjectM.Player
                 case "":
                     break;
                 default:
-                    Console.WriteLine("commands: click <path> | input <path> [text] | show | wait <frames> | native <method> [message] | quit");
+                    Console.WriteLine("commands: click <path> | drag <from> <to> | input <path> [text] | show | wait <frames> | native <method> [message] | quit");
                     break;
             }
             return 0;
