@@ -23,10 +23,10 @@ namespace ProjectM.Tests
         [Fact]
         public void AnEmptySlotTakesACardThroughItsCardScreen()
         {
-            TestGame.ClickAndWait("FormationButton", "BattleTeamUI/Slot2 button=on \"Slot 3: (empty)\"");
-            TestGame.ClickAndWait("Slot2", "CardListUI/ContentLabel \"Slot 3\"");
+            TestGame.ClickAndWait("FormationButton", "BattleTeamUI/Slot4 button=on \"Slot 5: (empty)\"");
+            TestGame.ClickAndWait("Slot4", "CardListUI/ContentLabel \"Slot 5\"");
             TestGame.ClickAndWait("Card1003", "CardInfoDetailPrefab/IntoBattleButton");
-            TestGame.ClickAndWait("IntoBattleButton", "BattleTeamUI/Slot2 button=on \"> Slot 3: Mei Lan Lv.1\"");
+            TestGame.ClickAndWait("IntoBattleButton", "BattleTeamUI/Slot4 button=on \"> Slot 5: Mei Lan Lv.1\"");
 
             // A card already in the team can't take another slot.
             TestGame.ClickAndWait("Slot0", "CardListUI/ContentLabel \"Slot 1\"");
@@ -71,7 +71,7 @@ namespace ProjectM.Tests
         [Fact]
         public void GalleryShowsOwnedEntriesUnlockedAndOpensThem()
         {
-            TestGame.ClickAndWait("HandBookButton", "BookUIPrefab/NumLabel \"3/8\"");
+            TestGame.ClickAndWait("HandBookButton", "BookUIPrefab/NumLabel \"5/8\"");
             TestGame.ClickAndWait("ButtonSelectCard2", "ContainerCardDefender/BookItem(Clone)/NameLabel \"Lin Feng\"");
             // Each entry lists its name, then its lock when it was never owned.
             Assert.DoesNotMatch("NameLabel \"Lin Feng\"\n[^\n]*ContainerCardDefender/BookItem\\(Clone\\)/LockSprite", Engine.Show());

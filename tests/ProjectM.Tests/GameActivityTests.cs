@@ -67,7 +67,7 @@ namespace ProjectM.Tests
         {
             _server = new GameServer(TestGame.PlayerFile(p => p["PlayerInfo"]["FightPower"] = 5000));
             OpenActivities("FightPowerGift");
-            Assert.Contains("RowTemplate1/ProgressLabel \"141/1000\"", Engine.Show());
+            Assert.Contains("RowTemplate1/ProgressLabel \"265/1000\"", Engine.Show());
             var ctx = Quaterex.ProjectM.Core.GameClient.instance.playerContext;
             int result = 1;
             ctx.EventOnFightPowerGiftAck += ack => result = ack.Result;

@@ -58,7 +58,7 @@ namespace ProjectM.Tests
             Assert.Equal("Tester", _player.bjName);
             Assert.Equal(20, (int)_player.bjLevel);
             Assert.Equal(25000, (int)_player.gameMoney);
-            Assert.Equal(new List<int> { 1001, 1002, 1003, 1002, 1003 }, _player.clientCardInfoList.ConvertAll(c => c.CardId));
+            Assert.Equal(new List<int> { 1001, 1002, 1003, 1002, 1003, 1012, 1014 }, _player.clientCardInfoList.ConvertAll(c => c.CardId));
         }
 
         [Fact]

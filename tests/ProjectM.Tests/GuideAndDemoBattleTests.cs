@@ -96,13 +96,13 @@ namespace ProjectM.Tests
             Assert.True(PveInstanceTests.Shows("TouchGuide/TouchTo", 3000), Engine.Show());
 
             // The warrior is asked to move: a drag onto an enemy is refused and the guide waits on.
-            Assert.True(Engine.Drag("Army1", "Enemy3"));
+            Assert.True(Engine.Drag("Army1", "Enemy5"));
             Engine.RunFrames(10);
             Assert.Contains("TouchGuide/TouchTo", Engine.Show());
             Assert.True(Engine.Drag("Army1", "1,-2"));
             Assert.True(TestGame.FramesUntil(() => !Engine.Show().Contains("TouchGuide")), Engine.Show());
             Assert.True(PveInstanceTests.Shows("TouchGuide/TouchTo", 3000), Engine.Show());
-            Assert.True(Engine.Drag("Army2", "Enemy5"));
+            Assert.True(Engine.Drag("Army2", "Enemy7"));
             Assert.True(PveInstanceTests.Shows("XiaomanDialog", 3000), Engine.Show());
             Assert.True(Engine.Click("XiaomanDialog"));
             Assert.True(PveInstanceTests.Shows("TouchGuide", 3000), Engine.Show());

@@ -45,9 +45,9 @@ namespace ProjectM.Tests
             PlayerContext player = OpenMall();
             int cards = player.clientCardInfoList.Count;
 
-            Take("Offer0", "Drew Scholar Wu");
+            Take("Offer0", "Drew Captain Lei");
             Assert.True(Shows("Offer0/OfferLabel \"Copper draw  free (4 left)\""), Engine.Show());
-            Take("Offer1", "Drew Sister Hua");
+            Take("Offer1", "Drew Lin Feng");
             Take("Offer3", "Bought Stamina Bun x1");
 
             Assert.Equal(cards + 2, player.clientCardInfoList.Count);

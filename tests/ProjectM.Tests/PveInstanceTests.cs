@@ -15,7 +15,7 @@ namespace ProjectM.Tests
     /// </summary>
     public class PveInstanceTests : IDisposable
     {
-        private readonly GameServer _server = new GameServer();
+        private GameServer _server = new GameServer();
 
         public void Dispose()
         {
@@ -38,6 +38,13 @@ namespace ProjectM.Tests
         [Fact]
         public void AChaptersLevelsAreWonAndLostAndItsStarBoxOpens()
         {
+            // The team's first two cards alone win level 102 and lose level 103.
+            _server = new GameServer(TestGame.PlayerFile(p =>
+            {
+                var team = (Newtonsoft.Json.Linq.JArray)p["Kept"]["CardBattleTeamInfoAck"]["Cards"];
+                team.RemoveAt(3);
+                team.RemoveAt(2);
+            }));
             TestGame.StartAndLogin(_server);
             OpenChapterOne();
 
