@@ -3,8 +3,8 @@ using Quaterex.ProjectM.Core;
 using UnityEngine;
 
 /// <summary>
-/// The card screen's frame: the card's base numbers, the tabs that switch the sub-panels, the
-/// buttons of every panel and the character show area.
+/// The card screen's frame: the card's base numbers, the tabs that switch the sub-panels (each panel's
+/// controller on its group), the buttons of every panel and the character show area.
 /// </summary>
 public class CardInfoUIBaseSubController : UIControllerBase
 {
@@ -16,19 +16,19 @@ public class CardInfoUIBaseSubController : UIControllerBase
     [AutoBind] public UILabel OverflyLabel;
     [AutoBind] public UISprite CardSprite;
     [AutoBind] public GameObject EnhanceEffect;
-    [AutoBind] public UILabel EnhanceAttackAddLabel;
-    [AutoBind] public UILabel EnhanceHPAddLabel;
-    [AutoBind] public UILabel EnhanceLevelAddLabel;
+    [AutoBind("EnhanceEffect/EnhanceAttackAddLabel")] public UILabel EnhanceAttackAddLabel;
+    [AutoBind("EnhanceEffect/EnhanceHPAddLabel")] public UILabel EnhanceHPAddLabel;
+    [AutoBind("EnhanceEffect/EnhanceLevelAddLabel")] public UILabel EnhanceLevelAddLabel;
     [AutoBind] public UILabel JingMaiPropertyAddLabel;
     [AutoBind] public GameObject CharacterShowArea;
 
-    [AutoBind] public GameObject DetailGroup;
-    [AutoBind] public GameObject LinkInfoGroup;
-    [AutoBind] public GameObject PassiveSkillGroup;
-    [AutoBind] public GameObject EnhanceGroup;
-    [AutoBind] public GameObject EvolutionGroup;
-    [AutoBind] public GameObject OverflyGroup;
-    [AutoBind] public GameObject JingMaiGroup;
+    [AutoBind] public CardInfoUIDetailSubController DetailGroup;
+    [AutoBind] public CardInfoUILinkInfoSubController LinkInfoGroup;
+    [AutoBind] public CardInfoUIPassiveSkillSubController PassiveSkillGroup;
+    [AutoBind] public CardInfoUIEnhanceSubController EnhanceGroup;
+    [AutoBind] public CardInfoUIEvolutionSubController EvolutionGroup;
+    [AutoBind] public CardInfoOverflyUIController OverflyGroup;
+    [AutoBind] public CardInfoJingMaiUIController JingMaiGroup;
 
     [AutoBind] public UIToggle CardInfoTabButton;
     [AutoBind] public UIToggle LinkInfoTabButton;
@@ -44,11 +44,11 @@ public class CardInfoUIBaseSubController : UIControllerBase
     [AutoBind] public UIButton LockButton;
     [AutoBind] public UIButton UnlockButton;
     [AutoBind] public UIButton CardBGButton;
-    [AutoBind] public UIButton StartEvolutionButton;
-    [AutoBind] public UIButton StartEnhanceButton;
-    [AutoBind] public UIButton StartAutoEnhanceButton;
-    [AutoBind] public UIButton StartOverflyButton;
-    [AutoBind] public UIButton JingMaiChongXueButton;
+    [AutoBind("EvolutionGroup/StartEvolutionButton")] public UIButton StartEvolutionButton;
+    [AutoBind("EnhanceGroup/StartEnhanceButton")] public UIButton StartEnhanceButton;
+    [AutoBind("EnhanceGroup/StartAutoEnhanceButton")] public UIButton StartAutoEnhanceButton;
+    [AutoBind("OverflyGroup/StartOverflyButton")] public UIButton StartOverflyButton;
+    [AutoBind("JingMaiGroup/JingMaiChongXueButton")] public UIButton JingMaiChongXueButton;
     [AutoBind] public UIButton ChangeCardButton;
     [AutoBind] public UIButton IntoBattleButton;
     [AutoBind] public UIButton FindButton;
@@ -102,6 +102,8 @@ public class CardInfoUIBaseSubController : UIControllerBase
         UIEventListener.Get(IntoBattleButton.gameObject).onClick += go => eventOnIntoBattleButtonClick?.Invoke();
         UIEventListener.Get(FindButton.gameObject).onClick += go => eventOnFindButtonClick?.Invoke();
         UIEventListener.Get(CharacterShowArea).onClick += go => EventOnCharacterShowClick?.Invoke(true);
+        EnhanceEffect.SetActive(false);
+        JingMaiPropertyAddLabel.gameObject.SetActive(false);
     }
 
     public override void ClearContext()
@@ -204,11 +206,11 @@ public class CardInfoUIBaseSubController : UIControllerBase
     public void SetOverflyTabSelected() { SelectTab(OverflyTabButton); }
     public void SetJingMaiTabSelected() { SelectTab(JingMaiTabButton); }
 
-    private void ShowGroup(GameObject group)
+    private void ShowGroup(Component group)
     {
-        foreach (GameObject g in new[] { DetailGroup, LinkInfoGroup, PassiveSkillGroup, EnhanceGroup, EvolutionGroup, OverflyGroup, JingMaiGroup })
+        foreach (Component g in new Component[] { DetailGroup, LinkInfoGroup, PassiveSkillGroup, EnhanceGroup, EvolutionGroup, OverflyGroup, JingMaiGroup })
         {
-            g.SetActive(g == group);
+            g.gameObject.SetActive(g == group);
         }
     }
 

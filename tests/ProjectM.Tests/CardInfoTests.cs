@@ -59,6 +59,7 @@ namespace ProjectM.Tests
         public void EnhanceSpendsLegacyPointsUntilTheyAreTooFew()
         {
             CardScreens.OpenCard(1002, "Su Yan");
+            TestGame.ClickAndWait("CultivationButton", "StartEnhanceButton");
             TestGame.ClickAndWait("StartEnhanceButton", "CardInfoDetailPrefab/LVLabel \"4\"");
             Assert.Equal(50, CardScreens.Player.legacyPoint);
 
@@ -70,12 +71,14 @@ namespace ProjectM.Tests
         public void EvolveTakesTheStoneAndIsRefusedWithoutIt()
         {
             CardScreens.OpenCard(1002, "Su Yan");
+            TestGame.ClickAndWait("EvolutionTabButton", "StartEvolutionButton");
             TestGame.ClickAndWait("StartEvolutionButton", "CardInfoDetailPrefab/EvolutionLabel \"+1\"");
             Assert.Equal(0u, CardScreens.Player.GetItemCountById(4101));
             Assert.Equal(24000, (int)CardScreens.Player.gameMoney);
 
             TestGame.ClickAndWait("BackButton", "CardListUI/Card1001");
             TestGame.ClickAndWait("Card1001", "CardInfoDetailPrefab/NameLabel \"Lin Feng\"");
+            TestGame.ClickAndWait("EvolutionTabButton", "StartEvolutionButton");
             TestGame.ClickAndWait("StartEvolutionButton", "TipsBoxUI/Text \"Not enough materials\"");
             Assert.Equal(1, CardScreens.Sent<CardEvolutionReq>(_server));
         }
@@ -84,7 +87,7 @@ namespace ProjectM.Tests
         public void OverflyRaisesTheOverflyLevel()
         {
             CardScreens.OpenCard(1001, "Lin Feng");
-            TestGame.ClickAndWait("OverflyTabButton", "CardInfoDetailPrefab/OverflyLevelLabel \"0/1\"");
+            TestGame.ClickAndWait("OverflyTabButton", "OverflyGroup/OverflyLevelLabel \"0/1\"");
             TestGame.ClickAndWait("StartOverflyButton", "CardInfoDetailPrefab/OverflyLabel \"1\"");
             Assert.Equal(0u, CardScreens.Player.GetItemCountById(4102));
             Assert.Equal(22000, (int)CardScreens.Player.gameMoney);
