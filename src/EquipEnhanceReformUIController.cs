@@ -55,77 +55,77 @@ public class EquipEnhanceReformUIController : UIControllerBase
     //强化信息（右部分）
     [AutoBind]
     public GameObject EnhaceInfoDownRoot;
-    [AutoBind]
+    [AutoBind("EnhaceInfoDownRoot/DiscribeLabel")]
     public UILabel DiscribeLabel;
 
     [AutoBind]
     public GameObject EnhaceInfoRightRoot;
-    [AutoBind]
+    [AutoBind("EnhaceInfoRightRoot/CurrentAttackValueLabel")]
     public UILabel CurrentAttackValueLabel;
-    [AutoBind]
+    [AutoBind("EnhaceInfoRightRoot/NextAttack/NextAttackValueLabel")]
     public UILabel NextAttackValueLabel;
 
-    [AutoBind]
+    [AutoBind("EnhaceInfoRightRoot/CurrentHPValueLabel")]
     public UILabel CurrentHPValueLabel;
-    [AutoBind]
+    [AutoBind("EnhaceInfoRightRoot/NextHP/NextHPValueLabel")]
     public UILabel NextHPValueLabel;
 
-    [AutoBind]
+    [AutoBind("EnhaceInfoRightRoot/CurrentLVValueLabel")]
     public UILabel CurrentLVValueLabel;
-    [AutoBind]
+    [AutoBind("EnhaceInfoRightRoot/NextLVValueLabel")]
     public UILabel NextLVValueLabel;
 
-    [AutoBind]
+    [AutoBind("EnhaceInfoRightRoot/ConsumeValueLabel")]
     public UILabel ConsumeValueLabel;
-    [AutoBind]
+    [AutoBind("EnhaceInfoRightRoot/GameMoneyValueLabel")]
     public UILabel GameMoneyValueLabel;
 
 
     //换装备信息（右部分）
     [AutoBind]
     public GameObject ReformInfoDownRoot;
-    [AutoBind]
+    [AutoBind("ReformInfoDownRoot/StoneValueLabel")]
     public UILabel StoneValueLabel;
-    [AutoBind]
+    [AutoBind("ReformInfoDownRoot/GoldMoneyValueLabel")]
     public UILabel GoldMoneyValueLabel;
     //单、五次换装备预览
-    [AutoBind]
+    [AutoBind("ReformInfoDownRoot/ReformCheckBox1")]
     public UIToggle ReformCheckBox1;
-    [AutoBind]
+    [AutoBind("ReformInfoDownRoot/ReformCheckBox2")]
     public UIToggle ReformCheckBox2;
 
     //换装备（中部分）
     [AutoBind]
     public GameObject ReformInfoRightRoot;
     //换装备预览成功后预览区域
-    [AutoBind]
+    [AutoBind("ReformInfoRightRoot/ReformPropertyRoot")]
     public GameObject ReformPropertyRoot;
-    [AutoBind]
+    [AutoBind("ReformInfoRightRoot/ReformPropertyRoot/ReformPropertyAttack")]
     public EquipReformPropertiyUIController ReformPropertyAttack;
-    [AutoBind]
+    [AutoBind("ReformInfoRightRoot/ReformPropertyRoot/ReformPropertyHP")]
     public EquipReformPropertiyUIController ReformPropertyHP;
-    [AutoBind]
+    [AutoBind("ReformInfoRightRoot/ReformPropertyRoot/ReformPropertyDemageRecv")]
     public EquipReformPropertiyUIController ReformPropertyDemageRecv;
-    [AutoBind]
+    [AutoBind("ReformInfoRightRoot/ReformPropertyRoot/ReformPropertyDamageAdd")]
     public EquipReformPropertiyUIController ReformPropertyDamageAdd;
     //确认、取消部分
-    [AutoBind]
+    [AutoBind("ReformInfoRightRoot/ReformResultRoot")]
     public GameObject ReformResultRoot;
-    [AutoBind]
+    [AutoBind("ReformInfoRightRoot/ReformResultRoot/ReformResultAttack")]
     public EquipReformResultUIController ReformResultAttack;
-    [AutoBind]
+    [AutoBind("ReformInfoRightRoot/ReformResultRoot/ReformResultHP")]
     public EquipReformResultUIController ReformResultHP;
-    [AutoBind]
+    [AutoBind("ReformInfoRightRoot/ReformResultRoot/ReformResultDemageRecv")]
     public EquipReformResultUIController ReformResultDemageRecv;
-    [AutoBind]
+    [AutoBind("ReformInfoRightRoot/ReformResultRoot/ReformResultDamageAdd")]
     public EquipReformResultUIController ReformResultDamageAdd;
 
     //强化成功列表
     [AutoBind]
     public GameObject EnhanceResultRoot;
-    [AutoBind]
+    [AutoBind("EnhanceResultRoot/EnhanceResultCritical")]
     public EquipEnhanceResultUIController EnhanceResultCritical;
-    [AutoBind]
+    [AutoBind("EnhanceResultRoot/EnhanceResultNormal")]
     public EquipEnhanceResultUIController EnhanceResultNormal;
     [AutoBind]
     public GameObject EquipEnhanceEffectRoot;

@@ -85,8 +85,8 @@ namespace ProjectM.Tests
         public void EnhancingShowsWhatItGaveAndStopsAtTwiceThePlayersLevel()
         {
             OpenEquipment();
-            TestGame.ClickAndWait(BagScreen.RowOf("Willow Sword") + "/EquipEnhanceButton", "EquipEnhanceReformUI/NextAttackValueLabel \"55\"");
-            Assert.True(BagScreen.Shows("EquipEnhanceReformUI/ConsumeValueLabel \"900\""));
+            TestGame.ClickAndWait(BagScreen.RowOf("Willow Sword") + "/EquipEnhanceButton", "NextAttack/NextAttackValueLabel \"55\"");
+            Assert.True(BagScreen.Shows("EnhaceInfoRightRoot/ConsumeValueLabel \"900\""));
 
             TestGame.ClickAndWait("EquipEnhanceReformUI/EnhaceButton", "EnhanceResultNormal/LevelUpValueLabel \"+1\"");
             Assert.True(BagScreen.Shows("EnhanceResultNormal/AttackValueLabel \"+5\""));
@@ -112,7 +112,7 @@ namespace ProjectM.Tests
             {
                 TestGame.StartAndLogin(server);
                 OpenEquipment();
-                TestGame.ClickAndWait(BagScreen.RowOf("Willow Sword") + "/EquipEnhanceButton", "EquipEnhanceReformUI/ConsumeValueLabel \"3300\"");
+                TestGame.ClickAndWait(BagScreen.RowOf("Willow Sword") + "/EquipEnhanceButton", "EnhaceInfoRightRoot/ConsumeValueLabel \"3300\"");
                 TestGame.ClickAndWait("EquipEnhanceReformUI/AutoEnhaceButton", "EquipEnhanceReformUI/BasicLevelValueLabel \"40/40\"");
                 Assert.Equal(300000 - 300 * Enumerable.Range(11, 30).Sum(), BagScreen.Player.gameMoney);
             }
@@ -140,7 +140,7 @@ namespace ProjectM.Tests
             Assert.Equal(2u, BagScreen.Player.GetItemCountById(4006));
 
             // Five advanced rolls want ten stones and 100 gold.
-            Assert.True(Engine.Click("EquipEnhanceReformUI/ReformCheckBox2"));
+            Assert.True(Engine.Click("ReformInfoDownRoot/ReformCheckBox2"));
             TestGame.ClickAndWait("EquipEnhanceReformUI/Reform5Button", "TipsBoxUI/Text \"Not enough refining stones\"");
             Assert.Equal(2, _server.Received.OfType<EquipReformReq>().Count());
         }
