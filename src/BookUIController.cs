@@ -235,6 +235,7 @@ public class BookUIController : UIControllerBase{
         UIEventListener.Get(ButtonSelectKongfu1.gameObject).onClick += OnButtonSelectKongfu1Click;
         UIEventListener.Get(ButtonSelectKongfu2.gameObject).onClick += OnButtonSelectKongfu2Click;
         UIEventListener.Get(ButtonSelectKongfu3.gameObject).onClick += OnButtonSelectKongfu3Click;
+        BookItem.gameObject.SetActive(false);
 
     }
 

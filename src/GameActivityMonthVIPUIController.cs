@@ -20,19 +20,19 @@ public class GameActivityMonthVIPUIController : UIControllerBase
     [AutoBind]
     public UIButton buttonMonthVIPGoToBuy;
 
-    [AutoBind]
+    [AutoBind("buttonMonthVIPGoToBuy/labelMonthVIPGoToBuy")]
     public UILabel labelMonthVIPGoToBuy;
 
     [AutoBind]
     public UIButton buttonMonthVIPGetBonus;
 
-    [AutoBind]
+    [AutoBind("buttonMonthVIPGetBonus/labelMonthVIPGetBonus")]
     public UILabel labelMonthVIPGetBonus;
 
     [AutoBind]
     public UIButton buttonMonthVIPAlreadyGotBonus;
 
-    [AutoBind]
+    [AutoBind("buttonMonthVIPAlreadyGotBonus/labelMonthVIPAlreadyGotBonus")]
     public UILabel labelMonthVIPAlreadyGotBonus;
 
     [AutoBind]

@@ -40,6 +40,7 @@ public class GameActivityMysteryBussinessmanUIController : UIControllerBase
     {
         UIEventListener.Get(EnterButton.gameObject).onClick += OnEnterButtonClick;
         UIEventListener.Get(ForeverButton.gameObject).onClick += OnForeverButtonClick;
+        GetItemUI.gameObject.SetActive(false);
     }
 
     public override void ClearContext()

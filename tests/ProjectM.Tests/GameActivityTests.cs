@@ -149,7 +149,7 @@ namespace ProjectM.Tests
             Assert.True(TestGame.FramesUntil(() => Engine.Show().Contains("GiftTemplate0/NameLabel \"Day 2\"")), Engine.Show());
 
             TestGame.ClickAndWait("GameActivityUI/MonthVIPTabItem", "labelMonthVIPAvailableDays \"20\"");
-            TestGame.ClickAndWait("buttonMonthVIPGetBonus", "GetItemUI/ContentLabel \"Get\nGold x100\nStamina Bun x1\"");
+            TestGame.ClickAndWait("buttonMonthVIPGetBonus", "GetItemUI/ContentLabel \"Get\nGold x100\nStamina Bun x1\nEnergy Tea x1\nSilver x1000\"");
             Assert.Contains("buttonMonthVIPAlreadyGotBonus button=on", Engine.Show());
         }
 
