@@ -75,6 +75,15 @@ namespace GameServerStub
             });
         }
 
+        /// <summary>
+        /// The player's guild's log as kept: player.json's GuildEventAck, then what happened since; empty
+        /// outside a guild.
+        /// </summary>
+        private IEnumerable<object> Answer(GuildEventReq req)
+        {
+            yield return InGuild ? _state.Get<GuildEventAck>() : new GuildEventAck();
+        }
+
         private IEnumerable<object> Answer(GuildSearchReq req)
         {
             var ack = new GuildSearchAck();
@@ -161,9 +170,9 @@ namespace GameServerStub
             }
             else if (req.BSetCEO)
             {
+                Log(GuildEvent.GuildEvent_SetToCEO, target);
                 target.TitleId = (int)GuildTitle.CEO;
                 me.TitleId = (int)GuildTitle.VP;
-                Log(GuildEvent.GuildEvent_SetToCEO, target);
             }
             else
             {
