@@ -117,6 +117,25 @@ namespace ProjectM.Tests
         }
 
         [Fact]
+        public void TheLogOpensForAGuildWithNoEventsClosesBackAndShowsAnExpulsion()
+        {
+            _server = new GameServer(TestGame.PlayerFile(Level20Player.LeadsIronLotus));
+            TestGame.StartAndLogin(_server);
+            Engine.Click("GuildButton");
+            Assert.True(TestGame.FramesUntil(() => Engine.Click("LogButton")));
+            Assert.True(Shows("GuildLogRoot \"\""));
+            Engine.Click("GuildLogRoot/CloseButton");
+            Assert.DoesNotContain("GuildLogRoot", Engine.Show());
+            Assert.Contains("GuildDetailInfoUIPrefab/NoticeLabel", Engine.Show());
+
+            Engine.Click("MemberItemTemplate1/DetailInfoButton");
+            Engine.Click("BFireButton");
+            Engine.Click("GuildMemberPromotionTipRoot/ConfirmButton");
+            Assert.True(TestGame.ClickUntil("LogButton", DateTime.Now.ToString("yyyy/MM/dd") + " "));
+            Assert.Contains("  Master Tester expelled ElderWu\"", Engine.Show());
+        }
+
+        [Fact]
         public void PrayingSpendsAPrayerAndBuyingOneCostsGold()
         {
             _server = new GameServer(TestGame.PlayerFile(Level20Player.LeadsIronLotus));
