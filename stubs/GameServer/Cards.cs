@@ -34,6 +34,18 @@ namespace GameServerStub
             }
         }
 
+        /// <summary>A new player's pick of one of the heroes player.json's SelectOneInThree names: the card is given
+        /// once, and from then on the login tells the pick was made; another pick or an unknown index is refused.</summary>
+        private IEnumerable<object> Answer(PlayerSelectOneInThreeReq req)
+        {
+            if (Info.SelectOneInThreeFlag || req.Index < 0 || req.Index >= _state.SelectOneInThree.Count)
+            {
+                return new object[] { new PlayerSelectOneInThreeAck { Result = -1 } };
+            }
+            Info.SelectOneInThreeFlag = true;
+            return GiveThen(new[] { new ProDropItemInfo { Type = (int)ItemType.CARD, Id = _state.SelectOneInThree[req.Index], Num = 1 } }, new PlayerSelectOneInThreeAck());
+        }
+
         private ProCardInfo Card(ulong instanceId)
         {
             return Cards.Find(c => c.InstanceId == instanceId);

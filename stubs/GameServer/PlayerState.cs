@@ -27,6 +27,8 @@ namespace GameServerStub
         public List<MallItemListAck> MallGoods { get; set; } = new List<MallItemListAck>();
         /// <summary>The levels of the DaoChang activity's other players by user id (its rank list carries none), 1 if not given.</summary>
         public Dictionary<string, int> DaoChangLevels { get; set; } = new Dictionary<string, int>();
+        /// <summary>The three heroes a new player picks one of, by card id.</summary>
+        public List<int> SelectOneInThree { get; set; } = new List<int>();
         public JObject Kept { get; set; } = new JObject();
 
         [JsonIgnore] private readonly Dictionary<string, object> _kept = new Dictionary<string, object>();

@@ -45,7 +45,12 @@ namespace ProjectM.Tests
             Assert.True(Engine.Click("StoryBoard/ConfirmButton"));
             Assert.True(PveInstanceTests.Shows("Choose who walks with you"), Engine.Show());
             Assert.True(Engine.Click("StoryBoard/ConfirmButton"));
-            Assert.True(PveInstanceTests.Shows("CardSelectUI"), Engine.Show());
+            Assert.True(PveInstanceTests.Shows("CardSelectUI/Choice1"), Engine.Show());
+
+            // The pick gives its hero, and the flow goes on to the naming story.
+            Assert.True(Engine.Click("CardSelectUI/Choice1"));
+            Assert.True(PveInstanceTests.Shows("The stranger in grey watches"), Engine.Show());
+            Assert.Contains(Quaterex.ProjectM.Core.GameClient.instance.playerContext.clientCardInfoList, c => c.CardId == 1013);
         }
 
         [Fact]
