@@ -1,6 +1,6 @@
 // Stand-in for the engine's player loop: the scene, the frame loop (Awake, OnEnable, Start, Update,
 // LateUpdate, OnDisable, OnDestroy), coroutines, Invoke, delayed Destroy, Instantiate's copy and the
-// blank placeholders that loaded assets are. No rendering, no physics.
+// blank placeholders that loaded assets are. No rendering, no physics but the ray cast a touch needs (Input.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;

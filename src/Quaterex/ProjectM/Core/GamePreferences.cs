@@ -17,6 +17,8 @@ namespace Quaterex.ProjectM.Core
         public string LoginAgentURL;
         /// <summary>MyCard's payment authorisation page.</summary>
         public string MyCardAuthUrl;
+        /// <summary>Where a client older than the data set's version gets the new package.</summary>
+        public string RedownloadPackageURL;
         public bool ForceValidateConfigMD5;
         public string ServerIP;
         public int ServerPort;

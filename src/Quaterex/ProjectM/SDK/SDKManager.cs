@@ -154,10 +154,11 @@ namespace Quaterex.ProjectM.SDK
                 _provider.CreateGameRole(uid, roleName, roleLevel, serverId, serverName);
         }
 
-        /// <summary>Sends the player to a new client package; false when the platform has none.</summary>
+        /// <summary>Sends the player to the new client package's address (RedownloadPackageURL).</summary>
         public bool GotoRedownloadPackage()
         {
-            return false;
+            Application.OpenURL(GameClient.instance.preferences.RedownloadPackageURL);
+            return true;
         }
 
         /// <summary>Shares through the platform, whose answer comes back through OnShareToSocialNetworkEnd.</summary>
