@@ -201,7 +201,7 @@ public class DaoChangUIController : UIControllerBase
         [AutoBind] public UILabel GroupLabel;
         [AutoBind] public UISprite GroupIcon;
         [AutoBind] public GameObject SuperBuffRoot;
-        [AutoBind] public UILabel SuperBuffLabel;
+        [AutoBind("SuperBuffRoot/SuperBuffLabel")] public UILabel SuperBuffLabel;
         [AutoBind] public UILabel FightCountLabel;
         [AutoBind] public UILabel FightCountRecoverLabel;
         [AutoBind] public UILabel RankingItemTemplate;

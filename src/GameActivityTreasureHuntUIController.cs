@@ -48,6 +48,7 @@ public class GameActivityTreasureHuntUIController : UIControllerBase
         UIViewHelper.SetSprite(RewardItemSprite, icon);
         RewardItemSprite.gameObject.SetActive(true);
         RewardItemNameLabel.text = hunt.RewardItemName;
+        StepLabel.gameObject.SetActive(hunt.StepList.Count > 0);
         StepLabel.text = hunt.CurrentStep + "/" + hunt.StepList.Count;
         FoodLabel.text = hunt.CurrentFood.ToString();
         TimeLabel.text = ctx.GetCountDownTimeString(hunt.EndTime);

@@ -89,10 +89,12 @@ public class GuildDetailInfoUIController : UIControllerBase
     }
 
     /// <summary>
-    /// One row per member; a row's detail button is relayed with the row.
+    /// One row per member; a row's detail button is relayed with the row. Every redraw starts
+    /// here, so the pop-ups close and the mode's redraw opens its own.
     /// </summary>
     public void UpdateGuildDetailInfo(ProGuildDetailInfo info, Dictionary<string, SpriteInfo> sprites)
     {
+        HideAndClean();
         if (info == null)
         {
             return;

@@ -145,7 +145,7 @@ namespace Quaterex.ProjectM.Tasks
             }
         }
 
-        /// <summary>The mode's tip; while enhancing, the target's experience to its next level and its next reform's cost.</summary>
+        /// <summary>The mode's tip; while enhancing, the target's experience to its next level and its next reform's cost (none at the top).</summary>
         private string Tip()
         {
             if (_mode != ModeEnhance)
@@ -153,8 +153,11 @@ namespace Quaterex.ProjectM.Tasks
                 return Text("KongfuList_Tip" + _mode, string.Empty);
             }
             uint? need = _target.GetCurrentEnhanceNeedExp();
-            return Text("KongfuList_TipEnhance", "{0}: exp {1}/{2}; choose the martial arts to consume. Reform +{3}: {4} silver",
-                _target.ConfKongfuInfo.Name, _target.CurrentExp, need.HasValue ? need.Value.ToString() : "-", _target.ReformLevel + 1, _target.GetCurrentReformNeedMoney());
+            string reform = _target.IsReformTop || !_target.reformNeedMoney.ContainsKey((int)_target.ReformLevel)
+                ? Text("KongfuList_ReformTop", "No further reform")
+                : Text("KongfuList_TipReform", "Reform +{0}: {1} silver", _target.ReformLevel + 1, _target.GetCurrentReformNeedMoney());
+            return Text("KongfuList_TipEnhance", "{0}: exp {1}/{2}; choose the martial arts to consume. {3}",
+                _target.ConfKongfuInfo.Name, _target.CurrentExp, need.HasValue ? need.Value.ToString() : "-", reform);
         }
 
         private void SwitchMode(string mode)
