@@ -84,6 +84,24 @@ namespace ProjectM.Tests
         }
 
         [Fact]
+        public void TheHonourBufsBoughtShowTheirEffectsOnTheTeamInTheAdventuresFight()
+        {
+            _server = new GameServer(TestGame.PlayerFile(p => p["Kept"]["AdventrueInfoAck"]["HonourBufList"] = new JArray(1, 2, 3)));
+            TestGame.StartAndLogin(_server);
+            EnterEvent(3);
+            Assert.True(PveInstanceTests.Shows("InitRoot/StartAdventureButton"), Engine.Show());
+            Assert.True(Engine.Click("StartAdventureButton"));
+            Assert.True(PveInstanceTests.Shows("PathItemTemplate0/EventLabel \"Battle\""), Engine.Show());
+            Assert.True(Engine.Click("PathItemTemplate0"));
+            Assert.True(PveInstanceTests.Shows("StartBattleButton"), Engine.Show());
+            Assert.True(Engine.Click("StartBattleButton"));
+
+            Assert.True(PveInstanceTests.Shows("Army1/IronWall(Clone)"), Engine.Show());
+            Assert.Contains("Army1/SwiftBlade(Clone)", Engine.Show());
+            Assert.Contains("Army1/HealingBreeze(Clone)", Engine.Show());
+        }
+
+        [Fact]
         public void AnEndedAdventureStartsAnewAtItsStartPanelOnceItsReachedBoxesAreOpened()
         {
             _server = new GameServer(TestGame.PlayerFile(p => p["Kept"]["AdventrueInfoAck"] = JObject.FromObject(new { State = 4, CurrentLevel = 6, RefreshCountLeftNum = 1 })));

@@ -25,7 +25,7 @@ namespace ProjectM.Tests
             Engine.Click("PVEEventItemSource3/EventSprite");
             TestGame.ClickAndWait("PVEEventItemSource3/EventSprite", "CommonRoot/InquireHonourButton");
 
-            TestGame.ClickAndWait("InquireHonourButton", "InfoListUIPrefab/InfoItemSource(Clone) \"Iron Wall: defence +10%\"");
+            TestGame.ClickAndWait("InquireHonourButton", "InfoListUIPrefab/InfoItemSource(Clone) \"Iron Wall: health +10%\"");
             Assert.Contains("InfoListUIPrefab/InfoItemSource(Clone) \"Swift Blade: attack +10%\"", Engine.Show());
         }
     }

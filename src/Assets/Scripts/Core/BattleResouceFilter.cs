@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.ConfigDataLoader;
+using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.LogicData;
 
 namespace Assets.Scripts.Core
@@ -8,7 +9,7 @@ namespace Assets.Scripts.Core
     /// <summary>
     /// The assets a battle shows: the models of the team's cards and of every wave's monsters,
     /// and the effects of the cards' active skills and of the bufs their skills, their passive
-    /// skills and the team bring.
+    /// skills and the team bring, and in the adventure's fight the bufs that its StartBattle adds.
     /// </summary>
     public static class BattleResouceFilter
     {
@@ -28,6 +29,12 @@ namespace Assets.Scripts.Core
                 card.ConfPassiveSkillInfoList.ForEach(passive => AddBufEffects(loader, passive == null ? 0 : passive.BufId, res));
             }
             team.ExtraBufList.ForEach(id => AddBufEffects(loader, id, res));
+            var adventure = GameClient.instance.playerContext.clientAdventrueInfo;
+            if (adventure.State == AdventrueState.FightPoint && loader.GetPveLevelInfo(adventure.PveLevelId).BattleId == battleId)
+            {
+                adventure.PveExtraBuf.ForEach(id => AddBufEffects(loader, id, res));
+                adventure.HonourBufList.ForEach(id => AddBufEffects(loader, loader.GetAdventrueHonourBufInfo(id).BufId, res));
+            }
             foreach (int waveId in loader.GetBattleInfo(battleId).WaveIdList)
             {
                 foreach (int waveMonsterId in loader.GetBattleWaveInfo(waveId).WaveMonsterIdList)
