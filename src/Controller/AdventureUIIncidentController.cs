@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.Core;
+using Quaterex.ProjectM.LogicData;
 using UnityEngine;
 
 namespace Controller
@@ -68,7 +69,7 @@ namespace Controller
                 for (int i = 0; i < roads.Count; i++)
                 {
                     int index = i;
-                    _items[i].EventLabel.text = roads[i].Value.ToString();
+                    _items[i].EventLabel.text = LogicDataHelper.ConfigDataLoader.GetStringTableInfo("AdventureRoad_" + roads[i].Value, roads[i].Value.ToString()).Value;
                     UIEventListener.Get(_items[i].gameObject).onClick = go => onPathClick(index);
                     UIEventListener.Get(_items[i].InfoButton.gameObject).onClick = go => onInfoClick(index);
                 }

@@ -134,7 +134,7 @@ namespace ProjectM.Tests
             GameClient.instance.playerContext.EventOnMallRechargeOrderSerialAck += ack => { if (onOrder != null) onOrder(ack.OrderSerial); };
             Assert.True(Engine.Click("GoldMoneyButton"));
             Assert.True(TestGame.FramesUntil(() => Engine.Click(offer + "/OfferButton")), Engine.Show());
-            Assert.True(TestGame.FramesUntil(() => Engine.Show().Contains("Paying") || Engine.Show().Contains("did not take")), Engine.Show());
+            Assert.True(TestGame.FramesUntil(() => Engine.Show().Contains("Paying") || Engine.Show().Contains("payment")), Engine.Show());
         }
 
         [Fact]
@@ -145,7 +145,7 @@ namespace ProjectM.Tests
 
             Native("OnSDKRechargeEndPPS", "1");
 
-            Assert.True(Shows("The payment has not arrived (-2)"), Engine.Show());
+            Assert.True(Shows("The payment has not arrived yet; no gold was credited"), Engine.Show());
             Assert.Equal(1, _server.Received.OfType<MallRechargeReq>().Single().RechargeId);
             Assert.Equal(300, GameClient.instance.playerContext.goldMoney);
         }
@@ -191,7 +191,7 @@ namespace ProjectM.Tests
 
             Native("PayCancel", "cancel");
 
-            Assert.True(Shows("did not take the payment (CancelByPlayer)"), Engine.Show());
+            Assert.True(Shows("The payment was cancelled; no gold was credited"), Engine.Show());
             Assert.Empty(_server.Received.OfType<MallRechargeReq>());
         }
 
@@ -201,7 +201,7 @@ namespace ProjectM.Tests
             TestGame.StartAndLogin(_server);
             Recharge("Offer1");
 
-            Assert.True(Shows("did not take the payment (OthersError)"), Engine.Show());
+            Assert.True(Shows("The platform could not take the payment; please try again later"), Engine.Show());
             Assert.Empty(_server.Received.OfType<MallRechargeReq>());
         }
 
