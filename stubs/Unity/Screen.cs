@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public static partial class Engine
     {
-        /// <summary>Clicks the active object at the path (full, or its unique end); false if none.</summary>
+        /// <summary>Clicks the active object at the path (full, or its unique end, "#n" for the n-th of several); false if none.</summary>
         public static bool Click(string path)
         {
             var go = Touchable(path);
@@ -77,10 +77,18 @@ namespace UnityEngine
             return sb.ToString();
         }
 
+        /// <summary>The active object at the path; "path#n" is the n-th (from 0) of the objects that share it, as Show lists them.</summary>
         static GameObject Touchable(string path)
         {
             List<GameObject> all = Objects().ToList();
-            return all.FirstOrDefault(g => PathOf(g) == path) ?? all.FirstOrDefault(g => PathOf(g).EndsWith("/" + path));
+            int hash = path.LastIndexOf('#'), n;
+            if (hash < 0 || !int.TryParse(path.Substring(hash + 1), out n))
+            {
+                return all.FirstOrDefault(g => PathOf(g) == path) ?? all.FirstOrDefault(g => PathOf(g).EndsWith("/" + path));
+            }
+            path = path.Substring(0, hash);
+            List<GameObject> same = all.Where(g => PathOf(g) == path).ToList();
+            return (same.Count > 0 ? same : all.Where(g => PathOf(g).EndsWith("/" + path)).ToList()).ElementAtOrDefault(n);
         }
     }
 }

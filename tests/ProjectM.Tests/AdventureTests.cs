@@ -91,7 +91,7 @@ namespace ProjectM.Tests
             EnterEvent(3);
             Assert.True(PveInstanceTests.Shows("InitRoot/StartAdventureButton"), Engine.Show());
             Assert.True(Engine.Click("StartAdventureButton"));
-            Assert.True(PveInstanceTests.Shows("PathItemTemplate0/EventLabel \"Battle\""), Engine.Show());
+            Assert.True(PveInstanceTests.Shows("PathItemTemplate0/EventLabel \"Bandits on the road\""), Engine.Show());
             Assert.True(Engine.Click("PathItemTemplate0"));
             Assert.True(PveInstanceTests.Shows("StartBattleButton"), Engine.Show());
             Assert.True(Engine.Click("StartBattleButton"));
