@@ -30,6 +30,18 @@ namespace ProjectM.Tests
             Assert.True(Engine.Click("EnterButton"));
         }
 
+        /// <summary>From the main scene, starts an adventure and the fight of its first road.</summary>
+        private static void StartTheFirstRoadsFight()
+        {
+            EnterEvent(3);
+            Assert.True(PveInstanceTests.Shows("InitRoot/StartAdventureButton"), Engine.Show());
+            Assert.True(Engine.Click("StartAdventureButton"));
+            Assert.True(PveInstanceTests.Shows("PathItemTemplate0/EventLabel \"Bandits on the road\""), Engine.Show());
+            Assert.True(Engine.Click("PathItemTemplate0"));
+            Assert.True(PveInstanceTests.Shows("StartBattleButton"), Engine.Show());
+            Assert.True(Engine.Click("StartBattleButton"));
+        }
+
         private static void TakeReward()
         {
             Assert.True(PveInstanceTests.Shows("ContinueAdventureButton"), Engine.Show());
@@ -46,14 +58,7 @@ namespace ProjectM.Tests
         {
             _server = new GameServer();
             TestGame.StartAndLogin(_server);
-            EnterEvent(3);
-            Assert.True(PveInstanceTests.Shows("InitRoot/StartAdventureButton"), Engine.Show());
-            Assert.True(Engine.Click("StartAdventureButton"));
-            Assert.True(PveInstanceTests.Shows("PathItemTemplate0/EventLabel \"Bandits on the road\""), Engine.Show());
-
-            Assert.True(Engine.Click("PathItemTemplate0"));
-            Assert.True(PveInstanceTests.Shows("StartBattleButton"), Engine.Show());
-            Assert.True(Engine.Click("StartBattleButton"));
+            StartTheFirstRoadsFight();
             Assert.True(PveInstanceTests.Shows("Stars: 3\nVictory", 4000), Engine.Show());
             Assert.True(Engine.Click("CloseButton"));
             Assert.True(PveInstanceTests.Shows("HonourValueLabel \"5x3=15 +10\""), Engine.Show());
@@ -88,13 +93,7 @@ namespace ProjectM.Tests
         {
             _server = new GameServer(TestGame.PlayerFile(p => p["Kept"]["AdventrueInfoAck"]["HonourBufList"] = new JArray(1, 2, 3)));
             TestGame.StartAndLogin(_server);
-            EnterEvent(3);
-            Assert.True(PveInstanceTests.Shows("InitRoot/StartAdventureButton"), Engine.Show());
-            Assert.True(Engine.Click("StartAdventureButton"));
-            Assert.True(PveInstanceTests.Shows("PathItemTemplate0/EventLabel \"Bandits on the road\""), Engine.Show());
-            Assert.True(Engine.Click("PathItemTemplate0"));
-            Assert.True(PveInstanceTests.Shows("StartBattleButton"), Engine.Show());
-            Assert.True(Engine.Click("StartBattleButton"));
+            StartTheFirstRoadsFight();
 
             Assert.True(PveInstanceTests.Shows("Army1/IronWall(Clone)"), Engine.Show());
             Assert.Contains("Army1/SwiftBlade(Clone)", Engine.Show());
