@@ -20,7 +20,7 @@ namespace ProjectM.Tests
             Assert.Equal("Connecting to the server...", Loader.GetStringTableInfo("LoginUI_Connecting").Value);
             Assert.Equal("fallback", Loader.GetStringTableInfo("NoSuchKey", "fallback").Value);
             Assert.Equal(100, Loader.GetConfigableConst(ConfigableConstId.strengthMax).Value);
-            Assert.Equal(5, Loader.GetMaxVipLevel());
+            Assert.Equal(Quaterex.ProjectM.LogicData.ConstDefine.VIPLevelMax, Loader.GetMaxVipLevel());
             foreach (UIFunctionType type in Enum.GetValues(typeof(UIFunctionType)))
             {
                 Assert.NotNull(Loader.GetMainSceneUIFunctionLevelRequirement(type));
