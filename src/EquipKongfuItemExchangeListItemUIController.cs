@@ -16,9 +16,9 @@ public class EquipKongfuItemExchangeListItemUIController : EquipKongfuItemListIt
 	
 	[AutoBindAttribute]
 	public GameObject IconMark;
-	[AutoBindAttribute]
+	[AutoBindAttribute("IconMark/NotAvialableLabel")]
 	public GameObject NotAvialableLabel;
-	[AutoBindAttribute]
+	[AutoBindAttribute("IconMark/TodayLimitedLabel")]
 	public GameObject TodayLimitedLabel;
 	[AutoBindAttribute]
 	public GameObject Credit;

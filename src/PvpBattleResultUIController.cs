@@ -62,9 +62,9 @@ public class PvpBattleResultUIController : UIControllerBase
     [AutoBind("ButtonCheckTeam")]
     public UIButton buttonCheckFormation = null;
 
-    [AutoBind("LabelFailHint")]
+    [AutoBind("FailGroup/LabelFailHint")]
     public UILabel labelFailHint = null;
-    [AutoBind("LabelWinHint")]
+    [AutoBind("WinGroup/LabelWinHint")]
     public UILabel labelWinHint = null;
 
     [AutoBind("LabelExpCount", BindRange.InSamePrefab)]
@@ -74,18 +74,18 @@ public class PvpBattleResultUIController : UIControllerBase
     [AutoBind("LabelLilianCount", BindRange.InSamePrefab)]
     public ShiftingNumberLabel lblLilianCount = null;
 
-    [AutoBind("WinBlocksGroup", BindRange.InSamePrefab)]
+    [AutoBind("WinGroup/WinBlocksGroup", BindRange.InSamePrefab)]
     public GameObject winBlocksGroup = null;
-    [AutoBind("FailBlocksGroup", BindRange.InSamePrefab)]
+    [AutoBind("FailGroup/FailBlocksGroup", BindRange.InSamePrefab)]
     public GameObject failBlocksGroup = null;
 
-    [AutoBind("SpriteFailPatten", BindRange.InSamePrefab)]
+    [AutoBind("FailGroup/SpriteFailPatten", BindRange.InSamePrefab)]
     public GameObject spriteFailPattern = null;
-    [AutoBind("SpriteFailPattenBG", BindRange.InSamePrefab)]
+    [AutoBind("FailGroup/SpriteFailPattenBG", BindRange.InSamePrefab)]
     public GameObject spriteFailPatternBG = null;
-    [AutoBind("SpriteWinPatten", BindRange.InSamePrefab)]
+    [AutoBind("WinGroup/SpriteWinPatten", BindRange.InSamePrefab)]
     public GameObject spriteWinPattern = null;
-    [AutoBind("SpriteWinPattenBG", BindRange.InSamePrefab)]
+    [AutoBind("WinGroup/SpriteWinPattenBG", BindRange.InSamePrefab)]
     public GameObject spriteWinPatternBG = null;
 
 

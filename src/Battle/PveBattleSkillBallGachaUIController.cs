@@ -12,9 +12,9 @@ public class PveBattleSkillBallGachaUIController : UIControllerBase
 
     public GameObject GachaUI;
     public UILabel WaveLabel;
-    public UILabel Slot1;
-    public UILabel Slot2;
-    public UILabel Slot3;
+    [AutoBind("GachaUI/Slot1")] public UILabel Slot1;
+    [AutoBind("GachaUI/Slot2")] public UILabel Slot2;
+    [AutoBind("GachaUI/Slot3")] public UILabel Slot3;
 
     public event Action<bool> OnGachaUIShowEvent;
 
@@ -26,14 +26,16 @@ public class PveBattleSkillBallGachaUIController : UIControllerBase
     }
 
     /// <summary>
-    /// Each slot shows its ball type, 0 for none and -1 for an empty slot.
+    /// Each slot shows its ball's profession (a ball is 1 << (profession - 1)); 0 (none) and -1
+    /// (an empty slot) show nothing.
     /// </summary>
     public void StopSlots(int[] balls)
     {
         UILabel[] slots = { Slot1, Slot2, Slot3 };
         for (int i = 0; i < slots.Length && i < balls.Length; i++)
         {
-            slots[i].text = balls[i].ToString();
+            slots[i].text = balls[i] > 0 ? Quaterex.ProjectM.LogicData.LogicDataHelper.ConfigDataLoader.GetCardProfessionInfo(
+                (Quaterex.ProjectM.Config.ProfessionType)(System.Numerics.BitOperations.Log2((uint)balls[i]) + 1)).ProfessionName : string.Empty;
         }
         StartCoroutine(Close());
     }

@@ -48,7 +48,7 @@ namespace Assets.Scripts.Core
         }
 
         /// <summary>A buf's effects, and those of the buf it brings.</summary>
-        private static void AddBufEffects(ClientConfigDataLoader loader, int bufId, List<string> res)
+        public static void AddBufEffects(ClientConfigDataLoader loader, int bufId, List<string> res)
         {
             ConfBufInfo buf = loader.GetBufInfo(bufId);
             if (buf != null)

@@ -99,6 +99,7 @@ namespace Quaterex.ProjectM.Tasks
                     if (skill != null)
                     {
                         mDynamicResPaths.AddRange(new[] { skill.CastingStartEffect, skill.CastingStartEffectSlave, skill.CastingEffect, skill.FallingObjectEffect, skill.OnHitEffect });
+                        skill.BufIdList.ForEach(id => global::Assets.Scripts.Core.BattleResouceFilter.AddBufEffects((Quaterex.ProjectM.ConfigDataLoader.ClientConfigDataLoader)LogicDataHelper.ConfigDataLoader, id, mDynamicResPaths));
                     }
                 }
             }
