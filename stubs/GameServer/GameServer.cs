@@ -179,6 +179,7 @@ namespace GameServerStub
             var info = new PlayerInfoAck();
             CopyFields(_state.PlayerInfo, info);
             info.FightPower = TeamFightPower;
+            info.GuildPrayLeftCount = _state.Get<GuildPrayInfoAck>().PrayCountLeft;
             info.ServerCurrentTime = Info.ServerCurrentTime = DateTime.Now.Ticks;
             yield return info;
             yield return ConfigDataMD5();
