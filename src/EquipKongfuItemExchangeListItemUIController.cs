@@ -22,23 +22,23 @@ public class EquipKongfuItemExchangeListItemUIController : EquipKongfuItemListIt
 	public GameObject TodayLimitedLabel;
 	[AutoBindAttribute]
 	public GameObject Credit;
-	[AutoBindAttribute]
+	[AutoBindAttribute("Credit/CreditValueLabel")]
 	public UILabel CreditValueLabel;
 	[AutoBindAttribute]
 	public GameObject CardSoul;
 	[AutoBindAttribute]
 	public GameObject Gold;
-	[AutoBindAttribute]
+	[AutoBindAttribute("Gold/GoldValueLabel")]
 	public UILabel GoldValueLabel;
 	[AutoBindAttribute]
 	public GameObject Guild;	
-	[AutoBindAttribute]
+	[AutoBindAttribute("Guild/GuildValueLabel")]
 	public UILabel GuildValueLabel;
-	[AutoBindAttribute]
+	[AutoBindAttribute("CardSoul/CardSoulValueLabel")]
 	public UILabel CardSoulValueLabel;
 	[AutoBindAttribute]
 	public GameObject ExchangeCount;
-	[AutoBindAttribute]
+	[AutoBindAttribute("ExchangeCount/ExchangeCountValueLabel")]
 	public UILabel ExchangeCountValueLabel;
 	[AutoBindAttribute]
 	public UILabel ExchangeDescCountLimit;

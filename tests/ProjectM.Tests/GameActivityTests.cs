@@ -176,6 +176,7 @@ namespace ProjectM.Tests
             Assert.True(TestGame.ClickUntil("ShopItem0/ExchangeButton", "ShopItem0/ExchangeButton button=off"), Engine.Show());
             TestGame.ClickAndWait("ShopListUI/RefreshButton", "ShopItem0/ExchangeButton button=on");
             Assert.Single(_server.Received.OfType<MysteryBussinessmanRefreshReq>());
+            TestGame.ClickAndWait("ShopListUI/ReturnButton", "GameActivityMysteryBussinessmanUIPrefab(Clone)/EnterButton");
         }
 
         [Fact]

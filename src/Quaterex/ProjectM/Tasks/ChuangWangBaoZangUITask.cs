@@ -32,9 +32,10 @@ namespace Quaterex.ProjectM.Tasks
         }
 
         /// <summary>
-        /// Asks for the active instances, then shows them; their return goes to the events list.
+        /// Asks for the active instances, then shows them with the given instance's tab (the open one
+        /// for 0); their return goes to the events list.
         /// </summary>
-        public static void StartWithFreshInfo()
+        public static void StartWithFreshInfo(int activeInstanceId)
         {
             var netTask = new ActiveInstanceReqNetTask();
             netTask.onStop += task =>
@@ -42,7 +43,11 @@ namespace Quaterex.ProjectM.Tasks
                 var returnTask = (ActiveInstanceReqNetTask)task;
                 if (returnTask.isSuccess)
                 {
-                    UITaskManager.Instance.StartUITask<ChuangWangBaoZangUITask>(typeof(ChuangWangBaoZangUITask).Name, ui => ui.SetupForStart(returnTask.Msg, () => PVEEventUITask.ReturnBack(ui)));
+                    UITaskManager.Instance.StartUITask<ChuangWangBaoZangUITask>(typeof(ChuangWangBaoZangUITask).Name, ui =>
+                    {
+                        ui.SetupForStart(returnTask.Msg, () => PVEEventUITask.ReturnBack(ui));
+                        ui._activeInstanceId = activeInstanceId != 0 ? activeInstanceId : ui._activeInstanceId;
+                    });
                 }
                 else
                 {

@@ -33,7 +33,7 @@ namespace Quaterex.ProjectM.Tasks
             _lines.Clear();
             AddDropLines(ack.DropInfo, isWin);
             _lines.Add(Text("PveBattleResult_ChallengeLeft", "Challenges left: {0}", ack.ChallengeCountLeft));
-            _returnAction = ChuangWangBaoZangUITask.StartWithFreshInfo;
+            _returnAction = () => ChuangWangBaoZangUITask.StartWithFreshInfo(ack.PveInstanceId);
         }
 
         public void SetupForStart(JuxianzhuangFightResultVerifyAck ack, bool isWin)

@@ -11,7 +11,7 @@ namespace Quaterex.ProjectM.Tasks
     /// <summary>
     /// Asks the server for a shop's list ("GuildShop", "MysteryBussinessman", else the card soul
     /// shop) and shows its goods as they arrive; a good's exchange button buys one. Return goes to the
-    /// caller's return action, or to the main scene.
+    /// caller's return action (the mystery merchant's to his activity tab), or to the main scene.
     /// </summary>
     public class ShopListUITask : UITaskBase
     {
@@ -27,7 +27,9 @@ namespace Quaterex.ProjectM.Tasks
         public void SetupForStart(string mode, System.Action returnAction = null)
         {
             _mode = mode;
-            _returnAction = returnAction;
+            // The mystery merchant's shop opens from his activity tab and closes back to it.
+            _returnAction = returnAction ?? (mode != "MysteryBussinessman" ? null : (System.Action)(() => UITaskManager.Instance.StartUITask<GameActivityUITask>(
+                typeof(GameActivityUITask).Name, task => task.SetupForStartByCustomTabType(GameActivityUIController.ActivityType.MysteryBussinessman))));
         }
 
         /// <summary>The shop type of the mode: 3 the guild shop, 4 the mystery merchant, 2 the card soul shop.</summary>

@@ -20,7 +20,7 @@ namespace Quaterex.ProjectM.Tasks
         {
             if (srcTaskName == typeof(GameActivityUITask).Name)
             {
-                _returnAction = () => UITaskManager.Instance.StartUITask<GameActivityUITask>(srcTaskName);
+                _returnAction = () => UITaskManager.Instance.StartUITask<GameActivityUITask>(srcTaskName, task => task.SetupForStartByCustomTabType(GameActivityUIController.ActivityType.TreasureHunt));
             }
             else
             {
