@@ -75,6 +75,14 @@ namespace GameServerStub
             });
         }
 
+        /// <summary>The kept guilds, the player's own entry showing the team's fight power as it is now.</summary>
+        private IEnumerable<object> Answer(GuildInfoReq req)
+        {
+            if (Me != null)
+                Me.FightPower = TeamFightPower;
+            yield return Guilds;
+        }
+
         /// <summary>
         /// The player's guild's log as kept: player.json's GuildEventAck, then what happened since; empty
         /// outside a guild.
