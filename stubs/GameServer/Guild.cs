@@ -79,7 +79,9 @@ namespace GameServerStub
         private IEnumerable<object> Answer(GuildInfoReq req)
         {
             if (Me != null)
+            {
                 Me.FightPower = TeamFightPower;
+            }
             yield return Guilds;
         }
 
