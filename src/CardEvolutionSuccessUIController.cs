@@ -11,9 +11,9 @@ public class CardEvolutionSuccessUIController : UIControllerBase
     [AutoBind] public GameObject TouchArea;
     [AutoBind] public UISprite CutSceneSprite;
     [AutoBind] public GameObject UnlockSkillGroup;
-    [AutoBind] public UISprite SkillIcon;
-    [AutoBind] public UILabel SkillNameLabel;
-    [AutoBind] public UILabel SkillDescLabel;
+    [AutoBind("UnlockSkillGroup/SkillIcon")] public UISprite SkillIcon;
+    [AutoBind("UnlockSkillGroup/SkillNameLabel")] public UILabel SkillNameLabel;
+    [AutoBind("UnlockSkillGroup/SkillDescLabel")] public UILabel SkillDescLabel;
 
     public event Action eventOnTouchAreaClick;
 

@@ -13,16 +13,16 @@ public class CardInfoJingMaiUIController : UIControllerBase
 {
     [AutoBind] public UILabel JingMaiNameLabel;
     [AutoBind] public UILabel ZhenQiCountLabel;
-    [AutoBind] public UILabel MaxNeedCountLabel;
-    [AutoBind] public UILabel NeedEvolutionLevelLabel;
-    [AutoBind] public UILabel PropratyAddLabel;
+    [AutoBind("ChongXueRoot/MaxNeedCountLabel")] public UILabel MaxNeedCountLabel;
+    [AutoBind("ChongXueRoot/NeedEvolutionLevelLabel")] public UILabel NeedEvolutionLevelLabel;
+    [AutoBind("ChongXueRoot/PropratyAddLabel")] public UILabel PropratyAddLabel;
     [AutoBind] public UILabel MaxPropratyAddLabel;
     [AutoBind] public UILabel LastXueWeiLabel;
     [AutoBind] public UILabel CurrentXueWeiLabel;
     [AutoBind] public UILabel NextXueWeiLabel1;
     [AutoBind] public UILabel NextXueWeiLabel2;
     [AutoBind] public UIButton XueWeiChangeNameButton;
-    [AutoBind] public CommonDropItemUIController NeedItemTemplate;
+    [AutoBind("ChongXueRoot/NeedItemTemplate")] public CommonDropItemUIController NeedItemTemplate;
     [AutoBind] public GameObject AllClearRoot;
     [AutoBind] public GameObject ChongXueRoot;
     [AutoBind] public GameObject SuccessfulRoot;

@@ -165,7 +165,7 @@ public class CardInfoUIBaseSubController : UIControllerBase
     }
 
     public void ShowCardSprit() { CardSprite.gameObject.SetActive(!CardSprite.gameObject.activeSelf); }
-    public void HideEnhanceEffect() { EnhanceEffect.SetActive(false); }
+    public void HideEnhanceEffect() { EnhanceEffect.SetActive(false); JingMaiPropertyAddLabel.gameObject.SetActive(false); }
 
     /// <summary>
     /// A locked card shows the unlock button, an unlocked one the lock button.

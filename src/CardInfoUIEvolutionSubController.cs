@@ -16,10 +16,10 @@ public class CardInfoUIEvolutionSubController : UIControllerBase
     [AutoBind] public UILabel RequireFlyLevelLabel;
     [AutoBind] public CardInfoUINeedItemSubController NeedItemTemplate;
     [AutoBind] public GameObject UnlockSkillRoot;
-    [AutoBind] public UISprite UnlockSkillIcon;
-    [AutoBind] public UILabel UnlockSkillNameLabel;
-    [AutoBind] public UILabel UnlockSkillDescLabel;
-    [AutoBind] public UILabel UnlockSkillLevelLabel;
+    [AutoBind("UnlockSkillRoot/UnlockSkillIcon")] public UISprite UnlockSkillIcon;
+    [AutoBind("UnlockSkillRoot/UnlockSkillNameLabel")] public UILabel UnlockSkillNameLabel;
+    [AutoBind("UnlockSkillRoot/UnlockSkillDescLabel")] public UILabel UnlockSkillDescLabel;
+    [AutoBind("UnlockSkillRoot/UnlockSkillLevelLabel")] public UILabel UnlockSkillLevelLabel;
     [AutoBind] public GameObject TopEvolutionRoot;
 
     private List<CardInfoUINeedItemSubController> _needItems = new List<CardInfoUINeedItemSubController>();

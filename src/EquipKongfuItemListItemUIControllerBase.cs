@@ -31,9 +31,9 @@ public class EquipKongfuItemListItemUIControllerBase : AnyItemListItemUIControll
 	[AutoBindAttribute]
 	public GameObject EquipTitle;
 	
-	[AutoBindAttribute]
+	[AutoBindAttribute("EquipTitle/EquipTitleLabel")]
 	public UILabel EquipTitleLabel;
-	[AutoBindAttribute]
+	[AutoBindAttribute("KongfuTitle/KongfuTitleLabel")]
 	public UILabel KongfuTitleLabel;
 	[AutoBindAttribute]
 	public UILabel NameLabel;

@@ -15,11 +15,11 @@ public class EquipKongfuListItemUIController : EquipKongfuItemListItemUIControll
 	
 	[AutoBindAttribute]
 	public GameObject EquipedWithMark;
-	[AutoBindAttribute]
+	[AutoBindAttribute("EquipedWithMark/EquipedWithCardNameLabel")]
 	public UILabel EquipedWithCardNameLabel;
 	[AutoBindAttribute]
 	public GameObject IconMark;
-	[AutoBindAttribute]
+	[AutoBindAttribute("IconMark/SelectedLabel")]
 	public GameObject SelectedLabel;
 	[AutoBindAttribute]
 	public GameObject EquipKongfuInfo;
@@ -39,7 +39,7 @@ public class EquipKongfuListItemUIController : EquipKongfuItemListItemUIControll
 	public UILabel LVValueLabel;	
 	[AutoBindAttribute]
 	public GameObject Reform;
-	[AutoBindAttribute]
+	[AutoBindAttribute("Reform/ReformValueUILabel")]
 	public UILabel ReformValueUILabel;	
 	[AutoBindAttribute]
 	public UILabel SubStarValueLabel;

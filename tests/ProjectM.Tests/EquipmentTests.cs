@@ -63,7 +63,7 @@ namespace ProjectM.Tests
             TestGame.ClickAndWait(BagScreen.RowOf("Willow Sword") + "/EquipButton", "CardChooser/CardButton1 button=on \"Su Yan\"");
             TestGame.ClickAndWait("CardChooser/CardButton1", "TipsBoxUI/Text \"Su Yan now wears Willow Sword\"");
 
-            Assert.True(BagScreen.Shows(BagScreen.RowOf("Willow Sword") + "/EquipedWithCardNameLabel \"Su Yan\""));
+            Assert.True(BagScreen.Shows(BagScreen.RowOf("Willow Sword") + "/EquipedWithMark/EquipedWithCardNameLabel \"Su Yan\""));
             Assert.Equal(2001ul, BagScreen.Player.battleTeamCardList[1].equipList[0].InstanceId);
             Assert.DoesNotContain(BagScreen.Player.battleTeamCardList[0].equipList, e => e != null);
         }

@@ -45,7 +45,7 @@ namespace ProjectM.Tests
         {
             TestGame.ClickAndWait(BagScreen.RowOf("Tiger Palm") + "/KongfuEnhanceButton", "KongfuListUI/ReformButton");
             TestGame.ClickAndWait("KongfuListUI/ReformButton", "TipsBoxUI/Text \"Tiger Palm: reform +1\"");
-            Assert.True(BagScreen.Shows(BagScreen.RowOf("Tiger Palm") + "/ReformValueUILabel \"1\""));
+            Assert.True(BagScreen.Shows(BagScreen.RowOf("Tiger Palm") + "/Reform/ReformValueUILabel \"1\""));
             Assert.Equal(25000 - 800, BagScreen.Player.gameMoney);
 
             TestGame.ClickAndWait("KongfuListUI/ReformButton", "TipsBoxUI/Text \"Not enough silver or items to reform\"");
@@ -71,7 +71,7 @@ namespace ProjectM.Tests
             TestGame.ClickAndWait(BagScreen.RowOf("Tiger Palm") + "/EquipButton", "CardChooser/CardButton1 button=on \"Su Yan\"");
             TestGame.ClickAndWait("CardChooser/CardButton1", "TipsBoxUI/Text \"Su Yan now wears Tiger Palm\"");
 
-            Assert.True(BagScreen.Shows(BagScreen.RowOf("Tiger Palm") + "/EquipedWithCardNameLabel \"Su Yan\""));
+            Assert.True(BagScreen.Shows(BagScreen.RowOf("Tiger Palm") + "/EquipedWithMark/EquipedWithCardNameLabel \"Su Yan\""));
             Assert.Equal(3002ul, BagScreen.Player.battleTeamCardList[1].kongfuList[1].InstanceId);
         }
     }

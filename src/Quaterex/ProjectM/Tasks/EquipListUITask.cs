@@ -143,6 +143,8 @@ namespace Quaterex.ProjectM.Tasks
             row.SetBackBoard(fragment.Star);
             row.SetName(fragment.ConfEquipInfo.Name);
             row.SetSubStar(fragment.SubStar);
+            row.SetATK(fragment.ConfEquipInfo.InitPropertiesAttack);
+            row.SetHP(fragment.ConfEquipInfo.InitPropertiesHP);
             row.SetLevel((int)fragment.CurrCount, fragment.CombineCount);
             ClearOwnerName(row, null);
             row.SetMark(string.Empty);
