@@ -121,7 +121,7 @@ namespace Quaterex.ProjectM.Tasks
                 for (int i = 0; i < _fragments.Count; i++)
                 {
                     ClientKongfuFragmentInfo fragment = _fragments[i];
-                    fragmentRows[i].SetTitle(new[] { string.Empty, "NeiGong", "WaiGong", "QingGong", "QiTaGong" }[(int)fragment.ConfKongfuInfo.SubType]);
+                    fragmentRows[i].SetTitle(fragment.ConfKongfuInfo.SubType.ToString());
                     fragmentRows[i].SetIconSprite(_spriteDict[fragment.ConfKongfuInfo.IconRes]);
                     fragmentRows[i].SetBackBoard(fragment.ConfKongfuInfo.Star);
                     fragmentRows[i].SetProperty1(string.Empty, string.Empty);
