@@ -86,23 +86,20 @@ namespace ProjectM.Tests
             Assert.DoesNotContain(_server.Received, m => m is GuildInstanceOpenReq);
         }
 
-        /// <summary>The guild's instance 1 is passed and offers its three pass rewards.</summary>
-        private static void WithInstanceOnePassed(JObject p)
-        {
-            LeadsWithChapterOneCleared(p);
-            p["Kept"]["GuildInstanceInfoAck"]["Chapters"][0] = JObject.FromObject(new
-            {
-                InstanceId = 1,
-                Status = 2,
-                ProgressPercent = 10000,
-                PassRewardList = new[] { new { Type = 4, Id = 2001, Num = 1 }, new { Type = 6, Id = 3002, Num = 1 }, new { Type = 3, Id = 4001, Num = 5 } },
-            });
-        }
-
         [Fact]
         public void APassedInstancesRewardIsChosenOnce()
         {
-            _server = new GameServer(TestGame.PlayerFile(WithInstanceOnePassed));
+            _server = new GameServer(TestGame.PlayerFile(p =>
+            {
+                LeadsWithChapterOneCleared(p);
+                p["Kept"]["GuildInstanceInfoAck"]["Chapters"][0] = JObject.FromObject(new
+                {
+                    InstanceId = 1,
+                    Status = 2,
+                    ProgressPercent = 10000,
+                    PassRewardList = new[] { new { Type = 4, Id = 2001, Num = 1 }, new { Type = 6, Id = 3002, Num = 1 }, new { Type = 3, Id = 4001, Num = 5 } },
+                });
+            }));
             TestGame.StartAndLogin(_server);
             OpenGuildInstances();
             Engine.Click("ItemTemplate0/PrizeItemButton");
@@ -113,17 +110,7 @@ namespace ProjectM.Tests
             Assert.True(Shows("Stamina Bun x5"));
             Assert.DoesNotContain("ItemTemplate0/PrizeItemButton", Engine.Show());
             Assert.True(TestGame.FramesUntil(() => Quaterex.ProjectM.Core.GameClient.instance.playerContext.GetItemCountById(4001) == 8));
-        }
-
-        [Fact]
-        public void TheRewardWindowClosesOnceTheRewardIsChosen()
-        {
-            _server = new GameServer(TestGame.PlayerFile(WithInstanceOnePassed));
-            TestGame.StartAndLogin(_server);
-            OpenGuildInstances();
-            TestGame.ClickAndWait("ItemTemplate0/PrizeItemButton", "GuildSelectRewardUIRoot/Item03");
-            Engine.Click("Item03/ItemConfirmButton");
-            TestGame.ClickAndWait("GuildSelectRewardUIRoot/ConfirmButton", "GetItemUI/ConfirmButton");
+            // The success path's redraw closes the reward window.
             TestGame.ClickAndWait("GetItemUI/ConfirmButton", "GuilPveBattleUIRoot/ItemTemplate0");
             Assert.DoesNotContain("GuildSelectRewardUIRoot", Engine.Show());
         }
