@@ -16,11 +16,11 @@ public class CardInfoJingMaiUIController : UIControllerBase
     [AutoBind("ChongXueRoot/MaxNeedCountLabel")] public UILabel MaxNeedCountLabel;
     [AutoBind("ChongXueRoot/NeedEvolutionLevelLabel")] public UILabel NeedEvolutionLevelLabel;
     [AutoBind("ChongXueRoot/PropratyAddLabel")] public UILabel PropratyAddLabel;
-    [AutoBind] public UILabel MaxPropratyAddLabel;
-    [AutoBind] public UILabel LastXueWeiLabel;
-    [AutoBind] public UILabel CurrentXueWeiLabel;
-    [AutoBind] public UILabel NextXueWeiLabel1;
-    [AutoBind] public UILabel NextXueWeiLabel2;
+    [AutoBind("ChongXueRoot/MaxPropratyAddLabel")] public UILabel MaxPropratyAddLabel;
+    [AutoBind("ChongXueRoot/LastXueWeiLabel")] public UILabel LastXueWeiLabel;
+    [AutoBind("ChongXueRoot/CurrentXueWeiLabel")] public UILabel CurrentXueWeiLabel;
+    [AutoBind("ChongXueRoot/NextXueWeiLabel1")] public UILabel NextXueWeiLabel1;
+    [AutoBind("ChongXueRoot/NextXueWeiLabel2")] public UILabel NextXueWeiLabel2;
     [AutoBind] public UIButton XueWeiChangeNameButton;
     [AutoBind("ChongXueRoot/NeedItemTemplate")] public CommonDropItemUIController NeedItemTemplate;
     [AutoBind] public GameObject AllClearRoot;

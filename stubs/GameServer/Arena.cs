@@ -178,11 +178,11 @@ namespace GameServerStub
                 Arena.ChallengeNumSupply++;
                 Arena.ChallengeNumLeft = Const(ConfigableConstId.ArenaChallengeMax);
             }
-            yield return new ArenaChallengeNumRefreshAck { Result = result, ChallengeNumSupply = Arena.ChallengeNumSupply };
             if (result == 0)
             {
                 yield return Money();
             }
+            yield return new ArenaChallengeNumRefreshAck { Result = result, ChallengeNumSupply = Arena.ChallengeNumSupply };
         }
 
         private IEnumerable<object> Answer(PVPRecordListReq req)

@@ -101,11 +101,11 @@ namespace GameServerStub
                 DaoChang.ReleaseChallengeCount = Math.Min(Const(ConfigableConstId.DaoChangDefaultChallengeNum),
                     DaoChang.ReleaseChallengeCount + Const(ConfigableConstId.DAOCHANG_BUY_CHALLENGE_COUNT_REWARD));
             }
-            yield return new DaoChangChallengeCountPurchaseAck { Result = result, ChallengeCountPurchaseCount = DaoChang.ChallengeCountPurchaseCount };
             if (result == 0)
             {
                 yield return Money();
             }
+            yield return new DaoChangChallengeCountPurchaseAck { Result = result, ChallengeCountPurchaseCount = DaoChang.ChallengeCountPurchaseCount };
         }
     }
 }

@@ -235,10 +235,10 @@ namespace GameServerStub
             DrawYungongJuqiContents();
             var ack = new YungongJuqiContentRefreshAck { ContentRefreshNum = y.ContentRefreshNum };
             ack.ContentList.AddRange(y.ContentList);
-            return new object[] { ack, Money() };
+            return new object[] { Money(), ack };
         }
 
-        /// <summary>One more action for the gold the VIP level asks, while its purchases last; -1 otherwise.</summary>
+        /// <summary>The actions that the config gives a purchase, for the gold the VIP level asks, while its purchases last; -1 otherwise.</summary>
         private IEnumerable<object> Answer(YungongJuqiActiveCountPurchaseReq req)
         {
             YungongJuqiInfoAck y = YungongJuqi;
@@ -248,8 +248,8 @@ namespace GameServerStub
                 return new object[] { new YungongJuqiActiveCountPurchaseAck { Result = -1 } };
             }
             y.ActiveCountPurchaseNum++;
-            y.ActiveCountLeft++;
-            return new object[] { new YungongJuqiActiveCountPurchaseAck { ActiveCountLeft = y.ActiveCountLeft, ActiveCountPurchaseNum = y.ActiveCountPurchaseNum }, Money() };
+            y.ActiveCountLeft += Const(ConfigableConstId.YungongJuqiActiveCountItemId);
+            return new object[] { Money(), new YungongJuqiActiveCountPurchaseAck { ActiveCountLeft = y.ActiveCountLeft, ActiveCountPurchaseNum = y.ActiveCountPurchaseNum } };
         }
     
         private SFExpressTaskListAck ExpressTasks

@@ -139,8 +139,8 @@ namespace GameServerStub
             var brief = new ProGuildBriefInfo { GuildId = "g" + next, GuildName = name, Level = 1 };
             Guilds.BriefList.Add(brief);
             EnterGuild(brief, GuildTitle.CEO);
-            yield return new GuildCreateAck { DetailInfo = Guilds.DetailInfo };
             yield return Money();
+            yield return new GuildCreateAck { DetailInfo = Guilds.DetailInfo };
         }
 
         /// <summary>-1 a masked word, -2 too long, -3 not the CEO or a VP.</summary>
@@ -300,11 +300,11 @@ namespace GameServerStub
                 pray.GoldMoneyBuyPrayCount++;
                 pray.PrayCountLeft++;
             }
-            yield return new GuildPrayCountPurchaseAck { Result = result, GoldMoneyBuyPrayCount = pray.GoldMoneyBuyPrayCount, PrayCountLeft = pray.PrayCountLeft };
             if (result == 0)
             {
                 yield return Money();
             }
+            yield return new GuildPrayCountPurchaseAck { Result = result, GoldMoneyBuyPrayCount = pray.GoldMoneyBuyPrayCount, PrayCountLeft = pray.PrayCountLeft };
         }
 
         /// <summary>Today's prayer points, highest first; the guild's list holds only the player's guild.</summary>

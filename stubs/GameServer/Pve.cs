@@ -190,7 +190,7 @@ namespace GameServerStub
             }
             level.RefreshCountToday++;
             level.CompletedCountToday = 0;
-            return new object[] { new InstanceChallengeRefreshAck { ChallengeNumSupply = level.RefreshCountToday }, Money() };
+            return new object[] { Money(), new InstanceChallengeRefreshAck { ChallengeNumSupply = level.RefreshCountToday } };
         }
     }
 }

@@ -72,6 +72,27 @@ namespace ProjectM.Tests
         }
 
         [Fact]
+        public void AStartThatSkipsTheUpdateRunsOnTheDataAnEarlierCheckKept()
+        {
+            TestGame.StartAndLogin(_server);
+            string kept = Application.persistentDataPath;
+            var client = TestGame.Boot();
+            Application.persistentDataPath = kept;
+            PlayerPrefs.DeleteKey("AccountName");
+            // The kept data is a later set than the one shipped with the program.
+            string list = Path.Combine(kept, "Download", "MD5List.txt");
+            File.WriteAllText(list, File.ReadAllText(list).Replace("version 1.0.0 1", "version 1.0.0 2"));
+            client.preferences.SkipUpdatePatchFiles = true;
+            client.preferences.UsePrefIPPort = true;
+            client.preferences.ServerPort = _server.Port;
+
+            Shows("VersionLabel \"2\"");
+            TestGame.Login();
+            Shows("MainSceneUI/NameLabel \"Tester\"");
+            Assert.Equal(Path.Combine(kept, "Download"), QuaterexDownloadManager.Instance.DataRoot);
+        }
+
+        [Fact]
         public void RenameShowsTheNewNameAndUsesTheScroll()
         {
             TestGame.StartAndLogin(_server);

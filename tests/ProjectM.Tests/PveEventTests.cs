@@ -86,10 +86,11 @@ namespace ProjectM.Tests
 
             Assert.True(Engine.Click("YungongJuqiAction1"));
             Assert.True(Shows("PurchaseCostLabel \"10\""), Engine.Show());
+            Assert.Contains("PurchaseCountLabel \"1\"", Engine.Show());
             int gold = GameClient.instance.playerContext.goldMoney;
             Assert.True(Engine.Click("PurchaseActionCountConfirmButton"));
             Assert.True(Shows("YungongJuqiActionCountLabel \"1/5\""), Engine.Show());
-            Assert.True(TestGame.FramesUntil(() => GameClient.instance.playerContext.goldMoney == gold - 10));
+            Assert.Contains("MoneyValueLabel \"" + (gold - 10) + "\"", Engine.Show());
             Assert.Single(_server.Received.FindAll(m => m is YungongJuqiSelectContentReq));
         }
     

@@ -132,6 +132,13 @@ namespace ProjectM.Tests
             client.preferences.ServerPort = server.Port;
 
             Assert.True(FramesUntil(() => Engine.Click("UpdateMsgConfirmButton")));
+            Login(password);
+            return client;
+        }
+
+        /// <summary>From the login screen with no account kept, logs in as account "hero1" and stands on the main scene.</summary>
+        public static void Login(string password = "secret")
+        {
             Assert.True(FramesUntil(() => Engine.Show().Contains("EnterGameButton")), Engine.Show());
             Engine.Click("UserTermsAgreeButton");
             Assert.True(Engine.Click("EnterGameButton"));
@@ -141,7 +148,6 @@ namespace ProjectM.Tests
             Assert.True(Engine.Click("LoginInputLoginButton"));
             FramesUntil(() => Engine.Show().Contains("MainSceneUI/NameLabel") || Engine.Show().Contains("ReconnectMsg"));
             FramesUntil(() => Engine.Click("AnnouncementUI/ConfirmButton"), 30);
-            return client;
         }
     }
 }

@@ -42,6 +42,7 @@ namespace Quaterex.ProjectM.Core
         void Start()
         {
             SDKManager.instance.Init();
+            QuaterexDownloadManager.Instance.LoadKeptFileList();
             UITaskManager.Instance.StartUITask<LoginTask>(typeof(LoginTask).Name);
         }
 
@@ -63,13 +64,13 @@ namespace Quaterex.ProjectM.Core
         }
 
         /// <summary>
-        /// Loads the configuration tables that the update step downloaded and checked, makes the player's context if there is none, and gets it ready; onEnd gets whether it worked.
+        /// Loads the configuration tables that the update step downloaded and checked (or, with it skipped, the ones the game has), makes the player's context if there is none, and gets it ready; onEnd gets whether it worked.
         /// </summary>
         public IEnumerator InitlizeForGameStart(Action<bool> onEnd)
         {
             try
             {
-                configLoader = new ClientConfigDataLoader(Path.Combine(QuaterexDownloadManager.Instance.LocalRoot, "ConfigData"));
+                configLoader = new ClientConfigDataLoader(Path.Combine(QuaterexDownloadManager.Instance.DataRoot, "ConfigData"));
                 LogicDataHelper.ConfigDataLoader = configLoader;
                 BattleBase.ProcessDataLoader = new ClientProcessDataLoader(File.ReadAllText(Path.Combine(DataPath, "ProcessData.json")));
                 // The player's context reads the config as it is made.

@@ -10,7 +10,7 @@ namespace Quaterex.ProjectM.Core
     /// Checks the data files against the download root and fetches what changed, and fetches the server list.
     /// At the root: MD5ForMD5List.txt (the MD5 of MD5List.txt); MD5List.txt (a line "version &lt;clientVersion&gt; &lt;seq&gt;",
     /// then a line "&lt;path&gt; &lt;md5&gt; &lt;size&gt;" per data file); ServerList.json. Fetched files go under the
-    /// persistent data path.
+    /// persistent data path, with the list they were checked against.
     /// </summary>
     public class QuaterexDownloadManager
     {
@@ -61,6 +61,7 @@ namespace Quaterex.ProjectM.Core
         private WWW _www;
         private int _wwwTicks;
         private string _md5OfMD5List;
+        private string _md5List;
         private string _clientVersion;
         private int _clientVersionSeq;
         private readonly Dictionary<string, DataFileInfo> _fileList = new Dictionary<string, DataFileInfo>();
@@ -70,6 +71,19 @@ namespace Quaterex.ProjectM.Core
 
         /// <summary>Where the fetched and checked data files are kept.</summary>
         public string LocalRoot { get { return Path.Combine(Application.persistentDataPath, "Download"); } }
+
+        /// <summary>Where the data files the game runs on stand: the copy kept by a check, else the data set shipped with the program.</summary>
+        public string DataRoot { get; private set; }
+
+        /// <summary>
+        /// Reads the list of the data kept by an earlier check, else that of the data set shipped with the program, so
+        /// that a start shows its version and one that skips the update runs on it.
+        /// </summary>
+        public void LoadKeptFileList()
+        {
+            DataRoot = File.Exists(Path.Combine(LocalRoot, "MD5List.txt")) ? LocalRoot : GameClient.DataPath;
+            ReadMD5List(File.ReadAllText(Path.Combine(DataRoot, "MD5List.txt")));
+        }
 
         public void Initlize(string rootUrl)
         {
@@ -135,8 +149,13 @@ namespace Quaterex.ProjectM.Core
                         ErrCode = ErrCodeId.MD5Mismatch;
                         return;
                     }
-                    ReadMD5List(www.text);
-                    State = ByteWaitForDownload > 0 ? StateId.WaitForStartDownLoadDataFiles : StateId.DataUpdateComplete;
+                    _md5List = www.text;
+                    ReadMD5List(_md5List);
+                    QueueChangedFiles();
+                    if (ByteWaitForDownload > 0)
+                        State = StateId.WaitForStartDownLoadDataFiles;
+                    else
+                        Complete();
                     break;
                 case StateId.DownLoadDataFiles:
                     if (string.Compare(MD5.getMd5String(www.bytes), _downloading.MD5, true) != 0)
@@ -161,9 +180,6 @@ namespace Quaterex.ProjectM.Core
         private void ReadMD5List(string text)
         {
             _fileList.Clear();
-            _toDownload.Clear();
-            ByteWaitForDownload = 0;
-            ByteDownloaded = 0;
             foreach (var line in text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 var parts = line.Trim().Split(' ');
@@ -175,6 +191,16 @@ namespace Quaterex.ProjectM.Core
                 }
                 var info = new DataFileInfo { Path = parts[0], MD5 = parts[1], Size = long.Parse(parts[2]) };
                 _fileList[info.Path] = info;
+            }
+        }
+
+        private void QueueChangedFiles()
+        {
+            _toDownload.Clear();
+            ByteWaitForDownload = 0;
+            ByteDownloaded = 0;
+            foreach (DataFileInfo info in _fileList.Values)
+            {
                 string localPath = Path.Combine(LocalRoot, info.Path);
                 if (!File.Exists(localPath) || string.Compare(MD5.getMd5String(File.ReadAllBytes(localPath)), info.MD5, true) != 0)
                 {
@@ -188,12 +214,21 @@ namespace Quaterex.ProjectM.Core
         {
             if (_toDownload.Count == 0)
             {
-                State = StateId.DataUpdateComplete;
+                Complete();
                 return;
             }
             _downloading = _toDownload.Dequeue();
             _www = new WWW(_rootUrl + _downloading.Path);
             _wwwTicks = 0;
+        }
+
+        /// <summary>Keeps the list that the data now under the local root was checked against, and runs on that data.</summary>
+        private void Complete()
+        {
+            Directory.CreateDirectory(LocalRoot);
+            File.WriteAllText(Path.Combine(LocalRoot, "MD5List.txt"), _md5List);
+            DataRoot = LocalRoot;
+            State = StateId.DataUpdateComplete;
         }
 
         /// <summary>Bytes per second since the data files started downloading.</summary>
