@@ -40,27 +40,27 @@ public class BookUIController : UIControllerBase{
     [AutoBind]
     public UIButton TabKongfuSelected;
 
-    [AutoBind]
+    [AutoBind("ButtonSelectCard/ButtonSelectCard1")]
     public UIButton ButtonSelectCard1;
-    [AutoBind]
+    [AutoBind("ButtonSelectCard/ButtonSelectCard2")]
     public UIButton ButtonSelectCard2;
-    [AutoBind]
+    [AutoBind("ButtonSelectCard/ButtonSelectCard3")]
     public UIButton ButtonSelectCard3;
-    [AutoBind]
+    [AutoBind("ButtonSelectCard/ButtonSelectCard4")]
     public UIButton ButtonSelectCard4;
 
-    [AutoBind]
+    [AutoBind("ButtonSelectEquip/ButtonSelectEquip1")]
     public UIButton ButtonSelectEquip1;
-    [AutoBind]
+    [AutoBind("ButtonSelectEquip/ButtonSelectEquip2")]
     public UIButton ButtonSelectEquip2;
-    [AutoBind]
+    [AutoBind("ButtonSelectEquip/ButtonSelectEquip3")]
     public UIButton ButtonSelectEquip3;
 
-    [AutoBind]
+    [AutoBind("ButtonSelectKongfu/ButtonSelectKongfu1")]
     public UIButton ButtonSelectKongfu1;
-    [AutoBind]
+    [AutoBind("ButtonSelectKongfu/ButtonSelectKongfu2")]
     public UIButton ButtonSelectKongfu2;
-    [AutoBind]
+    [AutoBind("ButtonSelectKongfu/ButtonSelectKongfu3")]
     public UIButton ButtonSelectKongfu3;
 
     [AutoBind]

@@ -79,6 +79,7 @@ namespace ProjectM.Tests
             TestGame.ClickAndWait("TabEquipUnselected", "ContainerEquipArmor/BookItem(Clone)/NameLabel \"Quilted Vest\"");
             Assert.DoesNotContain("ContainerEquipArmor/BookItem(Clone)/LockSprite", Engine.Show());
             Assert.Contains("BookUIPrefab/NumLabel \"3/3\"", Engine.Show());
+            Assert.DoesNotContain("ButtonSelectCard1", Engine.Show());
 
             TestGame.ClickAndWait("TabCardUnselected", "TabCardSelected");
             TestGame.ClickAndWait("ButtonSelectCard2", "ContainerCardDefender/BookItem(Clone)");
