@@ -108,6 +108,26 @@ namespace ProjectM.Tests
         }
 
         [Fact]
+        public void TheLastPointShowsTheAllClearWithoutTheEarlierPointsGain()
+        {
+            var server = new GameServer(TestGame.PlayerFile(p => p["Kept"]["PlayerCurrencyInfoNtf"]["Currency"][0]["Value"] = 60));
+            try
+            {
+                TestGame.StartAndLogin(server);
+                CardScreens.OpenCard(1001, "Lin Feng");
+                TestGame.ClickAndWait("JingMaiTabButton", "ItemSprite sprite=ZhenQiIcon");
+                Assert.True(TestGame.ClickUntil("JingMaiChongXueButton", "CurrentXueWeiLabel \"Cloud Gate\""));
+                TestGame.ClickAndWait("JingMaiChongXueButton", "JingMaiPropertyAddLabel \"HP +50\"");
+                TestGame.ClickAndWait("JingMaiChongXueButton", "JingMaiGroup/AllClearWin");
+                Assert.DoesNotContain("JingMaiPropertyAddLabel", Engine.Show());
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void LockAndUnlockShowTheOtherButton()
         {
             CardScreens.OpenCard(1003, "Mei Lan");

@@ -2726,6 +2726,8 @@ namespace Quaterex.ProjectM.Tasks
                     // completes. The three pass statuses each pick a different result display.
                     ConfCardJinMaiChongXueInfo tCardJinMaiChongXueInfo = LogicDataHelper.ConfigDataLoader
                         .GetCardJinMaiChongXueInfo((int)_cardInfo.XueweiId);
+                    // The previous point's gain effect goes; only a plain point shows its own again.
+                    _baseController.HideEnhanceEffect();
                     if (subTask.Msg.PassStatus == (uint)eCardJinMaiClearActionType.passJinMai)
                     {
                         _jingMaiController.ShowJingMaiSuccessTipWin(tCardJinMaiChongXueInfo.CatalogName,
