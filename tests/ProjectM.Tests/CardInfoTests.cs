@@ -120,6 +120,7 @@ namespace ProjectM.Tests
                 TestGame.ClickAndWait("JingMaiChongXueButton", "JingMaiPropertyAddLabel \"HP +50\"");
                 TestGame.ClickAndWait("JingMaiChongXueButton", "JingMaiGroup/AllClearWin");
                 Assert.DoesNotContain("JingMaiPropertyAddLabel", Engine.Show());
+                Assert.DoesNotContain("XueWeiLabel", Engine.Show());
             }
             finally
             {
