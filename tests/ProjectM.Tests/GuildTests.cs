@@ -103,6 +103,10 @@ namespace ProjectM.Tests
             TestGame.StartAndLogin(_server);
             Engine.Click("GuildButton");
             Assert.True(TestGame.FramesUntil(() => Engine.Click("AnnouncementButton")));
+            Engine.Type("AnnouncementInput", new string('a', 61));
+            Engine.Click("GuildAnnouncementChangerUIRoot/ConfirmButton");
+            Assert.True(Shows("\"The notice is too long\""));
+            Engine.Click("AnnouncementButton");
             Engine.Type("AnnouncementInput", "Meet at dawn");
             Engine.Click("GuildAnnouncementChangerUIRoot/ConfirmButton");
             Assert.True(Shows("NoticeLabel \"Meet at dawn\""));

@@ -819,7 +819,7 @@ namespace Quaterex.ProjectM.Tasks
                 }
                 else if (netTask1.Result == -2)//长度过长
                 {
-                    Debug.LogError("GuildAnnouncementChangerUIRoot_EventOnConfirmButton: Message is too long");
+                    TipsBoxTask.Show(LogicDataHelper.ConfigDataLoader.GetStringTableInfo("GuildNoticeTooLong", "GuildNoticeTooLong").Value);
                 }
                 else if (netTask1.Result == -3)//没有权限
                 {
