@@ -371,7 +371,6 @@ namespace GameServerStub
         }
     
         private const int RobWinGameMoney = 500;
-        private const int RobLoseGameMoney = 100;
 
         /// <summary>The piece being robbed and the robbers last offered for it.</summary>
         private int _robKongfuId;
@@ -421,7 +420,8 @@ namespace GameServerStub
 
         /// <summary>
         /// Fights an offered robber: the server plays the fight out from its seed (the client plays
-        /// the same); a win gives the piece and more silver. -1 for a robber not offered.
+        /// the same); a win gives the piece and silver, a loss nothing (its result shows no gain).
+        /// -1 for a robber not offered.
         /// </summary>
         private IEnumerable<object> Answer(KognfuRobPVPFightReq req)
         {
@@ -434,7 +434,7 @@ namespace GameServerStub
             fight.Team0.AddRange(_state.Get<CardBattleTeamInfoAck>().Cards);
             fight.Team1.AddRange(_robbers[(int)req.Index].Team);
             bool won = Team0Wins(fight);
-            var drop = new ProPVPFightDropInfo { GameMoney = won ? RobWinGameMoney : RobLoseGameMoney };
+            var drop = new ProPVPFightDropInfo { GameMoney = won ? RobWinGameMoney : 0 };
             Info.GameMoney += drop.GameMoney;
             KongfuFragmentListAck pieces = _state.Get<KongfuFragmentListAck>();
             ProKongfuFragmentInfo kongfu = pieces.Fragment.Find(f => f.KongfuId == _robKongfuId);
