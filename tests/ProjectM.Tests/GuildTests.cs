@@ -185,6 +185,8 @@ namespace ProjectM.Tests
             Assert.True(Shows("No guild shop refreshes left today"));
             Assert.Equal(2, _server.Received.OfType<GuildShopRefreshReq>().Count());
             Assert.Equal(70, Quaterex.ProjectM.Core.GameClient.instance.playerContext.guildContribute);
+            Engine.Click("ShopListUI/ReturnButton");
+            Assert.True(Shows("GuildDetailInfoUIPrefab/ContributeLabel \"70\""));
         }
     }
 }

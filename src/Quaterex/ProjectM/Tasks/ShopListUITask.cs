@@ -11,7 +11,8 @@ namespace Quaterex.ProjectM.Tasks
     /// <summary>
     /// Asks the server for a shop's list ("GuildShop", "MysteryBussinessman", else the card soul
     /// shop) and shows its goods as they arrive; a good's exchange button buys one. Return goes to the
-    /// caller's return action (the mystery merchant's to his activity tab), or to the main scene.
+    /// caller's return action (the mystery merchant's to his activity tab, the guild shop's to the
+    /// guild), or to the main scene.
     /// </summary>
     public class ShopListUITask : UITaskBase
     {
@@ -27,8 +28,11 @@ namespace Quaterex.ProjectM.Tasks
         public void SetupForStart(string mode, System.Action returnAction = null)
         {
             _mode = mode;
-            // The mystery merchant's shop opens from his activity tab and closes back to it.
-            _returnAction = returnAction ?? (mode != "MysteryBussinessman" ? null : (System.Action)(() => UITaskManager.Instance.StartUITask<GameActivityUITask>(
+            // The mystery merchant's shop opens from his activity tab and closes back to it, the guild
+            // shop to the guild.
+            _returnAction = returnAction ?? (mode == "GuildShop" ? () => UITaskManager.Instance.StartUITask<GuildDetailInfoUITak>(
+                typeof(GuildDetailInfoUITak).Name, task => task.SetupForStart("DetailInfo"))
+                : mode != "MysteryBussinessman" ? null : (System.Action)(() => UITaskManager.Instance.StartUITask<GameActivityUITask>(
                 typeof(GameActivityUITask).Name, task => task.SetupForStartByCustomTabType(GameActivityUIController.ActivityType.MysteryBussinessman))));
         }
 
