@@ -72,6 +72,9 @@ namespace ProjectM.Tests
             Engine.Type("GuildCreatUIRoot/NameInput", "Red*Cloud");
             Engine.Click("GuildCreatUIRoot/CreateButton");
             Assert.True(Shows("That guild name is not allowed"));
+            Engine.Type("GuildCreatUIRoot/NameInput", "RedCloudOfTheWest");
+            Engine.Click("GuildCreatUIRoot/CreateButton");
+            Assert.True(Shows("That name is too long"));
             Engine.Type("GuildCreatUIRoot/NameInput", "IronLotus");
             Engine.Click("GuildCreatUIRoot/CreateButton");
             Assert.True(Shows("That guild name is taken"));

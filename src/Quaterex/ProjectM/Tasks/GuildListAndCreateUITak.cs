@@ -356,9 +356,9 @@ namespace Quaterex.ProjectM.Tasks
                         }
                         else if (guildCreateReqNetTask.Result == -2)
                         {
-                            // Codes -2, -4, -5 and -6 are only logged, with no tip, since the
-                            // local checks above should already prevent them.
-                            Debug.LogError("OnCreateGuildButtonClick    Name is too Long");
+                            // No local check limits the name's length; codes -4, -5 and -6 below
+                            // are only logged, with no tip, since the local checks above prevent them.
+                            TipsBoxTask.Show(LogicDataHelper.ConfigDataLoader.GetStringTableInfo("TooLong", "TooLong").Value);
                         }
                         else if (guildCreateReqNetTask.Result == -3)
                         {
