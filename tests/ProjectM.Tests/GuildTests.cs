@@ -72,6 +72,9 @@ namespace ProjectM.Tests
             Engine.Type("GuildCreatUIRoot/NameInput", "Red*Cloud");
             Engine.Click("GuildCreatUIRoot/CreateButton");
             Assert.True(Shows("That guild name is not allowed"));
+            Engine.Type("GuildCreatUIRoot/NameInput", "RedCloudOfTheWest");
+            Engine.Click("GuildCreatUIRoot/CreateButton");
+            Assert.True(Shows("That name is too long"));
             Engine.Type("GuildCreatUIRoot/NameInput", "IronLotus");
             Engine.Click("GuildCreatUIRoot/CreateButton");
             Assert.True(Shows("That guild name is taken"));
@@ -103,6 +106,10 @@ namespace ProjectM.Tests
             TestGame.StartAndLogin(_server);
             Engine.Click("GuildButton");
             Assert.True(TestGame.FramesUntil(() => Engine.Click("AnnouncementButton")));
+            Engine.Type("AnnouncementInput", new string('a', 61));
+            Engine.Click("GuildAnnouncementChangerUIRoot/ConfirmButton");
+            Assert.True(Shows("\"The notice is too long\""));
+            Engine.Click("AnnouncementButton");
             Engine.Type("AnnouncementInput", "Meet at dawn");
             Engine.Click("GuildAnnouncementChangerUIRoot/ConfirmButton");
             Assert.True(Shows("NoticeLabel \"Meet at dawn\""));
@@ -181,6 +188,8 @@ namespace ProjectM.Tests
             Assert.True(Shows("No guild shop refreshes left today"));
             Assert.Equal(2, _server.Received.OfType<GuildShopRefreshReq>().Count());
             Assert.Equal(70, Quaterex.ProjectM.Core.GameClient.instance.playerContext.guildContribute);
+            Engine.Click("ShopListUI/ReturnButton");
+            Assert.True(Shows("GuildDetailInfoUIPrefab/ContributeLabel \"70\""));
         }
     }
 }
