@@ -8,15 +8,21 @@ using Quaterex.ProjectM.Core;
 /// </summary>
 public class FlippingCardController : UIControllerBase
 {
-    public UISprite Icon;
-    public UILabel ItemName;
-    public UILabel ItemCount;
+    [AutoBind("Front/Icon")] public UISprite Icon;
+    [AutoBind("Front/ItemName")] public UILabel ItemName;
+    [AutoBind("Front/ItemCount")] public UILabel ItemCount;
     public GameObject Front;
     public GameObject Back;
 
     private float mFlipTime = 1f;
 
     public event Action<FlippingCardController> OnFlippingEndedEvent;
+
+    private void Awake()
+    {
+        // A card starts face down.
+        Front.SetActive(false);
+    }
 
     public void InitFlippingCard(SpriteInfo sprite, string itemName, bool isFragment, int count, float flipTime, bool faceUp)
     {

@@ -55,8 +55,10 @@ namespace ProjectM.Tests
             Assert.True(Shows("LevelNameLabel \"Bandit Camp\""));
 
             Engine.Click("PlayButton");
-            Assert.True(Shows("GuildInstanceResultUI/FlippingCard01/ItemName \"Willow Sword\"", 3000));
+            Assert.True(Shows("GuildInstanceResultUI/FlippingCard01/Back", 3000));
+            Assert.DoesNotContain("FlippingCard01/Front", Engine.Show());
             Engine.Click("FlippingCard01");
+            Assert.True(Shows("FlippingCard01/Front/ItemName \"Willow Sword\""));
             Assert.True(TestGame.FramesUntil(() => _server.Received.OfType<PVPFightChooseDropItemReq>().Any()));
             Assert.True(TestGame.FramesUntil(() => Engine.Click("ButtonConfirm") && Engine.Show().Contains("First kill on the server!")));
             Engine.Click("BattleRecordConfirmButton");

@@ -153,7 +153,8 @@ namespace ProjectM.Tests
             Assert.False(Engine.Click("KongfuRobUIPrefab/RefreshButton"));
             Assert.True(TestGame.ClickUntil("FragmentItemTemplate2/ActionButton", "OpponentItemTemplate0/TextLabel \"Wandering Thief Lv.8\""), Engine.Show());
             Assert.True(TestGame.ClickUntil("OpponentItemTemplate0/ActionButton", "PvpBattleUI/WinGroup", 4000), Engine.Show());
-            Assert.Contains("ItemCard1/ItemName \"Tiger Palm*\"", Engine.Show());
+            Assert.True(Engine.Click("ItemCard1"));
+            Assert.True(Shows("ItemCard1/Front/ItemName \"Tiger Palm*\""), Engine.Show());
             // The result takes the confirm once its cards have turned.
             Assert.True(TestGame.FramesUntil(() => Engine.Click("ButtonConfirm") && Engine.Show().Contains("Tiger Palm piece 3: x1"), 1500), Engine.Show());
             Assert.DoesNotContain("OpponentItemTemplate0", Engine.Show());
