@@ -51,6 +51,9 @@ namespace ProjectM.Tests
             Assert.True(Engine.Click("CardSelectUI/Choice1"));
             Assert.True(PveInstanceTests.Shows("The stranger in grey watches"), Engine.Show());
             Assert.Contains(Quaterex.ProjectM.Core.GameClient.instance.playerContext.clientCardInfoList, c => c.CardId == 1013);
+            // The naming shows the player's info under the name input.
+            Assert.True(Engine.Click("StoryBoard/ConfirmButton") && PveInstanceTests.Shows("What is yours?") && Engine.Click("StoryBoard/ConfirmButton"));
+            Assert.True(PveInstanceTests.Shows("PlayerInfoUI/NameValueLabel \"Tester\""), Engine.Show());
         }
 
         [Fact]

@@ -764,6 +764,7 @@ namespace Quaterex.ProjectM.Tasks
                             // Player info is pushed under the rename layer. The guide-mode confirm
                             // handler removes both after a successful rename.
                             SceneManager.instance.PushStack(_playerInfoUILayer);
+                            UpdatePlayerInfoUIDynamicDataToView();
                             SceneManager.instance.PushStack(_renameUILayer);
 
                             _reNameTaskUICtrl.SetMode("UserGuide");
