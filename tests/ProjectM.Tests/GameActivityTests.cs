@@ -127,6 +127,9 @@ namespace ProjectM.Tests
             TestGame.ClickAndWait("GameActivityUI/MonthVIPTabItem", "labelMonthVIPSlogan \"30 RMB today, 300 gold");
             Engine.Click("buttonMonthVIPGetBonus");
             ShowsTip("Buy the month card first");
+            // The recharge opened from a tab closes back to that tab.
+            TestGame.ClickAndWait("buttonMonthVIPGoToBuy", "RechargeUI/CloseButton");
+            TestGame.ClickAndWait("RechargeUI/CloseButton", "labelMonthVIPSlogan");
             Assert.Empty(_server.Received.OfType<VIPProfitQualificateBuyReq>());
             Assert.Empty(_server.Received.OfType<MonthVIPBounusReq>());
 

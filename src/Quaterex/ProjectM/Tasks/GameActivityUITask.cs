@@ -1352,8 +1352,11 @@ namespace Quaterex.ProjectM.Tasks {
             OnUserGuideEnd();
             // Stops rather than pauses, so this task reloads from scratch when reopened.
             this.Stop();
+            GameActivityUIController.ActivityType mode = _mode;
             UITaskManager.Instance.StartUITask<RechargeUITask>(typeof(RechargeUITask).Name, (uiTask) => {
-                (uiTask as RechargeUITask).SetupForStart("Recharge");
+                (uiTask as RechargeUITask).SetupForStart("Recharge", () => UITaskManager.Instance.StartUITask<GameActivityUITask>(typeof(GameActivityUITask).Name, (returnTask) => {
+                    (returnTask as GameActivityUITask).SetupForStartByCustomTabType(mode);
+                }));
             });
         }
 
