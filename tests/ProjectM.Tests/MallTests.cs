@@ -84,7 +84,7 @@ namespace ProjectM.Tests
             OpenMall();
             Take("Offer5", "Bought Rename Scroll x1");
 
-            Take("Offer5", "Purchase refused (-3)");
+            Take("Offer5", "No more purchases today");
 
             Assert.Equal(800, GameClient.instance.playerContext.goldMoney);
             Assert.Equal(1, GameClient.instance.playerContext.GetClientMallItemInfoByMallID(3).TodayBuyCount);

@@ -165,6 +165,7 @@ namespace Quaterex.ProjectM.Tasks
             ClientMallItemInfo item = GameClient.instance.playerContext.GetClientMallItemInfoByMallID(msg.MallItemId);
             _results.Add(msg.Result == 0 && item != null
                 ? Text("MallUI_Bought", "Bought {0} x{1}", item.Name, item.ItemCount)
+                : msg.Result == -3 ? Text("PurchaseCountMax", "No more purchases today")
                 : Text("MallUI_BuyRefused", "Purchase refused ({0})", msg.Result));
             UnblockUIInput();
             Refresh();
