@@ -15,7 +15,7 @@ public class GameActivityVIPProfitGiftUIController : UIControllerBase
     [AutoBind] public UILabel CurrMoneyLabel;
     [AutoBind] public UILabel TitleExplainLabel;
     [AutoBind] public UILabel NeedVIPLevelLabel;
-    [AutoBind] public UILabel BuyPriceLabel;
+    [AutoBind("BuyButton/BuyPriceLabel")] public UILabel BuyPriceLabel;
     [AutoBind] public UIButton BuyButton;
     [AutoBind] public UIButton RechargeButton;
     [AutoBind] public GameObject GItemMsg;

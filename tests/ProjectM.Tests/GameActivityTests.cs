@@ -147,6 +147,7 @@ namespace ProjectM.Tests
             UseRichPlayer();
             OpenActivities("VIPProfit");
             TestGame.ClickAndWait("BuyButton", "TipsBoxUI/Text \"Bought\"");
+            Assert.DoesNotContain("BuyPriceLabel", Engine.Show());
             TestGame.ClickAndWait("GiftTemplate0/IconSprite", "GetItemUI/ContentLabel \"Get\nHero Soul x2\"");
             Engine.Click("GetItemUI/CloseButton");
             Assert.True(TestGame.FramesUntil(() => Engine.Show().Contains("GiftTemplate0/NameLabel \"Day 2\"")), Engine.Show());
