@@ -127,6 +127,9 @@ namespace ProjectM.Tests
             TestGame.ClickAndWait("GameActivityUI/MonthVIPTabItem", "labelMonthVIPSlogan \"30 RMB today, 300 gold");
             Engine.Click("buttonMonthVIPGetBonus");
             ShowsTip("Buy the month card first");
+            // The recharge opened from a tab closes back to that tab.
+            TestGame.ClickAndWait("buttonMonthVIPGoToBuy", "RechargeUI/CloseButton");
+            TestGame.ClickAndWait("RechargeUI/CloseButton", "labelMonthVIPSlogan");
             Assert.Empty(_server.Received.OfType<VIPProfitQualificateBuyReq>());
             Assert.Empty(_server.Received.OfType<MonthVIPBounusReq>());
 
@@ -144,6 +147,7 @@ namespace ProjectM.Tests
             UseRichPlayer();
             OpenActivities("VIPProfit");
             TestGame.ClickAndWait("BuyButton", "TipsBoxUI/Text \"Bought\"");
+            Assert.DoesNotContain("BuyPriceLabel", Engine.Show());
             TestGame.ClickAndWait("GiftTemplate0/IconSprite", "GetItemUI/ContentLabel \"Get\nHero Soul x2\"");
             Engine.Click("GetItemUI/CloseButton");
             Assert.True(TestGame.FramesUntil(() => Engine.Show().Contains("GiftTemplate0/NameLabel \"Day 2\"")), Engine.Show());
