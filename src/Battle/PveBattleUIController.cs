@@ -19,19 +19,19 @@ public class PveBattleUIController : BattleUIControllerBase
         Pause,
     }
 
-    public UIButton SpeedButton;
-    public UIButton AutoButton;
-    public UIButton PauseButton;
+    [AutoBind("BattleUIRoot/FunctionButtons/SpeedButton")] public UIButton SpeedButton;
+    [AutoBind("BattleUIRoot/FunctionButtons/AutoButton")] public UIButton AutoButton;
+    [AutoBind("BattleUIRoot/FunctionButtons/PauseButton")] public UIButton PauseButton;
     public UIButton BossSkillBall;
-    public GameObject FunctionButtons;
-    public GameObject SkillButtonGroup;
-    public UILabel SkillBallsLabel;
-    public UILabel SpeedLabel;
-    public UILabel AutoLabel;
+    [AutoBind("BattleUIRoot/FunctionButtons")] public GameObject FunctionButtons;
+    [AutoBind("BattleUIRoot/SkillButtonGroup")] public GameObject SkillButtonGroup;
+    [AutoBind("BattleUIRoot/SkillBallsLabel")] public UILabel SkillBallsLabel;
+    [AutoBind("BattleUIRoot/FunctionButtons/SpeedLabel")] public UILabel SpeedLabel;
+    [AutoBind("BattleUIRoot/FunctionButtons/AutoLabel")] public UILabel AutoLabel;
     public UILabel CountDownLabel;
     public GameObject FlashMask;
     public GameObject FailureUI;
-    public UILabel FailureLabel;
+    [AutoBind("FailureUI/FailureLabel")] public UILabel FailureLabel;
     public GameObject WaveBonus;
 
     public float ScreenScaleFactor = 1f;
@@ -55,6 +55,7 @@ public class PveBattleUIController : BattleUIControllerBase
         UIEventListener.Get(AutoButton.gameObject).onClick = go => RaiseButton(EButtonType.Auto);
         UIEventListener.Get(PauseButton.gameObject).onClick = go => RaiseButton(EButtonType.Pause);
         UIEventListener.Get(BossSkillBall.gameObject).onClick = go => { if (!TouchBlock && EventOnBossSkillBallTouchEvent != null) EventOnBossSkillBallTouchEvent(); };
+        UpdateAutoFightButtonState(false);
     }
 
     void OnApplicationPause(bool paused)
@@ -70,6 +71,7 @@ public class PveBattleUIController : BattleUIControllerBase
         mSkillBalls.Clear();
         FailureUI.SetActive(false);
         FlashMask.SetActive(false);
+        WaveBonus.SetActive(false);
         BossSkillBall.gameObject.SetActive(false);
         ShowBattleUI(true);
         UpdateSkillBallsLabel();

@@ -8,8 +8,13 @@ using UnityEngine;
 public class SkillCutinAnimationController : MonoBehaviour
 {
     public GameObject CutIn;
-    public UISprite Body;
-    public UILabel SkillName;
+    [AutoBind("CutIn/Body")] public UISprite Body;
+    [AutoBind("CutIn/SkillName")] public UILabel SkillName;
+
+    void Awake()
+    {
+        CutIn.SetActive(false);
+    }
 
     public void StartAnimation(string skillName, UIAtlas atlas, string spriteName, float delay, float duration, bool fromRight)
     {

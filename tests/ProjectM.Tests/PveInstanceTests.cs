@@ -81,7 +81,8 @@ namespace ProjectM.Tests
             TestGame.StartAndLogin(_server);
             OpenChapterOne();
             Assert.True(Engine.Click("FightButton"));
-            Assert.True(Shows("BattleScene_UI/PauseButton button=on"), Engine.Show());
+            Assert.True(Shows("FunctionButtons/PauseButton button=on"), Engine.Show());
+            Assert.DoesNotContain("SkillName", Engine.Show()); // the cut-in shows only while a skill plays
             Assert.False(Engine.Click("QuitButton"));
 
             TextWriter console = Console.Error;
