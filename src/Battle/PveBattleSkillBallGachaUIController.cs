@@ -21,6 +21,7 @@ public class PveBattleSkillBallGachaUIController : UIControllerBase
     public void Init(int waveIndex, int waveCount, bool isBossWave, int possibleBallBitSet)
     {
         WaveLabel.text = (isBossWave ? "Boss " : "") + waveIndex + "/" + waveCount;
+        Slot1.text = Slot2.text = Slot3.text = string.Empty;
         GachaUI.SetActive(true);
         RaiseShow(true);
     }

@@ -197,6 +197,10 @@ public class PveBattleUIController : BattleUIControllerBase
     {
         WaveBonus.transform.position = dropFrom.transform.position;
         WaveBonus.SetActive(show);
+        if (show)
+        {
+            StartCoroutine(HideAfter(WaveBonus, 1f));
+        }
     }
 
     public void ShowFlashMask(float duration)
