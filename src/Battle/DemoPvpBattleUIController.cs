@@ -16,6 +16,13 @@ public class DemoPvpBattleUIController : BattleUIControllerBase
     public event Action EventOnWhiteMaskFadeInFinised;
     public event Action EventOnLastHintWordTweenFinished;
 
+    void Awake()
+    {
+        WhiteMask.SetActive(false);
+        BlackMask.SetActive(false);
+        HintWords.gameObject.SetActive(false);
+    }
+
     public void ShowWhiteMask()
     {
         StartCoroutine(ShowMask(WhiteMask, () => { if (EventOnWhiteMaskFadeInFinised != null) EventOnWhiteMaskFadeInFinised(); }));

@@ -39,6 +39,7 @@ namespace ProjectM.Tests
 
             Assert.True(PveInstanceTests.Shows("A stranger in grey", 3000), Engine.Show());
             Assert.Contains("DemoPvpBattleUI/Damage_", Engine.Show());
+            Assert.DoesNotContain("BlackMask", Engine.Show()); // the ending's masks wait for the end
             Assert.True(Engine.Click("StoryBoard/ConfirmButton"));
             Assert.True(PveInstanceTests.Shows("The ambush is over", 3000), Engine.Show());
             Assert.DoesNotContain("DemoPvpBattleUI", Engine.Show());
