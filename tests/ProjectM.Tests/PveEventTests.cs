@@ -90,7 +90,7 @@ namespace ProjectM.Tests
             int gold = GameClient.instance.playerContext.goldMoney;
             Assert.True(Engine.Click("PurchaseActionCountConfirmButton"));
             Assert.True(Shows("YungongJuqiActionCountLabel \"1/5\""), Engine.Show());
-            Assert.Contains("MoneyValueLabel \"" + (gold - 10) + "\"", Engine.Show());
+            Assert.True(Shows("MoneyValueLabel \"" + (gold - 10) + "\""), Engine.Show());
             Assert.Single(_server.Received.FindAll(m => m is YungongJuqiSelectContentReq));
         }
     
