@@ -201,6 +201,7 @@ namespace ProjectM.Tests
             TestGame.ClickAndWait("LackMoneyMsgBoxUI/ConfirmButton", "RechargeUI/CloseButton");
             Assert.True(Engine.Click("RechargeUI/CloseButton"));
             TestGame.ClickAndWait("GameMoneyButton", "ButtonZhaoCaiJinBaoConfirm");
+            Assert.DoesNotContain("KongfuRobBattleResult", Engine.Show());
             TestGame.ClickAndWait("ButtonZhaoCaiJinBaoConfirm", "Not enough gold (5)");
             TestGame.ClickAndWait("LackMoneyMsgBoxUI/ConfirmButton", "RechargeUI/CloseButton");
             Assert.True(Engine.Click("RechargeUI/CloseButton"));

@@ -1465,11 +1465,7 @@ namespace Quaterex.ProjectM.Tasks
                          (
                              delegate
                              {
-                                 UITaskManager.Instance.StartUITask<PveInstanceLevelsTask>(typeof(PveInstanceLevelsTask).Name,
-                                     delegate(PveInstanceLevelsTask pveInstanceLevelsTask)
-                                     {
-                                        OnUIMainUIButtonClick();
-                                     });                                 
+                                 OnUIMainUIButtonClick();
                              },
                              delegate
                              {
@@ -1585,10 +1581,7 @@ namespace Quaterex.ProjectM.Tasks
                           (
                               delegate
                               {
-                                  UITaskManager.Instance.StartUITask<KongfuRobBattleResultTask>(typeof(KongfuRobBattleResultTask).Name,
-                                      delegate(KongfuRobBattleResultTask KongfuRobBattleResultTask) {
-                                 OnUIMainUIButtonClick();
-                                      });
+                                  OnUIMainUIButtonClick();
                               } ,
                               delegate
                               {
