@@ -55,6 +55,20 @@ namespace ProjectM.Tests
         }
 
         [Fact]
+        public void ATeamChangedFromTheSignUpClosesBackToTheActivity()
+        {
+            _server = new GameServer();
+            TestGame.StartAndLogin(_server);
+            Assert.True(TestGame.FramesUntil(() => Engine.Click("DaoChangButton")));
+            Assert.True(TestGame.FramesUntil(() => Engine.Click("SignUpButton")));
+            TestGame.ClickAndWait("ApplyDialogRoot/ChangeBattleTeamButton", "BattleTeamUI/Slot4");
+            TestGame.ClickAndWait("Slot4", "CardListUI/Card1003");
+            TestGame.ClickAndWait("Card1003", "CardInfoDetailPrefab/IntoBattleButton");
+            TestGame.ClickAndWait("IntoBattleButton", "\"> Slot 5: Mei Lan Lv.1\"");
+            TestGame.ClickAndWait("BattleTeamUI/CloseButton", "ApplyRoot/SignUpButton");
+        }
+
+        [Fact]
         public void ATeamBreakingTheActivitysLimitsIsNotSignedUp()
         {
             _server = new GameServer(TestGame.PlayerFile(p => p["Kept"]["DaoChangInfoAck"]["CurrentActivityId"] = 2));

@@ -14,6 +14,7 @@ namespace Quaterex.ProjectM.Tasks
     {
         private List<ProBattleSlotInfo> _anotherTeam;
         private ulong _selectedCardInstanceId;
+        private string _srcTaskName;
 
         public BattleTeamUITask() : base(typeof(BattleTeamUITask).Name)
         {
@@ -23,12 +24,14 @@ namespace Quaterex.ProjectM.Tasks
         {
             _anotherTeam = null;
             _selectedCardInstanceId = selectedCardInstanceId;
+            _srcTaskName = null;
             _returnAction = () => UITaskManager.Instance.StartUITask<MainSceneUITask>(typeof(MainSceneUITask).Name);
         }
 
         public void SetupForStartByDaoChangChangeTeamSelfTeam(ulong selectedCardInstanceId = 0)
         {
             SetupForStartByNormalSelfTeam(selectedCardInstanceId);
+            _srcTaskName = typeof(DaoChangUITask).Name;
             _returnAction = () => UITaskManager.Instance.StartUITask<DaoChangUITask>(typeof(DaoChangUITask).Name);
         }
 
@@ -84,7 +87,7 @@ namespace Quaterex.ProjectM.Tasks
             UITaskManager.Instance.StartUITask<CardListUITask>(typeof(CardListUITask).Name, (CardListUITask task) =>
             {
                 task.SetupForStart("ChangeCard", card == null ? 0 : card.CardInstanceId, index, false,
-                    () => UITaskManager.Instance.StartUITask<BattleTeamUITask>(typeof(BattleTeamUITask).Name));
+                    () => UITaskManager.Instance.StartUITask<BattleTeamUITask>(typeof(BattleTeamUITask).Name), _srcTaskName);
             });
         }
 

@@ -14,6 +14,7 @@ namespace Quaterex.ProjectM.Tasks
         private string _mode;
         private ulong _cardInstanceId;
         private int _slotIndex;
+        private string _srcTaskName;
 
         public CardListUITask() : base(typeof(CardListUITask).Name)
         {
@@ -24,6 +25,7 @@ namespace Quaterex.ProjectM.Tasks
             _mode = mode;
             _cardInstanceId = cardInstanceId;
             _slotIndex = slotIndex;
+            _srcTaskName = srcTaskName;
             _returnAction = returnAction;
             if (returnAction == null && returnToMainUI)
             {
@@ -70,7 +72,7 @@ namespace Quaterex.ProjectM.Tasks
                 }
                 else
                 {
-                    task.SetupOnStart(card, "IntoBattleButton", returnAction);
+                    task.SetupOnStart(card, "IntoBattleButton", returnAction, "DetailInfo", null, _srcTaskName);
                     task.SetupJoinBattleInfo(_slotIndex, _cardInstanceId, _mode);
                 }
             });
