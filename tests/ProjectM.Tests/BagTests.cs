@@ -91,6 +91,7 @@ namespace ProjectM.Tests
             Assert.True(Engine.Click("LookForDropUI/DropLevelGrid/DropLevelItem1"));
             Assert.True(TestGame.FramesUntil(() => !BagScreen.Shows("LookForDropUI")));
             Assert.Equal(TaskState.Running, UITaskManager.Instance.GetUITask("PveInstanceLevelsTask").state);
+            TestGame.ClickAndWait("PveInstanceLevelsUIPrefab/ReturnButton", "DropLevelItem1 button=on");
         }
     }
 }

@@ -120,7 +120,8 @@ namespace Quaterex.ProjectM.Tasks
             FragmentDropInfo drop = _drops[index];
             Pause();
             UITaskManager.Instance.StartUITask<PveInstanceLevelsTask>(typeof(PveInstanceLevelsTask).Name, task =>
-                task.SetupForStart(drop.PveInstanceId, drop.PveLevelId, ((InstanceDifficultType)(drop.difficultyId + 1)).ToString()));
+                task.SetupForStart(drop.PveInstanceId, drop.PveLevelId, ((InstanceDifficultType)(drop.difficultyId + 1)).ToString(),
+                    () => UITaskManager.Instance.StartUITask<LookForDropUITask>(typeof(LookForDropUITask).Name)));
         }
     }
 }

@@ -4,6 +4,7 @@ using Quaterex.ProjectM.Config;
 using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.LogicData;
 using Quaterex.ProjectM.Protocol;
+using System;
 using System.Collections.Generic;
 
 namespace Quaterex.ProjectM.Tasks
@@ -20,6 +21,7 @@ namespace Quaterex.ProjectM.Tasks
         private int _levelId;
         private string _difficulty;
         private bool _isGuideBattle;
+        private Action _returnAction;
 
         public PveInstanceLevelsTask() : base(typeof(PveInstanceLevelsTask).Name)
         {
@@ -28,9 +30,11 @@ namespace Quaterex.ProjectM.Tasks
         /// <summary>
         /// The chapter to show, and the level and difficulty (an InstanceDifficultType name) to
         /// select; 0 and null select the chapter's furthest open level of its easy difficulty.
+        /// Return goes to the returnAction's screen when one is given, else to the chapters.
         /// </summary>
-        public void SetupForStart(int instanceId, int levelId, string difficulty)
+        public void SetupForStart(int instanceId, int levelId, string difficulty, Action returnAction = null)
         {
+            _returnAction = returnAction;
             _instanceId = instanceId;
             _levelId = levelId;
             _difficulty = difficulty;
@@ -317,6 +321,11 @@ namespace Quaterex.ProjectM.Tasks
             }
             PMCommonUtility.PlaySoundWithID("CancelButton");
             Stop();
+            if (_returnAction != null)
+            {
+                _returnAction();
+                return;
+            }
             UITaskManager.Instance.StartUITask<PveInstanceTask>(typeof(PveInstanceTask).Name);
         }
     }
