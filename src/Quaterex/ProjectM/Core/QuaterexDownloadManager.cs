@@ -50,6 +50,8 @@ namespace Quaterex.ProjectM.Core
 
         public static readonly QuaterexDownloadManager Instance = new QuaterexDownloadManager();
 
+        private const string MD5ListFile = "MD5List.txt";
+
         public StateId State { get; private set; }
         public ErrCodeId ErrCode { get; private set; }
         public long ByteWaitForDownload { get; private set; }
@@ -81,8 +83,8 @@ namespace Quaterex.ProjectM.Core
         /// </summary>
         public void LoadKeptFileList()
         {
-            DataRoot = File.Exists(Path.Combine(LocalRoot, "MD5List.txt")) ? LocalRoot : GameClient.DataPath;
-            ReadMD5List(File.ReadAllText(Path.Combine(DataRoot, "MD5List.txt")));
+            DataRoot = File.Exists(Path.Combine(LocalRoot, MD5ListFile)) ? LocalRoot : GameClient.DataPath;
+            ReadMD5List(File.ReadAllText(Path.Combine(DataRoot, MD5ListFile)));
         }
 
         public void Initlize(string rootUrl)
@@ -141,7 +143,7 @@ namespace Quaterex.ProjectM.Core
             {
                 case StateId.DownloadMD5ForMD5File:
                     _md5OfMD5List = www.text.Trim();
-                    Fetch("MD5List.txt", StateId.DownloadMD5ListFile);
+                    Fetch(MD5ListFile, StateId.DownloadMD5ListFile);
                     break;
                 case StateId.DownloadMD5ListFile:
                     if (string.Compare(MD5.getMd5String(www.bytes), _md5OfMD5List, true) != 0)
@@ -226,7 +228,7 @@ namespace Quaterex.ProjectM.Core
         private void Complete()
         {
             Directory.CreateDirectory(LocalRoot);
-            File.WriteAllText(Path.Combine(LocalRoot, "MD5List.txt"), _md5List);
+            File.WriteAllText(Path.Combine(LocalRoot, MD5ListFile), _md5List);
             DataRoot = LocalRoot;
             State = StateId.DataUpdateComplete;
         }

@@ -28,12 +28,19 @@ namespace Quaterex.ProjectM.Tasks
         public void SetupForStart(string mode, System.Action returnAction = null)
         {
             _mode = mode;
-            // The mystery merchant's shop opens from his activity tab and closes back to it, the guild
-            // shop to the guild.
-            _returnAction = returnAction ?? (mode == "GuildShop" ? () => UITaskManager.Instance.StartUITask<GuildDetailInfoUITak>(
-                typeof(GuildDetailInfoUITak).Name, task => task.SetupForStart("DetailInfo"))
-                : mode != "MysteryBussinessman" ? null : (System.Action)(() => UITaskManager.Instance.StartUITask<GameActivityUITask>(
-                typeof(GameActivityUITask).Name, task => task.SetupForStartByCustomTabType(GameActivityUIController.ActivityType.MysteryBussinessman))));
+            _returnAction = returnAction;
+            // Without an action from the opener, the guild shop closes back to the guild and the mystery
+            // merchant's shop to his activity tab.
+            if (_returnAction == null && mode == "GuildShop")
+            {
+                _returnAction = () => UITaskManager.Instance.StartUITask<GuildDetailInfoUITak>(
+                    typeof(GuildDetailInfoUITak).Name, task => task.SetupForStart("DetailInfo"));
+            }
+            else if (_returnAction == null && mode == "MysteryBussinessman")
+            {
+                _returnAction = () => UITaskManager.Instance.StartUITask<GameActivityUITask>(
+                    typeof(GameActivityUITask).Name, task => task.SetupForStartByCustomTabType(GameActivityUIController.ActivityType.MysteryBussinessman));
+            }
         }
 
         /// <summary>The shop type of the mode: 3 the guild shop, 4 the mystery merchant, 2 the card soul shop.</summary>
