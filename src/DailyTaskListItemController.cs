@@ -135,6 +135,7 @@ public class DailyTaskListItemController : UIControllerBase
             if (_taskInfo.CompletedNumToday >= confTaskInfo.AchieveNum)
             {
                 NGUITools.SetActive(buttonAward.gameObject, true);
+                UIEventListener.Get(buttonAward.gameObject).onClick -= OnButtonGetAwardClick;
                 UIEventListener.Get(buttonAward.gameObject).onClick += OnButtonGetAwardClick;
 
                 NGUITools.SetActive(spriteAlreadyFinished.gameObject, false);
@@ -143,6 +144,7 @@ public class DailyTaskListItemController : UIControllerBase
             else
             {
                 NGUITools.SetActive(buttonGoToTask.gameObject, true);
+                UIEventListener.Get(buttonGoToTask.gameObject).onClick -= OnButtonGoToTaskClick;
                 UIEventListener.Get(buttonGoToTask.gameObject).onClick += OnButtonGoToTaskClick;
 
                 NGUITools.SetActive(spriteAlreadyFinished.gameObject, false);

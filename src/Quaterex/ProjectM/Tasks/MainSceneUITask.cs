@@ -2231,19 +2231,11 @@ namespace Quaterex.ProjectM.Tasks
         {
             this.OnUserGuideEnd();
 
-            // The list is rebuilt before handlers are added to its items, so new item controllers
-            // get both handlers.
+            // The rebuilt rows relay their buttons through the window's events, which this task
+            // subscribed to once.
             if (this._dailyTaskUICtrl != null && this._spriteDict != null)
             {
                 this._dailyTaskUICtrl.UpdateDailyTaskListUI(this._spriteDict);
-            }
-
-            // This runs on every ack, so items that survive a rebuild can get handlers added more
-            // than once.
-            foreach (var itemCtrl in _dailyTaskUICtrl.itemList)
-            {
-                itemCtrl.EventOnTaskItemGetAwardButtonClick += OnDailyTaskListItemGetAwardButtonClick;
-                itemCtrl.EventOnTaskItemGoToButtonClick += OnDailyTaskListItemGoToButtonClick;
             }
 
             // The bonus box rewards for boxes 0 to 2 are read from config and cached on the first
