@@ -251,7 +251,7 @@ public class EquipKongfuListItemUIController : EquipKongfuItemListItemUIControll
 	
 	/// <summary>
 	/// At most two properties are shown. The first goes to slot 2 and the second to slot 1. Slots
-	/// with no property keep their previous text.
+	/// with no property are shown empty.
 	/// </summary>
 	private void SetKongfuProperties(ClientKongfuInfo kongfu)
 	{
@@ -285,6 +285,8 @@ public class EquipKongfuListItemUIController : EquipKongfuItemListItemUIControll
 				}
 			}
 		}
+		SetProperty2(names[0], values[0]);
+		SetProperty1(names[1], values[1]);
 		Reform.SetActive(true);
 		ReformValueUILabel.text = kongfu.ReformLevel.ToString();
 	}
