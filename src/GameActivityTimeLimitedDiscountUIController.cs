@@ -47,11 +47,15 @@ public class GameActivityTimeLimitedDiscountUIController : UIControllerBase
         LabelCurrentGoldCount.text = context.goldMoney.ToString();
 
 
-        // Clones are built only when the cache is empty, so the row count is fixed by the first
-        // call; if a later call brings a longer list, the extra items get no row until
-        // ClearContext empties the cache.
-        if (TimeLimitedDiscountItemCache.Count <= 0)
+        // Clones are rebuilt whenever the cache size differs from the list length, so every
+        // item gets exactly one row.
+        if (TimeLimitedDiscountItemCache.Count != context.DiscountItemList.Count)
         {
+            foreach (var oldClone in TimeLimitedDiscountItemCache)
+            {
+                GameObject.Destroy(oldClone);
+            }
+            TimeLimitedDiscountItemCache.Clear();
             // The source is switched on only while cloning so each clone starts active, then
             // hidden again so the template itself never shows in the grid.
             TimeLimitedDiscountItemSource.SetActive(true);
@@ -66,7 +70,7 @@ public class GameActivityTimeLimitedDiscountUIController : UIControllerBase
         for (int i = 0; i < TimeLimitedDiscountItemCache.Count; i++)
         {
             var clone = TimeLimitedDiscountItemCache[i];
-            // Indexes the list by cache position, so a list shorter than the cache throws here.
+            // Indexes the list by cache position; the cache always matches the list length here.
             var item = context.DiscountItemList[i];
 
             var clonectrl = clone.GetComponent<GameActivityTimeLimitedDiscountItemController>();
@@ -124,6 +128,7 @@ public class GameActivityTimeLimitedDiscountUIController : UIControllerBase
         {
             var itemCtrl = itemClone.GetComponent<GameActivityTimeLimitedDiscountItemController>();
             itemCtrl.ClearContext();
+            GameObject.Destroy(itemClone);
         }
         TimeLimitedDiscountItemCache.Clear();
         this.EventOnTimeLimitedDiscountItemPurchaseButtonClick = null;
