@@ -211,10 +211,10 @@ public class PvpBattleResultUIController : UIControllerBase
                         if (PlayerContext.GetDetailFromDropItemInfo(dropItem, out outItemID, out outItemNum, ref isMtuli))
                         {
                             SpriteInfo spInfo = null;
-                            if (outItemID != null)
+                            if (outItemID != null && _itemSpInfos != null)
                             {
-                                // Throws if the caller passes no sprite map or one missing this
-                                // item ID; when the ID is null, the card gets a null sprite.
+                                // Throws if the sprite map is missing this item ID; when the ID
+                                // or the map is null, the card gets a null sprite.
                                 spInfo = _itemSpInfos[outItemID];
                             }
                             // Index counts only drops that decode successfully; more than four
