@@ -123,7 +123,7 @@ namespace Quaterex.ProjectM.ClientLogicData
                 
                 // Bit n of BonusTaken marks the chest of level n as taken, so level i+1 is tested
                 // on bit i+1 and bit 0 is never read.
-                if (CurrentLevel >= i + 1 && (BonusTaken & (1<<(i+1))) == 0)
+                if (CurrentLevel >= i + 1 && (BonusTaken & (1L<<(i+1))) == 0)
                 {
                     return true;
                 }
