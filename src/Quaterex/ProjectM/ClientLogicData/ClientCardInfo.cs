@@ -466,10 +466,12 @@ namespace Quaterex.ProjectM.ClientLogicData
                 attack = Attack;
                 return true;
             }
-            // Unlike the level and overfly versions, EvolutionLevel is never bumped here, so the
-            // values returned are the current stats even when false is returned.
+            // Like the level and overfly versions, EvolutionLevel is raised only long enough to
+            // read the stats at the next level, then restored.
+            EvolutionLevel += 1;
             hpMax = HPMax;
             attack = Attack;
+            EvolutionLevel -= 1;
             return false;
         }
         //飞升
