@@ -72,8 +72,8 @@ namespace Quaterex.ProjectM.ClientLogicData
                 this.ReformInfo.DamageRecvAdd = equip.ReformInfo.DamageRecvAdd;
                 this.ReformInfo.DamageAdd = equip.ReformInfo.DamageAdd;
             }
-            // ServerEquip points at this new instance, not at the source equipment.
-            this.ServerEquip = this;
+            // ServerEquip points at the source equipment's server instance, not at this copy.
+            this.ServerEquip = equip.ServerEquip;
         }
 
         /// <summary>
