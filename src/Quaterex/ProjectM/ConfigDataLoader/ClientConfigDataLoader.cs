@@ -81,8 +81,8 @@ namespace Quaterex.ProjectM.ConfigDataLoader
 		private Dictionary<int, ConfKongfuLevelInfo> m_KongfuLevelInfoMap;
 		private Dictionary<int, ConfKongfuReformCost> m_KongfuReformCostMap;
 		private Dictionary<int, ConfKongfuReformTemplate> m_KongfuReformTemplateMap;
-		private Dictionary<int, ConfArenaFightStaticReward> m_ArenaFightStaticRewardMap;
-		private Dictionary<int, ConfKongfuFightStaticReward> m_KongfuFightStaticRewardMap;
+		private Dictionary<int, ConfArenaFightStaticReward> m_ArenaFightStaticRewardMap = new Dictionary<int, ConfArenaFightStaticReward>();
+		private Dictionary<int, ConfKongfuFightStaticReward> m_KongfuFightStaticRewardMap = new Dictionary<int, ConfKongfuFightStaticReward>();
 		private Dictionary<ProfessionType, ConfProfessionSkillBall> m_ProfessionSkillBallMap;
 		private Dictionary<int, ConfMysteryShop> m_MysteryShopMap;
 		private Dictionary<int, ConfActiveInstanceInfo> m_ActiveInstanceInfoMap;
