@@ -392,14 +392,12 @@ namespace Quaterex.ProjectM.Core
                 List<ClientEquipInfo> TempEquipList = new List<ClientEquipInfo>();
                 List<ClientKongfuInfo> TempKongfuList = new List<ClientKongfuInfo>();
 
-                if (item.Card.AccompanyCard != null)
+                if (item.Card.AccompanyCard != null
+                    && clientCardInfoDict.TryGetValue(item.Card.AccompanyCard.InstanceId, out TempAccompanyClientCardInfo))
                 {
-                    ulong accompanyCardInstanceId = item.Card.AccompanyCard.InstanceId;
-                    // Unlike the main card, the partner card is looked up with the indexer. A
-                    // partner instance id missing from clientCardInfoDict throws
-                    // KeyNotFoundException here.
-                    TempAccompanyClientCardInfo = clientCardInfoDict[accompanyCardInstanceId];
-
+                    // The partner card is only read once it is known to be in clientCardInfoDict.
+                    // A partner instance id missing from the dictionary leaves the main card
+                    // without a partner.
                     foreach (var equip in item.Card.AccompanyEquip)
                     {
                         ClientEquipInfo equipInfo = null;
