@@ -794,11 +794,14 @@ namespace Quaterex.ProjectM.Core
             // the name in PlayerList.
             if(ack.PlayerList != null && ack.PlayerList.Count != 0)
             {
-                var userId = ack.PlayerList.Find((elem)=>{
+                var self = ack.PlayerList.Find((elem)=>{
                     return elem.Name == GameClient.instance.playerContext.bjName;
-                }).UserId;
+                });
 
-                clientDaoChangInfo.TeamUserIdList.Remove(userId);
+                if (self != null)
+                {
+                    clientDaoChangInfo.TeamUserIdList.Remove(self.UserId);
+                }
             }
 
 
