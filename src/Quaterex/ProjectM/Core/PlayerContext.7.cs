@@ -723,7 +723,7 @@ namespace Quaterex.ProjectM.Core
                     else if (levelItem.IsCompleted 
                         && difficultItem.GetNextLevelById(levelItem.LevelId) == null 
                         && difficultItem.diffcultType == InstanceDifficultType.InstanceDifficultType_Easy
-                        && !instanceInfo.DifficultHardInfo.LevelList[0].IsCompleted)
+                        && (instanceInfo.DifficultHardInfo == null || !instanceInfo.DifficultHardInfo.LevelList[0].IsCompleted))
                     {
                         difficultInfo = difficultItem;
                         levelInfo = levelItem;
