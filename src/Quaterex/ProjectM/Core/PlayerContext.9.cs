@@ -135,7 +135,7 @@ namespace Quaterex.ProjectM.Core
                 }
                 string content = systemAnnouncement.Content;
                 // Only one to three extra parameters are formatted. Any other count logs an error
-                // and leaves the text empty, yet the empty text is still queued and shown in chat.
+                // and the announcement is dropped.
                 switch (msg.ExtraParam.Count)
                 {
                     case 1:
@@ -152,7 +152,7 @@ namespace Quaterex.ProjectM.Core
 
                     default:
                         Debug.LogError("SystemAnnouncement Fail");
-                        break;
+                        return;
                 }
                 // The event list is trimmed before the add, and only while its count is greater
                 // than the configured limit. It can therefore hold one more than the limit after
@@ -213,10 +213,10 @@ namespace Quaterex.ProjectM.Core
 
         public void OnSFExpressInfoAck(SFExpressInfoAck ack)
         {
-            // The slot list is replaced by the server's list, but task ids are appended to
-            // TaskList without clearing it first. A second info reply therefore adds the same ids
-            // again.
+            // The slot list is replaced by the server's list, and TaskList is cleared before the
+            // slot task ids are added, so a second info reply does not add the same ids again.
             this.SFExpressCtx.SFExpressTaskSlotInfoList = ack.TaskSlotList;
+            this.SFExpressCtx.TaskList.Clear();
             for (int i = 0; i < this.SFExpressCtx.SFExpressTaskSlotInfoList.Count; i++)
             {
                 this.SFExpressCtx.TaskList.Add(this.SFExpressCtx.SFExpressTaskSlotInfoList[i].TaskId);
