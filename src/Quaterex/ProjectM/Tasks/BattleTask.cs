@@ -229,7 +229,8 @@ namespace Quaterex.ProjectM.Tasks
             mActorIdToCharCtrlMap.Clear();
             mSceneObjectToFlyObjectMap.Clear();
 
-            mBattleSceneCtrl.ClearContext();
+            if (mBattleSceneCtrl != null)
+                mBattleSceneCtrl.ClearContext();
             mBattleSceneCtrl = null;
         }
 
