@@ -220,7 +220,8 @@ namespace Quaterex.ProjectM.Tasks
                 itemInfo.ItemId = card.CardId;
                 itemInfo.ItemName = card.CharacterName;
                 itemInfo.ItemType = ItemType.Card;
-                itemInfo.BookIconPath = LogicDataHelper.ConfigDataLoader.GetCardPictureInfo(card.CardPictureId).BookIconRes;
+                var cardPictureInfo = LogicDataHelper.ConfigDataLoader.GetCardPictureInfo(card.CardPictureId);
+                itemInfo.BookIconPath = cardPictureInfo != null ? cardPictureInfo.BookIconRes : string.Empty;
                 itemInfo.IsLocked = !_bookCardItemList.Contains(card.CardId);
                 itemList.Add(itemInfo);
             }
