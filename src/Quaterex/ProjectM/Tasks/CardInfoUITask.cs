@@ -1338,6 +1338,7 @@ namespace Quaterex.ProjectM.Tasks
             {
                 tCardJinMaiChongXueInfo = LogicDataHelper.ConfigDataLoader.GetCardJinMaiChongXueInfo(_cardInfo.GetNextJingMaiChongXueIDOnMap());
             }
+            ConfCardJinMaiChongXueInfo tRewardChongXueInfo = _cardInfo.confNextCardJinMaiChongXueInfo ?? tCardJinMaiChongXueInfo;
 
 
 
@@ -1359,17 +1360,17 @@ namespace Quaterex.ProjectM.Tasks
                 tInfo.Name = catalogNameList[i];
                 // Every reward row gets the catalog id of the next meridian point, not a per-row
                 // id.
-                tInfo.ChongID = _cardInfo.confNextCardJinMaiChongXueInfo.CatalogId;
+                tInfo.ChongID = tRewardChongXueInfo.CatalogId;
                 tInfo.JingMaiID = catalogIdList[i];
 
                 tInfoList.Add(tInfo);
             }
 
 
-            _jingMaiController.SetJingMaiRewardListInfo(tInfoList, _cardInfo.confNextCardJinMaiChongXueInfo.JinMaiId);
+            _jingMaiController.SetJingMaiRewardListInfo(tInfoList, tRewardChongXueInfo.JinMaiId);
 
             ConfPassiveSkillInfo tSkillInfo = LogicDataHelper.ConfigDataLoader.
-                GetPassiveSkillInfo(_cardInfo.confNextCardJinMaiChongXueInfo.CatalogSkillId);
+                GetPassiveSkillInfo(tRewardChongXueInfo.CatalogSkillId);
             // When the lock icon is empty, the unlock icon is read by indexer. Otherwise
             // TryGetValue lets a missing icon pass as null.
             if (string.IsNullOrEmpty(tSkillInfo.SkillLockIcon))
@@ -1384,7 +1385,7 @@ namespace Quaterex.ProjectM.Tasks
                 _jingMaiController.SetJingMaiRewardSkillInfo(temInfo, tSkillInfo.SkillDesc, tSkillInfo.SkillName);
             }
 
-            _jingMaiController.SetJingMarRewardChongNum(_cardInfo.confNextCardJinMaiChongXueInfo.CatalogId);
+            _jingMaiController.SetJingMarRewardChongNum(tRewardChongXueInfo.CatalogId);
         }
 
 
