@@ -106,6 +106,9 @@ namespace ProjectM.Tests
             OpenGuildInstances();
             Engine.Click("ItemTemplate0/PrizeItemButton");
             Assert.True(Shows("GuildSelectRewardUIRoot/Item03/Count \"5\""));
+            // A reward's detail closes back to the choice.
+            TestGame.ClickAndWait("GuildSelectRewardUIRoot/Item01/Icon", "EquipKongfuDetailUI/NameLabel \"Willow Sword\"");
+            TestGame.ClickAndWait("EquipKongfuDetailUI/CloseButton", "GuildSelectRewardUIRoot/Item03/Count \"5\"");
             Engine.Click("Item03/ItemConfirmButton");
             Engine.Click("GuildSelectRewardUIRoot/ConfirmButton");
 

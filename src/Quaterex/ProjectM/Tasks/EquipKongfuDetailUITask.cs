@@ -12,7 +12,7 @@ namespace Quaterex.ProjectM.Tasks
     /// <summary>
     /// Shows an equipment's or a kongfu's name, star and description, and the cards it links with
     /// (ClientEquipInfo.GetLinkList, ClientKongfuInfo.GetLinkList). Closing goes back to the source
-    /// screen when one is given.
+    /// screen, or runs the return action, when one is given.
     /// </summary>
     public class EquipKongfuDetailUITask : UITaskBase
     {
@@ -22,12 +22,13 @@ namespace Quaterex.ProjectM.Tasks
         private string _icon;
         private List<KeyValuePair<ConfCardInfo, string>> _links = new List<KeyValuePair<ConfCardInfo, string>>();
         private UITaskBase _srcTask;
+        private Action _returnAction;
 
         public EquipKongfuDetailUITask() : base(typeof(EquipKongfuDetailUITask).Name)
         {
         }
 
-        public void SetupForStart(ConfEquip equipInfo, string mode, UITaskBase srcTask)
+        public void SetupForStart(ConfEquip equipInfo, string mode, UITaskBase srcTask, Action returnAction = null)
         {
             _itemName = equipInfo.Name;
             _star = equipInfo.Star;
@@ -35,9 +36,10 @@ namespace Quaterex.ProjectM.Tasks
             _icon = equipInfo.IconRes;
             _links = ClientEquipInfo.GetLinkList(equipInfo.ID).ConvertAll(l => new KeyValuePair<ConfCardInfo, string>(l.LinkedCard, l.LinkCardIconRes));
             _srcTask = srcTask;
+            _returnAction = returnAction;
         }
 
-        public void SetupForStart(ConfKongfu kongfuInfo, string mode, UITaskBase srcTask)
+        public void SetupForStart(ConfKongfu kongfuInfo, string mode, UITaskBase srcTask, Action returnAction = null)
         {
             _itemName = kongfuInfo.Name;
             _star = kongfuInfo.Star;
@@ -45,6 +47,7 @@ namespace Quaterex.ProjectM.Tasks
             _icon = kongfuInfo.IconRes;
             _links = ClientKongfuInfo.GetLinkList(kongfuInfo.ID).ConvertAll(l => new KeyValuePair<ConfCardInfo, string>(l.LinkedCard, l.LinkCardIconRes));
             _srcTask = srcTask;
+            _returnAction = returnAction;
         }
 
         private EquipKongfuDetailUIController _detailCtrl
@@ -118,6 +121,10 @@ namespace Quaterex.ProjectM.Tasks
             if (_srcTask != null)
             {
                 _srcTask.Resume();
+            }
+            if (_returnAction != null)
+            {
+                _returnAction();
             }
         }
     }

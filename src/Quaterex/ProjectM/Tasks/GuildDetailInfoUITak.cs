@@ -1503,7 +1503,7 @@ namespace Quaterex.ProjectM.Tasks
                     {
                         UITaskManager.Instance.StartUITask<GuildDetailInfoUITak>(typeof(GuildDetailInfoUITak).Name, (GuildDetailInfoUITak returnTask) =>
                             {
-                                returnTask.SetupForStart("InstanceReward");
+                                returnTask.SetupForStart("GuildPveInstanceRewardSelect");
                             });
                     }, null, null);
                 });

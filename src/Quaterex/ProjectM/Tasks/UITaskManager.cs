@@ -89,8 +89,8 @@ namespace Quaterex.ProjectM.Tasks
         }
 
         /// <summary>
-        /// Shows a dropped item: equipment and kongfu in their detail screen, the rest in the item
-        /// screen.
+        /// Shows a dropped item: equipment and kongfu in their detail screen, which runs returnAction
+        /// when it closes, the rest in the item screen.
         /// </summary>
         public static void ShowProDropItem(ProDropItemInfo item, Action returnAction, string srcTaskName = null, Action leaveAction = null)
         {
@@ -99,12 +99,12 @@ namespace Quaterex.ProjectM.Tasks
                 case ItemType.Equip:
                 case ItemType.EquipFragment:
                     ConfEquip equip = LogicDataHelper.ConfigDataLoader.GetEquipInfo(item.Id);
-                    Instance.StartUITask<EquipKongfuDetailUITask>(typeof(EquipKongfuDetailUITask).Name, task => task.SetupForStart(equip, string.Empty, null));
+                    Instance.StartUITask<EquipKongfuDetailUITask>(typeof(EquipKongfuDetailUITask).Name, task => task.SetupForStart(equip, string.Empty, null, returnAction));
                     break;
                 case ItemType.Kongfu:
                 case ItemType.KongfuFragment:
                     ConfKongfu kongfu = LogicDataHelper.ConfigDataLoader.GetKongfuInfo(item.Id);
-                    Instance.StartUITask<EquipKongfuDetailUITask>(typeof(EquipKongfuDetailUITask).Name, task => task.SetupForStart(kongfu, string.Empty, null));
+                    Instance.StartUITask<EquipKongfuDetailUITask>(typeof(EquipKongfuDetailUITask).Name, task => task.SetupForStart(kongfu, string.Empty, null, returnAction));
                     break;
                 default:
                     Instance.StartUITask<ItemInfoUITask>(typeof(ItemInfoUITask).Name, task => task.SetupForStart(item, (int)item.Num));
