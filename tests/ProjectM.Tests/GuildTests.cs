@@ -79,8 +79,11 @@ namespace ProjectM.Tests
             Engine.Click("GuildCreatUIRoot/CreateButton");
             Assert.True(Shows("That guild name is taken"));
             Engine.Type("GuildCreatUIRoot/NameInput", "RedCloud");
+            // A second click while the request runs sends nothing.
+            Engine.Click("GuildCreatUIRoot/CreateButton");
             Engine.Click("GuildCreatUIRoot/CreateButton");
             Assert.True(Shows("MemberItemTemplate0/TitleBG_CEO"));
+            Assert.Single(_server.Received.OfType<GuildCreateReq>(), m => m.GuildName == "RedCloud");
             Engine.Click("GuildDetailInfoUIPrefab/MainUIButton");
             Assert.True(Shows("GoldMoneyLabel \"100\""));
         }

@@ -394,6 +394,7 @@ namespace Quaterex.ProjectM.Tasks
                             TipsBoxTask.Show(LogicDataHelper.ConfigDataLoader.GetStringTableInfo("NetTaskFail", "NetTaskFail").Value);
                         }
                     };
+                _isProcessing = true;
                 onGuildCreateReqNetTask.Start();
             }
 
@@ -445,6 +446,7 @@ namespace Quaterex.ProjectM.Tasks
                     TipsBoxTask.Show(LogicDataHelper.ConfigDataLoader.GetStringTableInfo("NetTaskFail", "NetTaskFail").Value);
                 }
             };
+            _isProcessing = true;
             onGuildSearchAckNetTask.Start();
         }
 
@@ -498,6 +500,7 @@ namespace Quaterex.ProjectM.Tasks
                         TipsBoxTask.Show(LogicDataHelper.ConfigDataLoader.GetStringTableInfo("NetTaskFail", "NetTaskFail").Value);
                     }
                 };
+            _isProcessing = true;
             onGuildApplyReqNetTask.Start();
         }
 
