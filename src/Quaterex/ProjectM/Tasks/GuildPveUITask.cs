@@ -612,7 +612,7 @@ namespace Quaterex.ProjectM.Tasks
             }
             // These local checks mirror server results -3 and -2, so the player gets the same
             // message without a round trip.
-            if (_lastSelectLevelItem.mProGuildInstanceLevelInfo.ProgressPercent == 10000)
+            if (null != _lastSelectLevelItem.mProGuildInstanceLevelInfo && _lastSelectLevelItem.mProGuildInstanceLevelInfo.ProgressPercent == 10000)
             {
                 TipsBoxTask.Show(LogicDataHelper.ConfigDataLoader.GetStringTableInfo("GuildPveBattleTips_PveLevelEnd", "GuildPveBattleTips_PveLevelEnd").Value, 2);
                 return;
@@ -681,9 +681,14 @@ namespace Quaterex.ProjectM.Tasks
             {
                 return;
             }
+            if (null == _lastSelectLevelItem)
+            {
+                Debug.LogError("Not Have last selectLevel");
+                return;
+            }
             BlockUIInput();
             // The ranking is requested for the currently selected level.
-            OnGuildInstanceLevelRankListReqNetTask netTask = new OnGuildInstanceLevelRankListReqNetTask(uiCtrl.mProGuildInstanceInfo.InstanceId, _lastSelectLevelItem.mProGuildInstanceLevelInfo.LevelId);
+            OnGuildInstanceLevelRankListReqNetTask netTask = new OnGuildInstanceLevelRankListReqNetTask(uiCtrl.mProGuildInstanceInfo.InstanceId, _lastSelectLevelItem.mConfPveLevelInfo.LevelId);
             netTask.onStop += (task) =>
             {
                 UnblockUIInput();
@@ -764,7 +769,7 @@ namespace Quaterex.ProjectM.Tasks
             }
             if (_lastSelectLevelItem == itemUICtrl)
             {
-                if (itemUICtrl.mProGuildInstanceLevelInfo.ProgressPercent == 10000)
+                if (null != itemUICtrl.mProGuildInstanceLevelInfo && itemUICtrl.mProGuildInstanceLevelInfo.ProgressPercent == 10000)
                 {
                     TipsBoxTask.Show(LogicDataHelper.ConfigDataLoader.GetStringTableInfo("GuildPveBattleTips_PveLevelEnd", "GuildPveBattleTips_PveLevelEnd").Value, 2);
                     return;
