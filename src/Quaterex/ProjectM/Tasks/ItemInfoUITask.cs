@@ -27,6 +27,8 @@ namespace Quaterex.ProjectM.Tasks
         {
             _itemInfo = itemInfo;
 
+            _itemNum = 0;
+
             _srcTask = srcTaskName;
         }
 
@@ -60,6 +62,8 @@ namespace Quaterex.ProjectM.Tasks
             _itemInfo = itemInfo;
 
             _itemNum = num;
+
+            _srcTask = null;
         }
 
         protected override void StartLoadLayerRes(ScreenLayerDelegate OnLayerLoadFinished)
