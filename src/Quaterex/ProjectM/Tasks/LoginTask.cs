@@ -819,6 +819,7 @@ namespace Quaterex.ProjectM.Tasks
 
             GameClient.instance.playerContext.StartGameAuthLogin(_loginServer.IP,
                 _loginServer.Port, authToken, loginRealmId);
+            onEnd(true);
         }
 
         private void OnLoginByAuthTokenAck(int result)
