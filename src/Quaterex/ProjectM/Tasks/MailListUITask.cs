@@ -74,8 +74,9 @@ namespace Quaterex.ProjectM.Tasks
                 _mailListUiCtrl.EventOnButtonGetAllMailClick += OnButtonGetAllMailAttachmentClick;
             }
             _mailListUiCtrl.ShowMailListUI(true);
-            // Subscribed on every load and removed once in OnStop, so each load needs a matching
-            // stop to keep the handler from running more than once per mail state update.
+            // Removed before subscribing on every load, so repeated loads keep a single handler;
+            // OnStop removes it.
+            GameClient.instance.playerContext.EventOnMailStateUpdate -= OnMailStateUpdate;
             GameClient.instance.playerContext.EventOnMailStateUpdate += OnMailStateUpdate;
 
             // A depth of -1 means the layer is not in the scene stack yet; pushing only then keeps
