@@ -226,8 +226,7 @@ namespace Quaterex.ProjectM.Tasks
             // Start user guide
             var userguide = UserGuideUITask.QueryUserGuide(UserGuideUITask.GetLocationByUITaskName(typeof(PVEEventUITask).Name));
             // Without a guide that starts on load, the first unlocked item is selected. If every
-            // item is locked, nothing is selected, and the enter button then reads a null
-            // currentSelectedItem.
+            // item is locked, nothing is selected, and the enter button then does nothing.
             if (userguide == null || !userguide.IsActivateByUILoading)
             {
                 // Make sure we are not locked!
@@ -424,6 +423,8 @@ namespace Quaterex.ProjectM.Tasks
         private void EnterSelectedEvent()
         {
             var selectedEventController = _baseController.currentSelectedItem;
+            if (selectedEventController == null)
+                return;
 
             switch (selectedEventController.PVEEventType)
             {
