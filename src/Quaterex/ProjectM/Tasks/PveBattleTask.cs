@@ -445,6 +445,7 @@ namespace Quaterex.ProjectM.Tasks
 			{
 				GameObject.Destroy(font.Value.gameObject);
 			}
+			mFonts.Clear();
 			mFontResPaths.Clear();
 
 			GameObject.Destroy(mCharacterShadowPrefab);
