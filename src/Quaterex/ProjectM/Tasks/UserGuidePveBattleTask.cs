@@ -414,6 +414,7 @@ namespace Quaterex.ProjectM.Tasks
             base.StartLoadUILayer();
 
             _guideUILayer = SceneManager.instance.FindOrCreateLayer("UserGuideBattle_UI", ScreenLayerType.UI, ResourcePathHelper.GetResPath("UserGuideBattle_UI"));
+            _guideUILayer.events += OnGuideUILoadFinished;
         }
         
         void OnGuideUILoadFinished(string layerName, string eventName, string param)
@@ -434,7 +435,7 @@ namespace Quaterex.ProjectM.Tasks
         protected override bool CheckLoadResComplete()
         {
             // ScreenLayer.isLoaded is necessary, or it may crash.
-            bool result = fieldLayer.isLoaded && uiLayer.isLoaded &&  mIsDynamicResLoaded ;
+            bool result = fieldLayer.isLoaded && uiLayer.isLoaded && _guideUILayer.isLoaded && mIsDynamicResLoaded ;
             return result;
         }
 
