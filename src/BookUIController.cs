@@ -268,8 +268,8 @@ public class BookUIController : UIControllerBase{
 
     /// <summary>
     /// Switches the main tab, showing its selected tab art and sub-category button row, and opens
-    /// the tab's default sub-category. Equip opens on Armor, even though its first button is
-    /// highlighted. An unlisted mode only hides the containers.
+    /// the tab's default sub-category, the one of its highlighted first button (Armor for Equip).
+    /// An unlisted mode only hides the containers.
     /// </summary>
     public void SetTabSelectedMode(ItemType mode)
     {
