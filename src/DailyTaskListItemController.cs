@@ -169,7 +169,7 @@ public class DailyTaskListItemController : UIControllerBase
         }
     }
 
-    public void ClearContext()
+    public override void ClearContext()
     {
         EventOnTaskItemGetAwardButtonClick = null;
         EventOnTaskItemGoToButtonClick = null;
