@@ -3,8 +3,11 @@ using System.IO;
 using System.Linq;
 using GameServerStub;
 using Newtonsoft.Json.Linq;
+using Quaterex.ProjectM.Config;
+using Quaterex.ProjectM.ConfigDataLoader;
 using Quaterex.ProjectM.Core;
 using Quaterex.ProjectM.Protocol;
+using Quaterex.ProjectM.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -195,10 +198,11 @@ namespace ProjectM.Tests
         {
             _server = new GameServer(TestGame.PlayerFile(p => { p["PlayerInfo"]["GoldMoney"] = 5; ((JArray)p["Kept"]["ItemUpdateNtf"]["ItemList"]).Clear(); }));
             TestGame.StartAndLogin(_server);
-            // The energy box stops the main scene on its way to recharge; the coins box only pauses it.
+            // The energy box pauses the main scene on its way to recharge, as the coins box does.
             Assert.True(Engine.Click("ButtonAddEnergy"));
             TestGame.ClickAndWait("TipsWindowUI/ConfirmButton", "Not enough gold (5)");
             TestGame.ClickAndWait("LackMoneyMsgBoxUI/ConfirmButton", "RechargeUI/CloseButton");
+            Assert.Equal(TaskState.Paused, UITaskManager.Instance.GetUITask(typeof(MainSceneUITask).Name).state);
             Assert.True(Engine.Click("RechargeUI/CloseButton"));
             TestGame.ClickAndWait("GameMoneyButton", "ButtonZhaoCaiJinBaoConfirm");
             Assert.DoesNotContain("KongfuRobBattleResult", Engine.Show());
@@ -206,6 +210,28 @@ namespace ProjectM.Tests
             TestGame.ClickAndWait("LackMoneyMsgBoxUI/ConfirmButton", "RechargeUI/CloseButton");
             Assert.True(Engine.Click("RechargeUI/CloseButton"));
             TestGame.ClickAndWait("PVEButton", "Chapter 1: Bamboo Valley");
+        }
+
+        [Fact]
+        public void TheMainSceneKeepsItsModelsForTheSameTeamAndReloadsThemForAChangedOne()
+        {
+            TestGame.StartAndLogin(_server);
+            TestGame.ClickAndWait("PackageButton", "ItemListUI/MainUIButton");
+            Assert.True(Engine.Click("ItemListUI/MainUIButton"));
+            Assert.Null(GameObject.Find("LoadingUI"));
+            Shows("MainSceneUI/NameLabel \"Tester\"");
+
+            // Two daily tasks that share an icon load it once.
+            ClientConfigDataLoader config = GameClient.instance.configLoader;
+            config.GetDailyTaskInfo(DailyTaskType.DAILY_TASK_TYPE_PVP).SpriteIcon = config.GetDailyTaskInfo(DailyTaskType.DAILY_TASK_TYPE_PVE).SpriteIcon;
+            TestGame.ClickAndWait("FormationButton", "BattleTeamUI/Slot4 button=on \"Slot 5: (empty)\"");
+            TestGame.ClickAndWait("Slot4", "CardListUI/ContentLabel \"Slot 5\"");
+            TestGame.ClickAndWait("Card1003", "CardInfoDetailPrefab/IntoBattleButton");
+            TestGame.ClickAndWait("IntoBattleButton", "\"> Slot 5: Mei Lan Lv.1\"");
+            Assert.True(Engine.Click("BattleTeamUI/CloseButton"));
+            Assert.NotNull(GameObject.Find("LoadingUI"));
+            Assert.True(TestGame.FramesUntil(() => Engine.Show().Split('\n').Count(l => l.EndsWith("/Shadow(Clone)")) == 5), Engine.Show());
+            Shows("MainSceneUI/NameLabel \"Tester\"");
         }
 
         [Fact]

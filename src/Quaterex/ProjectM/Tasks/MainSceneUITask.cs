@@ -357,14 +357,14 @@ namespace Quaterex.ProjectM.Tasks
 
         protected override void CollectAllSpriteForLoadDynamicRes(Dictionary<string, SpriteInfo> spriteDict)
         {
-            // Adds one icon per daily task. Dictionary.Add throws if two tasks share an icon path.
+            // Adds one icon per daily task; tasks that share an icon path share one entry.
             for (int i = 0; i < Core.GameClient.instance.playerContext.DailyTaskInfoList.Count; i++)
             {
                 
                     Config.DailyTaskType taskType = (Config.DailyTaskType)Core.GameClient.instance.playerContext.DailyTaskInfoList[i].Type;
                     Config.ConfDailyTaskInfo taskInfo = Quaterex.ProjectM.LogicData.LogicDataHelper.ConfigDataLoader.GetDailyTaskInfo(taskType);
                     SpriteInfo sp = new SpriteInfo(taskInfo.SpriteIcon);
-                    spriteDict.Add(taskInfo.SpriteIcon, sp);
+                    spriteDict[taskInfo.SpriteIcon] = sp;
 
             }
 
@@ -433,6 +433,7 @@ namespace Quaterex.ProjectM.Tasks
                 UnityEngine.Object.Destroy(model);
             }
             this._cardModelList.Clear();
+            this._lastBattleTeamInfoUpdateTime = Core.GameClient.instance.playerContext.LastBattleTeamInfoUpdateTime;
 
             // A card whose model is missing or is not a GameObject is skipped. The model list can
             // then be shorter than the team, and later code caps counts by the list length.
@@ -1585,7 +1586,7 @@ namespace Quaterex.ProjectM.Tasks
                               } ,
                               delegate
                               {
-                                  this.Stop();
+                                  this.Pause();
                               }
                           );
 
